@@ -1,0 +1,26 @@
+using Com.Scottyab.Rootbeer;
+
+namespace TalmeDor.UK.Droid
+{
+    public class JailBreaking : IJailBreaking
+    {
+        public void CheckIsJailBreaking(bool isRoot)
+        {
+            if (isRoot)
+            {
+                RootBeer rootbeer = new RootBeer(Plugin.CurrentActivity.CrossCurrentActivity.Current.Activity);
+                rootbeer.SetLogging(false);               
+
+                // Any single check passing marks the device. The flag is only ever set to true
+                // here and never cleared.
+                if (rootbeer.IsRooted ||  rootbeer.IsRootedWithoutBusyBoxCheck ||
+                    rootbeer.CheckForBusyBoxBinary() ||  rootbeer.CheckSuExists() ||
+                    rootbeer.CheckForSuBinary() || rootbeer.CheckForDangerousProps() ||
+                    rootbeer.CheckForRootNative() || rootbeer.CheckForRWPaths())
+                {
+                    App.IsJailBroken = true;
+                }
+            }
+        }
+    }
+}

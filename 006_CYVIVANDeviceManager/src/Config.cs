@@ -1,0 +1,7 @@
+namespace CYVIVAN.DeviceManager
+{
+    public static class Config
+    {
+        public static bool IsLoggingEnabled { get; set; } = false;
+    }
+}
