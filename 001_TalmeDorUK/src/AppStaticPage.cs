@@ -1,7 +1,7 @@
 using System;
 using System.Threading.Tasks;
 using TalmeDor.UK.CustomControls;
-using TalmeDor.UK.Utilities.Enums;
+using static TalmeDor.UK.Utilities.Enums;
 using Xamarin.Forms;
 using TalmeDor.UK.Utilities;
 using Xamarin.Essentials;

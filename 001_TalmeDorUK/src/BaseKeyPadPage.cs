@@ -12,7 +12,7 @@ namespace TalmeDor.UK
 	using TalmeDor.UK.CustomControls;
 	using TalmeDor.UK.Models;
 	using TalmeDor.UK.Utilities;
-	using TalmeDor.UK.Utilities.Enums;
+	using static TalmeDor.UK.Utilities.Enums;
     using Xamarin.Essentials;
     using Xamarin.Forms;
 

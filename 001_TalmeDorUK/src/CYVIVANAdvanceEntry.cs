@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using TalmeDor.UK.CustomControls;
 using TalmeDor.UK.Utilities;
-using TalmeDor.UK.Utilities.Enums;
+using static TalmeDor.UK.Utilities.Enums;
 using Xamarin.Forms;
 
 namespace TalmeDor.UK

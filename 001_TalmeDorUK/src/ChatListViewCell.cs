@@ -1,6 +1,6 @@
 using Xamarin.Forms;
 using TalmeDor.UK.Utilities;
-using TalmeDor.UK.Utilities.Enums;
+using static TalmeDor.UK.Utilities.Enums;
 using TalmeDor.UK.CustomControls;
 
 namespace TalmeDor.UK

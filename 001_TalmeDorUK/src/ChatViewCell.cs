@@ -4,7 +4,7 @@ using System.Threading.Tasks;
 using Xamarin.Forms;
 using TalmeDor.UK.CustomControls;
 using TalmeDor.UK.Models;
-using TalmeDor.UK.Utilities.Enums;
+using static TalmeDor.UK.Utilities.Enums;
 namespace TalmeDor.UK
 {
     /// <summary>

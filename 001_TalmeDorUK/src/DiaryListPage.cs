@@ -1,5 +1,5 @@
 using System;
-using TalmeDor.UK.Utilities.Enums;
+using static TalmeDor.UK.Utilities.Enums;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 

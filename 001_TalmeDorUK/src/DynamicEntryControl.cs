@@ -4,7 +4,7 @@ using System.Globalization;
 using TalmeDor.UK.CustomControls;
 using TalmeDor.UK.Models;
 using TalmeDor.UK.Utilities;
-using TalmeDor.UK.Utilities.Enums;
+using static TalmeDor.UK.Utilities.Enums;
 using Xamarin.Forms;
 
 namespace TalmeDor.UK

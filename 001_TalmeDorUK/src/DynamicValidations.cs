@@ -1,6 +1,6 @@
 using TalmeDor.UK.CustomControls;
 using TalmeDor.UK.Models;
-using TalmeDor.UK.Utilities.Enums;
+using static TalmeDor.UK.Utilities.Enums;
 using System.Collections.Generic;
 using Xamarin.Forms;
 

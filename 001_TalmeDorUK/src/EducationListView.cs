@@ -2,7 +2,7 @@ using TalmeDor.UK.BusinessLogic;
 using TalmeDor.UK.CustomControls;
 using TalmeDor.UK.Models;
 using TalmeDor.UK.Utilities;
-using TalmeDor.UK.Utilities.Enums;
+using static TalmeDor.UK.Utilities.Enums;
 using System;
 using System.Collections.Generic;
 using System.Linq;

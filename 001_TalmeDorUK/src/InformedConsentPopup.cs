@@ -5,7 +5,7 @@ using Rg.Plugins.Popup.Pages;
 using TalmeDor.UK.BusinessLogic;
 using TalmeDor.UK.CustomControls;
 using TalmeDor.UK.Models;
-using TalmeDor.UK.Utilities.Enums;
+using static TalmeDor.UK.Utilities.Enums;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 

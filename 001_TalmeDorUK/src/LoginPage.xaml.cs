@@ -3,7 +3,7 @@ using TalmeDor.UK.CustomControls;
 using Rg.Plugins.Popup.Extensions;
 using TalmeDor.UK.Models;
 using TalmeDor.UK.Utilities;
-using TalmeDor.UK.Utilities.Enums;
+using static TalmeDor.UK.Utilities.Enums;
 using System;
 using System.Threading.Tasks;
 using Xamarin.Essentials;

@@ -5,7 +5,7 @@ using System.Threading.Tasks;
 using TalmeDor.UK.BusinessLogic;
 using TalmeDor.UK.CustomControls;
 using TalmeDor.UK.Models;
-using TalmeDor.UK.Utilities.Enums;
+using static TalmeDor.UK.Utilities.Enums;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration;

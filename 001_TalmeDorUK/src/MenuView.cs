@@ -4,7 +4,7 @@ using System.Globalization;
 using System.Threading.Tasks;
 using TalmeDor.UK.CustomControls;
 using TalmeDor.UK.Models;
-using TalmeDor.UK.Utilities.Enums;
+using static TalmeDor.UK.Utilities.Enums;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 

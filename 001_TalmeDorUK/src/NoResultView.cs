@@ -1,6 +1,6 @@
 using System;
 using TalmeDor.UK.CustomControls;
-using TalmeDor.UK.Utilities.Enums;
+using static TalmeDor.UK.Utilities.Enums;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 

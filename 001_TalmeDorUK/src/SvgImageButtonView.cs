@@ -1,5 +1,5 @@
 using TalmeDor.UK.CustomControls;
-using TalmeDor.UK.Utilities.Enums;
+using static TalmeDor.UK.Utilities.Enums;
 using System;
 using System.Reflection;
 using Xamarin.Essentials;

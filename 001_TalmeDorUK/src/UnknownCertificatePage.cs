@@ -1,7 +1,7 @@
 using System;
 using TalmeDor.UK.BusinessLogic;
 using TalmeDor.UK.CustomControls;
-using TalmeDor.UK.Utilities.Enums;
+using static TalmeDor.UK.Utilities.Enums;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 

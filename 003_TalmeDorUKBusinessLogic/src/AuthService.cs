@@ -8,7 +8,7 @@ using TalmeDor.UK.DataAccess;
 using System.Net.Http;
 using Xamarin.Forms;
 using System.Text;
-using TalmeDor.UK.Utilities.Enums;
+using static TalmeDor.UK.Utilities.Enums;
 using System.Globalization;
 using Xamarin.Essentials;
 using Newtonsoft.Json.Linq;

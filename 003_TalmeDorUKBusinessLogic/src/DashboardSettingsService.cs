@@ -2,7 +2,7 @@ using System;
 using System.Threading.Tasks;
 using TalmeDor.UK.DataAccess;
 using TalmeDor.UK.Models;
-using TalmeDor.UK.Utilities.Enums;
+using static TalmeDor.UK.Utilities.Enums;
 
 namespace TalmeDor.UK.BusinessLogic
 {

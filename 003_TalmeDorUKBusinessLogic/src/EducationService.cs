@@ -8,7 +8,7 @@ using Newtonsoft.Json.Linq;
 using TalmeDor.UK.DataAccess;
 using TalmeDor.UK.Models;
 using TalmeDor.UK.Utilities;
-using TalmeDor.UK.Utilities.Enums;
+using static TalmeDor.UK.Utilities.Enums;
 using Xamarin.Forms;
 
 namespace TalmeDor.UK.BusinessLogic

@@ -13,7 +13,7 @@ namespace TalmeDor.UK.BusinessLogic
     using TalmeDor.UK.DataAccess;
     using TalmeDor.UK.Utilities;
     using TalmeDor.UK.Models;
-    using TalmeDor.UK.Utilities.Enums;
+    using static TalmeDor.UK.Utilities.Enums;
 
     using Xamarin.Essentials;
     using Xamarin.Forms;

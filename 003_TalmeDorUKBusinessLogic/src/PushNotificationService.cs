@@ -6,7 +6,7 @@ using System.Threading.Tasks;
 using Acr.DeviceInfo;
 using Newtonsoft.Json;
 using TalmeDor.UK.Models;
-using TalmeDor.UK.Utilities.Enums;
+using static TalmeDor.UK.Utilities.Enums;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using DeviceInfo = Acr.DeviceInfo.DeviceInfo;

@@ -3,7 +3,7 @@ using Newtonsoft.Json.Linq;
 using TalmeDor.UK.DataAccess;
 using TalmeDor.UK.Models;
 using TalmeDor.UK.Utilities;
-using TalmeDor.UK.Utilities.Enums;
+using static TalmeDor.UK.Utilities.Enums;
 using System;
 using System.Collections.Generic;
 using System.Globalization;

@@ -1,7 +1,7 @@
 using TalmeDor.UK.Models;
 using TalmeDor.UK.Utilities;
 using TalmeDor.UK.Utilities.Constants;
-using TalmeDor.UK.Utilities.Enums;
+using static TalmeDor.UK.Utilities.Enums;
 using System.Linq;
 using System.Threading.Tasks;
 

@@ -4,7 +4,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using TalmeDor.UK.Models;
 using TalmeDor.UK.Utilities;
-using TalmeDor.UK.Utilities.Enums;
+using static TalmeDor.UK.Utilities.Enums;
 
 namespace TalmeDor.UK.DataAccess
 {

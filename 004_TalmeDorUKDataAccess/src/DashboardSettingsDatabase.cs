@@ -3,7 +3,7 @@ using System.Globalization;
 using System.Threading.Tasks;
 using TalmeDor.UK.Models;
 using TalmeDor.UK.Utilities;
-using TalmeDor.UK.Utilities.Enums;
+using static TalmeDor.UK.Utilities.Enums;
 
 namespace TalmeDor.UK.DataAccess
 {

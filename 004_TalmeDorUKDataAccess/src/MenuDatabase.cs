@@ -1,5 +1,5 @@
 using TalmeDor.UK.Models;
-using TalmeDor.UK.Utilities.Enums;
+using static TalmeDor.UK.Utilities.Enums;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;

@@ -3,7 +3,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using TalmeDor.UK.Models;
 using TalmeDor.UK.Utilities;
-using TalmeDor.UK.Utilities.Enums;
+using static TalmeDor.UK.Utilities.Enums;
 using TaskStatus = TalmeDor.UK.Utilities.Enums.TaskStatus;
 
 namespace TalmeDor.UK.DataAccess

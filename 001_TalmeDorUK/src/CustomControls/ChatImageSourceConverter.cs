@@ -1,5 +1,5 @@
 using TalmeDor.UK.BusinessLogic;
-using TalmeDor.UK.Utilities.Enums;
+using static TalmeDor.UK.Utilities.Enums;
 using System;
 using System.Globalization;
 using Xamarin.Forms;

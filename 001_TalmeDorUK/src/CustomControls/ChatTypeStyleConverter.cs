@@ -1,4 +1,4 @@
-using TalmeDor.UK.Utilities.Enums;
+using static TalmeDor.UK.Utilities.Enums;
 using System;
 using System.Globalization;
 using Xamarin.Forms;

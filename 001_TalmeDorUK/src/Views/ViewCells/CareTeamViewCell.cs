@@ -2,7 +2,7 @@ using System;
 using Xamarin.Forms;
 using TalmeDor.UK.CustomControls;
 using TalmeDor.UK.Utilities;
-using TalmeDor.UK.Utilities.Enums;
+using static TalmeDor.UK.Utilities.Enums;
 
 namespace TalmeDor.UK.Views.ViewCells
 {
