@@ -55,7 +55,7 @@ namespace CYVIVAN.DeviceManager
                         var cancellationTokenSource = new CancellationTokenSource();
                         var glucoseCharTask = characteristic.StartUpdatesAsync(cancellationTokenSource.Token);
                         Debug.WriteLine($"============================{nameof(HandleAwaitableTask)} called : {characteristic.Name} {nameof(ICharacteristic.StartUpdatesAsync)}============================");
-                        var taskCompleted = await HandleAwaitableTask(glucoseCharTask, awaitTimeoutInMilliseconds: 20000, cancellationTokenSource: cancellationTokenSource);
+                        var taskCompleted = await HandleAwaitableTask(glucoseCharTask, timeout: 20000, cancelTokenSource: cancellationTokenSource);
 
                         if (!taskCompleted)
                         {

@@ -198,7 +198,7 @@ namespace CYVIVAN.DeviceManager
         /// <param name="opCode">Op code.</param>
         /// <param name="operatr">Operatr.</param>
         /// <param name="parameters">Parameters.</param>
-        public byte[] GetOpCode(ICharacteristic characteristic, int opCode, int operatr, int[] parameters)
+        public byte[] GetOpCode(ICharacteristic characteristic, int opCode, int operatr, params int[] parameters)
         {
             if (characteristic == null)
                 return null;

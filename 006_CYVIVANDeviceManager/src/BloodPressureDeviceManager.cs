@@ -23,6 +23,7 @@ namespace CYVIVAN.DeviceManager
         private bool _isBT9Complete = false;
         private int _medCheckStartIndex = -1;
         private ICharacteristic _sfbpWriteCharacteristic;
+        private TimeFormate _timeFormate = TimeFormate.TIME_FORMATE_24_HRS;
 
         public override async Task<BaseDTO> GetSerialNumberAsync()
         {
@@ -71,7 +72,7 @@ namespace CYVIVAN.DeviceManager
                 var notifyReadCharTask = sfbpReadCharacteristic.StartUpdatesAsync(cancellationTokenSource.Token);
                 Debug.WriteLine($"============================{nameof(HandleAwaitableTask)} called : {nameof(sfbpReadCharacteristic)} {nameof(ICharacteristic.StartUpdatesAsync)}============================");
 
-                bool taskCompleted = await HandleAwaitableTask(notifyReadCharTask, awaitTimeoutInMilliseconds: 20000, cancellationTokenSource: cancellationTokenSource);
+                bool taskCompleted = await HandleAwaitableTask(notifyReadCharTask, timeout: 20000, cancelTokenSource: cancellationTokenSource);
 
                 if (!taskCompleted)
                 {

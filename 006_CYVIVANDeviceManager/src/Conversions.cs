@@ -12,7 +12,7 @@ namespace CYVIVAN.DeviceManager
         /// A local or unspecified Kind is converted to UTC first, so the result always carries a
         /// zero offset.
         /// </summary>
-        public static DateTimeOffset ToUtcDateTimeOffset(DateTime dateTime)
+        public static DateTimeOffset ToUtcDateTimeOffset(this DateTime dateTime)
         {
             if (dateTime.Kind != DateTimeKind.Utc)
             {
@@ -83,17 +83,17 @@ namespace CYVIVAN.DeviceManager
 
             switch (formatType)
             {
-                case (int)GattValueFormat.FORMAT_UINT8:
+                case BluetoothGattFormat.FORMAT_UINT8:
                     return UnsignedByteToInt(mValue[offset]);
-                case (int)GattValueFormat.FORMAT_UINT16:
+                case BluetoothGattFormat.FORMAT_UINT16:
                     return UnsignedBytesToInt(mValue[offset], mValue[offset + 1]);
-                case (int)GattValueFormat.FORMAT_UINT32:
+                case BluetoothGattFormat.FORMAT_UINT32:
                     return UnsignedBytesToInt(mValue[offset], mValue[offset + 1], mValue[offset + 2], mValue[offset + 3]);
-                case (int)GattValueFormat.FORMAT_SINT8:
+                case BluetoothGattFormat.FORMAT_SINT8:
                     return UnsignedToSigned(UnsignedByteToInt(mValue[offset]), 8);
-                case (int)GattValueFormat.FORMAT_SINT16:
+                case BluetoothGattFormat.FORMAT_SINT16:
                     return UnsignedToSigned(UnsignedBytesToInt(mValue[offset], mValue[offset + 1]), 16);
-                case (int)GattValueFormat.FORMAT_SINT32:
+                case BluetoothGattFormat.FORMAT_SINT32:
                     return UnsignedToSigned(UnsignedBytesToInt(mValue[offset], mValue[offset + 1],
                             mValue[offset + 2], mValue[offset + 3]), 32);
 

@@ -68,4 +68,14 @@ namespace CYVIVAN.DeviceManager
         OperationFailed,
         TimedOut
     }
+
+    /// <summary>
+    /// Clock formats of the blood pressure monitor; each has its own reading command (BT:0, BT:1, BT:2).
+    /// </summary>
+    public enum TimeFormate
+    {
+        TIME_FORMATE_24_HRS,
+        TIME_FORMATE_12_HRS,
+        TIME_FORMATE_LOCAL_TIME
+    }
 }

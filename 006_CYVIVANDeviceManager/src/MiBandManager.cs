@@ -1875,7 +1875,7 @@ namespace CYVIVAN.DeviceManager
                             Debug.WriteLine("============================HandleAwaitableTask called : firmwareTask============================");
                             
                             //allow 10 minutes to update firmware for safety
-                            await HandleAwaitableTask(firmwareTask, 600000, throwExceptionAtTimeout: true);
+                            await HandleAwaitableTask(firmwareTask, 600000);
                             // Only a Complete status counts as success. Failed or any other status
                             // leaves OperationFailed.
                             if (_firmwareStatus == FirmwareStatus.Complete)
