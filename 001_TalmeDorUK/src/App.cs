@@ -411,7 +411,7 @@ namespace TalmeDor.UK
                         result = (dp.Date.Date == new DateTime(currentDate.Year, currentDate.Month, currentDate.Day));
                         break;
 
-                    case Enums.ValidationType.DateRange:
+                    case Enums.ValidationType.ValidationRange:
                         // Range is expected as "min-max" split on '-', so dates written with '-'
                         // break the split; a part that does not parse leaves DateTime.MinValue.
                         string[] range = dp.Range.Split('-');
@@ -536,11 +536,11 @@ namespace TalmeDor.UK
                 {
                     switch (editor.Validations[i].Key)
                     {
-                        case Enums.ValidationType.Required:
+                        case Enums.ValidationType.IsRequired:
                             result = !string.IsNullOrWhiteSpace(text);
                             break;
 
-                        case Enums.ValidationType.RegularExpression:
+                        case Enums.ValidationType.ValidationRegxString:
 
                             try
                             {
@@ -555,7 +555,7 @@ namespace TalmeDor.UK
 
                             break;
 
-                        case Enums.ValidationType.StringLength:
+                        case Enums.ValidationType.MinimumLength:
                             // Empty or blank text leaves result as set by the rule before, or
                             // false if this is the first rule.
                             if (!string.IsNullOrWhiteSpace(text))
@@ -567,7 +567,7 @@ namespace TalmeDor.UK
 
                             break;
 
-                        case Enums.ValidationType.NumericRange:
+                        case Enums.ValidationType.ValidationRange:
                             string[] range = editor.Range.Split('-');
 
                             // Non-numeric text throws here, because Convert.ToInt32 has no
@@ -586,7 +586,7 @@ namespace TalmeDor.UK
                     if (!result)
                     {
                         string arg1 = string.Empty;
-                        if (editor.Validations[i].Key == Enums.ValidationType.StringLength)
+                        if (editor.Validations[i].Key == Enums.ValidationType.MinimumLength)
                         {
                             // {0} takes the ClassId and {1} a leading space plus the minimum
                             // length, e.g. " 8".

@@ -98,7 +98,7 @@ namespace  TalmeDor.UK
             base.OnAppearing();
             // The mismatch case uses fixed English texts and fetches nothing, so it shows no
             // button.
-            if(_resourceGroupName == ErrorCodes.DataSyncFailedMismatch.ToString())
+            if(_resourceGroupName == ErrorCodes.MismatchError.ToString())
             {
                 _headerLabelText.Text = "Configuration Mismatch";
                 _labelTextFirstLine.Text = "There is inconsistency in the configuration data due to which the app cannot be started. Please contact your system administrator.";

@@ -91,7 +91,7 @@ namespace TalmeDor.UK
                         _appointmentsListView.IsScrollEnabled = false;
                     }
 
-                    if (_appointmentsData.ErrorCode == Utilities.Enums.ErrorCodes.None && _appointmentsData.Appointments?.Count > 0)
+                    if (_appointmentsData.ErrorCode == Utilities.Enums.ErrorCodes.NoError && _appointmentsData.Appointments?.Count > 0)
                     {
                         if (_recordCount == -1)
                         {
@@ -180,7 +180,7 @@ namespace TalmeDor.UK
             var selectedRecord = e.Item as AppointmentModel;
             // Only virtual appointments with a positive id open the consultation page. Other taps
             // do nothing.
-            if (selectedRecord?.AppointmentID > 0 && selectedRecord.AppointmentType == Utilities.Enums.AppointmentTypes.VirtualAppointment)
+            if (selectedRecord?.AppointmentID > 0 && selectedRecord.AppointmentType == Utilities.Enums.AppointmentTypes.Video)
             {
                 App.ShowBusyIndicator = true;
                 await MasterPage.Instance.PushPageByMenuKeyAsync("M138", await new GenericMethods().GenerateParamAsync(Convert.ToString(selectedRecord.AppointmentID))).ConfigureAwait(true);

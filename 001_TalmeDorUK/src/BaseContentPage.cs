@@ -364,7 +364,7 @@ namespace TalmeDor.UK
                 }
                 var menuData = new MenuUIDTO();
                 await new MenuService().GetPageHeaderByMenuKeyAsync(menuData, menuKey);
-                if (menuData.ErrorCode == ErrorCodes.Success && menuData.ContentData != null)
+                if (menuData.ErrorCode == ErrorCodes.NoError && menuData.ContentData != null)
                 {
                     // Target "parent" goes back one page, and "action" fires the master page
                     // action. Anything else pushes a new page.
@@ -425,7 +425,7 @@ namespace TalmeDor.UK
         {
             var menuUIData = new MenuUIDTO();
             await new MenuService().GetPageHeaderByMenuKeyAsync(menuUIData, menuKey);
-            if (menuUIData.ErrorCode == ErrorCodes.Success && menuUIData.ContentData != null)
+            if (menuUIData.ErrorCode == ErrorCodes.NoError && menuUIData.ContentData != null)
                 await PushPageAsync(menuUIData, paramValue);
             else
                 await DisplayAlert("TalmeDor", menuUIData.ErrorDescription, "OK");
@@ -438,7 +438,7 @@ namespace TalmeDor.UK
         /// <returns></returns>
         protected async Task PushPageAsync(MenuUIDTO menuData, string paramValue = null)
         {
-            if (menuData.ErrorCode == ErrorCodes.Success)
+            if (menuData.ErrorCode == ErrorCodes.NoError)
             {
                 if (menuData.ContentData == null || string.IsNullOrWhiteSpace(menuData.ContentData.Target))
                 {
@@ -471,10 +471,10 @@ namespace TalmeDor.UK
                     await MasterPage.Instance.SetHeaderMenus(menuData);
 
                     // When no params are given, observation pages get params built from the
-                    // current observation type. AddOrEditPage also gets "0".
-                    if (string.IsNullOrWhiteSpace(paramValue) && MasterPage.Instance.CurrentObservationType != ObservationType.GeneralObservation)
+                    // current observation type. AddObservationPage also gets "0".
+                    if (string.IsNullOrWhiteSpace(paramValue) && MasterPage.Instance.CurrentObservationType != ObservationType.NotSupported)
                     {
-                        if (menuData.ContentData.Target == Pages.AddOrEditPage.ToString())
+                        if (menuData.ContentData.Target == Pages.AddObservationPage.ToString())
                         {
                             paramValue = await new GenericMethods().GenerateParamAsync(MasterPage.Instance.CurrentObservationType.ToString(), "0");
                         }
@@ -553,7 +553,7 @@ namespace TalmeDor.UK
 
                     // On the pincode page, a failed awaited pass returns at once, so the
                     // background pass never starts.
-                    if (syncFrom == Pages.PincodePage && syncConfigurationData.ErrorCode != ErrorCodes.Success)
+                    if (syncFrom == Pages.BaseKeyPadPage && syncConfigurationData.ErrorCode != ErrorCodes.NoError)
                     {
                         return syncConfigurationData;
                     }
@@ -579,7 +579,7 @@ namespace TalmeDor.UK
             DataSyncService syncServiceInstance = new DataSyncService();
             // Each configuration passes through ShouldSyncAwaited; only entries whose result
             // equals shouldAwaitCall run in this pass. A result of 0 means the entry is skipped in
-            // both passes. For example, an All/ByToken entry gives 2 on first login and 1
+            // both passes. For example, an FirstAndRestTime/FirstAsyncRestSync entry gives 2 on first login and 1
             // afterwards.
             BaseDTO[] tasksResults = await Task.WhenAll(syncConfigurationData.Configurations?.Where(configuration => ShouldSyncAwaited(isFirstTime, configuration) == shouldAwaitCall)
                                                                                             .OrderByDescending(configuration => configuration.GroupName)
@@ -595,7 +595,7 @@ namespace TalmeDor.UK
                 // before a background pass finishes.
                 if (shouldAwaitCall > 1 && !BaseContentPage._cancellationTokenSourceInstance.IsCancellationRequested && tasksResults != null)
                 {
-                    if (tasksResults.Any(x => x.ErrorCode == ErrorCodes.Success && x.RecordCount > 0 && x.RecordCount > 0) && IsCurrentPageIsDashboardPage())
+                    if (tasksResults.Any(x => x.ErrorCode == ErrorCodes.NoError && x.RecordCount > 0 && x.RecordCount > 0) && IsCurrentPageIsDashboardPage())
                     {
                         await (MasterPage.Instance.CurrentPage as DashboardPage).RefreshView(syncFrom);
                     }
@@ -604,7 +604,7 @@ namespace TalmeDor.UK
 #pragma warning restore CA1062
             // The first failing result wins. If every task succeeded, or tasksResults is null, the
             // result is Success.
-            syncConfigurationData.ErrorCode = tasksResults?.FirstOrDefault(x => x.ErrorCode != ErrorCodes.Success)?.ErrorCode ?? ErrorCodes.Success;
+            syncConfigurationData.ErrorCode = tasksResults?.FirstOrDefault(x => x.ErrorCode != ErrorCodes.NoError)?.ErrorCode ?? ErrorCodes.NoError;
         }
 
         private async Task<BaseDTO> StartSyncingDataAsync(Pages syncFrom, ServiceSyncGroups syncGroup, DataSyncFor syncFor, bool isSyncAwaited, DataSyncService syncServiceInstance = null, CancellationTokenSource cancellation = null)
@@ -624,13 +624,13 @@ namespace TalmeDor.UK
             catch (Exception exception)
             {
                 LogErrors($"{_FILE_NAME}.{nameof(StartSyncingDataAsync)}()", exception);
-                result.ErrorCode = ErrorCodes.UnexpectedErrorCode;
+                result.ErrorCode = ErrorCodes.Error;
             }
             finally
             {
                 UpdateSyncProperty(isSyncAwaited, false, result);
                 // This runs in finally, so the outcome handling (update, consent, expired session,
-                // bad settings) also sees UnexpectedErrorCode results from exceptions.
+                // bad settings) also sees Error results from exceptions.
                 await ExecuteTaskResultAsync(result, syncFrom, syncFor, syncGroup);
             }
             return result;
@@ -691,11 +691,11 @@ namespace TalmeDor.UK
             result.CreatedBy = syncFrom.ToString();
             // Follow-up actions run only when a sync succeeded and changed at least one record.
             // Empty or failed syncs fall through to the error branch below.
-            if (result.ErrorCode == ErrorCodes.Success && result.RecordCount > 0 && result.RecordCount > 0)
+            if (result.ErrorCode == ErrorCodes.NoError && result.RecordCount > 0 && result.RecordCount > 0)
             {
                 switch (syncFor)
                 {
-                    case DataSyncFor.Sync:
+                    case DataSyncFor.Setting:
                         // An app update check applies only to syncs started from the login page,
                         // and it replaces the whole page stack.
                         if (syncFrom == Pages.LoginPage && await new SettingsService().CheckAppUpdateAsync())
@@ -722,7 +722,7 @@ namespace TalmeDor.UK
                             });
                         }
                         break;
-                    case DataSyncFor.Consents:
+                    case DataSyncFor.PatientsConsentData:
                         if (syncFrom == Pages.LoginPage && Convert.ToBoolean(await new SettingsService().GetSettingsValueByKeyAsync("IsConsentEnabled")) && await new PatientConsentService().IsConsentApprovalPending())
                         {
                             Preferences.Set("IsComingFromPincodePage", false);
@@ -733,7 +733,7 @@ namespace TalmeDor.UK
             }
             else if (_cancellationTokenSourceInstance != null && !_cancellationTokenSourceInstance.IsCancellationRequested)
             {
-                if (syncFrom != Pages.InitializationPage && result.ErrorCode == ErrorCodes.NullOrInvalidSettingsSync)
+                if (syncFrom != Pages.InitializationPage && result.ErrorCode == ErrorCodes.MismatchError)
                 {
                     // A default LastModifiedOn means the settings were never synced successfully.
                     // In that case credentials are wiped and the app returns to initialization.
@@ -745,7 +745,7 @@ namespace TalmeDor.UK
                         _cancellationTokenSourceInstance.Cancel();
                         await Task.Delay(50);
                         await new SecureStorageService().Delete("AccessTokenKey", "RefreshTokenKey", "PinCodeKey");
-                        new UserPreferencesService().SaveUserPreference(new UserPreferencesModel { Key = "AppLaunchStatus", Value = Convert.ToString((int)LaunchState.LoggedOff) });
+                        new UserPreferencesService().SaveUserPreference(new UserPreferencesModel { Key = "AppLaunchStatus", Value = Convert.ToString((int)AppLaunchStatus.BeforeLogin) });
                         Device.BeginInvokeOnMainThread(async () =>
                         {
                             await DisplayAlert(GetResourceValueByKey("AlertTitleKey"), "Configuration Mismatch, There is inconsistency in the configuration data due to which the app cannot be started. Please contact your system administrator.", GetResourceValueByKey("AlertOkKey"));
@@ -754,11 +754,11 @@ namespace TalmeDor.UK
                     }
                     else
                     {
-                        ForceNavigateToPage(new AppStaticPage(ErrorCodes.NullOrInvalidSettingsSync.ToString(), "Config_Icon.svg"));
+                        ForceNavigateToPage(new AppStaticPage(ErrorCodes.MismatchError.ToString(), "Config_Icon.svg"));
                     }
                 }
-                else if ((int)result.ErrorCode == (int)ErrorCodes.RefreshTokenRequired || (int)result.ErrorCode == (int)ErrorCodes.RefreshTokenExpired ||
-                    (int)result.ErrorCode == (int)ErrorCodes.AccessTokenExpired)
+                else if ((int)result.ErrorCode == (int)ErrorCodes.RefreshTokenRequired || (int)result.ErrorCode == (int)ErrorCodes.InvalidRefreshToken ||
+                    (int)result.ErrorCode == (int)ErrorCodes.TokenExpired)
                 {
                     // An expired or missing token ends the session. Syncs are cancelled and stored
                     // credentials removed before the login page is shown.
@@ -774,51 +774,51 @@ namespace TalmeDor.UK
         }
 
         /// <summary>
-        /// Returns 1 for syncs the caller awaits, 2 for background syncs and 0 for skip. FirstLogin
-        /// entries count only for the settings and menu groups on a first login. SubsequentLogins
+        /// Returns 1 for syncs the caller awaits, 2 for background syncs and 0 for skip. FirstTimeOnly
+        /// entries count only for the settings and menu groups on a first login. RestTimeOnly
         /// entries count only when isFirstTime is false.
         /// </summary>
         private int ShouldSyncAwaited(bool isFirstTime, SyncConfigurationModel syncConfiguration)
         {
             switch (syncConfiguration.SyncTimes)
             {
-                case SyncTimes.FirstLogin:
+                case SyncTimes.FirstTimeOnly:
                     if (isFirstTime && (syncConfiguration.GroupName == ServiceSyncGroups.SettingsGroup || syncConfiguration.GroupName == ServiceSyncGroups.MenuGroup))
                     {
                         switch (syncConfiguration.SyncTypes)
                         {
-                            case SyncTypes.ByTokenAndAll:
-                            case SyncTypes.ByToken:
+                            case SyncTypes.AllAsync:
+                            case SyncTypes.FirstAsyncRestSync:
                                 return 2;
-                            case SyncTypes.ByTokenAndPatient:
-                            case SyncTypes.ByTokenAndPatientDevice:
+                            case SyncTypes.FirstSyncRestAsync:
+                            case SyncTypes.AllSync:
                                 return 1;
                         }
                     }
                     break;
-                case SyncTimes.All:
+                case SyncTimes.FirstAndRestTime:
                     switch (syncConfiguration.SyncTypes)
                     {
-                        case SyncTypes.ByTokenAndAll:
+                        case SyncTypes.AllAsync:
                             return 2;
-                        case SyncTypes.ByToken:
+                        case SyncTypes.FirstAsyncRestSync:
                             return isFirstTime ? 2 : 1;
-                        case SyncTypes.ByTokenAndPatient:
+                        case SyncTypes.FirstSyncRestAsync:
                             return isFirstTime ? 1 : 2;
-                        case SyncTypes.ByTokenAndPatientDevice:
+                        case SyncTypes.AllSync:
                             return 1;
                     }
                     break;
-                case SyncTimes.SubsequentLogins:
+                case SyncTimes.RestTimeOnly:
                     if (!isFirstTime)
                     {
                         switch (syncConfiguration.SyncTypes)
                         {
-                            case SyncTypes.ByTokenAndAll:
-                            case SyncTypes.ByTokenAndPatient:
+                            case SyncTypes.AllAsync:
+                            case SyncTypes.FirstSyncRestAsync:
                                 return 2;
-                            case SyncTypes.ByToken:
-                            case SyncTypes.ByTokenAndPatientDevice:
+                            case SyncTypes.FirstAsyncRestSync:
+                            case SyncTypes.AllSync:
                                 return 1;
                         }
                     }
@@ -829,7 +829,7 @@ namespace TalmeDor.UK
         #endregion
 
         #region Public Methods
-        public CYVIVANGradientBackgroundView SetGradientBackground(View pageView, GradientPosition gradientPosition = GradientPosition.Top, bool isAddEditPage = false)
+        public CYVIVANGradientBackgroundView SetGradientBackground(View pageView, GradientPosition gradientPosition = GradientPosition.Start, bool isAddEditPage = false)
         {
             CYVIVANGradientBackgroundView gradientBackgroundView = new CYVIVANGradientBackgroundView
             {
@@ -997,7 +997,7 @@ namespace TalmeDor.UK
             if (isEnvironmentCheckRequired)
             {
                 await new AuthService().CheckEnvironmentAsync(response, userNameWithEnv);
-                if (response.ErrorCode == ErrorCodes.Success)
+                if (response.ErrorCode == ErrorCodes.NoError)
                 {
                     userNameWithoutEnv = response.CreatedBy;
                     // The environment check returns the plain user name in CreatedBy and an
@@ -1017,20 +1017,20 @@ namespace TalmeDor.UK
                 // are left in response for the caller.
                 switch (response.ErrorCode)
                 {
-                    case ErrorCodes.PinCodeSetupRequired:
+                    case ErrorCodes.Pincode:
                         Application.Current.MainPage = new BaseKeyPadPage("SetPasscodePageKey");
                         break;
-                    case ErrorCodes.TwoFactorAuthenticationRequired:
+                    case ErrorCodes.SMSAuthentication:
                         Application.Current.MainPage = new BaseKeyPadPage("SmsConfirmationPageKey");
                         break;
-                    case ErrorCodes.ResetPasswordRequired:
+                    case ErrorCodes.PasswordExpired:
                         Application.Current.MainPage = new NewPasswordPage(userNameWithoutEnv, password);
                         break;
                 }
             }
             else
             {
-                response.ErrorCode = ErrorCodes.Required;
+                response.ErrorCode = ErrorCodes.InputError;
             }
         }
 
@@ -1049,43 +1049,43 @@ namespace TalmeDor.UK
                     case DynamicControls.Label:
                         return new DynamicLabelControl();
                     case DynamicControls.Entry:
-                    case DynamicControls.Number:
-                    case DynamicControls.Location:
+                    case DynamicControls.Numeric:
+                    case DynamicControls.String:
                         return new DynamicEntryControl();
                     case DynamicControls.Button:
                         return new DynamicButtonControl();
-                    case DynamicControls.RadioButton:
-                    case DynamicControls.BulletedRadioButton:
+                    case DynamicControls.SingleSelect:
+                    case DynamicControls.Relation:
                         currentQuestion.OptionSelectList = new DynamicPageService().GetOptionSelectList(currentQuestion);
                         return new DynamicSingleSelectText();
-                    case DynamicControls.RadioButtonList:
+                    case DynamicControls.PictureOptions:
                         currentQuestion.OptionSelectList = new DynamicPageService().GetOptionSelectList(currentQuestion);
                         return new DynamicSingleSelectImage();
-                    case DynamicControls.Checkbox:
-                    case DynamicControls.SelectMultiple:
-                    case DynamicControls.BulletedCheckbox:
-                    case DynamicControls.CollapsableCheckbox:
+                    case DynamicControls.Boolset:
+                    case DynamicControls.MultiSelect:
+                    case DynamicControls.Options:
+                    case DynamicControls.MultiSelectRelation:
                         currentQuestion.OptionSelectList = new DynamicPageService().GetOptionSelectList(currentQuestion);
                         return new DynamicMultiSelectControl();
                     case DynamicControls.DatePicker:
-                    case DynamicControls.DOB:
+                    case DynamicControls.Date:
                         return new DynamicDatePickerControl();
                     case DynamicControls.TimePicker:
-                    case DynamicControls.TPOM:
+                    case DynamicControls.Time:
                         return new DynamicTimePickerControl();
-                    case DynamicControls.DateSpanPicker:
-                    case DynamicControls.DateSpinPicker:
+                    case DynamicControls.DateTimePicker:
+                    case DynamicControls.DateTime:
                         return new DynamicDateTimePickerControl();
-                    case DynamicControls.Switch:
+                    case DynamicControls.Bool:
                         return new DynamicSwitchControl();
-                    case DynamicControls.RegEx:
+                    case DynamicControls.WebView:
                         return new DynamicWebViewControl();
-                    case DynamicControls.SlideBar:
+                    case DynamicControls.Slidebar:
                         return new DynamicSlideBarControl();
-                    case DynamicControls.ImageButton:
+                    case DynamicControls.RichText:
                         return new DynamicWebViewControl();
-                    case DynamicControls.Section:
-                    case DynamicControls.PageSection:
+                    case DynamicControls.Editor:
+                    case DynamicControls.Text:
                         return new DynamicEditorControl();
                     default:
                         return null;
@@ -1106,7 +1106,7 @@ namespace TalmeDor.UK
             ContentView appLogoView = new ContentView()
             {
                 Style = (Style)Application.Current.Resources["appLogoStyle"],
-                Content = new CYVIVANSvgImageView(svgPath: "SRC_App_logo.svg", height: SVGImageSize.LogoMedium, width: SVGImageSize.LogoMedium)
+                Content = new CYVIVANSvgImageView(svgPath: "SRC_App_logo.svg", height: SVGImageSize.Logo, width: SVGImageSize.Logo)
             };
             return appLogoView;
         }

@@ -620,7 +620,7 @@ namespace TalmeDor.UK
 					Application.Current.MainPage = new BaseKeyPadPage("SetPasscodePageKey");
 					break;
 
-				case ErrorCodes.RevokedAccess:
+				case ErrorCodes.TokenRevoked:
 					Application.Current.MainPage = new LoginPage();
 					break;
 
@@ -653,7 +653,7 @@ namespace TalmeDor.UK
 			// Pincode
 			for (var i = 0; i < this._noOfDots; i++)
 			{
-				this._pincodeGrid.Children.Add(new CYVIVANSvgImageView("Pincode_Empty.svg", SVGImageSize.ExtraSmall, SVGImageSize.ExtraSmall, SvgImageColor.Inverted), i, 0);
+				this._pincodeGrid.Children.Add(new CYVIVANSvgImageView("Pincode_Empty.svg", SVGImageSize.XSmall, SVGImageSize.XSmall, SvgImageColor.Inverted), i, 0);
 			}
 		}
 
@@ -665,11 +665,11 @@ namespace TalmeDor.UK
 		{
 			if (string.IsNullOrWhiteSpace(removePin))
 			{
-				this._pincodeGrid.Children.Add(new CYVIVANSvgImageView("Pincode_Filled.svg", SVGImageSize.ExtraSmall, SVGImageSize.ExtraSmall, SvgImageColor.Inverted), iconCount - 1, 0);
+				this._pincodeGrid.Children.Add(new CYVIVANSvgImageView("Pincode_Filled.svg", SVGImageSize.XSmall, SVGImageSize.XSmall, SvgImageColor.Inverted), iconCount - 1, 0);
 			}
 			else
 			{
-				this._pincodeGrid.Children.Add(new CYVIVANSvgImageView("Pincode_Empty.svg", SVGImageSize.ExtraSmall, SVGImageSize.ExtraSmall, SvgImageColor.Inverted), iconCount - 1, 0);
+				this._pincodeGrid.Children.Add(new CYVIVANSvgImageView("Pincode_Empty.svg", SVGImageSize.XSmall, SVGImageSize.XSmall, SvgImageColor.Inverted), iconCount - 1, 0);
 			}
 		}
 
@@ -714,7 +714,7 @@ namespace TalmeDor.UK
 					// When Error Code is having any error
 					if (response.ErrorCode != ErrorCodes.NoError)
 					{
-						await this.DisplayAlert(this.GetResourceValueByKey("AlertTitleKey"), this.GetResourceValueByKey(ErrorCodes.GeneralError.ToString()), this.GetResourceValueByKey("AlertOkKey"));
+						await this.DisplayAlert(this.GetResourceValueByKey("AlertTitleKey"), this.GetResourceValueByKey(ErrorCodes.Error.ToString()), this.GetResourceValueByKey("AlertOkKey"));
 
 						App.ShowBusyIndicator = true;
 						// After a failed sync on login, only the entry is cleared and the user can
@@ -776,11 +776,11 @@ namespace TalmeDor.UK
 			else
 			{
 				// Send registration token to Internal Notification Registration
-				response = await new PushNotificationService().RegisterDeviceAsync(deviceHandle, Device.RuntimePlatform == "iOS" ? "Apple" : "Android", Device.RuntimePlatform == "iOS" ? NotificationType.APNS.ToString() : NotificationType.FCM.ToString(), _cancellationTokenSourceInstance.Token, App.HttpClientInstance);
+				response = await new PushNotificationService().RegisterDeviceAsync(deviceHandle, Device.RuntimePlatform == "iOS" ? "Apple" : "Android", Device.RuntimePlatform == "iOS" ? NotificationType.APN.ToString() : NotificationType.FCM.ToString(), _cancellationTokenSourceInstance.Token, App.HttpClientInstance);
 			}
 
 			// The result is handed to a separate BaseContentPage instance, not to this page.
-			await new BaseContentPage(true).ExecuteTaskResultAsync(response, Pages.BaseKeyPadPage, DataSyncFor.DeviceRegistration, ServiceSyncGroups.FullSyncForPatient);
+			await new BaseContentPage(true).ExecuteTaskResultAsync(response, Pages.BaseKeyPadPage, DataSyncFor.PushNotificationRegister, ServiceSyncGroups.FullSyncForPatient);
 		}
 
 		private int GetCodeLengthAsync(string pageName)

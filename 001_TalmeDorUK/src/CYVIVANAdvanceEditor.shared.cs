@@ -269,14 +269,14 @@ namespace TalmeDor.UK
             _editor.ClassId = _resourceData.ResourceValue;
             if (_resourceData.IsRequired)
             {
-                _editor.Validations.Add(new KeyValuePair<ValidationType, string>(ValidationType.RequiresValidation, GetResourceValueByKey("IsRequiredKey")));
+                _editor.Validations.Add(new KeyValuePair<ValidationType, string>(ValidationType.IsRequired, GetResourceValueByKey("IsRequiredKey")));
             }
             if (_resourceData.MinimumValue != null)
             {
                 // The minimum is passed to the editor as a string in StyleId alongside the
-                // MinimumValue validation.
+                // MinimumLength validation.
                 _editor.StyleId = Convert.ToString(Convert.ToDouble(_resourceData.MinimumValue.Value));
-                _editor.Validations.Add(new KeyValuePair<ValidationType, string>(ValidationType.MinimumValue, GetResourceValueByKey("MinimumValueKey")));
+                _editor.Validations.Add(new KeyValuePair<ValidationType, string>(ValidationType.MinimumLength, GetResourceValueByKey("MinimumValueKey")));
             }
             if (_resourceData.MaximumValue != null)
             {
@@ -286,7 +286,7 @@ namespace TalmeDor.UK
             if (!string.IsNullOrWhiteSpace(_resourceData.RegularExpression))
             {
                 _editor.Pattern = _resourceData.RegularExpression;
-                _editor.Validations.Add(new KeyValuePair<ValidationType, string>(ValidationType.RegExValidation, GetResourceValueByKey("RegxKey")));
+                _editor.Validations.Add(new KeyValuePair<ValidationType, string>(ValidationType.ValidationRegxString, GetResourceValueByKey("RegxKey")));
             }
             // The validation behavior is bound and attached only when there is at least one rule;
             // with none the control is always valid.

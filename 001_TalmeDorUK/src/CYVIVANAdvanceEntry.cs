@@ -267,7 +267,7 @@ namespace TalmeDor.UK
 
             if (_resourceData.IsRequired)
             {
-                _cyvivanEntry.Validations.Add(new KeyValuePair<ValidationType, string>(ValidationType.Required, GetResourceValueByKey("IsRequiredKey")));
+                _cyvivanEntry.Validations.Add(new KeyValuePair<ValidationType, string>(ValidationType.IsRequired, GetResourceValueByKey("IsRequiredKey")));
             }
 
             if (_resourceData.IsDisabled)
@@ -280,7 +280,7 @@ namespace TalmeDor.UK
                 // The minimum length travels to the validator through StyleId; the Length rule
                 // only has a threshold to check if this is set.
                 _cyvivanEntry.StyleId = Convert.ToString(_resourceData.MinimumValue.Value);
-                _cyvivanEntry.Validations.Add(new KeyValuePair<ValidationType, string>(ValidationType.Length, GetResourceValueByKey("MinimumValueKey")));
+                _cyvivanEntry.Validations.Add(new KeyValuePair<ValidationType, string>(ValidationType.MinimumLength, GetResourceValueByKey("MinimumValueKey")));
             }
 
             if (_resourceData.MaximumValue != null)
@@ -294,7 +294,7 @@ namespace TalmeDor.UK
             if (!string.IsNullOrWhiteSpace(_resourceData.RegularExpression))
             {
                 _cyvivanEntry.Pattern = _resourceData.RegularExpression;
-                _cyvivanEntry.Validations.Add(new KeyValuePair<ValidationType, string>(ValidationType.Regex, GetResourceValueByKey("RegxKey")));
+                _cyvivanEntry.Validations.Add(new KeyValuePair<ValidationType, string>(ValidationType.ValidationRegxString, GetResourceValueByKey("RegxKey")));
             }
 
             // The validator and the IsValid binding are attached only when at least one rule

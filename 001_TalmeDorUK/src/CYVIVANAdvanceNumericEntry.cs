@@ -448,7 +448,7 @@ namespace TalmeDor.UK
             this._cyvivanEntry.ClassId = _resourceData.ResourceValue;
             if (_resourceData.IsRequired)
             {
-                this._cyvivanEntry.Validations.Add(new KeyValuePair<ValidationType, string>(ValidationType.Required, GetResourceValueByKey("IsRequiredKey")));
+                this._cyvivanEntry.Validations.Add(new KeyValuePair<ValidationType, string>(ValidationType.IsRequired, GetResourceValueByKey("IsRequiredKey")));
             }
 
             if (_resourceData.IsDisabled)
@@ -462,7 +462,7 @@ namespace TalmeDor.UK
             if (this._isValidRange)
             {
                 this._cyvivanEntry.Range = $"{_resourceData.MinimumValue.Value.ToString()}-{_resourceData.MaximumValue.Value.ToString()}";
-                this._cyvivanEntry.Validations.Add(new KeyValuePair<ValidationType, string>(ValidationType.NumberInRange, this.GetResourceValueByKey("MinimumValueKey")));
+                this._cyvivanEntry.Validations.Add(new KeyValuePair<ValidationType, string>(ValidationType.ValidationRange, this.GetResourceValueByKey("MinimumValueKey")));
             }
             else if (_resourceData.MaximumValue != null)
             {
@@ -483,7 +483,7 @@ namespace TalmeDor.UK
                     // which the validator can use to tell this case apart.
                     _cyvivanEntry.Range = "LengthValidation";
                 }
-                this._cyvivanEntry.Validations.Add(new KeyValuePair<ValidationType, string>(ValidationType.Length, GetResourceValueByKey("MinimumValueKey")));
+                this._cyvivanEntry.Validations.Add(new KeyValuePair<ValidationType, string>(ValidationType.MinimumLength, GetResourceValueByKey("MinimumValueKey")));
             }
 
             if (!string.IsNullOrWhiteSpace(_resourceData.RegularExpression))
@@ -497,7 +497,7 @@ namespace TalmeDor.UK
                 else
                 {
                     this._cyvivanEntry.Pattern = _resourceData.RegularExpression;
-                    this._cyvivanEntry.Validations.Add(new KeyValuePair<ValidationType, string>(ValidationType.Regex, GetResourceValueByKey("RegxKey")));
+                    this._cyvivanEntry.Validations.Add(new KeyValuePair<ValidationType, string>(ValidationType.ValidationRegxString, GetResourceValueByKey("RegxKey")));
                 }
             }
 

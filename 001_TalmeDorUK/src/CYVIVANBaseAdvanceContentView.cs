@@ -109,7 +109,7 @@ namespace TalmeDor.UK
             ContentView view = new ContentView
             {
                 Padding = new Thickness(10, 0, 0, 0),
-                Content = new CYVIVANSvgImageView(iconSource, SVGImageSize.Small, SVGImageSize.Small, SvgImageColor.Blue)
+                Content = new CYVIVANSvgImageView(iconSource, SVGImageSize.Small, SVGImageSize.Small, SvgImageColor.BlueColor)
             };
 
             StackLayout stackLayout = new StackLayout

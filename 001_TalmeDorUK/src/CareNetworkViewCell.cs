@@ -12,7 +12,7 @@ namespace TalmeDor.UK
         public CareNetworkViewCell()
         {
             CYVIVANSvgImageView cyvivanSvgImageView = new CYVIVANSvgImageView("TalmeDor.UK.Images.Edu-text.svg",
-                    Utilities.Enums.SVGImageSize.VeryLarge, Utilities.Enums.SVGImageSize.VeryLarge, Utilities.Enums.SvgImageColor.HighlightColor);
+                    Utilities.Enums.SVGImageSize.XXLarge, Utilities.Enums.SVGImageSize.XXLarge, Utilities.Enums.SvgImageColor.HighlightColor);
             CYVIVANLabel medicalRecordHeader = new CustomControls.CYVIVANLabel { Style = (Style)Xamarin.Forms.Application.Current.Resources["listItemLeftTitle2RowStyle"] };
             medicalRecordHeader.SetBinding(Label.TextProperty, "MedicalRecordHeader");
 

@@ -52,7 +52,7 @@ namespace TalmeDor.UK
                     await MasterPage.Instance.SetPageTitle(careNetworksModel.ListTitle, null, null, null).ConfigureAwait(true);
                 }
 
-                if (careNetworksModel.ErrorCode == Utilities.Enums.ErrorCodes.None && careNetworksModel.CareNetworksList?.Count > 0)
+                if (careNetworksModel.ErrorCode == Utilities.Enums.ErrorCodes.NoError && careNetworksModel.CareNetworksList?.Count > 0)
                 {
                     _medicalRecordsListView.Footer = GenericMethods.GetPlatformSpecificValue<string>(string.Empty, null, null);
                     _medicalRecordsListView.ItemsSource = careNetworksModel.CareNetworksList;

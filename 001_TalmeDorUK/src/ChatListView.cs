@@ -47,8 +47,8 @@ namespace TalmeDor.UK
             _chatListView.RefreshCommand = new Command(async () =>
             {
                 _chatListView.IsRefreshing = true;
-                BaseDTO syncDataResponse = await ((BaseContentPage)MasterPage.Instance).SyncDataAsync(Enums.DataSyncFor.NAS, Enums.Pages.DASHBOARD_CHAT, Enums.ServiceSyncGroups.ALL_DATA, true);
-                if (syncDataResponse.ErrorCode == Enums.ErrorCodes.Success && syncDataResponse.RecordCount > 0)
+                BaseDTO syncDataResponse = await ((BaseContentPage)MasterPage.Instance).SyncDataAsync(Enums.DataSyncFor.NAS, Enums.Pages.ChatListView, Enums.ServiceSyncGroups.ALL_DATA, true);
+                if (syncDataResponse.ErrorCode == Enums.ErrorCodes.NoError && syncDataResponse.RecordCount > 0)
                 {
                     await LoadUIDataAsync(true);
                 }
@@ -65,7 +65,7 @@ namespace TalmeDor.UK
             // later loads do not sync again.
             if (!String.IsNullOrWhiteSpace(App.NotificationTarget))
             {
-                await ((BaseContentPage)MasterPage.Instance).SyncDataAsync(Enums.DataSyncFor.NAS, Enums.Pages.DASHBOARD_CHAT, Enums.ServiceSyncGroups.ALL_DATA, true);
+                await ((BaseContentPage)MasterPage.Instance).SyncDataAsync(Enums.DataSyncFor.NAS, Enums.Pages.ChatListView, Enums.ServiceSyncGroups.ALL_DATA, true);
                 App.NotificationTarget = String.Empty;
             }
             await new ChatService().GetChatListAsync(_listData);
@@ -77,7 +77,7 @@ namespace TalmeDor.UK
         {
             if (isRefreshRequest)
                 this.Children.Clear();
-            if (listData.ErrorCode == Enums.ErrorCodes.Success)
+            if (listData.ErrorCode == Enums.ErrorCodes.NoError)
             {
                 // Children are cleared on every successful render, so a repeated load never stacks
                 // a second header or list.

@@ -18,7 +18,7 @@ namespace TalmeDor.UK
             var profileCircle = new CYVIVANImageView(Color.FromHex(Xamarin.Forms.Application.Current.Resources["lightSecondaryBackgroundColor"].ToString()),
                                                 Color.FromHex(Xamarin.Forms.Application.Current.Resources["lightSecondaryBackgroundColor"].ToString()),
                                                 Color.FromHex(Xamarin.Forms.Application.Current.Resources["LightBackgroundHighlightColor"].ToString()),
-                                                            SVGImageSize.VeryLarge, null, string.Empty, "Blank.svg");
+                                                            SVGImageSize.XXLarge, null, string.Empty, "Blank.svg");
 
             profileCircle.SetBinding(CYVIVANImageView.SourceProperty, new Binding("ProviderImage"));
             profileCircle.SetBinding(CYVIVANImageView.TitleTextProperty, new Binding("UserNameInitials"));

@@ -288,7 +288,7 @@ namespace TalmeDor.UK
 
                 var messageDetailsData = conversationDetailTask.Result;
 
-                if (messageDetailsData.ErrorCode == ErrorCodes.NONE)
+                if (messageDetailsData.ErrorCode == ErrorCodes.NoError)
                 {
                     _loadMoreButton.Text = messageDetailsData.LoadMoreText;
 
@@ -318,7 +318,7 @@ namespace TalmeDor.UK
 
                     if (_messagesToBeDisplayed == null)
                     {
-                        if(messageDetailsData.Messages != null && messageDetailsData.Messages.ErrorCode == Enums.ErrorCodes.NONE)
+                        if(messageDetailsData.Messages != null && messageDetailsData.Messages.ErrorCode == Enums.ErrorCodes.NoError)
                         {
                             _messagesToBeDisplayed = new RangeEnabledObservableCollection<ChatModel>();
 
@@ -368,7 +368,7 @@ namespace TalmeDor.UK
 
             // This call is not awaited, so the busy indicator is cleared without waiting for the
             // messages to be marked as viewed.
-            SyncDataAsync(DataSyncFor.SetUserMessageAsViewed, Pages.Message, ServiceSyncGroups.ClearNotificationForPage, false).ConfigureAwait(true);
+            SyncDataAsync(DataSyncFor.SetUserMessageAsViewed, Pages.ChatDetailPage, ServiceSyncGroups.ClearNotificationForPage, false).ConfigureAwait(true);
 
             MasterPage.Instance.ShowFooter = false;
 
@@ -576,7 +576,7 @@ namespace TalmeDor.UK
         {
             var cahtModelToSave = new ChatModel
             {
-                MessageStatus = ChatStatus.Reply,
+                MessageStatus = ChatStatus.Sent,
                 IsRead = true,
                 MessageDateTime = GenericMethods.GetUTCDateTime(),
                 CreatedOn = GenericMethods.GetUTCDateTime(),
@@ -585,7 +585,7 @@ namespace TalmeDor.UK
                 SenderId = (await new UserService().GetUserProfileAsync()).UserChatID,
                 ConversationId = _conversationID,
                 MessageBody = messageBody,
-                MessageType = string.IsNullOrWhiteSpace(messageBody) ? ChatType.Media : ChatType.Text,
+                MessageType = string.IsNullOrWhiteSpace(messageBody) ? ChatType.File : ChatType.Messages,
                 IsSynced = false
             };
 
@@ -596,7 +596,7 @@ namespace TalmeDor.UK
 
             App.ShowBusyIndicator = false;
 
-            if (operationResult.ErrorCode == ErrorCodes.NONE)
+            if (operationResult.ErrorCode == ErrorCodes.NoError)
             {
                 // The collection is bound to the list, so it has to change on the main thread.
                 if (MainThread.IsMainThread)
@@ -611,11 +611,11 @@ namespace TalmeDor.UK
                     });
                 }
 
-                var result = await SyncDataAsync(Pages.Message, false, ServiceSyncGroups.NewChatMessages);
+                var result = await SyncDataAsync(Pages.ChatDetailPage, false, ServiceSyncGroups.NewChatMessages);
 
                 // Once a first message has been synced into a new conversation, its server
                 // conversation ID is fetched so later sends carry it.
-                if (CheckInternetConnection() && result.ErrorCode == ErrorCodes.NONE && _conversationID == 0)
+                if (CheckInternetConnection() && result.ErrorCode == ErrorCodes.NoError && _conversationID == 0)
                 {
                     _conversationID = await _chatService.GeConversationIdAsync(_userChatID);
                 }
@@ -654,9 +654,9 @@ namespace TalmeDor.UK
             // changed from inside this task.
             await Task.Run(async () =>
             {
-                var serviceResult = await SyncDataAsync(DataSyncFor.RefreshData, Pages.Message, ServiceSyncGroups.None, true, _serviceCallCancellationToken);
+                var serviceResult = await SyncDataAsync(DataSyncFor.RefreshData, Pages.ChatDetailPage, ServiceSyncGroups.None, true, _serviceCallCancellationToken);
 
-                if (serviceResult.ErrorCode == ErrorCodes.NONE)
+                if (serviceResult.ErrorCode == ErrorCodes.NoError)
                 {
                     // Only messages newer than the highest ID already shown are requested. An
                     // empty list uses 0, which requests from the start.
@@ -666,7 +666,7 @@ namespace TalmeDor.UK
 
                     await _chatService.GetChatsAsync(_userChatID, newMessages, lastMessageID);
 
-                    if (newMessages.ErrorCode == ErrorCodes.NONE && newMessages.Chats.Count > 0)
+                    if (newMessages.ErrorCode == ErrorCodes.NoError && newMessages.Chats.Count > 0)
                     {
                         // A conversation first opened with no messages learns its ID from the
                         // first refreshed message.
@@ -703,13 +703,13 @@ namespace TalmeDor.UK
 
             // These are substring checks on the raw setting. Any value containing "Media" offers
             // both photo options, and any value containing "File" offers upload.
-            if (supportedAttachments.Contains(Enums.SupportedAttachmentType.Media.ToString()))
+            if (supportedAttachments.Contains(Enums.SupportedAttachmentType.Image.ToString()))
             {
                 actionSheetOption.Add(_takePhoto);
                 actionSheetOption.Add(_selectPhoto);
             }
 
-            if (supportedAttachments.Contains(Enums.SupportedAttachmentType.File.ToString()))
+            if (supportedAttachments.Contains(Enums.SupportedAttachmentType.Document.ToString()))
             {
                 actionSheetOption.Add(_uploadDocument);
             }

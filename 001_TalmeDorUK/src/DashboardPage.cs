@@ -306,7 +306,7 @@ namespace TalmeDor.UK
             if (isFirstTimeDashboardLoad)
             {
                 var userPreferenceService = new UserPreferencesService();
-                userPreferenceService.UpdateAppLaunchStatus(AppLaunchStatus.SyncDataBackground);
+                userPreferenceService.UpdateAppLaunchStatus(AppLaunchStatus.AfterDashboard);
             }
 
             // Sync data only when the user moves after successful secure PIN code validation(occurs during application open from background)
@@ -351,7 +351,7 @@ namespace TalmeDor.UK
 
             // Tiles render only on success with at least one setting; otherwise a single
             // NoResultView shows the error description.
-            if (this._dashboardPageData.ErrorCode == ErrorCodes.Success && this._dashboardPageData.DashboardSettings?.Count > 0)
+            if (this._dashboardPageData.ErrorCode == ErrorCodes.NoError && this._dashboardPageData.DashboardSettings?.Count > 0)
             {
                 // The tiles render concurrently, so they finish in any order; their grid rows come
                 // from Sequence, not from finish order.

@@ -87,7 +87,7 @@ namespace TalmeDor.UK
                 // filling the form and leaving the page.
                 _diaryModel = await new DiaryService().GetDiaryAsync(_diaryModel);
 
-                if (_diaryModel.ErrorCode == ErrorCodes.None)
+                if (_diaryModel.ErrorCode == ErrorCodes.NoError)
                 {
                     _removeDiary.Text = GetResourceValueByKey("RemoveDiaryTextKey");
                     _datePicker.SetDate = _diaryModel.DateTime.Date;
@@ -102,22 +102,22 @@ namespace TalmeDor.UK
                         case DiaryMoods.Happy:
                             CYVIVANSvgImageView happy = _moodLayout.Children.Where(x => x.StyleId == "TalmeDor.UK.Images.Happy.svg").FirstOrDefault() as CYVIVANSvgImageView;
                             happy.TintColor = Color.FromHex(Application.Current.Resources["LightBackgroundSecondaryHighlightColor"].ToString());
-                            happy.StyleId = DiaryMoods.None.ToString();
+                            happy.StyleId = DiaryMoods.Default.ToString();
                             break;
-                        case DiaryMoods.OK:
+                        case DiaryMoods.JustOK:
                             CYVIVANSvgImageView ok = _moodLayout.Children.Where(x => x.StyleId == "TalmeDor.UK.Images.JustOK.svg").FirstOrDefault() as CYVIVANSvgImageView;
                             ok.TintColor = Color.FromHex(Application.Current.Resources["LightBackgroundSecondaryHighlightColor"].ToString());
-                            ok.StyleId = DiaryMoods.None.ToString();
+                            ok.StyleId = DiaryMoods.Default.ToString();
                             break;
-                        case DiaryMoods.NotOK:
+                        case DiaryMoods.Unhappy:
                             CYVIVANSvgImageView notOK = _moodLayout.Children.Where(x => x.StyleId == "TalmeDor.UK.Images.NotOK.svg").FirstOrDefault() as CYVIVANSvgImageView;
                             notOK.TintColor = Color.FromHex(Application.Current.Resources["LightBackgroundSecondaryHighlightColor"].ToString());
-                            notOK.StyleId = DiaryMoods.None.ToString();
+                            notOK.StyleId = DiaryMoods.Default.ToString();
                             break;
                         default:
                             // An unrecognised stored mood is normalised to None, so save treats it
                             // as no mood chosen.
-                            _diaryModel.EntryMood = DiaryMoods.None;
+                            _diaryModel.EntryMood = DiaryMoods.Default;
                             break;
                     }
 
@@ -237,7 +237,7 @@ namespace TalmeDor.UK
             {
                 // An entry needs at least a non-blank note or a mood. Whitespace alone counts as
                 // blank.
-                if(string.IsNullOrWhiteSpace(_editor.Text) && _diaryModel.EntryMood == DiaryMoods.None)
+                if(string.IsNullOrWhiteSpace(_editor.Text) && _diaryModel.EntryMood == DiaryMoods.Default)
                 {
                     await DisplayMessageAsync("DiaryEditorBlankErrorTextKey", true);
                     return;
@@ -250,11 +250,11 @@ namespace TalmeDor.UK
                 _diaryModel.IsSynced = false;
                 App.ShowBusyIndicator = true;
                 await new DiaryService().SaveDiaryAsync(_diaryModel);
-                if (_diaryModel.ErrorCode == ErrorCodes.None)
+                if (_diaryModel.ErrorCode == ErrorCodes.NoError)
                 {
                     // Sync is started without awaiting it, so the page closes at once while sync
                     // runs on.
-                    SyncDataAsync(DataSyncFor.CreateDiary, Pages.DiaryPage, ServiceSyncGroups.SleepDiaryGroup);
+                    SyncDataAsync(DataSyncFor.Diary, Pages.DiaryPage, ServiceSyncGroups.SleepDiaryGroup);
                     await MasterPage.Instance.PopPageAsync();
                 }
                 else
@@ -278,10 +278,10 @@ namespace TalmeDor.UK
                 App.ShowBusyIndicator = true;
                 await new DiaryService().RemoveDiaryAsync(_diaryModel.EntryID, result);
                 App.ShowBusyIndicator = false;
-                if (result.ErrorCode == ErrorCodes.None)
+                if (result.ErrorCode == ErrorCodes.NoError)
                 {
                     // The same sync group as save is used, so the removal reaches the server.
-                    SyncDataAsync(DataSyncFor.CreateDiary, Pages.DiaryPage, ServiceSyncGroups.SleepDiaryGroup);
+                    SyncDataAsync(DataSyncFor.Diary, Pages.DiaryPage, ServiceSyncGroups.SleepDiaryGroup);
                     await MasterPage.Instance.PopPageAsync();
                 }
                 else
@@ -315,7 +315,7 @@ namespace TalmeDor.UK
                 TimeIsUnderLine = false,
                 VerticalOptions = LayoutOptions.EndAndExpand,
                 HasHeader = false,
-                ControlType = DateTimeType.All
+                ControlType = DateTimeType.DateTime
             };
 
             // The editor spans both columns in an auto-height row, so it grows with its text.
@@ -437,7 +437,7 @@ namespace TalmeDor.UK
                     App.ShowBusyIndicator = true;
                     await new DiaryService().GetDiaryAttachmentAsync(_diaryModel, App.HttpClientInstance, new CancellationToken());
                     App.ShowBusyIndicator = false;
-                    if (_diaryModel.ErrorCode != ErrorCodes.None)
+                    if (_diaryModel.ErrorCode != ErrorCodes.NoError)
                     {
                         await DisplayMessageAsync("ErrorWhileDownloadingAttachment", true);
                         return;
@@ -485,7 +485,7 @@ namespace TalmeDor.UK
         Grid RenderMoodLayout()
         {
             // The icon names are separated by '|', and each one takes the next grid column. Any
-            // name other than Happy or OK shows the NotOK image.
+            // name other than Happy or JustOK shows the NotOK image.
             string[] moodIcons = GetSettingsValueByKey("MoodIconsKey").Split('|');
             _moodLayout = new Grid
             {
@@ -526,27 +526,27 @@ namespace TalmeDor.UK
                 {
                     case "TalmeDor.UK.Images.Happy.svg":
                         targetImage.TintColor = Color.FromHex(Application.Current.Resources["LightBackgroundSecondaryHighlightColor"].ToString());
-                        targetImage.StyleId = DiaryMoods.None.ToString();
+                        targetImage.StyleId = DiaryMoods.Default.ToString();
                         _diaryModel.EntryMood = DiaryMoods.Happy;
                         break;
                     case "TalmeDor.UK.Images.NotOK.svg":
                         targetImage.TintColor = Color.FromHex(Application.Current.Resources["LightBackgroundSecondaryHighlightColor"].ToString());
-                        targetImage.StyleId = DiaryMoods.None.ToString();
-                        _diaryModel.EntryMood = DiaryMoods.NotOK;
+                        targetImage.StyleId = DiaryMoods.Default.ToString();
+                        _diaryModel.EntryMood = DiaryMoods.Unhappy;
                         break;
                     case "TalmeDor.UK.Images.JustOK.svg":
                         targetImage.TintColor = Color.FromHex(Application.Current.Resources["LightBackgroundSecondaryHighlightColor"].ToString());
-                        targetImage.StyleId = DiaryMoods.None.ToString();
-                        _diaryModel.EntryMood = DiaryMoods.OK;
+                        targetImage.StyleId = DiaryMoods.Default.ToString();
+                        _diaryModel.EntryMood = DiaryMoods.JustOK;
                         break;
                     default:
-                        _diaryModel.EntryMood = DiaryMoods.None;
+                        _diaryModel.EntryMood = DiaryMoods.Default;
                         break;
                 }
             }
             else
             {
-                _diaryModel.EntryMood = DiaryMoods.None;
+                _diaryModel.EntryMood = DiaryMoods.Default;
             }
         }
 
@@ -600,7 +600,7 @@ namespace TalmeDor.UK
             {
                 svgPath = "TalmeDor.UK.Images.Happy.svg";
             }
-            else if (moodName == DiaryMoods.OK.ToString())
+            else if (moodName == DiaryMoods.JustOK.ToString())
             {
                 svgPath = "TalmeDor.UK.Images.JustOK.svg";
             }

@@ -24,15 +24,15 @@ namespace TalmeDor.UK
             };
 
             // Bindings resolve against the row's binding context, so each property name must exist
-            // on DiaryEntryModel or the label stays empty.
-            diaryDateLabel.SetBinding(Label.TextProperty, nameof(DiaryEntryModel.DiaryDateString));
+            // on DiaryModel or the label stays empty.
+            diaryDateLabel.SetBinding(Label.TextProperty, nameof(DiaryModel.DiaryDateString));
 
             Label diaryTimeLabel = new CYVIVANLabel
             {
                 Style = (Style)Application.Current.Resources["LightBackgroundSecondarySmallLeftLabelStyle"]
             };
 
-            diaryTimeLabel.SetBinding(Label.TextProperty, nameof(DiaryEntryModel.DiaryTimeString));
+            diaryTimeLabel.SetBinding(Label.TextProperty, nameof(DiaryModel.DiaryTimeString));
 
             Label diaryDayLabel = new CYVIVANLabel
             {
@@ -40,7 +40,7 @@ namespace TalmeDor.UK
                 VerticalOptions = LayoutOptions.Start
             };
 
-            diaryDayLabel.SetBinding(Label.TextProperty, nameof(DiaryEntryModel.DayString));
+            diaryDayLabel.SetBinding(Label.TextProperty, nameof(DiaryModel.DayString));
 
             Label notesLabel = new CYVIVANLabel
             {
@@ -48,7 +48,7 @@ namespace TalmeDor.UK
                 Margin = new Thickness(0, 0, 0, 15)
             };
 
-            notesLabel.SetBinding(Label.TextProperty, nameof(DiaryEntryModel.EntryNote));
+            notesLabel.SetBinding(Label.TextProperty, nameof(DiaryModel.EntryNote));
 
             #endregion
 
@@ -56,19 +56,19 @@ namespace TalmeDor.UK
 
             // The blank image is only a placeholder; the bound MoodIcon path replaces it once the
             // binding context is set.
-            CYVIVANSvgImageView moodImage = new CYVIVANSvgImageView("Blank.svg", Utilities.Enums.SVGImageSize.Largest, Utilities.Enums.SVGImageSize.Largest, Utilities.Enums.SvgImageColor.White, null);
+            CYVIVANSvgImageView moodImage = new CYVIVANSvgImageView("Blank.svg", Utilities.Enums.SVGImageSize.XXXLarge, Utilities.Enums.SVGImageSize.XXXLarge, Utilities.Enums.SvgImageColor.WhiteColor, null);
 
-            moodImage.SetBinding(CYVIVANSvgImage.SvgPathProperty, nameof(DiaryEntryModel.MoodIcon));
-            moodImage.SetBinding(CYVIVANSvgImage.TintColorProperty, nameof(DiaryEntryModel.IconColor));
+            moodImage.SetBinding(CYVIVANSvgImage.SvgPathProperty, nameof(DiaryModel.MoodIcon));
+            moodImage.SetBinding(CYVIVANSvgImage.TintColorProperty, nameof(DiaryModel.IconColor));
 
             CYVIVANSvgImageView camera = new CYVIVANSvgImageView("TalmeDor.UK.Images.CameraFile.svg", Utilities.Enums.SVGImageSize.Medium, Utilities.Enums.SVGImageSize.Medium);
             // Visibility follows the attachment name through the converter, so the camera marker
             // shows only when the entry has an attachment.
-            camera.SetBinding(IsVisibleProperty, nameof(DiaryEntryModel.DiaryAttachmentName), converter: new ConversationTextVisibilityConverter());
+            camera.SetBinding(VisualElement.IsVisibleProperty, nameof(DiaryModel.DiaryAttachmentName), converter: new ConversationTextVisibilityConverter());
 
             // The share icon is created hidden and nothing here ever shows it, yet it still takes
             // column 2 of the icon row.
-            CYVIVANSvgImageView shareIcon = new CYVIVANSvgImageView("TalmeDor.UK.Images.share.svg", Utilities.Enums.SVGImageSize.Largest, Utilities.Enums.SVGImageSize.Largest)
+            CYVIVANSvgImageView shareIcon = new CYVIVANSvgImageView("TalmeDor.UK.Images.share.svg", Utilities.Enums.SVGImageSize.XXXLarge, Utilities.Enums.SVGImageSize.XXXLarge)
             {
                 IsVisible = false
             };

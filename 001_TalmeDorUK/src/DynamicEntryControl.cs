@@ -49,7 +49,7 @@ namespace TalmeDor.UK
             _entry.IsEnabled = !control.IsReadOnly;
             // Numeric fields are half the stored screen width and centred; if "ScreenWidth" was
             // never stored the width request is 0.
-            if (control.ControlType == DynamicControls.Numerical.ToString())
+            if (control.ControlType == DynamicControls.Numeric.ToString())
             {
                 _isNumeric = true;
                 _entry.IsDecimal = true;
@@ -77,7 +77,7 @@ namespace TalmeDor.UK
                 int column = 0;
                 // Numeric layout uses star columns on both sides so the entry and unit pair stays
                 // centred; column 1 holds the entry and column 2 the unit.
-                if (control.ControlType == DynamicControls.Numerical.ToString())
+                if (control.ControlType == DynamicControls.Numeric.ToString())
                 {
                     gridLayout.ColumnDefinitions = new ColumnDefinitionCollection {
                     new ColumnDefinition {Width = new GridLength(1, GridUnitType.Star)},
@@ -112,7 +112,7 @@ namespace TalmeDor.UK
             {
                 // The length cap is the digit count of the range's upper bound plus 3, e.g.
                 // "0-250" allows 6 characters. The range must contain a '-' or the index throws.
-                if(_entry.Validations.Exists(x => x.Key == ValidationType.range))
+                if(_entry.Validations.Exists(x => x.Key == ValidationType.ValidationRange))
                 {
                     _entry.MaxLength = control.ValidationRange.Split('-')[1].Length + 3;
                 }
@@ -153,12 +153,12 @@ namespace TalmeDor.UK
 
 
         /// <summary>
-        /// Numerical questions always get the numeric keyboard, whatever keyboard name is given;
+        /// Numeric questions always get the numeric keyboard, whatever keyboard name is given;
         /// otherwise the name goes through Xamarin's keyboard converter.
         /// </summary>
         Keyboard ConvertStringToKeyboardType(string keyboard, DynamicControls type)
         {
-            if (type == DynamicControls.Numerical)
+            if (type == DynamicControls.Numeric)
             {
                 return Keyboard.Numeric;
             }

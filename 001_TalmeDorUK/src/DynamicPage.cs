@@ -57,7 +57,7 @@ namespace TalmeDor.UK
 
             // On any error code nothing is rendered and no page id is stored, so a later post
             // would carry a null PageId.
-            if (controlData.ErrorCode == Enums.ErrorCodes.Success)
+            if (controlData.ErrorCode == Enums.ErrorCodes.NoError)
             {
                 this._pageId = controlData.PageId;
 
@@ -125,7 +125,7 @@ namespace TalmeDor.UK
                 {
                     View view = dynamicControl.RenderControl(item);
 
-                    if (Control == Enums.DynamicControls.CYVIVANButton)
+                    if (Control == Enums.DynamicControls.Button)
                     { 
                         // The cast assumes RenderControl returns a CYVIVANButton for this control
                         // type.
@@ -140,19 +140,19 @@ namespace TalmeDor.UK
                             {
                                 switch (btn.CommandType)
                                 {
-                                    case Enums.DButtonCommandType.ServiceCall:
+                                    case Enums.DButtonCommandType.Service:
                                         await this.ServiceButtonClickedAsync(dynamicControls, 
                                             controls.CreatedBy, 
                                             controls.LastModifiedBy);
 
                                         break;
 
-                                    case Enums.DButtonCommandType.PageNavigation:
+                                    case Enums.DButtonCommandType.Page:
                                         await PageButtonClickedAsync((string)btn.CommandParameter);
 
                                         break;
 
-                                    case Enums.DButtonCommandType.ServiceCallAndPageNavigation:
+                                    case Enums.DButtonCommandType.ServiceAndPage:
                                         await this.ServiceButtonClickedAsync(dynamicControls, 
                                             controls.CreatedBy, 
                                             controls.LastModifiedBy);
@@ -178,8 +178,8 @@ namespace TalmeDor.UK
                             App.ShowBusyIndicator = false;
                         };
                     }
-                    else if (Control != Enums.DynamicControls.CYVIVANLabel
-                            && Control != Enums.DynamicControls.HTMLLabel)
+                    else if (Control != Enums.DynamicControls.Label
+                            && Control != Enums.DynamicControls.RichText)
                     {
                         dynamicControls.Add(dynamicControl, Control);
                     }
@@ -248,8 +248,8 @@ namespace TalmeDor.UK
         {
             // Checkbox lists return several values, so they are read through a separate call from
             // the single-value controls.
-            List<KeyValuePair<string, List<string>>> multicheckList = dynamicControls.Where(d => d.Value == Enums.DynamicControls.CYVIVANCheckBoxList).Select(d => d.Key.GetControlNameAndValues()).ToList();
-            List<KeyValuePair<string, string>> dataList = dynamicControls.Where(d => d.Value != Enums.DynamicControls.CYVIVANCheckBoxList).Select(d => d.Key.GetControlNameAndValue()).ToList();
+            List<KeyValuePair<string, List<string>>> multicheckList = dynamicControls.Where(d => d.Value == Enums.DynamicControls.Boolset).Select(d => d.Key.GetControlNameAndValues()).ToList();
+            List<KeyValuePair<string, string>> dataList = dynamicControls.Where(d => d.Value != Enums.DynamicControls.Boolset).Select(d => d.Key.GetControlNameAndValue()).ToList();
 
             if (multicheckList != null && multicheckList.Count > 0)
             {
@@ -279,7 +279,7 @@ namespace TalmeDor.UK
 
                 App.ShowBusyIndicator = false;
 
-                if (result.ErrorCode != Enums.ErrorCodes.Success)
+                if (result.ErrorCode != Enums.ErrorCodes.NoError)
                 {
                     await base.ExecuteTaskResultAsync(result, Enums.Pages.DynamicPage, Enums.DataSyncFor.PostDynamicPageData, Enums.ServiceSyncGroups.Sync);
 
@@ -294,7 +294,7 @@ namespace TalmeDor.UK
                 }
             }
 
-            if (result.ErrorCode == Enums.ErrorCodes.Success)
+            if (result.ErrorCode == Enums.ErrorCodes.NoError)
             {
                 await base.DisplayAlert(alertHeading, "Data successfully sent to the server", alertOk);
             }

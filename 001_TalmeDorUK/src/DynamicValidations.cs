@@ -20,13 +20,13 @@ namespace TalmeDor.UK
 
             // IsRequired must read "true" or "false"; other non-blank text throws.
             if (!string.IsNullOrWhiteSpace(control.IsRequired) && System.Convert.ToBoolean(control.IsRequired))
-                validations.Add(new KeyValuePair<ValidationType, string>(ValidationType.Required, control.RequiredErrorMessage));
+                validations.Add(new KeyValuePair<ValidationType, string>(ValidationType.IsRequired, control.RequiredErrorMessage));
 
             if (!string.IsNullOrWhiteSpace(control.ValidationRegxString))
-                validations.Add(new KeyValuePair<ValidationType, string>(ValidationType.Pattern, control.RegxErrorMessage));
+                validations.Add(new KeyValuePair<ValidationType, string>(ValidationType.ValidationRegxString, control.RegxErrorMessage));
 
             if (!string.IsNullOrWhiteSpace(control.ValidationRange))
-                validations.Add(new KeyValuePair<ValidationType, string>(ValidationType.Range, control.RangeErrorMessage));
+                validations.Add(new KeyValuePair<ValidationType, string>(ValidationType.ValidationRange, control.RangeErrorMessage));
 
             return validations;
         }

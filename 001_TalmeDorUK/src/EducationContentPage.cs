@@ -57,12 +57,12 @@ namespace TalmeDor.UK
                 .GetEducationTaskContentAsync(educationContentData,
                                               this._educationId,
                                               this._isTaskDetailRequest,
-                                              Enums.WorkFlowActivityType.Task,
+                                              Enums.WorkFlowActivityType.ContentItem,
                                               App.HttpClientInstance,
                                               _cancellationTokenSourceInstance,
                                               new[] { "EducationContentPageGroup" });
 
-            if (educationContentData.ErrorCode == Enums.ErrorCodes.Success)
+            if (educationContentData.ErrorCode == Enums.ErrorCodes.NoError)
             {
                 App.ShowBusyIndicator = false;
 
@@ -83,7 +83,7 @@ namespace TalmeDor.UK
                 // go straight to the message and back navigation.
                 if (!this._isTaskDetailRequest)
                 {
-                    await base.ExecuteTaskResultAsync(educationContentData, Enums.Pages.Education, Enums.DataSyncFor.GetEducationPageContent, Enums.ServiceSyncGroups.Sync);
+                    await base.ExecuteTaskResultAsync(educationContentData, Enums.Pages.EducationContentPage, Enums.DataSyncFor.GetEducationPageContent, Enums.ServiceSyncGroups.Sync);
 
                     // A cancelled token means the shared handler ended the flow, so the page is
                     // not popped a second time.
@@ -222,9 +222,9 @@ namespace TalmeDor.UK
 
             App.ShowBusyIndicator = false;
 
-            if (returnResult.ErrorCode == Enums.ErrorCodes.Success)
+            if (returnResult.ErrorCode == Enums.ErrorCodes.NoError)
             {
-                await base.SyncDataAsync(Enums.DataSyncFor.PostAcknowledgeTask, Enums.Pages.Education,
+                await base.SyncDataAsync(Enums.DataSyncFor.PostAcknowledgeTask, Enums.Pages.EducationContentPage,
                                      Enums.ServiceSyncGroups.Sync, true);
 
                 // A cancelled sync means the page is already being left, so it is not popped
@@ -262,7 +262,7 @@ namespace TalmeDor.UK
                 // string.
                 case Enums.ContentItemTypes.Document: this.RenderDocumentEducationUI(educationContentData.ContentTitle, educationContentData.ErrorDescription); break;
                 case Enums.ContentItemTypes.URLFollowOnActivity:
-                case Enums.ContentItemTypes.URLExternal:
+                case Enums.ContentItemTypes.URL:
                     if (base.CheckInternetConnection())
                     {
                         this.RenderCustomEducationUI(educationContentData.ContentUrl);

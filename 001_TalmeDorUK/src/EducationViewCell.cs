@@ -31,7 +31,7 @@ namespace TalmeDor.UK
         {
             #region Images
 
-            CYVIVANSvgImageView topicImage = new CYVIVANSvgImageView("Blank.svg", Utilities.Enums.SVGImageSize.Smaller, Utilities.Enums.SVGImageSize.Smaller)
+            CYVIVANSvgImageView topicImage = new CYVIVANSvgImageView("Blank.svg", Utilities.Enums.SVGImageSize.Small, Utilities.Enums.SVGImageSize.Small)
             {
                 HorizontalOptions = LayoutOptions.Start,
                 Margin = new Thickness(10, 0, 0, 0)
@@ -108,7 +108,7 @@ namespace TalmeDor.UK
 
             #region Expand/Collapse
 
-            CYVIVANSvgImageView moreImage = new CYVIVANSvgImageView("More-outlined.svg", Utilities.Enums.SVGImageSize.Smallest, Utilities.Enums.SVGImageSize.Smallest);
+            CYVIVANSvgImageView moreImage = new CYVIVANSvgImageView("More-outlined.svg", Utilities.Enums.SVGImageSize.Tiny, Utilities.Enums.SVGImageSize.Tiny);
 
             StackLayout moreIconStack = new StackLayout
             {
@@ -125,7 +125,7 @@ namespace TalmeDor.UK
             };
 
             // The whole strip, separator and icon, shows only when the model sets IsMoreVisible.
-            moreIconStack.SetBinding(IsVisibleProperty, nameof(EducationContentModel.IsMoreVisible));
+            moreIconStack.SetBinding(VisualElement.IsVisibleProperty, nameof(EducationContentModel.IsMoreVisible));
 
             var commandTap = new TapGestureRecognizer();
             commandTap.Tapped += OnMoreIconTap;

@@ -17,7 +17,7 @@ namespace TalmeDor.UK
                 Style = (Style)Application.Current.Resources["LightBackgroundSecondarySmallLabelStyle"]
             };
 
-            providerNameLabel.SetBinding(Label.TextProperty, nameof(Models.ChatMessageModel.ProviderName));
+            providerNameLabel.SetBinding(Label.TextProperty, nameof(Models.ChatListUIModel.ProviderName));
 
             #endregion
 

@@ -151,7 +151,7 @@ namespace TalmeDor.UK
             _resourceData = _service._pageResources;
             
 
-            if(FilePageData.ErrorCode == Enums.ErrorCodes.OK)
+            if(FilePageData.ErrorCode == Enums.ErrorCodes.NoError)
             {
                 MainThread.BeginInvokeOnMainThread(async() =>
                 {
@@ -225,7 +225,7 @@ namespace TalmeDor.UK
             {
                 await _service.GetFilesFromServerAsync(App.HttpClientInstance, FilePageData).ConfigureAwait(false);
 
-                if (FilePageData.ErrorCode == Enums.ErrorCodes.OK)
+                if (FilePageData.ErrorCode == Enums.ErrorCodes.NoError)
                 {
                     MainThread.BeginInvokeOnMainThread(() =>
                     {

@@ -12,7 +12,7 @@ namespace TalmeDor.UK
         public FileViewCell()
         {
             // row1
-            CYVIVANSvgImageView Files = new CYVIVANSvgImageView("TalmeDor.UK.Images.Files-Circle.svg", Utilities.Enums.SVGImageSize.three, Utilities.Enums.SVGImageSize.three, Utilities.Enums.SvgImageColor.Dark)
+            CYVIVANSvgImageView Files = new CYVIVANSvgImageView("TalmeDor.UK.Images.Files-Circle.svg", Utilities.Enums.SVGImageSize.Large, Utilities.Enums.SVGImageSize.Large, Utilities.Enums.SvgImageColor.Dark)
             {
                 HorizontalOptions = LayoutOptions.StartAndExpand,
                 VerticalOptions = LayoutOptions.FillAndExpand,

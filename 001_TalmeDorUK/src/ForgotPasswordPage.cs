@@ -164,14 +164,14 @@ namespace TalmeDor.UK
 
                 switch (baseDTO.ErrorCode)
                 {
-                    case Utilities.Enums.ErrorCodes.OK:
+                    case Utilities.Enums.ErrorCodes.NoError:
                         await DisplayAlertMessageAsync((GetResourceValueByKey("ForgotPasswordSuccessfulKey") + "\n" + _emailEntry.Text));
                         // On success the main page is replaced, and CreatedBy and ErrorDescription
                         // from the response are passed on to the next page.
                         Application.Current.MainPage = new SetNewPasswordPage(baseDTO.CreatedBy, baseDTO.ErrorDescription);
                         break;
 
-                    case Utilities.Enums.ErrorCodes.UserUnauthorized:
+                    case Utilities.Enums.ErrorCodes.UnAuthorized:
                         await DisplayMessageAsync("UnauthorizedErrorMessageKey");
                         break;
 

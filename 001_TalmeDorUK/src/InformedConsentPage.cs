@@ -119,7 +119,7 @@ namespace TalmeDor.UK
             {
                 // The pincode flow shows a gradient background, which is why the dark label styles
                 // are picked throughout when the flag is set.
-                Content = SetGradientBackground(stackLayout, Enums.GradientPosition.Top);
+                Content = SetGradientBackground(stackLayout, Enums.GradientPosition.Start);
             }
             else
             {
@@ -227,9 +227,9 @@ namespace TalmeDor.UK
             App.ShowBusyIndicator = true;
             // Only consents marked IsPrimary block progress. Declined optional consents are
             // allowed through.
-            if (_consentList.FirstOrDefault(x => x.IsPrimary && x.Status != Enums.ConsentStatus.Accepted) == null)
+            if (_consentList.FirstOrDefault(x => x.IsPrimary && x.Status != Enums.ConsentStatus.Granted) == null)
             {
-                await SyncDataAsync(Enums.Pages.PatientConsentsPage, false, Enums.ServiceSyncGroups.InformedConsentConfigService);
+                await SyncDataAsync(Enums.Pages.InformedConsentPage, false, Enums.ServiceSyncGroups.InformedConsentConfigService);
                 Application.Current.MainPage = MasterPage.Instance;
             }
             else
@@ -268,7 +268,7 @@ namespace TalmeDor.UK
                 {
                     Style = (Style)Application.Current.Resources["consentToggleStyle"],
                     Margin = new Thickness(0, 0, 10, 15),
-                    IsToggled = userConsent.Status == Enums.ConsentStatus.Accepted,
+                    IsToggled = userConsent.Status == Enums.ConsentStatus.Granted,
                     StyleId = userConsent.ConsentTypeName.ToString()
                 };
                 consentToggle.Effects.Add(new SwitchColorEffect());
@@ -307,15 +307,15 @@ namespace TalmeDor.UK
             _tappedSwitch.Toggled -= ConsentSwitchToggled;
             InformedConsentModel consent = _consentList.Find(x => x.ConsentTypeName.ToString() == _tappedSwitch.StyleId.ToString());
             // A change is accepted only if the consent allows that direction. Both allows either
-            // direction, OptIn allows only switching on, and OptOut allows only switching off.
-            if (consent.AllowedActions == Enums.ConsentActions.Both || (consent.AllowedActions == Enums.ConsentActions.OptIn && e.Value) || (consent.AllowedActions == Enums.ConsentActions.OptOut && !e.Value))
+            // direction, Granting allows only switching on, and Revoking allows only switching off.
+            if (consent.AllowedActions == Enums.ConsentActions.GrantingRevoking || (consent.AllowedActions == Enums.ConsentActions.Granting && e.Value) || (consent.AllowedActions == Enums.ConsentActions.Revoking && !e.Value))
             {
                 // The status is updated in memory before any save. A reason popup can therefore
                 // open with the new status already on the model.
-                consent.Status = e.Value ? Enums.ConsentStatus.Accepted : Enums.ConsentStatus.TurnedDown;
+                consent.Status = e.Value ? Enums.ConsentStatus.Granted : Enums.ConsentStatus.Revoked;
                 if (consent.RequiredReasonForAction != Enums.ConsentActions.None)
                 {
-                    if (consent.RequiredReasonForAction == Enums.ConsentActions.Both || (consent.RequiredReasonForAction == Enums.ConsentActions.OptIn && e.Value) || (consent.RequiredReasonForAction == Enums.ConsentActions.OptOut && !e.Value))
+                    if (consent.RequiredReasonForAction == Enums.ConsentActions.GrantingRevoking || (consent.RequiredReasonForAction == Enums.ConsentActions.Granting && e.Value) || (consent.RequiredReasonForAction == Enums.ConsentActions.Revoking && !e.Value))
                     {
                         // When a reason is needed for this direction, saving is left to the popup,
                         // and this handler returns without calling the service.

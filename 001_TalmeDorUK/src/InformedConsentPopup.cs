@@ -40,7 +40,7 @@ namespace TalmeDor.UK
             // icon or a successful save.
             CloseWhenBackgroundIsClicked = false;
 
-            var _closeButton = new CYVIVANSvgImageView("Close_Dark.svg", SVGImageSize.medium, SVGImageSize.medium, SvgImageColor.darkGrey, null)
+            var _closeButton = new CYVIVANSvgImageView("Close_Dark.svg", SVGImageSize.Medium, SVGImageSize.Medium, SvgImageColor.DarkGaryColor, null)
             {
                 Margin = new Thickness(20, 0, 0, 0)
             };
@@ -61,7 +61,7 @@ namespace TalmeDor.UK
             {
                 Style = (Style)Application.Current.Resources["primaryEditorFieldStyle"],
                 Margin = new Thickness(4, 0, 0, 0),
-                Text = consent.Status == ConsentStatus.accepted ? consent.ReasonTextGranted : consent.ReasonTextRevoked,
+                Text = consent.Status == ConsentStatus.Granted ? consent.ReasonTextGranted : consent.ReasonTextRevoked,
                 Placeholder = _editorPlaceholder
             };
 
@@ -185,7 +185,7 @@ namespace TalmeDor.UK
 
             if (!string.IsNullOrWhiteSpace(_reasonTextEditor.Text))
             {
-                if (_consent.Status == ConsentStatus.accepted)
+                if (_consent.Status == ConsentStatus.Granted)
                 {
                     _consent.ReasonTextGranted = _reasonTextEditor.Text.Trim();
                 }

@@ -39,7 +39,7 @@ namespace TalmeDor.UK
                 VerticalOptions = LayoutOptions.FillAndExpand,
                 StartColor = Color.FromHex(GRADIENT_COLOR_START),
                 EndColor = Color.FromHex(GRADIENT_COLOR_END),
-                GradientStartPosition = GradientPosition.TopLeft.ToString(),
+                GradientStartPosition = GradientPosition.Start.ToString(),
                 Content = new Image
                 {
                     HorizontalOptions = LayoutOptions.Center,
@@ -102,14 +102,14 @@ namespace TalmeDor.UK
 
                 _appLaunchStatus = _userPrefServiceInstance.CheckAppLaunchStatus();
 
-                if (_appLaunchStatus == AppLaunchStatus.FirstLaunch)
+                if (_appLaunchStatus == AppLaunchStatus.Startup)
                 {
                     await InitializeUserDataAsync();
                 }
 
                 // "IsFirstSyncComplete" is true only on a consecutive launch. A first launch or an
                 // incomplete first launch leaves it false.
-                Preferences.Set("IsFirstSyncComplete", _appLaunchStatus == AppLaunchStatus.ConsecutiveLaunch);
+                Preferences.Set("IsFirstSyncComplete", _appLaunchStatus == AppLaunchStatus.AfterDashboard);
 
                 if (!App.HasLoadStared)
                 {
@@ -119,13 +119,13 @@ namespace TalmeDor.UK
                 // Each stage runs only while _redirectionPage still holds its initial value. The
                 // first stage that sets a target page stops the later stages, and that target is
                 // what PageNavigationDecision opens.
-                if (_redirectionPage == Pages.IntializationPage)
+                if (_redirectionPage == Pages.InitializationPage)
                 {
                     funcResult = await VerifyConfigDataAsync();
 
                     if (!funcResult)
                     {
-                        _redirectionPage = Pages.AppConfigRepair;
+                        _redirectionPage = Pages.ConfigMismatchPage;
                     }
                     else
                     {
@@ -139,7 +139,7 @@ namespace TalmeDor.UK
                         }
 
                         //if no redirection then checking the authentication status of the user
-                        if (_redirectionPage == Pages.IntializationPage)
+                        if (_redirectionPage == Pages.InitializationPage)
                         {
                             await CheckAutenticationStatusAsync();
                         }
@@ -148,7 +148,7 @@ namespace TalmeDor.UK
             }
             else
             {
-                _redirectionPage = Pages.RestartPage;
+                _redirectionPage = Pages.RestartAppPage;
             }
 
             PageNavigationDecision();
@@ -235,22 +235,22 @@ namespace TalmeDor.UK
                 case Pages.LanguageSelectionPage:
                     Application.Current.MainPage = new LanguageSelectionPage(_languages);
                     break;
-                case Pages.AppConfigRepair:
-                    Application.Current.MainPage = new AppStaticPage(ErrorCodes.ConfigurationUpdateError.ToString(), "Config_Icon.svg", null);
+                case Pages.ConfigMismatchPage:
+                    Application.Current.MainPage = new AppStaticPage(ErrorCodes.MismatchError.ToString(), "Config_Icon.svg", null);
                     break;
-                case Pages.RestartPage:
+                case Pages.RestartAppPage:
                     Application.Current.MainPage = new AppStaticPage("RestartAppGroup", "Restart_Icon.svg", null);
                     break;
-                case Pages.UpdatePage:
+                case Pages.UpdateAppPage:
                     Application.Current.MainPage = new AppStaticPage("UpdateAppGroup", "Update_Icon.svg", null);
                     break;
-                case Pages.GuidancePage:
+                case Pages.NoNetworkPage:
                     Application.Current.MainPage = new AppStaticPage("NoNetworkGroup", "No_Internet_Icon.svg", null);
                     break;
                 case Pages.LoginPage:
                     Application.Current.MainPage = new LoginPage();
                     break;
-                case Pages.PasscodePage:
+                case Pages.PasscodeLoginPadPage:
                     Application.Current.MainPage = new BaseKeyPadPage("PasscodeLoginPageKey");
                     break;
                 case Pages.MasterPage:
@@ -272,7 +272,7 @@ namespace TalmeDor.UK
 
             UserAuthenticationStatus userAuthStatus = await funcAuthService.CheckUserAuthenticationStatus();
 
-            if (userAuthStatus == UserAuthenticationStatus.NotLoggedIn)
+            if (userAuthStatus == UserAuthenticationStatus.Login)
             {
                 _redirectionPage = Pages.LoginPage;
             }
@@ -292,7 +292,7 @@ namespace TalmeDor.UK
 
                 if (isDateExpired)
                 {
-                    _redirectionPage = Pages.PasscodePage;
+                    _redirectionPage = Pages.PasscodeLoginPadPage;
                 }
                 else
                 {
@@ -317,7 +317,7 @@ namespace TalmeDor.UK
 
             if (funcResult.ErrorCode != ErrorCodes.NoError)
             {
-                _redirectionPage = Pages.RestartPage;
+                _redirectionPage = Pages.RestartAppPage;
             }
         }
 
@@ -325,7 +325,7 @@ namespace TalmeDor.UK
         {
             bool isSupportedOffline = false;
 
-            if (_appLaunchStatus == AppLaunchStatus.ConsecutiveLaunch)
+            if (_appLaunchStatus == AppLaunchStatus.AfterDashboard)
             {
                 isSupportedOffline = await CheckOfflineSupportAsync();
             }
@@ -337,7 +337,7 @@ namespace TalmeDor.UK
 
             if (funcResult)
             {
-                _redirectionPage = Pages.GuidancePage;
+                _redirectionPage = Pages.NoNetworkPage;
             }
             else if (Application.Current.Resources is null || Application.Current.Resources.Count < 1)
             {
@@ -352,29 +352,29 @@ namespace TalmeDor.UK
             // A full sync runs on first launch. It also runs when the stored app version value is
             // below 2, unless this pass comes from the language page. The version value is parsed
             // with en-US culture.
-            if (_appLaunchStatus == AppLaunchStatus.FirstLaunch || (!_isFromLanguagePage && Convert.ToDouble(await new SettingsService().GetSettingsValueByKeyAsync("CurrentAppVersionValueKey"), new CultureInfo("en-US")) < 2d))
+            if (_appLaunchStatus == AppLaunchStatus.Startup || (!_isFromLanguagePage && Convert.ToDouble(await new SettingsService().GetSettingsValueByKeyAsync("CurrentAppVersionValueKey"), new CultureInfo("en-US")) < 2d))
             {
                 isSyncRequired = true;
                 BaseDTO funcResult = await new DataSyncService().InitializeDataSyncForDateTimeAsync(true);
 
                 if (funcResult.ErrorCode == ErrorCodes.NoError)
                 {
-                    BaseDTO funcSyncResult = await SyncDataAsync(DataSyncFor.Configration);
+                    BaseDTO funcSyncResult = await SyncDataAsync(DataSyncFor.Setting);
 
                     // On a first launch, a configuration sync that returns no records is treated
                     // as a failure, because there is nothing local to fall back on.
                     if (funcSyncResult.ErrorCode != ErrorCodes.NoError ||
-                        (_appLaunchStatus == AppLaunchStatus.FirstLaunch && funcSyncResult.RecordCount < 1))
+                        (_appLaunchStatus == AppLaunchStatus.Startup && funcSyncResult.RecordCount < 1))
                     {
-                        _redirectionPage = funcSyncResult.ErrorCode == ErrorCodes.ConfigurationUpdateError ?
-                            Pages.AppConfigRepair : Pages.RestartPage;
+                        _redirectionPage = funcSyncResult.ErrorCode == ErrorCodes.MismatchError ?
+                            Pages.ConfigMismatchPage : Pages.RestartAppPage;
 
                         return;
                     }
                 }
                 else
                 {
-                    _redirectionPage = Pages.RestartPage;
+                    _redirectionPage = Pages.RestartAppPage;
                     return;
                 }
             }
@@ -384,7 +384,7 @@ namespace TalmeDor.UK
 
             if (isUpdateNeeded)
             {
-                _redirectionPage = Pages.UpdatePage;
+                _redirectionPage = Pages.UpdateAppPage;
             }
             else
             {
@@ -395,7 +395,7 @@ namespace TalmeDor.UK
                     ApplySecurity()
                     );
 
-                if (_redirectionPage == Pages.IntializationPage)
+                if (_redirectionPage == Pages.InitializationPage)
                 {
                     await CheckAndSyncResourcesAsync(isSyncRequired);
                 }
@@ -406,7 +406,7 @@ namespace TalmeDor.UK
         {
             // Only launches that already have local data are checked. On a first launch nothing is
             // verified and true is returned.
-            if (_appLaunchStatus == AppLaunchStatus.ConsecutiveLaunch || _appLaunchStatus == AppLaunchStatus.IncompleteFirstLaunch)
+            if (_appLaunchStatus == AppLaunchStatus.AfterDashboard || _appLaunchStatus == AppLaunchStatus.BeforeLogin)
             {
                 BaseDTO configData = new BaseDTO();
 
@@ -415,11 +415,11 @@ namespace TalmeDor.UK
 
                 // A configuration error triggers a resync. The check fails only if the resync also
                 // reports a configuration error or no settings data.
-                if (configData.ErrorCode == ErrorCodes.ConfigurationUpdateError)
+                if (configData.ErrorCode == ErrorCodes.MismatchError)
                 {
-                    configData = await SyncDataAsync(DataSyncFor.Configration);
+                    configData = await SyncDataAsync(DataSyncFor.Setting);
 
-                    if (configData.ErrorCode == ErrorCodes.ConfigurationUpdateError || configData.ErrorCode == ErrorCodes.NoSettingsData)
+                    if (configData.ErrorCode == ErrorCodes.MismatchError || configData.ErrorCode == ErrorCodes.NoSettingsData)
                     {
                         return false;
                     }
@@ -429,11 +429,11 @@ namespace TalmeDor.UK
                 // step.
                 await new ResourceService().VerifyResourcesConfigAsync(configData);
 
-                if (configData.ErrorCode == ErrorCodes.ConfigurationUpdateError)
+                if (configData.ErrorCode == ErrorCodes.MismatchError)
                 {
-                    configData = await SyncDataAsync(DataSyncFor.Resources);
+                    configData = await SyncDataAsync(DataSyncFor.LocalizationResource);
 
-                    if (configData.ErrorCode == ErrorCodes.ConfigurationUpdateError || configData.ErrorCode == ErrorCodes.NoSettingsData)
+                    if (configData.ErrorCode == ErrorCodes.MismatchError || configData.ErrorCode == ErrorCodes.NoSettingsData)
                     {
                         return false;
                     }
@@ -451,15 +451,15 @@ namespace TalmeDor.UK
             }
 
             //Checking resources exist or not
-            if (_redirectionPage == Pages.IntializationPage && (_isFromLanguagePage || isSyncRequired))
+            if (_redirectionPage == Pages.InitializationPage && (_isFromLanguagePage || isSyncRequired))
             {
-                BaseDTO funcSyncResult = await SyncDataAsync(DataSyncFor.Resources);
+                BaseDTO funcSyncResult = await SyncDataAsync(DataSyncFor.LocalizationResource);
 
                 if (funcSyncResult.ErrorCode != ErrorCodes.NoError ||
                     funcSyncResult.RecordCount < 1)
                 {
-                    _redirectionPage = funcSyncResult.ErrorCode == ErrorCodes.ConfigurationUpdateError ?
-                        Pages.AppConfigRepair : Pages.RestartPage;
+                    _redirectionPage = funcSyncResult.ErrorCode == ErrorCodes.MismatchError ?
+                        Pages.ConfigMismatchPage : Pages.RestartAppPage;
                 }
             }
         }
@@ -470,11 +470,11 @@ namespace TalmeDor.UK
 
             if (funcResponsePrefModel.ErrorCode != ErrorCodes.NoError)
             {
-                _redirectionPage = Pages.RestartPage;
+                _redirectionPage = Pages.RestartAppPage;
             }
             else if (string.IsNullOrWhiteSpace(funcResponsePrefModel.Value))
             {
-                BaseDTO funcSyncResult = await SyncDataAsync(DataSyncFor.Language);
+                BaseDTO funcSyncResult = await SyncDataAsync(DataSyncFor.Languages);
 
                 if (funcSyncResult.ErrorCode == ErrorCodes.NoError && funcSyncResult.RecordCount > 0)
                 {
@@ -489,7 +489,7 @@ namespace TalmeDor.UK
                         var userPrefConfigData = new UserPreferencesDTO()
                         {
                             Preferences = new System.Collections.Generic.List<UserPreferencesModel>(){
-                                                                    new UserPreferencesModel() {Key = "AppLaunchStatus", Value = Convert.ToString((int)AppLaunchStatus.IncompleteFirstLaunch) }
+                                                                    new UserPreferencesModel() {Key = "AppLaunchStatus", Value = Convert.ToString((int)AppLaunchStatus.BeforeLogin) }
                                                                 }
                         };
 
@@ -504,7 +504,7 @@ namespace TalmeDor.UK
 
                         if (userPrefConfigData.ErrorCode != ErrorCodes.NoError)
                         {
-                            _redirectionPage = Pages.RestartPage;
+                            _redirectionPage = Pages.RestartAppPage;
                         }
                         else if (_languages.Languages.Count > 1)
                         {
@@ -513,24 +513,24 @@ namespace TalmeDor.UK
                     }
                     else
                     {
-                        _redirectionPage = Pages.RestartPage;
+                        _redirectionPage = Pages.RestartAppPage;
                     }
                 }
                 else
                 {
-                    _redirectionPage = funcSyncResult.ErrorCode == ErrorCodes.ConfigurationUpdateError ?
-                        Pages.AppConfigRepair : Pages.RestartPage;
+                    _redirectionPage = funcSyncResult.ErrorCode == ErrorCodes.MismatchError ?
+                        Pages.ConfigMismatchPage : Pages.RestartAppPage;
                 }
             }
             else if (await new ResourceService().CheckResourcesBasedOnLanguage(funcResponsePrefModel.Value) < 1)
             {
-                BaseDTO funcSyncResult = await SyncDataAsync(DataSyncFor.Resources);
+                BaseDTO funcSyncResult = await SyncDataAsync(DataSyncFor.LocalizationResource);
 
                 if (funcSyncResult.ErrorCode != ErrorCodes.NoError ||
                     funcSyncResult.RecordCount < 1)
                 {
-                    _redirectionPage = funcSyncResult.ErrorCode == ErrorCodes.ConfigurationUpdateError ?
-                        Pages.AppConfigRepair : Pages.RestartPage;
+                    _redirectionPage = funcSyncResult.ErrorCode == ErrorCodes.MismatchError ?
+                        Pages.ConfigMismatchPage : Pages.RestartAppPage;
                 }
             }
         }
@@ -541,7 +541,7 @@ namespace TalmeDor.UK
 
             // The jailbreak check runs only on first launch. The alert is queued on the main
             // thread, and the exception ends this start-up path.
-            if (_appLaunchStatus == AppLaunchStatus.FirstLaunch)
+            if (_appLaunchStatus == AppLaunchStatus.Startup)
             {
                 string funcResult = await settingsService.GetSettingsValueByKeyAsync("IsJailBreakingEnabled");
                 DependencyService.Get<IJailBreaking>().CheckIsJailBreaking(Convert.ToBoolean(funcResult));
@@ -600,7 +600,7 @@ namespace TalmeDor.UK
             }
             else
             {
-                _redirectionPage = Pages.RestartPage;
+                _redirectionPage = Pages.RestartAppPage;
             }
         }
         #endregion

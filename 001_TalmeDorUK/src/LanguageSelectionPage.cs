@@ -5,6 +5,7 @@ using System.Threading.Tasks;
 using TalmeDor.UK.BusinessLogic;
 using TalmeDor.UK.CustomControls;
 using TalmeDor.UK.Models;
+using TalmeDor.UK.Resx;
 using TalmeDor.UK.Utilities;
 using static TalmeDor.UK.Utilities.Enums;
 using Xamarin.Essentials;
@@ -115,7 +116,7 @@ namespace TalmeDor.UK
             }
             else {
 
-                this.Content = SetGradientBackground(this.LoadContent(), Enums.GradientPosition.TOP);
+                this.Content = SetGradientBackground(this.LoadContent(), Enums.GradientPosition.Start);
             }
 
 
@@ -166,7 +167,7 @@ namespace TalmeDor.UK
 
                 // The "?." guards against the service setting Languages to null. A null count
                 // makes the comparison false, so that case falls through to the restart screen.
-                if (this._languagesData.ErrorCode == ErrorCodes.NONE && (this._languagesData.Languages?.Count > 0))
+                if (this._languagesData.ErrorCode == ErrorCodes.NoError && (this._languagesData.Languages?.Count > 0))
                 {
                     this._instructionLabel.Text = GetResourceValueByKey("ChangeLanguageTextKey");
                     this._instructionLabel.IsVisible = false;
@@ -337,7 +338,7 @@ namespace TalmeDor.UK
 
                 BaseDTO _savePreferenceDTO = new BaseDTO();
                 await new UserPreferencesService().SaveSelectedLanguageAsync(this._languageSelected, _savePreferenceDTO);
-                if (_savePreferenceDTO.ErrorCode == ErrorCodes.NONE)
+                if (_savePreferenceDTO.ErrorCode == ErrorCodes.NoError)
                 {
                     // If the app resumed onto initialization, InitializationPage does a full sync,
                     // so no extra sync is started here.
@@ -351,9 +352,9 @@ namespace TalmeDor.UK
                         if (CheckInternetConnection())
                         {
                             App.ShowBusyIndicator = true;
-                            _savePreferenceDTO = await SyncDataAsync(Enums.DataSyncFor.ServiceSyncOnOff_SettingsPage, Pages.HomePage, Enums.ServiceSyncGroups.NONE, true, null);
+                            _savePreferenceDTO = await SyncDataAsync(Enums.DataSyncFor.ServiceSyncOnOff_SettingsPage, Pages.DashboardPage, Enums.ServiceSyncGroups.None, true, null);
                             App.ShowBusyIndicator = false;
-                            if (_savePreferenceDTO.ErrorCode == ErrorCodes.NONE)
+                            if (_savePreferenceDTO.ErrorCode == ErrorCodes.NoError)
                             {
                                 // The page record is removed from NavigationStack before the
                                 // visible page is popped, keeping the two in step.

@@ -1,6 +1,7 @@
 using System.Reflection;
 using System.IO;
 using TalmeDor.UK.CustomControls;
+using TalmeDor.UK.Resx;
 using TalmeDor.UK.Utilities;
 using Xamarin.Essentials;
 using Xamarin.Forms;

@@ -121,7 +121,7 @@ namespace TalmeDor.UK
     {
         public TaskViewCell()
         {
-            CYVIVANSvgImageView taskStatusIcon = new CYVIVANSvgImageView("Blank.svg", Utilities.Enums.SVGImageSize.three, Utilities.Enums.SVGImageSize.three, Utilities.Enums.SvgImageColor.Dark);
+            CYVIVANSvgImageView taskStatusIcon = new CYVIVANSvgImageView("Blank.svg", Utilities.Enums.SVGImageSize.Large, Utilities.Enums.SVGImageSize.Large, Utilities.Enums.SvgImageColor.Dark);
             taskStatusIcon.SetBinding(CYVIVANSvgImage.SvgPathProperty, "TaskIcon");
 
             CYVIVANLabel descriptionLable = new CYVIVANLabel
@@ -235,7 +235,7 @@ namespace TalmeDor.UK
         {
             // Colors are read from resource strings as hex, so these resources must hold hex color
             // text or FromHex will not give the intended color.
-            CYVIVANImageView initialTextImageView = new CYVIVANImageView(Color.FromHex(Application.Current.Resources["LightBackgroundHighlightColor"].ToString()), Color.FromHex(Application.Current.Resources["lightSecondaryBackgroundColor"].ToString()), Color.FromHex(Application.Current.Resources["LightBackgroundHighlightColor"].ToString()), Utilities.Enums.SVGImageSize.five, null, "", "Blank.svg", true);
+            CYVIVANImageView initialTextImageView = new CYVIVANImageView(Color.FromHex(Application.Current.Resources["LightBackgroundHighlightColor"].ToString()), Color.FromHex(Application.Current.Resources["lightSecondaryBackgroundColor"].ToString()), Color.FromHex(Application.Current.Resources["LightBackgroundHighlightColor"].ToString()), Utilities.Enums.SVGImageSize.Default, null, "", "Blank.svg", true);
             // Source, initials and icon are all bound; the item decides which of them is filled.
             initialTextImageView.SetBinding(CYVIVANImageView.SourceProperty, "Base64Icon");
             initialTextImageView.SetBinding(CYVIVANImageView.TitleTextProperty, "NameInitials");
@@ -249,7 +249,7 @@ namespace TalmeDor.UK
             titleLable.SetBinding(CYVIVANLabel.TextColorProperty, "TitleColor");
             titleLable.SetBinding(Label.FontSizeProperty, "TitleFontSize");
 
-            Image imageView = new CYVIVANSvgImageView("TalmeDor.UK.Images.MoreNav.svg", Utilities.Enums.SVGImageSize.eight, Utilities.Enums.SVGImageSize.eight, Utilities.Enums.SvgImageColor.Dark)
+            Image imageView = new CYVIVANSvgImageView("TalmeDor.UK.Images.MoreNav.svg", Utilities.Enums.SVGImageSize.Micro, Utilities.Enums.SVGImageSize.Micro, Utilities.Enums.SvgImageColor.Dark)
             {
                 Margin = new Thickness(0, 0, 10, 0)
             };
@@ -320,7 +320,7 @@ namespace TalmeDor.UK
                 }
             };
             gridLayout.Children.Add(titleLable, 0, 0);
-            gridLayout.SetBinding(BackgroundColorProperty, "CellBackgroundColor");
+            gridLayout.SetBinding(VisualElement.BackgroundColorProperty, "CellBackgroundColor");
 
             View = gridLayout;
 

@@ -258,7 +258,7 @@ namespace TalmeDor.UK
                                 await DisplayMessageAsync("UserNotFoundErrorMessageKey");
                             }
                             break;
-                        case ErrorCodes.EmptyResult:
+                        case ErrorCodes.NullServiceResponse:
                             {
                                 await DisplayMessageAsync("NoDataFromServiceKey");
                             }

@@ -172,7 +172,7 @@ namespace TalmeDor.UK
 
             await new MenuService().GetMasterPageData(_masterPageData);
 
-            if (_masterPageData.ErrorCode == ErrorCodes.OK && _masterPageData.RecordCount > 0)
+            if (_masterPageData.ErrorCode == ErrorCodes.NoError && _masterPageData.RecordCount > 0)
             {
                 // If MoreOptionIndex is 0 or less, it falls back to the number of footer items. It
                 // is then used as the column span of the header, gradient, footer and separator.
@@ -234,15 +234,15 @@ namespace TalmeDor.UK
                     // The busy indicator is left as it is.
                     if (!BaseContentPage._cancellationTokenSourceInstance.IsCancellationRequested)
                     {
-                        if (result.ErrorCode == ErrorCodes.NoNetwork)
+                        if (result.ErrorCode == ErrorCodes.NoInternetConnection)
                         {
                             App.ShowBusyIndicator = false;
                             Application.Current.MainPage = new AppStaticPage("NoNetworkGroup", "No_Internet_Icon.svg");
                         }
-                        else if (result.ErrorCode == ErrorCodes.ServerNotReachable)
+                        else if (result.ErrorCode == ErrorCodes.ConnectFailure)
                         {
                             App.ShowBusyIndicator = false;
-                            Application.Current.MainPage = new AppStaticPage(ErrorCodes.ServerNotReachable.ToString(), "Restart_Icon.svg");
+                            Application.Current.MainPage = new AppStaticPage(ErrorCodes.ConnectFailure.ToString(), "Restart_Icon.svg");
                         }
                         else
                         {
@@ -280,7 +280,7 @@ namespace TalmeDor.UK
                 PageController.InternalChildren.RemoveAt(0);
                 PageController.InternalChildren.Insert(0, new ContentPage
                 {
-                    Content = SetGradientBackground(_mainBodyGrid, GradientPosition.Body, false)
+                    Content = SetGradientBackground(_mainBodyGrid, GradientPosition.center, false)
                 });
             }
             catch
@@ -344,7 +344,7 @@ namespace TalmeDor.UK
 
                 // The header is wrapped in a gradient view, and that wrapper, not _headerGrid
                 // itself, is placed in row 0. It is removed again on the next call.
-                _gradientHeader = SetGradientBackground(_headerGrid, GradientPosition.Header, isAddEditPage);
+                _gradientHeader = SetGradientBackground(_headerGrid, GradientPosition.Start, isAddEditPage);
                 _mainBodyGrid.Children.Add(_gradientHeader, 0, 0);
                 Grid.SetColumnSpan(_gradientHeader, _masterPageData.MoreOptionIndex);
             }

@@ -67,7 +67,7 @@ namespace TalmeDor.UK
         {
             MenuService menuService = new MenuService();
             // Get all questions from cache of from page method
-            await menuService.GetMenuGroupsAsync(_recordCount, _settingKey, Utilities.Enums.HierarchyLevel.Menu, Utilities.Enums.MenuActionLocation.MoreMenu, _menuPageData);
+            await menuService.GetMenuGroupsAsync(_recordCount, _settingKey, Utilities.Enums.HierarchyLevel.Level2, Utilities.Enums.MenuActionLocation.Content, _menuPageData);
             // The parent page gets the menu resources here, because the logout dialogs read their
             // text from that page.
             _parentPage._resourceData = menuService._pageResources;
@@ -157,7 +157,7 @@ namespace TalmeDor.UK
                     {
 
                         App.ShowBusyIndicator = true;
-                        var response = await _parentPage.SyncDataAsync(Utilities.Enums.Pages.Logout, false, Utilities.Enums.ServiceSyncGroups.TodayAll);
+                        var response = await _parentPage.SyncDataAsync(Utilities.Enums.Pages.LogoutMenuGroup, false, Utilities.Enums.ServiceSyncGroups.TodayAll);
                         App.ShowBusyIndicator = false;
 
                         result = (response.ErrorCode == Utilities.Enums.ErrorCodes.NoError);

@@ -145,7 +145,7 @@ namespace TalmeDor.UK
 
                 // Left-located items show either the icon or the title, never both; SequenceNumber
                 // 1 pins to the start edge, 2 to the end edge and anything else centres.
-                if (menu.ItemLocation == MenuActionLocation.Left)
+                if (menu.ItemLocation == MenuActionLocation.Header)
                 {
                     if (menu.ShowOnlyIcon)
                     {

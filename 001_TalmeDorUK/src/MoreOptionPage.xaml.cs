@@ -1,5 +1,6 @@
 using System;
 using Xamarin.Essentials;
+using static TalmeDor.UK.Utilities.CommonUtility;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

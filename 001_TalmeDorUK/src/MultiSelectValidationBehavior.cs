@@ -72,11 +72,11 @@ namespace TalmeDor.UK
 			{
 				switch (checkBoxList.Validations[i].Key)
 				{
-					case Utilities.Enums.ValidationType.Required:
+					case Utilities.Enums.ValidationType.IsRequired:
 						returnVal = checkBoxList.SelectedIndexValues.Count < 1;
 						break;
 
-					case Utilities.Enums.ValidationType.Range:
+					case Utilities.Enums.ValidationType.ValidationRange:
 						// Range is "min-max" with both ends inclusive. For example, "1-3" accepts
 						// one to three ticked items and rejects zero or four.
 						var range = checkBoxList.Range.Split('-');

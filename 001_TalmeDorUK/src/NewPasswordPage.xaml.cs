@@ -7,6 +7,7 @@ using TalmeDor.UK.CustomControls;
 using TalmeDor.UK.Models;
 using TalmeDor.UK.Utilities;
 using static TalmeDor.UK.Utilities.Enums;
+using static TalmeDor.UK.Utilities.CommonUtility;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -342,7 +343,7 @@ namespace TalmeDor.UK
             {
                 stackLayout.Children.Add(_backToLoginPageLabel);
             }
-            Content = SetGradientBackground(new ScrollView { Content = stackLayout }, Utilities.Enums.GradientPosition.BottomTopLeft);
+            Content = SetGradientBackground(new ScrollView { Content = stackLayout }, Utilities.Enums.GradientPosition.End);
         }
 
         /// <summary>
@@ -418,17 +419,17 @@ namespace TalmeDor.UK
                             }
                             break;
 
-                        case ErrorCodes.NewPasswordSameAsOldPasswordErrorCode:
+                        case ErrorCodes.SameOldPassword:
                             await DisplayMessageAsync(NewPasswordSameAsOldPasswordMessageKey);
                             break;
 
-                        case ErrorCodes.UnauthorizedErrorCode:
+                        case ErrorCodes.UnAuthorized:
                         // Unauthorized and invalid-credential errors show the same message.
-                        case ErrorCodes.InvalidCredentialErrorCode:
+                        case ErrorCodes.InvalidCredentials:
                             await DisplayMessageAsync(NewPasswordInvalidCredentialsKey);
                             break;
 
-                        case ErrorCodes.EmptyResultSetErrorCode:
+                        case ErrorCodes.NullServiceResponse:
                             await DisplayMessageAsync(NoDataFromServiceKey);
                             break;
 

@@ -109,7 +109,7 @@ namespace TalmeDor.UK
 						// The flag outlives this call. Later rules accept empty text only while it
 						// is false, that is, when the last Required check saw text or no Required
 						// check has run.
-						case Utilities.Enums.ValidationType.Required:
+						case Utilities.Enums.ValidationType.IsRequired:
 							returnVal = !string.IsNullOrWhiteSpace(text);
 							if (returnVal)
 							{
@@ -121,7 +121,7 @@ namespace TalmeDor.UK
 							}
 							break;
 
-						case Utilities.Enums.ValidationType.MinLength:
+						case Utilities.Enums.ValidationType.MinimumLength:
 
 							if (!string.IsNullOrWhiteSpace(entry.Text))
 							{
@@ -163,7 +163,7 @@ namespace TalmeDor.UK
 							}
 							break;
 
-						case Utilities.Enums.ValidationType.RegexPattern:
+						case Utilities.Enums.ValidationType.ValidationRegxString:
 							try
 							{
 								if (!string.IsNullOrWhiteSpace(text))
@@ -184,7 +184,7 @@ namespace TalmeDor.UK
 							}
 							break;
 
-						case Utilities.Enums.ValidationType.Range:
+						case Utilities.Enums.ValidationType.ValidationRange:
 							if(!string.IsNullOrWhiteSpace(entry.Text))
 							{
 								var culture1 = CultureInfo.GetCultureInfo("en-US");
@@ -230,7 +230,7 @@ namespace TalmeDor.UK
 						if (!_isRequiredfield)
 						{
 							var phoneErrorMsg = string.Empty;
-							if (entry.Validations[i].Key == Utilities.Enums.ValidationType.Range)
+							if (entry.Validations[i].Key == Utilities.Enums.ValidationType.ValidationRange)
 							{
 								// With an IfHasValue rule present, an empty entry that fails Range
 								// counts as valid and sets no error text.
@@ -240,13 +240,13 @@ namespace TalmeDor.UK
 								}
 								else
 								{
-									// Here {0} and {1} become the range bounds. In the MinLength
+									// Here {0} and {1} become the range bounds. In the MinimumLength
 									// branch below, {0} is ClassId and {1} is StyleId with a
 									// leading space.
 									ValidationError = entry.Validations[i].Value.Replace("{0}", _rangeValidationText?[0]).Replace("{1}", _rangeValidationText?[1]);
 								}
 							}
-							else if (entry.Validations[i].Key == Utilities.Enums.ValidationType.MinLength)
+							else if (entry.Validations[i].Key == Utilities.Enums.ValidationType.MinimumLength)
 							{
 								phoneErrorMsg = " " + entry.StyleId;
 								ValidationError = entry.Validations[i].Value.Replace("{0}", entry.ClassId).Replace("{1}", phoneErrorMsg);
@@ -258,7 +258,7 @@ namespace TalmeDor.UK
 						}
 						else
 						{
-							if (entry.Validations[i].Key == Utilities.Enums.ValidationType.Range)
+							if (entry.Validations[i].Key == Utilities.Enums.ValidationType.ValidationRange)
 							{
 								if (entry.Validations.Any(x => x.Key == Utilities.Enums.ValidationType.IfHasValue) && string.IsNullOrWhiteSpace(entry.Text))
 								{

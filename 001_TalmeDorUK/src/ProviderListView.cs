@@ -111,7 +111,7 @@ namespace TalmeDor.UK
 
             await MasterPage.Instance.SetPageTitle(_baseContentPage.GetResourceValueByKey("ProviderListPageTitleTextKey"));
 
-            if (_providerList.ErrorCode == ErrorCodes.None)
+            if (_providerList.ErrorCode == ErrorCodes.NoError)
             {
                 // With exactly one provider the list is skipped: this page is popped and the chat
                 // opens at once.

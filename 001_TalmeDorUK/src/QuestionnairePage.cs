@@ -148,7 +148,7 @@ namespace TalmeDor.UK
 
             await MasterPage.Instance.SetPageTitle(_currentQuestion.TaskName);
 
-            await GetQuestionnaireAsync(QuestionnaireAction.Open, true);
+            await GetQuestionnaireAsync(QuestionnaireAction.StartQuestionnaire, true);
 
             // The button handlers are attached only after the first question has loaded, so the
             // buttons cannot be pressed before there is a question. OnDisappearing removes them
@@ -230,7 +230,7 @@ namespace TalmeDor.UK
                     _currentQuestion.TaskServerID = taskServerID;
                     _currentQuestion.TaskName = taskName;
 
-                    if (_currentQuestion.QuestionID == QuestionnaireID.Start.ToString())
+                    if (_currentQuestion.QuestionID == QuestionnaireID.InstructionText.ToString())
                     {
                         GenerateStartOrDoneView();
                         base.Content = _startAndDoneStack;
@@ -249,7 +249,7 @@ namespace TalmeDor.UK
                         if (_activityType == Utilities.Enums.WorkFlowActivityType.QUESTIONNAIRE_GROUP_ACTIVITY.ToString())
                         {
                             _activityType = string.Empty;
-                            await GetQuestionnaireAsync(QuestionnaireAction.Open);
+                            await GetQuestionnaireAsync(QuestionnaireAction.StartQuestionnaire);
                             App.ShowBusyIndicator = false;
                             return;
                         }
@@ -258,7 +258,7 @@ namespace TalmeDor.UK
                         // The completion screen is shown only if the task status update reports no
                         // error. If it fails, the user stays on the last question with an error
                         // message and can press Finish again.
-                        await new TasksService().UpdateTaskStatusAsync(_currentQuestion.TaskServerID, Utilities.Enums.TaskStatus.Complete, returnResult);
+                        await new TasksService().UpdateTaskStatusAsync(_currentQuestion.TaskServerID, Utilities.Enums.TaskStatus.Closed, returnResult);
                         if (returnResult.ErrorCode == ErrorCodes.NoError)
                         {
                             GenerateStartOrDoneView();
@@ -339,14 +339,14 @@ namespace TalmeDor.UK
             // method again never leaves two subscriptions, which would make one click run twice.
             _statusButton.Clicked -= OnButtonsClicked;
             ((ICollection<View>)_startAndDoneStack.Children)?.Clear();
-            if (_currentQuestion.QuestionID == QuestionnaireID.Start.ToString())
+            if (_currentQuestion.QuestionID == QuestionnaireID.InstructionText.ToString())
             {
                 _iconView = GenerateStatrtEndIcon("TalmeDor.UK.Images.Start_Questionnaire_Icon.svg");
                 _titleTextLabel.Text = _currentQuestion.TaskName;
                 _statusButton.Text = GetResourceValueByKey("StartButtonTextKey");
                 // Start sends Open, and OnButtonsClicked turns Open into a Next request to the
                 // server. Done only closes the page.
-                _statusButton.CommandParameter = QuestionnaireAction.Open;
+                _statusButton.CommandParameter = QuestionnaireAction.StartQuestionnaire;
                 _startAndDoneStack.Children.Add(_iconView);
                 _startAndDoneStack.Children.Add(_titleTextLabel);
                 _startAndDoneStack.Children.Add(new FormattedWebView
@@ -773,7 +773,7 @@ namespace TalmeDor.UK
             }
 
             // On the end question the answer area is hidden, and only the buttons remain.
-            if (_currentQuestion.QuestionID == QuestionnaireID.End.ToString())
+            if (_currentQuestion.QuestionID == QuestionnaireID.FinishQuestionnaire.ToString())
             {
                 _answerScroll.IsVisible = false;
             }
@@ -791,9 +791,9 @@ namespace TalmeDor.UK
             {
                 switch ((QuestionnaireAction)commandValue)
                 {
-                    case QuestionnaireAction.Open:
+                    case QuestionnaireAction.StartQuestionnaire:
                         await GetQuestionnaireAsync(QuestionnaireAction.Next);
-                        AnimateContent(AnimationDirection.Forward);
+                        AnimateContent(AnimationDirection.Left);
                         break;
                     case QuestionnaireAction.Previous:
                         // Going back also requires a valid answer. _isFirstTime is reset so the
@@ -803,7 +803,7 @@ namespace TalmeDor.UK
                             _isFirstTime = true;
                             GetCurrentQuestionAnswer();
                             await GetQuestionnaireAsync(QuestionnaireAction.Previous);
-                            AnimateContent(AnimationDirection.Backward);
+                            AnimateContent(AnimationDirection.Right);
                         }
                         break;
                     case QuestionnaireAction.Next:
@@ -834,14 +834,14 @@ namespace TalmeDor.UK
         /// <param name="animationDirection"></param>
         private void AnimateContent(AnimationDirection animationDirection)
         {
-            _pageLayout.TranslateTo(animationDirection == AnimationDirection.Forward
+            _pageLayout.TranslateTo(animationDirection == AnimationDirection.Left
                     ? -_pageLayout.Width
                     : _pageLayout.Width, _pageLayout.Y, 450, Easing.CubicOut);
 
             // The layout slides out toward one edge, then jumps to the opposite edge and slides
             // back to zero. None of these animations are awaited, so they run at the same time as
             // the calls that follow.
-            _pageLayout.TranslationX = animationDirection == AnimationDirection.Forward ? _pageLayout.Width : -_pageLayout.Width;
+            _pageLayout.TranslationX = animationDirection == AnimationDirection.Left ? _pageLayout.Width : -_pageLayout.Width;
             _pageLayout.FadeTo(0, 200);
             _pageLayout.FadeTo(1, 100);
             _pageLayout.TranslateTo(0, 0, 225, Easing.CubicIn);
@@ -882,7 +882,7 @@ namespace TalmeDor.UK
                     // button, so selecting an answer on the last question completes the
                     // questionnaire.
                     await GetQuestionnaireAsync(_currentQuestion.DoShowFinishButton ? QuestionnaireAction.Finish : QuestionnaireAction.Next);
-                    AnimateContent(AnimationDirection.Forward);
+                    AnimateContent(AnimationDirection.Left);
                 }
             }
         }
@@ -899,7 +899,7 @@ namespace TalmeDor.UK
 
             // Multiple-choice and flow-submit answers are joined with '|'. For example, choices A
             // and C give "A|C". If the control returns no values, the previous answer is kept.
-            if (_currentQuestion.ControlType == DynamicControls.MultipleChoiceCheckBox.ToString() || _currentQuestion.ControlType == DynamicControls.FlowSubmit.ToString())
+            if (_currentQuestion.ControlType == DynamicControls.MultiSelect.ToString() || _currentQuestion.ControlType == DynamicControls.FlowSubmit.ToString())
             {
                 var controls = _controlObj.GetControlNameAndValues();
                 if (controls.Value != null)

@@ -27,7 +27,7 @@ namespace TalmeDor.UK
             _phoneNumberNumericControl = new CYVIVANAdvanceNumericEntry { ResourcesKey = "PhoneNumberKey", IsMaskedFormate = true };
             _emailEntryControl = new CYVIVANAdvanceEntry { ResourcesKey = "EmailKey" };
             _genderPicker = new AdvanceCYVIVANBindablePicker { ResourcesKey = "GenderKey" };
-            _datePicker = new CYVIVANAdvanceDateTimeControl { ResourcesKey = "DateOfBirthKey", ControlType = DateTimeType.DateOnly };
+            _datePicker = new CYVIVANAdvanceDateTimeControl { ResourcesKey = "DateOfBirthKey", ControlType = DateTimeType.Date };
             _saveButton = new Button { Text = "Save", VerticalOptions = LayoutOptions.End };
 
             this.Content = new ScrollView { Content = new StackLayout { Margin = new Thickness(15), VerticalOptions = LayoutOptions.StartAndExpand, Children = { _nameEntryControl, _loginEntryControl, _phoneNumberNumericControl, _emailEntryControl, _genderPicker, _datePicker, _saveButton } } };

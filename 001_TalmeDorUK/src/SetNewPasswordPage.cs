@@ -181,19 +181,19 @@ namespace TalmeDor.UK
                         // Account locked, password change required and password expired keep the
                         // app away from the login page; presumably sign-in already moved to
                         // another page for those.
-                        if (response.ErrorCode != ErrorCodes.AccountLocked && response.ErrorCode != ErrorCodes.PasswordChangeRequired && response.ErrorCode != ErrorCodes.PasswordExpired)
+                        if (response.ErrorCode != ErrorCodes.AccountLocked && response.ErrorCode != ErrorCodes.PasswordExpired && response.ErrorCode != ErrorCodes.PasswordExpired)
                         {
                             Application.Current.MainPage = new LoginPage();
                         }
                         break;
-                    case ErrorCodes.PasswordReuse:
+                    case ErrorCodes.SameOldPassword:
                         await DisplayMessageAsync("SameAsOldPasswordKey", true, false);
                         break;
-                    case ErrorCodes.InvalidUsarnameOrPassword:
+                    case ErrorCodes.InvalidCredentials:
                     case ErrorCodes.IncorrectSecurityAnswer:
                         await DisplayMessageAsync("InvalidCredentialKey", true, false);
                         break;
-                    case ErrorCodes.NoDataItemToDisplay:
+                    case ErrorCodes.NullServiceResponse:
                         await DisplayMessageAsync("NoDataFromServiceKey", true, false);
                         break;
                     default:

@@ -81,7 +81,7 @@ namespace TalmeDor.UK
 
             App.ShowBusyIndicator = false;
 
-            if (educationData.ErrorCode == Enums.ErrorCodes.Success)
+            if (educationData.ErrorCode == Enums.ErrorCodes.NoError)
             {
                 // Success with zero records replaces the whole page content with a no-result view,
                 // so the grid, web view and button are never shown in that case.
@@ -235,17 +235,17 @@ namespace TalmeDor.UK
             var tasksService = new TasksService();
             // The status is updated first and sync is attempted only after success, so a failed
             // update never triggers a sync.
-            await tasksService.UpdateTaskStatusAsync(_taskId, TaskStatus.Done, returnResult);
+            await tasksService.UpdateTaskStatusAsync(_taskId, TaskStatus.Read, returnResult);
 
             App.ShowBusyIndicator = false;
 
-            if (returnResult.ErrorCode == Enums.ErrorCodes.Success)
+            if (returnResult.ErrorCode == Enums.ErrorCodes.NoError)
             {
                 // Without a connection the page still pops; the done status stays updated and is
                 // not synced here.
                 if (CheckInternetConnection())
                 {
-                    await SyncDataAsync(Enums.DataSyncFor.CompleteEducation, Enums.Pages.TaskDetailPage, Enums.ServiceSyncGroups.QuestionaireSync, true);
+                    await SyncDataAsync(Enums.DataSyncFor.CompleteEducation, Enums.Pages.ShowExplanationPage, Enums.ServiceSyncGroups.QuestionaireSync, true);
                     // If the sync was cancelled the page stays open instead of popping.
                     if (_cancellationTokenSourceInstance.IsCancellationRequested)
                     {

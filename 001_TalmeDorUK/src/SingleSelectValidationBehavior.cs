@@ -83,7 +83,7 @@ namespace TalmeDor.UK
             // rule that is not Required resets the result to false.
             for (int i = 0; i < radioList.Validations.Count; i++)
             {
-                if (radioList.Validations.ToList()[i].Key == Enums.ValidationType.Required)
+                if (radioList.Validations.ToList()[i].Key == Enums.ValidationType.IsRequired)
                 {
                     // SelectedIndex -1 means nothing is chosen, which fails a Required rule.
                     validationResult = radioList.SelectedIndex == -1;

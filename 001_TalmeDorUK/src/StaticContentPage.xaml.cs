@@ -64,7 +64,7 @@ namespace TalmeDor.UK
             var textTransalationData = await textTransalationService.GetTextTranslationsByContentTitleAsync(_pageGroup);
             string tempValue;
 
-            if (textTransalationData.ErrorCode == Enums.ErrorCodes.Success && !string.IsNullOrWhiteSpace(textTransalationData.TranslatedContent))
+            if (textTransalationData.ErrorCode == Enums.ErrorCodes.NoError && !string.IsNullOrWhiteSpace(textTransalationData.TranslatedContent))
             {
                 // The {FontFamily} placeholder is replaced with Helvetica on iOS and Roboto
                 // elsewhere.

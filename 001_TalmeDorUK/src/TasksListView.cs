@@ -52,7 +52,7 @@ namespace TalmeDor.UK
                     // it again whenever tasks exist. Without this, each pull-to-refresh would add
                     // one more subscription and a single tap would open the page several times.
                     _taskListView.IsRefreshing = true;
-                    await _baseContent.SyncDataAsync(Enums.Pages.Tasks, false, Enums.ServiceSyncGroups.Todo);
+                    await _baseContent.SyncDataAsync(Enums.Pages.TasksListView, false, Enums.ServiceSyncGroups.Todo);
                     _taskListView.ItemTapped -= TaskListviewItemTappedAsync;
                     await LoadUIDataAsync(true);
                     _taskListView.IsRefreshing = false;
@@ -77,7 +77,7 @@ namespace TalmeDor.UK
             // load.
             if(!string.IsNullOrEmpty(App.NotificationTarget))
             {
-                await _baseContent.SyncDataAsync(Enums.Pages.Tasks, false, Enums.ServiceSyncGroups.Todo);
+                await _baseContent.SyncDataAsync(Enums.Pages.TasksListView, false, Enums.ServiceSyncGroups.Todo);
                 App.NotificationTarget = string.Empty;
             }
             // The service fills _tasksPageData in place, using the selected tab index to choose
@@ -115,7 +115,7 @@ namespace TalmeDor.UK
                 _mainLayout.Children.Add(new DashboardListHeaderView(_tasksPageData.ListTitle, _settingKey, false));
                 _taskListView.IsPullToRefreshEnabled = _taskListView.IsScrollEnabled = false;
             }
-            if (_tasksPageData.ErrorCode == Enums.ErrorCodes.None && _tasksPageData.Tasks?.Count > 0)
+            if (_tasksPageData.ErrorCode == Enums.ErrorCodes.NoError && _tasksPageData.Tasks?.Count > 0)
             {
                 _taskListView.Footer = GenericMethods.GetPlatformSpecificValue<string>(string.Empty);
                 _mainLayout.Children.Add(_taskListView);
@@ -192,7 +192,7 @@ namespace TalmeDor.UK
             _taskListView.ItemTapped -= TaskListviewItemTappedAsync;
             var todoItem = e.Item as TasksListUIModel;
             // Completed tasks open nothing and only restore the handler.
-            if (todoItem.TaskStatus == Enums.TaskStatus.Complete || todoItem.TaskStatus == Enums.TaskStatus.WorkflowComplete)
+            if (todoItem.TaskStatus == Enums.TaskStatus.Closed || todoItem.TaskStatus == Enums.TaskStatus.Closed)
             {
                 _taskListView.ItemTapped += TaskListviewItemTappedAsync;
                 return;
@@ -205,17 +205,17 @@ namespace TalmeDor.UK
             {
                 string param;
                 // Task types that match none of these branches fall through without navigating.
-                if (todoItem.TaskType == Enums.TaskTypes.WorkflowActivity && (todoItem.WFActivityType == Enums.WorkFlowActivityType.RespondToOpenTextBox || todoItem.WFActivityType == Enums.WorkFlowActivityType.RespondToQuestionnaire))
+                if (todoItem.TaskType == Enums.TaskTypes.WFIActivity && (todoItem.WFActivityType == Enums.WorkFlowActivityType.RespondToOpenTextBox || todoItem.WFActivityType == Enums.WorkFlowActivityType.Questionnaire))
                 {
                     param = await new GenericMethods().GenerateParamAsync(new string[] { todoItem.WFInstActIdentifier, todoItem.TaskServerId, todoItem.Description, todoItem.WFActivityType.ToString() });
                     await MasterPage.Instance.PushPageByMenuKeyAsync("M65", param, false);
                 }
-                else if (todoItem.TaskType == Enums.TaskTypes.Message)
+                else if (todoItem.TaskType == Enums.TaskTypes.Communication)
                 {
                     param = await new GenericMethods().GenerateParamAsync(new string[] { todoItem.TaskServerId, todoItem.Description, "true" });
                     await MasterPage.Instance.PushPageByMenuKeyAsync("M67", param, false);
                 }
-                else if (todoItem.TaskType == Enums.TaskTypes.WorkflowActivity && (todoItem.WFActivityType == Enums.WorkFlowActivityType.AttachFile || todoItem.WFActivityType == Enums.WorkFlowActivityType.TakePhoto))
+                else if (todoItem.TaskType == Enums.TaskTypes.WFIActivity && (todoItem.WFActivityType == Enums.WorkFlowActivityType.AttachFile || todoItem.WFActivityType == Enums.WorkFlowActivityType.TakePhoto))
                 {
                     param = await new GenericMethods().GenerateParamAsync(new string[] { todoItem.TaskServerId, todoItem.Description, todoItem.WFActivityType.ToString() });
                     await MasterPage.Instance.PushPageByMenuKeyAsync("M95", param, false);

@@ -74,7 +74,7 @@ namespace TalmeDor.UK
                 Spacing = 0,
                 Children =
                         {
-                            SetGradientBackground(titlebarGrid, Enums.GradientPosition.Bottom),
+                            SetGradientBackground(titlebarGrid, Enums.GradientPosition.End),
                             _textTranslationWebview
                         }
             };
@@ -103,7 +103,7 @@ namespace TalmeDor.UK
 
             App.ShowBusyIndicator = false;
 
-            if (textTransalationData != null && textTransalationData.ErrorCode == Enums.ErrorCodes.Success)
+            if (textTransalationData != null && textTransalationData.ErrorCode == Enums.ErrorCodes.NoError)
             {
                 _textTranslationWebview.Source = new HtmlWebViewSource { Html = textTransalationData.TranslatedContent };
             }

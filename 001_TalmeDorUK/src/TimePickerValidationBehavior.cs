@@ -88,13 +88,13 @@ namespace TalmeDor.UK
             {
                 switch (timePicker.Validations.ToList()[i].Key)
                 {
-                    case Enums.ValidationType.Required:
+                    case Enums.ValidationType.IsRequired:
                         // Midnight is treated as "no time entered", so a deliberately chosen 12:00
                         // AM also fails Required.
                         validationResult = timePicker.Time == (Convert.ToDateTime("00:00 AM")).TimeOfDay;
                         break;
 
-                    case Enums.ValidationType.Set:
+                    case Enums.ValidationType.ValidationRange:
                         // Range is expected as "start-end", e.g. "08:00 AM-05:00 PM"; a 09:30 AM
                         // time passes, while 06:00 PM fails.
                         var timeRange = timePicker.Range.Split(new char[] { '-' });

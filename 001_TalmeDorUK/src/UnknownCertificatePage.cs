@@ -22,7 +22,7 @@ namespace TalmeDor.UK
                 Application.Current.Resources = new AppCustomStyle().LoadCustomStyle();
             }
             
-            CYVIVANSvgImageView _backGroundCYVIVANSvgImageView = new CYVIVANSvgImageView(svgImage: "Unauthorised.svg",imageWidth: SVGImageSize.Large,imageHeight: SVGImageSize.Large, svgImageColor:SvgImageColor.White)
+            CYVIVANSvgImageView _backGroundCYVIVANSvgImageView = new CYVIVANSvgImageView(svgImage: "Unauthorised.svg",imageWidth: SVGImageSize.Large,imageHeight: SVGImageSize.Large, svgImageColor:SvgImageColor.WhiteColor)
             {
                 HorizontalOptions = LayoutOptions.CenterAndExpand,
                 Margin = new Thickness(0,0,0,25)

@@ -199,7 +199,7 @@ namespace TalmeDor.UK
                          userDetails);
             _currentProfile = userDetails.Result;
             // On failure the error is shown and the page is closed, so no handlers are hooked.
-            if (_currentProfile.ErrorCode == ErrorCodes.Success)
+            if (_currentProfile.ErrorCode == ErrorCodes.NoError)
             {
                 // The save button stays hidden until the first change. ShowSaveButton reveals it.
                 MasterPage.Instance.ShowRightHeader = false;
@@ -339,10 +339,10 @@ namespace TalmeDor.UK
             _userProfilePhoto.TitleText = _currentProfile.UserNameInitials;
             _userProfilePhoto.Source = null;
             _currentProfile.IsProfilePhotoUpdated = true;
-            // Clearing the name together with the RemovePhoto operation and the updated flag tells
+            // Clearing the name together with the Delete operation and the updated flag tells
             // the save path to delete the server photo instead of uploading one.
             _currentProfile.UserPhotoFileName = string.Empty;
-            _currentProfile.UserPhotoOperation = UserPhotoOperation.RemovePhoto;
+            _currentProfile.UserPhotoOperation = UserPhotoOperation.Delete;
             _overlayProfileImageSelectionView.IsVisible = false;
             _profilePhotoTapped.Tapped += ProfilePhotoTapped_Tapped;
             _isImagePresent = false;
@@ -366,7 +366,7 @@ namespace TalmeDor.UK
                 {
                     _currentProfile.UserPhoto = _imageArray;
                     _userProfilePhoto.Source = ImageSource.FromStream(() => new MemoryStream(_currentProfile.UserPhoto));
-                    _currentProfile.UserPhotoOperation = UserPhotoOperation.UploadPhoto;
+                    _currentProfile.UserPhotoOperation = UserPhotoOperation.Upload;
                     _currentProfile.IsProfilePhotoUpdated = true;
                     // The upload name is a random 10-character stem plus ".jpg". It does not
                     // depend on the source file name, whose name is used only for compression.
@@ -512,7 +512,7 @@ namespace TalmeDor.UK
                 var userService = new UserService();
                 await userService.SaveUserProfileDataAsync(_currentProfile);
                 App.ShowBusyIndicator = false;
-                if (_currentProfile.ErrorCode == ErrorCodes.Success)
+                if (_currentProfile.ErrorCode == ErrorCodes.NoError)
                 {
                     // This call is not awaited, so the page can close while the upload continues.
                     // If cancellation has already been requested, the page is left open.

@@ -97,7 +97,7 @@ namespace TalmeDor.UK
                 HorizontalOptions = LayoutOptions.FillAndExpand,
                 VerticalOptions = LayoutOptions.Center,
                 Padding = new Thickness(10, 0, 10, 0),
-                Margin = new Thickness(0, GenericMethods.GetPlatformSpecificValue(iosValue: 30, androidValue: 15, android10Value: 15), 0, GenericMethods.GetPlatformSpecificValue(iosValue: 21, androidValue: 20, android10Value: 20)),
+                Margin = new Thickness(0, GenericMethods.GetPlatformSpecificValue(30, 15, 15), 0, GenericMethods.GetPlatformSpecificValue(21, 20, 20)),
                 Children =
                    {
                         new Grid

@@ -120,7 +120,7 @@ namespace TalmeDor.UK
 			_profileImage = new CYVIVANImageView(Color.FromHex(Application.Current.Resources["lightSecondaryBackgroundColor"].ToString()),
 				Color.FromHex(Application.Current.Resources["LightBackgroundHighlightColor"].ToString()),
 				Color.FromHex(Application.Current.Resources["lightSecondaryBackgroundColor"].ToString()),
-				Utilities.Enums.SVGImageSize.SIZE_250,
+				Utilities.Enums.SVGImageSize.Size_250,
 				svgPath: "Video-consult.svg")
 			{
 				Margin = new Thickness(0, 80, 0, 0),
@@ -197,7 +197,7 @@ namespace TalmeDor.UK
 			_resourceData = appointmentService._pageResources;
 			_settingsData = appointmentService._pageSettings;
 
-			if (_appointmentData.ErrorCode == ErrorCodes.Success)
+			if (_appointmentData.ErrorCode == ErrorCodes.NoError)
 			{
 				// A provider photo takes precedence; without one, blank initials fall back to the
 				// appointment icon, and otherwise the initials are shown.
@@ -284,9 +284,9 @@ namespace TalmeDor.UK
 					await (new AppointmentsService()).GetVisitorPresentPollStatusFromServerAsync(_appointmentData,_serviceCallCancellationToken.Token).ConfigureAwait(true);
 					if (_serviceCallCancellationToken.IsCancellationRequested) // Check if cancelled
 						return;
-					if (_appointmentData.ErrorCode == ErrorCodes.Success)
+					if (_appointmentData.ErrorCode == ErrorCodes.NoError)
 					{
-						if (_appointmentData.Appointment.VisitState == AppointmentStatus.VC_OVER)
+						if (_appointmentData.Appointment.VisitState == AppointmentStatus.Completed)
 						{
 							EndCall();
 						}
@@ -295,7 +295,7 @@ namespace TalmeDor.UK
 							// IsCallJoinButtonClicked is set by StartCall, so a
 							// provider-authorized state seen on later polls does not fetch a
 							// second token or rebuild the buttons.
-							if (_appointmentData.Appointment.VisitState == AppointmentStatus.PROVIDER_AUTHORIZED && !_videoview.IsCallJoinButtonClicked)
+							if (_appointmentData.Appointment.VisitState == AppointmentStatus.Active && !_videoview.IsCallJoinButtonClicked)
 							{
 								if (_serviceCallCancellationToken.IsCancellationRequested) // Check if cancelled
 									return;
@@ -304,7 +304,7 @@ namespace TalmeDor.UK
 									return;
 								// A success code with a blank token is treated as a failure,
 								// because the call cannot join without it.
-								if (_appointmentData.ErrorCode != ErrorCodes.Success || string.IsNullOrWhiteSpace(_appointmentData.Appointment.VidyoToken))
+								if (_appointmentData.ErrorCode != ErrorCodes.NoError || string.IsNullOrWhiteSpace(_appointmentData.Appointment.VidyoToken))
 								{
 									await DisplayAlertMessageAsync(string.IsNullOrWhiteSpace(_appointmentData.ErrorDescription) ? "ErrorWhileRetrvingRecordsKey" : _appointmentData.ErrorDescription,true);
 									EndCall();
@@ -316,7 +316,7 @@ namespace TalmeDor.UK
 
 							// Returns to 0 only from 1, so a 2 written by EndCall on the main
 							// thread is never overwritten and the timer stops on its next tick.
-							// The VC_OVER and error paths never reset to 0, so once EndCall is
+							// The Completed and error paths never reset to 0, so once EndCall is
 							// queued no further poll starts.
 							_syncStatus = _syncStatus == 1 ? 0 : _syncStatus;
 						}
@@ -408,12 +408,12 @@ namespace TalmeDor.UK
 
 			switch (State)
 			{
-				case VidyoConnectorState.Disconnected:
-				case VidyoConnectorState.DisconnectedUnexpected:
-				case VidyoConnectorState.Failure:
+				case VidyoConnectorState.VidyoConnectorStateDisconnected:
+				case VidyoConnectorState.VidyoConnectorStateDisconnectedUnexpected:
+				case VidyoConnectorState.VidyoConnectorStateConnectionFailure:
 					Application.Current.MainPage = MasterPage.Instance;
 					break;
-				case VidyoConnectorState.Connected:
+				case VidyoConnectorState.VidyoConnectorStateConnected:
 					_mainLayout.Children.Remove(_profileImage);
 					_mainLayout.Children.Remove(_nameLabel);
 					// Once connected, the profile image and name are removed and the video spans
@@ -483,7 +483,7 @@ namespace TalmeDor.UK
 
 		private static SvgImageButtonView CreateImageButton(string svgPath)
 		{
-			return new SvgImageButtonView(svgPath, SVGImageSize.SIZE_30, SVGImageSize.SIZE_30)
+			return new SvgImageButtonView(svgPath, SVGImageSize.Size_30, SVGImageSize.Size_30)
 			{
 				HorizontalOptions = LayoutOptions.CenterAndExpand
 			};

@@ -201,7 +201,7 @@ namespace TalmeDor.UK
                     // The cutoff is 00:00:01 local time today, converted to UTC. Any scheduled
                     // appointment ending at any time today, even one that ended hours ago, still
                     // counts as current.
-                    if (_appointmentData.Appointment.AppointmentStatus == AppointmentStatus.SCHEDULED
+                    if (_appointmentData.Appointment.AppointmentStatus == AppointmentStatus.Scheduled
                         && (_appointmentData.Appointment.AppointmentEndDate >= new DateTime(currentDate.Year, currentDate.Month, currentDate.Day, 0, 0, 1).ToUniversalTime()))
                     {
                         // This value is negative once the start time has passed, so it stays below
@@ -225,10 +225,10 @@ namespace TalmeDor.UK
                         // history, with a status badge instead of a join button.
                         await MasterPage.Instance.SetPageTitle(title: GetResourceValueByKey("HistoryDetailTitleTextKey"));
                         _statusLabel.IsVisible = true;
-                        // The setting is a '|'-separated list: the first colour is for CANCELLED
+                        // The setting is a '|'-separated list: the first colour is for Cancelled
                         // and the second for every other status, so it needs at least two entries.
                         var statusColors = GetSettingsValueByKey("AppointmentStatusColor").Split('|');
-                        _statusLabel.BackgroundColor = _appointmentData.Appointment.AppointmentStatus == AppointmentStatus.CANCELLED ? Color.FromHex(statusColors[0]) : Color.FromHex(statusColors[1]);
+                        _statusLabel.BackgroundColor = _appointmentData.Appointment.AppointmentStatus == AppointmentStatus.Cancelled ? Color.FromHex(statusColors[0]) : Color.FromHex(statusColors[1]);
                         // The status enum name is used directly as the resource key for the badge
                         // text.
                         _statusLabel.Text = GetResourceValueByKey(_appointmentData.Appointment.AppointmentStatus.ToString());
@@ -321,13 +321,13 @@ namespace TalmeDor.UK
                         if (_appointmentData.ErrorCode == ErrorCodes.NoError)
                         {
                             //Check if host is present already and If patient is already registered in the lobby and navigate to the video call page.
-                            if (_appointmentData.Appointment.VisitState == AppointmentStatus.INCALLREMOVED)
+                            if (_appointmentData.Appointment.VisitState == AppointmentStatus.Invited)
                             {
                                 await RegisterTokenAsync().ConfigureAwait(true);
                             }
                             else if (
-                                _appointmentData.Appointment.VisitState == AppointmentStatus.CALL_WAITING ||
-                                _appointmentData.Appointment.VisitState == AppointmentStatus.CALLPLACED)
+                                _appointmentData.Appointment.VisitState == AppointmentStatus.Present ||
+                                _appointmentData.Appointment.VisitState == AppointmentStatus.Active)
                             {
                                 await NavigateToVideoCallPageAsync().ConfigureAwait(true);
                             }

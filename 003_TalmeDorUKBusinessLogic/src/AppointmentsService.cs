@@ -82,7 +82,7 @@ namespace TalmeDor.UK.BusinessLogic
             catch (Exception ex)
             {
                 // Any exception, including parsing or save errors, is reported as a sync failure.
-                returnResult.ErrorCode = ErrorCodes.SyncAppointmentsFailedError;
+                returnResult.ErrorCode = ErrorCodes.ErrorWhileDataSynchroniztion;
                 LogErrors($"{_FILE_NAME}.SyncAppointmentsFromServerAsync()", ex);
             }
         }
@@ -134,7 +134,7 @@ namespace TalmeDor.UK.BusinessLogic
             }
             catch (Exception ex)
             {
-                returnResult.ErrorCode = ErrorCodes.SyncAppointmentsFailedError;
+                returnResult.ErrorCode = ErrorCodes.ErrorWhileDataSynchroniztion;
                 LogErrors($"{_FILE_NAME}.RegisterPatientInLobbyToServerAsync()", ex);
             }
         }
@@ -190,7 +190,7 @@ namespace TalmeDor.UK.BusinessLogic
             }
             catch (Exception ex)
             {
-                returnResult.ErrorCode = ErrorCodes.SyncAppointmentsFailedError;
+                returnResult.ErrorCode = ErrorCodes.ErrorWhileDataSynchroniztion;
                 LogErrors($"{_FILE_NAME}.GetVisitorPresentPollStatusFromServerAsync()", ex);
             }
         }
@@ -239,7 +239,7 @@ namespace TalmeDor.UK.BusinessLogic
             }
             catch (Exception ex)
             {
-                returnResult.ErrorCode = ErrorCodes.SyncAppointmentsFailedError;
+                returnResult.ErrorCode = ErrorCodes.ErrorWhileDataSynchroniztion;
                 LogErrors($"{_FILE_NAME}.GetAppointmnetTokenFromServerAsync()", ex);
             }
         }
@@ -277,7 +277,7 @@ namespace TalmeDor.UK.BusinessLogic
             }
             catch (Exception ex)
             {
-                appointmentData.ErrorCode = ErrorCodes.UpdateAppointmentStatusError;
+                appointmentData.ErrorCode = ErrorCodes.ErrorWhileUpdatingRecords;
                 LogErrors($"{_FILE_NAME}.UpdateAppointmentStatus()", ex);
             }
         }
@@ -325,7 +325,7 @@ namespace TalmeDor.UK.BusinessLogic
                 // and fails the whole sync.
                 appointmentModel.AppointmentTotalTime = Convert.ToInt32(((string)dataItem["VisitDuration"]).Replace("mins", string.Empty).Trim());
                 // A blank status maps to None.
-                appointmentModel.AppointmentStatus = string.IsNullOrWhiteSpace((string)dataItem["AppointmentStatusValue"]) ? AppointmentStatus.None : ((string)dataItem["AppointmentStatusValue"]).ToEnum<AppointmentStatus>();
+                appointmentModel.AppointmentStatus = string.IsNullOrWhiteSpace((string)dataItem["AppointmentStatusValue"]) ? AppointmentStatus.NotSupported : ((string)dataItem["AppointmentStatusValue"]).ToEnum<AppointmentStatus>();
                 appointmentModel.IsSynced = true;
             }
             return appointmentModel;
@@ -380,7 +380,7 @@ namespace TalmeDor.UK.BusinessLogic
                         }
 
                         // Any appointment type other than None gets the video icon.
-                        appointment.IconPath = appointment.AppointmentType == AppointmentTypes.None ? "Badge-calendar.svg" : "Video-consult.svg";
+                        appointment.IconPath = appointment.AppointmentType == AppointmentTypes.Text ? "Badge-calendar.svg" : "Video-consult.svg";
 
                         appointment.Date = ConvertToLocalDateTimeString(appointment.AppointmentStartDate, uiDateFormat, cultureInfoTask.Result);
 
@@ -399,7 +399,7 @@ namespace TalmeDor.UK.BusinessLogic
                         {
                             appointment.TimeDuration = string.Empty;
                             appointment.RHSBottomValue = GetResourceValueByKey(appointment.AppointmentStatus.ToString());
-                            appointment.RHSBottomValueColor = appointment.AppointmentStatus == AppointmentStatus.Missed ?
+                            appointment.RHSBottomValueColor = appointment.AppointmentStatus == AppointmentStatus.NoShow ?
                                                               Color.FromHex(appointmentStatusColors[0]) : Color.FromHex(appointmentStatusColors[1]);
                             appointment.RHSBottomTextColor = appointmentTextColor;
                         }
@@ -415,7 +415,7 @@ namespace TalmeDor.UK.BusinessLogic
             }
             catch (Exception ex)
             {
-                appointmentsData.ErrorCode = ErrorCodes.RetievingAppointmentsListError;
+                appointmentsData.ErrorCode = ErrorCodes.ErrorWhileRetrievingRecords;
                 appointmentsData.ErrorDescription = GetErrorDescription(appointmentsData.ErrorCode.ToString());
                 LogErrors($"{_FILE_NAME}.GetAppointmentsPageDataAsync()", ex);
             }
@@ -492,7 +492,7 @@ namespace TalmeDor.UK.BusinessLogic
             }
             catch (Exception ex)
             {
-                appointmentData.ErrorCode = ErrorCodes.RetievingAppointmentsListError;
+                appointmentData.ErrorCode = ErrorCodes.ErrorWhileRetrievingRecords;
                 appointmentData.ErrorDescription = GetErrorDescription(appointmentData.ErrorCode.ToString());
                 LogErrors($"{_FILE_NAME}.GetAppointmentDataAsync()", ex);
             }
@@ -535,7 +535,7 @@ namespace TalmeDor.UK.BusinessLogic
                 // start time is at least defaultTimeOut minutes away. For example, with a timeout
                 // of 15, a start at 10:30 qualifies at 10:10 but not at 10:20. Later appointments
                 // get two reminders: the default one and the snooze one.
-                if ((appointment.AppointmentStatus == AppointmentStatus.Ongoing) &&
+                if ((appointment.AppointmentStatus == AppointmentStatus.Active) &&
                     ((appointment.AppointmentStartDate.DateTime.ToLocalTime() - DateTime.Now).TotalMinutes >= defaultTimeOut))
                 {
                     notificationService.Show(CreateNotificationInstance(appointment, defaultTimeOut, notificationResources));

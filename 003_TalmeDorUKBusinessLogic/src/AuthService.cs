@@ -39,12 +39,12 @@ namespace TalmeDor.UK.BusinessLogic
                 {
                     URLWithoutBaseURL = await new SettingsService().GetSettingsValueByKeyAsync("VerifySmsCodeUrlKey"),
                     ContentToSend = requestBody,
-                    ContentType = Enums.HttpContentType.urlencoded,
-                    AuthType = Enums.AuthorizationType.None
+                    ContentType = Enums.HttpContentType.FormEncoded,
+                    AuthType = Enums.AuthorizationType.Basic
                 };
                 await httpService.PostAsync(returnResult, request).ConfigureAwait(false);
 
-                if (returnResult.ErrorCode == ErrorCodes.None)
+                if (returnResult.ErrorCode == ErrorCodes.NoError)
                 {
                     var content = returnResult.Response;
                     if (!string.IsNullOrWhiteSpace(content))
@@ -57,17 +57,17 @@ namespace TalmeDor.UK.BusinessLogic
                         {
                             var statusAccessToken = await new SecureStorageService().Store("AccessTokenKey", accessTokenObject.ToString());
                             var statusRefreshToken = await new SecureStorageService().Store("RefreshTokenKey", refreshTokenObject.ToString());
-                            returnResult.ErrorCode = statusAccessToken == SecureStoreStatus.SecureStoreSuccess && statusRefreshToken == SecureStoreStatus.SecureStoreSuccess ? ErrorCodes.None : ErrorCodes.WrongPinCode;
+                            returnResult.ErrorCode = statusAccessToken == SecureStoreStatus.Success && statusRefreshToken == SecureStoreStatus.Success ? ErrorCodes.NoError : ErrorCodes.WrongPinCode;
                             return returnResult;
                         }
                     }
-                    returnResult.ErrorCode = ErrorCodes.AuthServiceEmptyResonse;
+                    returnResult.ErrorCode = ErrorCodes.NullServiceResponse;
                 }
 
             }
             catch (Exception ex)
             {
-                returnResult.ErrorCode = ErrorCodes.AuthServicePostRequestException;
+                returnResult.ErrorCode = ErrorCodes.ErrorWhileHttpPost;
                 LogErrors($"{_FILE_NAME}.PerformSmsVerificationServiceAsync()", ex);
             }
 
@@ -84,9 +84,9 @@ namespace TalmeDor.UK.BusinessLogic
 
                 var islastAttemptDateSavedSuccessfully = !string.IsNullOrWhiteSpace(result.ErrorDescription) ? Convert.ToBoolean(result.ErrorDescription) : false;
 
-                if (result.ErrorCode != ErrorCodes.None || string.IsNullOrWhiteSpace(userNameWithoutEnv))
+                if (result.ErrorCode != ErrorCodes.NoError || string.IsNullOrWhiteSpace(userNameWithoutEnv))
                 {
-                    result.ErrorCode = ErrorCodes.MissingParameterException;
+                    result.ErrorCode = ErrorCodes.InputError;
                     return;
                 }
 
@@ -103,8 +103,8 @@ namespace TalmeDor.UK.BusinessLogic
                 {
                     URLWithoutBaseURL = await new SettingsService().GetSettingsValueByKeyAsync("ForgotPasswordUrlKey"),
                     ContentToSend = requestBody,
-                    ContentType = Enums.HttpContentType.urlencoded,
-                    AuthType =  Enums.AuthorizationType.None,
+                    ContentType = Enums.HttpContentType.FormEncoded,
+                    AuthType =  Enums.AuthorizationType.Basic,
                     AuthToken = Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format("{0}:{1}", userNameWithoutEnv, emailAddress)))
                 };
 
@@ -127,7 +127,7 @@ namespace TalmeDor.UK.BusinessLogic
             }
             catch (Exception ex)
             {
-                result.ErrorCode = ErrorCodes.AuthServicePostRequestException;
+                result.ErrorCode = ErrorCodes.ErrorWhileHttpPost;
                 LogErrors($"{_FILE_NAME}.RecoverPasswordAsync", ex);
             }
 
@@ -142,8 +142,8 @@ namespace TalmeDor.UK.BusinessLogic
 
                 var request = new HttpRequestModel<List<KeyValuePair<string, string>>>
                 {
-                    ContentType = Enums.HttpContentType.urlencoded,
-                    AuthType = Enums.AuthorizationType.None,
+                    ContentType = Enums.HttpContentType.FormEncoded,
+                    AuthType = Enums.AuthorizationType.Basic,
                     URLWithoutBaseURL = await new SettingsService().GetSettingsValueByKeyAsync("SetNewPasswordUrlKey"),
                     AuthToken = Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format("{0}:{1}", username, resetToken))),
                     ContentToSend = !string.IsNullOrWhiteSpace(securityQuestionAnswer) ? new List<KeyValuePair<string, string>>()
@@ -162,7 +162,7 @@ namespace TalmeDor.UK.BusinessLogic
             }
             catch (Exception ex)
             {
-                result.ErrorCode = ErrorCodes.AuthServicePostRequestException;
+                result.ErrorCode = ErrorCodes.ErrorWhileHttpPost;
                 LogErrors($"{_FILE_NAME}.SetNewPasswordAsync", ex);
             }
         }
@@ -179,8 +179,8 @@ namespace TalmeDor.UK.BusinessLogic
                 var request = new HttpRequestModel<List<KeyValuePair<string, string>>>
                 {
                     ContentToSend = requestBody,
-                    ContentType =  Enums.HttpContentType.urlencoded,
-                    AuthType = Enums.AuthorizationType.None,
+                    ContentType =  Enums.HttpContentType.FormEncoded,
+                    AuthType = Enums.AuthorizationType.Basic,
                     URLWithoutBaseURL = await new SettingsService().GetSettingsValueByKeyAsync("AccessTokenUrlKey")
                 };
                 await httpService.PostAsync(response, request).ConfigureAwait(false);
@@ -188,11 +188,11 @@ namespace TalmeDor.UK.BusinessLogic
                 accessTokenObj.ErrorCode = response.ErrorCode;
                 accessTokenObj.ErrorDescription = response.ErrorDescription;
 
-                if (response.ErrorCode == ErrorCodes.None)
+                if (response.ErrorCode == ErrorCodes.NoError)
                 {
                     if (string.IsNullOrWhiteSpace(response.Response))
                     {
-                        accessTokenObj.ErrorCode = ErrorCodes.AuthServiceEmptyResonse;
+                        accessTokenObj.ErrorCode = ErrorCodes.NullServiceResponse;
                         return accessTokenObj;
                     }
                     accessTokenObj.RefreshToken = JToken.Parse(response.Response)[@"refresh_token"]?.ToString();
@@ -204,7 +204,7 @@ namespace TalmeDor.UK.BusinessLogic
             }
             catch (Exception ex)
             {
-                accessTokenObj.ErrorCode = ErrorCodes.AuthServiceSmsVerifyException;
+                accessTokenObj.ErrorCode = ErrorCodes.ErrorWhileHttpPost;
                 LogErrors($"{_FILE_NAME}.PostRequestAsync()", ex);
 
             }
@@ -220,8 +220,8 @@ namespace TalmeDor.UK.BusinessLogic
 
                 var request = new HttpRequestModel<List<KeyValuePair<string, string>>>
                 {
-                    ContentType = Enums.HttpContentType.urlencoded,
-                    AuthType = Enums.AuthorizationType.None,
+                    ContentType = Enums.HttpContentType.FormEncoded,
+                    AuthType = Enums.AuthorizationType.Basic,
                     URLWithoutBaseURL = await new SettingsService().GetSettingsValueByKeyAsync("PasswordStrengthUrlKey"),
                     AuthToken = Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format("{0}:{1}", userName, password))),
                     ContentToSend = new List<KeyValuePair<string, string>>()
@@ -254,8 +254,8 @@ namespace TalmeDor.UK.BusinessLogic
                 var httpService = new HttpService();
                 var request = new HttpRequestModel<List<KeyValuePair<string, string>>>
                 {
-                    ContentType =  Enums.HttpContentType.urlencoded,
-                    AuthType = Enums.AuthorizationType.None,
+                    ContentType =  Enums.HttpContentType.FormEncoded,
+                    AuthType = Enums.AuthorizationType.Basic,
                     AuthToken = Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format("{0}:{1}", userName, oldPassword))),
                     URLWithoutBaseURL = await new SettingsService().GetSettingsValueByKeyAsync("ChangePasswordUrlKey"),
                     ContentToSend = new List<KeyValuePair<string, string>>()
@@ -267,7 +267,7 @@ namespace TalmeDor.UK.BusinessLogic
             }
             catch (Exception ex)
             {
-                response.ErrorCode = ErrorCodes.AuthServicePostRequestException;
+                response.ErrorCode = ErrorCodes.ErrorWhileHttpPost;
                 LogErrors($"{_FILE_NAME}.ChangePasswordAsync()", ex);
             }
 
@@ -281,18 +281,18 @@ namespace TalmeDor.UK.BusinessLogic
                 //clean database locally
                 await new DataSyncInfoDatabase().CleanUserDataAsync(returnResult);
                 DependencyService.Get<INotificationService>().CancelAll();
-                returnResult.ErrorCode = (await new DataSyncService().InitializeDataSyncForDateTimeAsync()).ErrorCode;
-                if (returnResult.ErrorCode == ErrorCodes.None)
+                returnResult.ErrorCode = (await new DataSyncService().InitializeDataSyncForDateTimeAsync(false)).ErrorCode;
+                if (returnResult.ErrorCode == ErrorCodes.NoError)
                 {
                     await ClearSecureStorage();
                     Preferences.Set("PublicKey", (string)null);
                     Preferences.Set("IsBiometericAuthPreferred", false);
-                    new UserPreferencesService().UpdateAppLaunchStatus(AppLaunchStatus.ClearData);
+                    new UserPreferencesService().UpdateAppLaunchStatus(AppLaunchStatus.Startup);
                 }
             }
             catch (Exception ex)
             {
-                returnResult.ErrorCode = ErrorCodes.DbDataCleanupFailed;
+                returnResult.ErrorCode = ErrorCodes.ErrorWhileDeletingRecords;
                 LogErrors($"{_FILE_NAME}.ClearOldUserDataAsync()", ex);
             }
         }
@@ -307,18 +307,18 @@ namespace TalmeDor.UK.BusinessLogic
                 {
                     await new DataSyncInfoDatabase().CleanUserDataAsync(returnResult);
                     DependencyService.Get<INotificationService>().CancelAll();
-                    await new PushNotificationService().UnregisterFromPushNotificationAsync(returnResult, new HttpClient());
-                    returnResult.ErrorCode = (await new DataSyncService().InitializeDataSyncForDateTimeAsync()).ErrorCode;
+                    await new PushNotificationService().UnregisterFromPushNotificationAsync(returnResult, new HttpClient(), System.Threading.CancellationToken.None);
+                    returnResult.ErrorCode = (await new DataSyncService().InitializeDataSyncForDateTimeAsync(false)).ErrorCode;
                     if (isEnvironmentChanged)
                     {
-                        returnResult.ErrorCode = (await new DataSyncService().InitializeDataSyncForDateTimeAsync(isEnvironmentChanged:true)).ErrorCode;
+                        returnResult.ErrorCode = (await new DataSyncService().InitializeDataSyncForDateTimeAsync(isMasterInitialization: true)).ErrorCode;
                     }
-                    new UserPreferencesService().UpdateAppLaunchStatus(AppLaunchStatus.ErsReset);
+                    new UserPreferencesService().UpdateAppLaunchStatus(AppLaunchStatus.Startup);
                 }
 
                 if (string.IsNullOrWhiteSpace(currentUserName))
                 {
-                    new UserPreferencesService().UpdateAppLaunchStatus(AppLaunchStatus.ErsReset);
+                    new UserPreferencesService().UpdateAppLaunchStatus(AppLaunchStatus.Startup);
                 }
                 await ClearSecureStorage();
                 Preferences.Set("PublicKey", (string)null);
@@ -326,7 +326,7 @@ namespace TalmeDor.UK.BusinessLogic
             }
             catch (Exception ex)
             {
-                returnResult.ErrorCode = ErrorCodes.DbDataCleanupFailed;
+                returnResult.ErrorCode = ErrorCodes.ErrorWhileDeletingRecords;
                 LogErrors($"{_FILE_NAME}.ClearOldUserDataAsync()", ex);
             }
         }
@@ -338,21 +338,21 @@ namespace TalmeDor.UK.BusinessLogic
                 var loginId = await new SecureStorageService().Retrieve("AccessTokenKey");
                 if (string.IsNullOrWhiteSpace(loginId))
                 {
-                    result.ErrorCode = ErrorCodes.MissingParameterException;
+                    result.ErrorCode = ErrorCodes.InputError;
                     return;
                 }
 
                 var enveloper = await PerformSmsVerificationServiceAsync(loginId, verificationCode, httpClient).ConfigureAwait(false);
                 result.ErrorCode = enveloper.ErrorCode;
-                if (result.ErrorCode == ErrorCodes.None)
+                if (result.ErrorCode == ErrorCodes.NoError)
                 {
                     await new UserService().UpdateUserDataAsync(
-                     (await new SecureStorageService().Retrieve("UserNameKey")), UpdateUserDataFor.ClearOldUserData, result);
+                     (await new SecureStorageService().Retrieve("UserNameKey")), UpdateUserDataFor.SMSEnteredDateTime, result);
                 }
             }
             catch (Exception ex)
             {
-                result.ErrorCode = ErrorCodes.AuthServiceSmsVerifyException;
+                result.ErrorCode = ErrorCodes.ErrorWhileHttpPost;
                 LogErrors($"{_FILE_NAME}.VerifySmsAsync()", ex);
             }
         }
@@ -361,12 +361,12 @@ namespace TalmeDor.UK.BusinessLogic
         {
             try
             {
-                result.ErrorCode = ErrorCodes.None;
+                result.ErrorCode = ErrorCodes.NoError;
                 result.ErrorDescription = "";
             }
             catch (Exception ex)
             {
-                result.ErrorCode = ErrorCodes.AuthServiceResendSmsException;
+                result.ErrorCode = ErrorCodes.ErrorWhileHttpPost;
                 LogErrors($"{_FILE_NAME}.ResendSmsAsync()", ex);
             }
             return Task.CompletedTask;
@@ -374,7 +374,7 @@ namespace TalmeDor.UK.BusinessLogic
 
         public async Task<UserAuthenticationStatus> CheckUserAuthenticationStatus()
         {
-            var userState = UserAuthenticationStatus.NoUserAuthenticated;
+            var userState = UserAuthenticationStatus.Login;
             try
             {
                 var accessTokenExist = !string.IsNullOrWhiteSpace(await new SecureStorageService().Retrieve("AccessTokenKey"));
@@ -385,11 +385,11 @@ namespace TalmeDor.UK.BusinessLogic
                     {
                         UserDTO userInfo = new UserDTO();
                         await new UserDatabase().GetUserDataAsync(userInfo);
-                        if (userInfo.ErrorCode == ErrorCodes.None)
+                        if (userInfo.ErrorCode == ErrorCodes.NoError)
                         {
                             if (userInfo.Users?.Count > 0)
                             {
-                                userState = UserAuthenticationStatus.AuthenticatedUserFound;
+                                userState = UserAuthenticationStatus.PincodeLogin;
                             }
                         }
                         userInfo = null;
@@ -416,7 +416,7 @@ namespace TalmeDor.UK.BusinessLogic
                 {
                     key = new GenericMethods().RandomString(32);
                     var storeStatus = await new SecureStorageService().Store("DbEncryptionKey", key, false);
-                    if (storeStatus != SecureStoreStatus.SecureStoreSuccess)
+                    if (storeStatus != SecureStoreStatus.Success)
                     {
                         return false;
                     }
@@ -438,13 +438,13 @@ namespace TalmeDor.UK.BusinessLogic
 
             if (string.IsNullOrWhiteSpace(await new SettingsService().GetSettingsValueByKeyAsync(environment)))
             {
-                result.ErrorCode = ErrorCodes.MissingParameterException;
+                result.ErrorCode = ErrorCodes.InputError;
                 return;
             }
             var currentPreference = new UserPreferencesService().GetPreferencesByKey("SelectedEnvironment").Value;
             if (currentPreference == environment)
             {
-                result.ErrorCode = ErrorCodes.None;
+                result.ErrorCode = ErrorCodes.NoError;
                 result.ErrorDescription = "false";
 
             }
@@ -465,7 +465,7 @@ namespace TalmeDor.UK.BusinessLogic
             {
                 var userInput = userName.Split(Convert.ToChar(":"));
                 await DetermineServerAsync(result, userInput.Length > 0 ? userInput[0].ToLower() : string.Empty);
-                if (result.ErrorCode == ErrorCodes.None)
+                if (result.ErrorCode == ErrorCodes.NoError)
                 {
                     result.CreatedBy = userInput[1];
                     return;
@@ -474,7 +474,7 @@ namespace TalmeDor.UK.BusinessLogic
             else
             {
                 await DetermineServerAsync(result);
-                if (result.ErrorCode == ErrorCodes.None)
+                if (result.ErrorCode == ErrorCodes.NoError)
                 {
                     result.CreatedBy = userName;
                     return;
@@ -497,11 +497,11 @@ namespace TalmeDor.UK.BusinessLogic
         {
             try
             {
-                if (await new SecureStorageService().Store("PinCodeKey", pincode) == SecureStoreStatus.SecureStoreSuccess)
+                if (await new SecureStorageService().Store("PinCodeKey", pincode) == SecureStoreStatus.Success)
                 {
                     var response = new BaseDTO();
-                    await new UserService().UpdateUserDataAsync((await new SecureStorageService().Retrieve("UserNameKey")), UpdateUserDataFor.StorePinCode, response);
-                    return response.ErrorCode == ErrorCodes.None;
+                    await new UserService().UpdateUserDataAsync((await new SecureStorageService().Retrieve("UserNameKey")), UpdateUserDataFor.PasscodeSetDateTime, response);
+                    return response.ErrorCode == ErrorCodes.NoError;
                 }
                 return false;
             }
@@ -544,28 +544,28 @@ namespace TalmeDor.UK.BusinessLogic
                 result.ErrorCode = accessToken.ErrorCode;
                 result.ErrorDescription = accessToken.ErrorDescription;
 
-                if (accessToken.ErrorCode == ErrorCodes.None && !string.IsNullOrWhiteSpace(accessToken.Token))
+                if (accessToken.ErrorCode == ErrorCodes.NoError && !string.IsNullOrWhiteSpace(accessToken.Token))
                 {
                     //clean old user data if user changed environment or username before recording new data
                     await ClearOldUserDataAsync(result, username, isEnvironmentChanged);
-                    if (result.ErrorCode == ErrorCodes.None)
+                    if (result.ErrorCode == ErrorCodes.NoError)
                     {
                         await new SecureStorageService().Store("AccessTokenKey", accessToken.Token);
                         await new SecureStorageService().Store("UserNameKey", username);
                         await new SecureStorageService().Store("RefreshTokenKey", string.IsNullOrWhiteSpace(accessToken.RefreshToken) ? null : accessToken.RefreshToken);
-                        await new UserService().UpdateUserDataAsync(username, UpdateUserDataFor.NewLogin, result);
-                        if (result.ErrorCode == ErrorCodes.None)
+                        await new UserService().UpdateUserDataAsync(username, UpdateUserDataFor.LoginDateTime, result);
+                        if (result.ErrorCode == ErrorCodes.NoError)
                         {
                             if (accessToken.TwoFactorType == "SMS")
                             {
 
-                                result.ErrorCode = ErrorCodes.TypeOfTwoFactorIsSms;
+                                result.ErrorCode = ErrorCodes.SMSAuthentication;
                                 result.ErrorDescription = accessToken.PhoneNumberEndsWith.Length > 4 ?
                                     "****** " + accessToken.PhoneNumberEndsWith.Substring(accessToken.PhoneNumberEndsWith.Length - 4, 4) :
                                     "****** " + accessToken.PhoneNumberEndsWith;
                                 return;
                             }
-                            result.ErrorCode = ErrorCodes.TypeOfTwoFactorIsNotSms;
+                            result.ErrorCode = ErrorCodes.Pincode;
                             return;
                         }
                         return;
@@ -577,7 +577,7 @@ namespace TalmeDor.UK.BusinessLogic
             }
             catch (Exception ex)
             {
-                result.ErrorCode = ErrorCodes.AuthServicePostRequestException;
+                result.ErrorCode = ErrorCodes.ErrorWhileHttpPost;
                 LogErrors($"{_FILE_NAME}.{nameof(LoginAsync)}", ex);
             }
         }
@@ -585,7 +585,7 @@ namespace TalmeDor.UK.BusinessLogic
         public async Task<TimeSpan> CheckBlockedStatusAsync()
         {
             var lastWrongLogin = new UserPreferencesService().GetPreferencesByKey("LastWrongLoginDateTimeKey");
-            if (lastWrongLogin != null && lastWrongLogin.ErrorCode == ErrorCodes.None && !string.IsNullOrWhiteSpace(lastWrongLogin.Value))
+            if (lastWrongLogin != null && lastWrongLogin.ErrorCode == ErrorCodes.NoError && !string.IsNullOrWhiteSpace(lastWrongLogin.Value))
             {
                 return TimeSpan.FromMinutes(Convert.ToDouble(await new SettingsService().GetSettingsValueByKeyAsync("DisableLoginTimeKey"), new CultureInfo("en-US"))).Subtract(GenericMethods.GetUTCDateTime().Subtract(DateTime.Parse(lastWrongLogin.Value)));
             }

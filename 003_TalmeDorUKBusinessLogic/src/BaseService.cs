@@ -137,7 +137,7 @@ namespace TalmeDor.UK.BusinessLogic
         protected bool IsTokenError(BaseDTO response)
         {
             // These three codes are grouped as token errors, as opposed to data errors.
-            return (response.ErrorCode == ErrorCodes.ErrorCode912 || response.ErrorCode == ErrorCodes.ErrorCode911 || response.ErrorCode == ErrorCodes.ErrorCode910);
+            return (response.ErrorCode == ErrorCodes.InvalidToken || response.ErrorCode == ErrorCodes.TokenFailed || response.ErrorCode == ErrorCodes.TokenRevoked);
         }
 
         protected void MapErrorResponse(BaseDTO returnResult, int recordCount, BaseDTO errorResponse)
@@ -146,7 +146,7 @@ namespace TalmeDor.UK.BusinessLogic
             // existing count is left as it is.
             if (errorResponse == null)
             {
-                returnResult.ErrorCode = ErrorCodes.Success;
+                returnResult.ErrorCode = ErrorCodes.NoError;
                 returnResult.RecordCount = recordCount;
             }
             else

@@ -46,7 +46,7 @@ namespace TalmeDor.UK.BusinessLogic
             catch (Exception ex)
             {
                 // The error is logged under the "SyncMedicationFromServerAsync" label.
-                returnResult.ErrorCode = Utilities.Enums.ErrorCodes.ErrorCode20;
+                returnResult.ErrorCode = Utilities.Enums.ErrorCodes.ErrorWhileHttpGET;
                 LogErrors($"{_FILE_NAME}.SyncMedicationFromServerAsync", ex);
             }
         }
@@ -73,11 +73,11 @@ namespace TalmeDor.UK.BusinessLogic
                 {
                     careNetworksListData.ErrorDescription = (recordCount == -1) ? GetResourceValueByKey("ChatNoRecordsFoundKey") : GetResourceValueByKey("NoRecordsTextKey");
                 }
-                careNetworksListData.ErrorCode = Utilities.Enums.ErrorCodes.Success;
+                careNetworksListData.ErrorCode = Utilities.Enums.ErrorCodes.NoError;
             }
             catch (Exception ex)
             {
-                careNetworksListData.ErrorCode = Utilities.Enums.ErrorCodes.ErrorCode3;
+                careNetworksListData.ErrorCode = Utilities.Enums.ErrorCodes.ErrorWhileRetrievingRecords;
                 careNetworksListData.ErrorDescription = GetErrorDescription(careNetworksListData.ErrorCode.ToString());
                 LogErrors($"{_FILE_NAME}.GetCareNetworksListAsync()", ex);
             }
@@ -104,7 +104,7 @@ namespace TalmeDor.UK.BusinessLogic
                 if (careNetworksModel.CareNetwork != null)
                 {
                     // LastModifiedOn.Value throws when the date is null. The catch then reports
-                    // ErrorCode4.
+                    // ErrorWhileInsertingRecords.
                     careNetworksModel.CareNetwork.FormattedDate = GenericMethods.ConvertToLocalDateTimeString(careNetworksModel.CareNetwork.LastModifiedOn.Value, GetDateFormat("MedicationDateFormatKey"), cultureInfoTask.Result);
                     if(careNetworksModel.CareTeamList != null && careNetworksModel.CareTeamList.Any())
                     {
@@ -124,11 +124,11 @@ namespace TalmeDor.UK.BusinessLogic
                 {
                     careNetworksModel.RecordCount = 0;
                 }
-                careNetworksModel.ErrorCode = Utilities.Enums.ErrorCodes.Success;
+                careNetworksModel.ErrorCode = Utilities.Enums.ErrorCodes.NoError;
             }
             catch (Exception ex)
             {
-                careNetworksModel.ErrorCode = Utilities.Enums.ErrorCodes.ErrorCode4;
+                careNetworksModel.ErrorCode = Utilities.Enums.ErrorCodes.ErrorWhileInsertingRecords;
                 LogErrors($"{_FILE_NAME}.GetCareNetworkAsync", ex);
             }
         }

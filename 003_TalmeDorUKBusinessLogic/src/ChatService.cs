@@ -84,7 +84,7 @@ namespace TalmeDor.UK.BusinessLogic
             }
             catch (Exception exception)
             {
-                returnResult.ErrorCode = ErrorCodes.SyncFromServerError;
+                returnResult.ErrorCode = ErrorCodes.ErrorWhileDataSynchroniztion;
                 LogErrors("ChatService.SyncChatsFromServerAsync", exception);
             }
         }
@@ -130,7 +130,7 @@ namespace TalmeDor.UK.BusinessLogic
             }
             catch (Exception exception)
             {
-                returnResult.ErrorCode = ErrorCodes.SyncFromServerError;
+                returnResult.ErrorCode = ErrorCodes.ErrorWhileDataSynchroniztion;
                 LogErrors("ChatService.SyncConversationListAsync", exception);
             }
         }
@@ -228,7 +228,7 @@ namespace TalmeDor.UK.BusinessLogic
             }
             catch (Exception exception)
             {
-                returnResult.ErrorCode = ErrorCodes.SyncToServerError;
+                returnResult.ErrorCode = ErrorCodes.ErrorWhileDataSynchroniztion;
                 LogErrors("ChatServiceSyncChatsToServerAsync()", exception);
             }
         }
@@ -293,7 +293,7 @@ namespace TalmeDor.UK.BusinessLogic
             }
             catch (Exception exception)
             {
-                returnResult.ErrorCode = ErrorCodes.SyncToServerError;
+                returnResult.ErrorCode = ErrorCodes.ErrorWhileDataSynchroniztion;
                 LogErrors("ChatServiceSyncConversationsToServerAsync()", exception);
             }
         }
@@ -312,7 +312,7 @@ namespace TalmeDor.UK.BusinessLogic
                 MessageBody = (string) chat["Message"],
                 MessageDateTime = (DateTimeOffset) chat["SentDateTime"],
                 AttachmentLink = (chat["links"]["_files"] != null) ? (string) chat["links"]["_files"]["linkage"][0]["meta"]["downloadlink"] : string.Empty,
-                MessageType = (chat["links"]["_files"] != null) ? ChatType.Attachment : ChatType.Text,
+                MessageType = (chat["links"]["_files"] != null) ? ChatType.File : ChatType.Messages,
                 RecieverId = Convert.ToString(chat["Receiver"]),
                 SenderId = Convert.ToString(chat["Sender"]),
                 IsRead = false,
@@ -487,7 +487,7 @@ namespace TalmeDor.UK.BusinessLogic
             }
             catch (Exception exception)
             {
-                chat.ErrorCode = ErrorCodes.GetFromDatabaseFailed;
+                chat.ErrorCode = ErrorCodes.ErrorWhileRetrievingRecords;
                 LogErrors("ChatServiceGetProviderListAsync()", exception);
             }
         }
@@ -536,7 +536,7 @@ namespace TalmeDor.UK.BusinessLogic
 
                         // Any message that is not plain text shows a fixed attachment label
                         // instead of its body in the list.
-                        if (item.MessageType != ChatType.Text)
+                        if (item.MessageType != ChatType.Messages)
                         {
                             item.LatestMessage = GetResourceValueByKey("AttachmentLabelKey");
                         }
@@ -554,7 +554,7 @@ namespace TalmeDor.UK.BusinessLogic
             }
             catch (Exception exception)
             {
-                chatListData.ErrorCode = ErrorCodes.GetFromDatabaseFailed;
+                chatListData.ErrorCode = ErrorCodes.ErrorWhileRetrievingRecords;
                 LogErrors("ChatService.GetChatListAsync()", exception);
             }
         }
@@ -599,7 +599,7 @@ namespace TalmeDor.UK.BusinessLogic
             }
             catch (Exception exception)
             {
-                chatListDetails.ErrorCode = ErrorCodes.GetFromDatabaseFailed;
+                chatListDetails.ErrorCode = ErrorCodes.ErrorWhileRetrievingRecords;
                 LogErrors("ChatService.GetConversationMessagesAsync()", exception);
             }
 
@@ -620,7 +620,7 @@ namespace TalmeDor.UK.BusinessLogic
             }
             catch (Exception exception)
             {
-                chatDetails.ErrorCode = ErrorCodes.UpdateFailed;
+                chatDetails.ErrorCode = ErrorCodes.ErrorWhileUpdatingRecords;
                 LogErrors("ChatServiceUpdateReadStatusAsync()", exception);
             }
         }
@@ -650,14 +650,14 @@ namespace TalmeDor.UK.BusinessLogic
                                 await new LanguageService().GetCultureInfoAsync(), _pageResources);
                             // Messages sent by the current user show on the right, and all others
                             // on the left.
-                            chat.MessageStatus = (chat.SenderId == userTask.Result.UserChatID) ? ChatStatus.Right : ChatStatus.Left;
+                            chat.MessageStatus = (chat.SenderId == userTask.Result.UserChatID) ? ChatStatus.Sent : ChatStatus.Received;
                         }
                     }
                 }
             }
             catch (Exception exception)
             {
-                userChatDTO.ErrorCode = ErrorCodes.GetFromDatabaseFailed;
+                userChatDTO.ErrorCode = ErrorCodes.ErrorWhileRetrievingRecords;
                 LogErrors("ChatService.GetChatsAsync()", exception);
             }
         }
@@ -674,7 +674,7 @@ namespace TalmeDor.UK.BusinessLogic
             // yesterday's show the resource text, and older ones show the date format.
             if (chatDateTime.ToLocalTime().Date == DateTimeOffset.Now.Date)
             {
-                return chatDateTime.ConvertToLocalDateTimeString(GetTimeFormat(), currentCultureInfo);
+                return GenericMethods.ConvertToLocalDateTimeString(chatDateTime, GetTimeFormat(), currentCultureInfo);
             }
             else if (chatDateTime.ToLocalTime().Date == DateTimeOffset.Now.Date.AddDays(-1))
             {
@@ -682,7 +682,7 @@ namespace TalmeDor.UK.BusinessLogic
             }
             else
             {
-                return chatDateTime.ConvertToLocalDateTimeString(GetDateTimeFormat("ChatDateFormatKey"), currentCultureInfo);
+                return GenericMethods.ConvertToLocalDateTimeString(chatDateTime, GetDateTimeFormat("ChatDateFormatKey"), currentCultureInfo);
             }
         }
 
@@ -728,11 +728,11 @@ namespace TalmeDor.UK.BusinessLogic
                 // A message id of 0 or less means the insert did not create a row, and the message
                 // is reported as failed.
                 userChatModel.ErrorCode =
-                    (userChatModel.MessageID > 0) ? ErrorCodes.NoError : ErrorCodes.InsertOperationFailed;
+                    (userChatModel.MessageID > 0) ? ErrorCodes.NoError : ErrorCodes.ErrorWhileInsertingRecords;
             }
             catch (Exception exception)
             {
-                userChatModel.ErrorCode = ErrorCodes.InsertOperationFailed;
+                userChatModel.ErrorCode = ErrorCodes.ErrorWhileInsertingRecords;
                 LogErrors("ChatService.SaveChatOrAttachment()", exception);
             }
 
@@ -862,7 +862,7 @@ namespace TalmeDor.UK.BusinessLogic
             }
             catch (Exception exception)
             {
-                chatModel.ErrorCode = ErrorCodes.SyncFromServerError;
+                chatModel.ErrorCode = ErrorCodes.ErrorWhileDataSynchroniztion;
                 LogErrors("ChatServiceGetAttachmentFromServerAsync()", exception);
             }
         }

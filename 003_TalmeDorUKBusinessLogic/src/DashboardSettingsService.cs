@@ -25,7 +25,7 @@ namespace TalmeDor.UK.BusinessLogic
                 // unchanged and only the description is set.
                 if (dashboardSettingData.DashboardSettings?.Count > 0)
                 {
-                    dashboardSettingData.ErrorCode = ErrorCodes.None;
+                    dashboardSettingData.ErrorCode = ErrorCodes.NoError;
                 }
                 else
                 {
@@ -36,7 +36,7 @@ namespace TalmeDor.UK.BusinessLogic
             {
                 // Any failure, including in the hidden-menu check, is reported on the passed
                 // object rather than thrown, so callers must inspect ErrorCode.
-                dashboardSettingData.ErrorCode = ErrorCodes.GenericErrorOnUI;
+                dashboardSettingData.ErrorCode = ErrorCodes.Error;
                 dashboardSettingData.ErrorDescription = GetErrorDescription(dashboardSettingData.ErrorCode.ToString());
                 LogErrors("DashboardSettingsService.GetDashboardSettingsAsync()", ex);
             }

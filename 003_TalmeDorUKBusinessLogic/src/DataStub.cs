@@ -1,6 +1,9 @@
 using TalmeDor.UK.Models;
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using static TalmeDor.UK.Utilities.Enums;
 
 namespace TalmeDor.UK.BusinessLogic
 {
@@ -31,6 +34,23 @@ namespace TalmeDor.UK.BusinessLogic
             new CareTeamIndividualModel(){ CareTeamMemberId = 1,FirstName ="Jill",LastName="Jonas",Designation="Practice Nurse", CareNetworkId = 2}
             };
             careNetworksDTO.CareTeamList = careTeamIndividualModele;
+        }
+
+        /// <summary>
+        /// Fills the caller's object in place with the menus to hide: the pages of observation,
+        /// medication, device and lab-result features, which this app has no page class for. Value
+        /// is the page name that a menu target ends with.
+        /// </summary>
+        public Task<HiddenMenuUIDTO> GetHiddenMenuData(HiddenMenuUIDTO hiddenMenuUIDTO)
+        {
+            hiddenMenuUIDTO.HiddenMenuItems = new[]
+            {
+                Pages.AddObservationPage, Pages.CreateObservationPage, Pages.MeasurementDetailsPage, Pages.DashboardMeasurementPage,
+                Pages.MedicationAddEditPage, Pages.MedicationDetailPage, Pages.MedicineListPage,
+                Pages.DeviceListPage, Pages.DeviceDetailPage, Pages.DevicePairingPage, Pages.LabResultsPage
+            }.Select(page => new HiddenMenuModel { Key = page.ToString(), Value = page.ToString(), IsActive = true }).ToList();
+            hiddenMenuUIDTO.ErrorCode = ErrorCodes.NoError;
+            return Task.FromResult(hiddenMenuUIDTO);
         }
 
         public string GetCareNetworkUrl() {

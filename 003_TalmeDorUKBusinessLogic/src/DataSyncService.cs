@@ -22,19 +22,19 @@ namespace TalmeDor.UK.BusinessLogic
                 switch (syncMethod)
                 {
                     // Both also takes this branch, so only the pull runs for it. The push happens
-                    // only when ToServer is requested.
-                    case Enums.ServiceSyncGroups.FromServer:
+                    // only when SyncToServerGroup is requested.
+                    case Enums.ServiceSyncGroups.SyncFromServerGroup:
                     case Enums.ServiceSyncGroups.Both:
                         await SyncDataFromServerAsync(result, syncFor, httpClient, cancellationToken);
                         break;
-                    case Enums.ServiceSyncGroups.ToServer:
+                    case Enums.ServiceSyncGroups.SyncToServerGroup:
                         await SyncDataToServerAsync(result, syncFor, httpClient, cancellationToken);
                         break;
                 }
             }
             catch (Exception ex)
             {
-                result.ErrorCode = Enums.ErrorCodes.DataSyncError;
+                result.ErrorCode = Enums.ErrorCodes.ErrorWhileDataSynchroniztion;
                 LogErrors($"{nameof(DataSyncService)}.{nameof(SyncDataAsync)}()", ex);
             }
         }
@@ -52,16 +52,16 @@ namespace TalmeDor.UK.BusinessLogic
 
                 switch (syncFor)
                 {
-                    case Enums.DataSyncFor.Settings:
+                    case Enums.DataSyncFor.Setting:
                         await new SettingsService().SyncSettingsFromServiceAsync(result, httpClient, syncData.SyncFromServerDateTime, cancellationToken);
                         break;
-                    case Enums.DataSyncFor.Resource:
+                    case Enums.DataSyncFor.LocalizationResource:
                         await new ResourceService().SyncResourcesFromServerAsync(result, httpClient, syncData.SyncFromServerDateTime, cancellationToken);
                         break;
-                    case Enums.DataSyncFor.Users:
+                    case Enums.DataSyncFor.Patient:
                         await new UserService().SyncProfilesFromServerAsync(result, syncFor, syncData.SyncFromServerDateTime, cancellationToken);
                         break;
-                    case Enums.DataSyncFor.Contacts:
+                    case Enums.DataSyncFor.Provider:
                         await new UserService().SyncProfilesFromServerAsync(result, syncFor, syncData.SyncFromServerDateTime, cancellationToken);
 
                         //Sync professionals, if patient has added new professionals.
@@ -75,23 +75,23 @@ namespace TalmeDor.UK.BusinessLogic
                         // Pulling chats also pulls their conversations, using the conversations'
                         // own sync record and watermark. A missing conversations record sets
                         // DataSynchronisationMissing on the shared result.
-                        await SyncDataFromServerAsync(result, Enums.DataSyncFor.ChatConversations, httpClient, cancellationToken);
+                        await SyncDataFromServerAsync(result, Enums.DataSyncFor.ChatConversation, httpClient, cancellationToken);
                         break;
-                    case Enums.DataSyncFor.ChatConversations:
+                    case Enums.DataSyncFor.ChatConversation:
                         await new ChatService().SyncChatConversationAsync(result, httpClient, syncData.SyncFromServerDateTime, cancellationToken);
                         break;
-                    case Enums.DataSyncFor.DynamicText:
+                    case Enums.DataSyncFor.DynamicPage:
                         await new DynamicPageService().SyncDynamicPageXMLFromServiceAsync(result, httpClient, syncData.SyncFromServerDateTime, cancellationToken);
                         break;
-                    case Enums.DataSyncFor.Language:
+                    case Enums.DataSyncFor.Languages:
                         await new LanguageService().SyncLanguagesFromServerAsync(result, httpClient, syncData.SyncFromServerDateTime, cancellationToken);
                         break;
-                    case Enums.DataSyncFor.MenuControl:
+                    case Enums.DataSyncFor.MenuItems:
                         await new MenuService().SyncMenuDataFromServiceAsync(result, httpClient, syncData.SyncFromServerDateTime, cancellationToken);
                         await new HiddenMenuService().SyncHiddenMenuDataFromServiceAsync(result, httpClient, syncData.SyncFromServerDateTime, cancellationToken);
                         break;
-                    case Enums.DataSyncFor.Education_Consent:
-                    case Enums.DataSyncFor.Education_NonConsent:
+                    case Enums.DataSyncFor.NotificationEducationContent:
+                    case Enums.DataSyncFor.DefaultEducationContents:
                         await new EducationService().SyncEducationContentsFromServerAsync(result, httpClient, syncFor, syncData.SyncFromServerDateTime, cancellationToken);
                         break;
                     case Enums.DataSyncFor.Appointments:
@@ -100,10 +100,10 @@ namespace TalmeDor.UK.BusinessLogic
                     case Enums.DataSyncFor.CareNetworks:
                         await new CareNetworksService().SyncCareNetworksFromServerAsync(result, httpClient, syncData.SyncFromServerDateTime, cancellationToken);
                         break;
-                    case Enums.DataSyncFor.PatientConsent:
+                    case Enums.DataSyncFor.PatientsConsentData:
                         await new PatientConsentService().PatientConsentDataSyncFromServer(result, httpClient, syncData.SyncFromServerDateTime, cancellationToken);
                         break;
-                    case Enums.DataSyncFor.TextTranslation:
+                    case Enums.DataSyncFor.TextTranslations:
                         await new TextTranslationService().SyncTextTranslationsFromServerAsync(result, httpClient, syncData.SyncFromServerDateTime, cancellationToken);
                         break;
                     case Enums.DataSyncFor.Diary:
@@ -148,7 +148,7 @@ namespace TalmeDor.UK.BusinessLogic
             string waitTimeInMinutes = await new SettingsService().GetSettingsValueByKeyAsync("SyncToServerWaitTimeMinutesKey");
             // The wait time comes from a setting and defaults to 5 minutes when it is blank. A
             // value that is not a number throws here, and SyncDataAsync catches it as
-            // DataSyncError.
+            // ErrorWhileDataSynchroniztion.
             var syncRecord = await new DataSyncInfoDatabase().GetDataSyncFor(syncFor, serverDateTimeUTC, string.IsNullOrWhiteSpace(waitTimeInMinutes) ? 5 : Convert.ToInt32(waitTimeInMinutes));
             // The error code from the sync record becomes the result's code. If it is not NoError,
             // no push is attempted, but the record is still written below.
@@ -158,19 +158,19 @@ namespace TalmeDor.UK.BusinessLogic
             {
                 switch (syncFor)
                 {
-                    case Enums.DataSyncFor.Users:
+                    case Enums.DataSyncFor.Patient:
                         await new UserService().SyncUserProfileToServerAsync(result, httpClient, cancellationToken);
                         break;
                     case Enums.DataSyncFor.Chat:
                         await new ChatService().SyncChatsToServerAsync(result, httpClient, cancellationToken);
                         break;
-                    case Enums.DataSyncFor.ChatConversations:
+                    case Enums.DataSyncFor.ChatConversation:
                         await new ChatService().SyncChatConversationsToServerAsync(result, httpClient, cancellationToken);
                         break;
                     case Enums.DataSyncFor.Tasks:
                         await new TasksService().SyncTasksToServerAsync(syncFor, result, httpClient, cancellationToken);
                         break;
-                    case Enums.DataSyncFor.PatientConsent:
+                    case Enums.DataSyncFor.PatientsConsentData:
                         await new PatientConsentService().SyncConsentsToServerAsync(result, httpClient, cancellationToken);
                         break;
                     case Enums.DataSyncFor.Diary:
@@ -191,12 +191,12 @@ namespace TalmeDor.UK.BusinessLogic
                 // to send counts as Failure, and SyncToServerDateTime does not move.
                 if (result.ErrorCode == Enums.ErrorCodes.NoError && result.RecordCount > 0)
                 {
-                    syncRecord.SyncToStatus = Enums.SyncStatus.Success;
+                    syncRecord.SyncToStatus = Enums.SyncStatus.Done;
                     syncRecord.SyncToServerDateTime = serverDateTimeUTC;
                 }
                 else
                 {
-                    syncRecord.SyncToStatus = Enums.SyncStatus.Failure;
+                    syncRecord.SyncToStatus = Enums.SyncStatus.Failed;
                 }
             }
 
@@ -222,14 +222,14 @@ namespace TalmeDor.UK.BusinessLogic
                                               InitializeSettingsDataBase(),
                                               InitialiseUserPreferenceDBAsync());
 
-                // If any seeder reports an error, the whole result becomes InternalError, but
+                // If any seeder reports an error, the whole result becomes Error, but
                 // which seeder failed is not passed on.
-                returnResult.ErrorCode = keys.FirstOrDefault(x => x.ErrorCode != Enums.ErrorCodes.NoError) != null ? Enums.ErrorCodes.InternalError : Enums.ErrorCodes.NoError;
+                returnResult.ErrorCode = keys.FirstOrDefault(x => x.ErrorCode != Enums.ErrorCodes.NoError) != null ? Enums.ErrorCodes.Error : Enums.ErrorCodes.NoError;
             }
             catch (Exception ex)
             {
                 LogErrors($"{nameof(DataSyncService)}.{nameof(InitializeDefaultsInDbAsync)}()", ex);
-                returnResult.ErrorCode = Enums.ErrorCodes.InternalError;
+                returnResult.ErrorCode = Enums.ErrorCodes.Error;
             }
 
             return returnResult;
@@ -269,7 +269,7 @@ namespace TalmeDor.UK.BusinessLogic
             }
             catch (Exception ex)
             {
-                result.ErrorCode = Enums.ErrorCodes.InternalError;
+                result.ErrorCode = Enums.ErrorCodes.Error;
                 LogErrors($"{_FILE_NAME}.{nameof(InitializeDataSyncForDateTimeAsync)}({isMasterInitialization})", ex);
             }
 
@@ -284,11 +284,11 @@ namespace TalmeDor.UK.BusinessLogic
         {
             List<Enums.DataSyncFor> masterDataSyncForEnums = new List<Enums.DataSyncFor>
             {
-                Enums.DataSyncFor.Settings,
-                Enums.DataSyncFor.Language,
-                Enums.DataSyncFor.Resource,
-                Enums.DataSyncFor.MenuControl,
-                Enums.DataSyncFor.TextTranslation,
+                Enums.DataSyncFor.Setting,
+                Enums.DataSyncFor.Languages,
+                Enums.DataSyncFor.LocalizationResource,
+                Enums.DataSyncFor.MenuItems,
+                Enums.DataSyncFor.TextTranslations,
                 Enums.DataSyncFor.TokenMaster,
                 Enums.DataSyncFor.Organisations,
                 Enums.DataSyncFor.Leaflets
@@ -318,13 +318,13 @@ namespace TalmeDor.UK.BusinessLogic
         static DataSyncModel CreateDataSyncModel(DateTimeOffset utcDateTime, DateTimeOffset convertedDatetime, Enums.DataSyncFor syncFor)
         {
             // A new record pulls from the default date, so its first pull fetches everything. It
-            // starts with the status NoRecords.
+            // starts with the status Pending.
             return new DataSyncModel
             {
                 SyncFor = syncFor,
                 SyncFromServerDateTime = convertedDatetime,
                 SyncToServerDateTime = utcDateTime,
-                SyncToStatus = Enums.SyncStatus.NoRecords,
+                SyncToStatus = Enums.SyncStatus.Pending,
                 SyncToStartedDateTime = convertedDatetime
             };
         }
@@ -353,7 +353,7 @@ namespace TalmeDor.UK.BusinessLogic
             }
             catch (Exception ex)
             {
-                settingsResult.ErrorCode = Enums.ErrorCodes.InternalError;
+                settingsResult.ErrorCode = Enums.ErrorCodes.Error;
                 LogErrors($"{nameof(DataSyncService)}.{nameof(InitializeSettingsDataBase)}()", ex);
             }
             return settingsResult;
@@ -362,7 +362,7 @@ namespace TalmeDor.UK.BusinessLogic
         async Task<BaseDTO> InitialiseUserPreferenceDBAsync()
         {
             // The preferences are saved synchronously on a worker thread. An exception thrown here
-            // reaches InitializeDefaultsInDbAsync's catch and gives InternalError.
+            // reaches InitializeDefaultsInDbAsync's catch and gives Error.
             UserPreferencesDTO result = await Task.Run(() =>
             {
                 UserPreferencesDTO userPreferencesResult = new UserPreferencesDTO

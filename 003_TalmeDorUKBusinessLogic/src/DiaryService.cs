@@ -44,7 +44,7 @@ namespace TalmeDor.UK.BusinessLogic
                                                                     new HttpRequestModel<List<KeyValuePair<string, string>>>()
                                                                     {
                                                                         CancellationToken = cancellationToken,
-                                                                        URLWithoutBaseURL = await new SettingsService().GetSettingsValueByKeyAsync(SettingConstants.GetDiaryDataUrlKey),
+                                                                        URLWithoutBaseURL = await new SettingsService().GetSettingsValueByKeyAsync(SettingsConstants.S_GET_DAIRY_DATA_URL_KEY),
                                                                         QueryParameters = new Dictionary<string, string>()
                                                                         {
                                                                             {"ModifiedSince", lastSyncDateTime.ToString("yyyy-MM-ddTHH:mm:ss.sssZ")},
@@ -66,7 +66,7 @@ namespace TalmeDor.UK.BusinessLogic
                         {
                             // The cast requires "_deleted" in every item. A missing or null flag
                             // throws, and the whole download then ends in
-                            // DiarySyncFromServerException.
+                            // ErrorWhileDataSynchroniztion.
                             if ((bool)item["_deleted"])
                             {
                                 // Deleted items carry only the ServerID. The database layer
@@ -106,7 +106,7 @@ namespace TalmeDor.UK.BusinessLogic
             }
             catch (Exception ex)
             {
-                returnResult.ErrorCode = ErrorCodes.DiarySyncFromServerException;
+                returnResult.ErrorCode = ErrorCodes.ErrorWhileDataSynchroniztion;
                 LogErrors($"{_FILE_NAME}.SyncDiaryFromServerAsync", ex);
             }
         }
@@ -148,7 +148,7 @@ namespace TalmeDor.UK.BusinessLogic
             }
             catch (Exception ex)
             {
-                returnResult.ErrorCode = ErrorCodes.DiarySyncToServerException;
+                returnResult.ErrorCode = ErrorCodes.ErrorWhileDataSynchroniztion;
                 LogErrors($"{_FILE_NAME}.SyncDiariesToServerAsync()", ex);
             }
         }
@@ -176,7 +176,7 @@ namespace TalmeDor.UK.BusinessLogic
                             await httpService.PostAsync<string>(response,
                                                                 new HttpRequestModel<string>()
                                                                 {
-                                                                    URLWithoutBaseURL = await new SettingsService().GetSettingsValueByKeyAsync(SettingConstants.GetDiaryDataUrlKey),
+                                                                    URLWithoutBaseURL = await new SettingsService().GetSettingsValueByKeyAsync(SettingsConstants.S_GET_DAIRY_DATA_URL_KEY),
                                                                     ContentToSend = contentToSend,
                                                                     CancellationToken = cancellationToken
                                                                 });
@@ -242,7 +242,7 @@ namespace TalmeDor.UK.BusinessLogic
                         await httpService.PatchAsync<string>(response,
                                                              new HttpRequestModel<string>()
                                                              {
-                                                                 URLWithoutBaseURL = await new SettingsService().GetSettingsValueByKeyAsync(SettingConstants.GetDiaryDataUrlKey) + '/' + diary.ServerID.ToString(),
+                                                                 URLWithoutBaseURL = await new SettingsService().GetSettingsValueByKeyAsync(SettingsConstants.S_GET_DAIRY_DATA_URL_KEY) + '/' + diary.ServerID.ToString(),
                                                                  ContentToSend = contentToSend,
                                                                  CancellationToken = cancellationToken
                                                              });
@@ -291,9 +291,9 @@ namespace TalmeDor.UK.BusinessLogic
                     await httpService.DeleteAsync<string>(response,
                                                           new HttpRequestModel<string>()
                                                           {
-                                                              URLWithoutBaseURL = await new SettingsService().GetSettingsValueByKeyAsync(SettingConstants.GetDiaryDataUrlKey) + "/" + diary.ServerID.ToString(),
+                                                              URLWithoutBaseURL = await new SettingsService().GetSettingsValueByKeyAsync(SettingsConstants.S_GET_DAIRY_DATA_URL_KEY) + "/" + diary.ServerID.ToString(),
                                                               ContentToSend = string.Empty,
-                                                              ContentType = HttpContentType.FORM,
+                                                              ContentType = HttpContentType.FormEncoded,
                                                               CancellationToken = cancellationToken
                                                           });
 
@@ -422,14 +422,14 @@ namespace TalmeDor.UK.BusinessLogic
                     diaryData.DiaryGroupList = new List<DiaryGroupModel>();
 
                     var timeFormat = GetTimeFormat();
-                    var diaryDayHeaderFormat = GetDateFormat(SettingConstants.DiaryDateFormatKey);
+                    var diaryDayHeaderFormat = GetDateFormat(SettingsConstants.S_DIARY_DATE_FORMAT_KEY);
                     foreach (var diary in diaryData.Diaries)
                     {
-                        var dateWithDayNameString = GenericMethods.ConvertToLocalDateTimeString(diary.DateTime, GetSettingValueByKey(SettingConstants.DateWithDayNameFormat), cultureInfo.Result);
+                        var dateWithDayNameString = GenericMethods.ConvertToLocalDateTimeString(diary.DateTime, GetSettingValueByKey(SettingsConstants.S_DATE_WITH_DAY_NAME_FORMAT_KEY), cultureInfo.Result);
                         // The first two characters of the day-name string are taken. Characters
                         // 3–4 are taken on the line below. A DateWithDayNameFormat setting that
                         // yields fewer than five characters throws here, and the page load ends in
-                        // RetrieveDiaryException.
+                        // ErrorWhileRetrievingRecords.
                         diary.DiaryDateString = dateWithDayNameString.Substring(0, 2);
                         diary.DiaryDayHeaderDate = GenericMethods.ConvertToLocalDateTimeString(diary.DateTime, diaryDayHeaderFormat, cultureInfo.Result);
                         diary.DiaryTimeString = GenericMethods.ConvertToLocalDateTimeString(diary.DateTime, timeFormat, cultureInfo.Result);
@@ -438,7 +438,7 @@ namespace TalmeDor.UK.BusinessLogic
                         PicMoodImage(diary);
                     }
 
-                    var diaryGroupDateFormat = GetDateFormat(SettingConstants.DiaryGroupDateFormatKey);
+                    var diaryGroupDateFormat = GetDateFormat(SettingsConstants.S_DIARY_GROUP_DATE_FORMAT_KEY);
 
                     // Grouping uses the local date string in the group format, so two entries fall
                     // in one group only when their formatted local dates match exactly.
@@ -465,7 +465,7 @@ namespace TalmeDor.UK.BusinessLogic
             }
             catch (Exception ex)
             {
-                diaryData.ErrorCode = ErrorCodes.RetrieveDiaryException;
+                diaryData.ErrorCode = ErrorCodes.ErrorWhileRetrievingRecords;
                 diaryData.ErrorDescription = GetResourceValueByKey(diaryData.ErrorCode.ToString());
                 LogErrors($"{_FILE_NAME}.GetDiaryPageDataAsync()", ex);
             }
@@ -481,11 +481,11 @@ namespace TalmeDor.UK.BusinessLogic
             // resources. Any other value shows a blank image with a transparent colour.
             switch (diaryModel.EntryMood)
             {
-                case DiaryMoods.Great:
+                case DiaryMoods.Happy:
                     diaryModel.MoodIcon = ImageConstants.HappyMood;
                     diaryModel.IconColor = Color.FromHex(Application.Current.Resources[ResourceConstants.LightBackgroundHighlightColor].ToString());
                     break;
-                case DiaryMoods.NotGood:
+                case DiaryMoods.Unhappy:
                     diaryModel.MoodIcon = ImageConstants.NotOKMood;
                     diaryModel.IconColor = Color.FromHex(Application.Current.Resources[ResourceConstants.LightBackgroundHighlightColor].ToString());
                     break;
@@ -508,7 +508,7 @@ namespace TalmeDor.UK.BusinessLogic
         {
             // If the setting is missing, TabSettings is null and DiaryResourceKeys is set to null
             // as well.
-            DiaryUIResult.TabSettings = GetSettingValueByKey(SettingConstants.TabsToShowTimeLineKey)?.Split('|').ToList();
+            DiaryUIResult.TabSettings = GetSettingValueByKey(SettingsConstants.S_TABS_TO_SHOW_TIME_LINE_KEY)?.Split('|').ToList();
             // Only the part of each setting before ':' is used as the resource key. For example,
             // "Diary:1|Notes:2" gives the keys Diary and Notes.
             DiaryUIResult.DiaryResourceKeys = DiaryUIResult.TabSettings?.Count > 0 ? DiaryUIResult.TabSettings.Select(setting => new KeyValuePair<string, string>(setting.Split(':')[0], GetResourceValueByKey(setting.Split(':')[0]))).ToList() : null;
@@ -537,7 +537,7 @@ namespace TalmeDor.UK.BusinessLogic
             }
             catch (Exception ex)
             {
-                diaryModel.ErrorCode = ErrorCodes.RetrieveDiaryException;
+                diaryModel.ErrorCode = ErrorCodes.ErrorWhileRetrievingRecords;
                 LogErrors($"{_FILE_NAME}.GetDiaryAsync", ex);
             }
             return diaryModel;
@@ -561,7 +561,7 @@ namespace TalmeDor.UK.BusinessLogic
             }
             catch (Exception ex)
             {
-                diary.ErrorCode = ErrorCodes.CreateDiaryException;
+                diary.ErrorCode = ErrorCodes.ErrorWhileInsertingRecords;
                 LogErrors($"{_FILE_NAME}.SaveDiaryAsync", ex);
             }
         }
@@ -584,7 +584,7 @@ namespace TalmeDor.UK.BusinessLogic
             }
             catch (Exception ex)
             {
-                returnResult.ErrorCode = ErrorCodes.RemoveDiaryException;
+                returnResult.ErrorCode = ErrorCodes.ErrorWhileDeletingRecords;
                 LogErrors($"{_FILE_NAME}.RemoveDiaryAsync", ex);
             }
         }
@@ -603,7 +603,7 @@ namespace TalmeDor.UK.BusinessLogic
                                                                     new HttpRequestModel<List<KeyValuePair<string, string>>>()
                                                                     {
                                                                         CancellationToken = cancellationToken,
-                                                                        URLWithoutBaseURL = await new SettingsService().GetSettingsValueByKeyAsync(SettingConstants.GetDiaryDataUrlKey) + '/' + diaryModel.ServerID.ToString() + "/_files/" + diaryModel.DiaryAttachmentName,
+                                                                        URLWithoutBaseURL = await new SettingsService().GetSettingsValueByKeyAsync(SettingsConstants.S_GET_DAIRY_DATA_URL_KEY) + '/' + diaryModel.ServerID.ToString() + "/_files/" + diaryModel.DiaryAttachmentName,
                                                                         QueryParameters = null
                                                                     });
 
@@ -611,7 +611,7 @@ namespace TalmeDor.UK.BusinessLogic
                 diaryModel.ErrorDescription = response.ErrorDescription;
 
                 // The response must be a JSON object containing "data". A non-object body throws
-                // in JObject.Parse and ends in GetDiaryAttachmentException.
+                // in JObject.Parse and ends in ErrorWhileRetrievingRecords.
                 if (response.ErrorCode == ErrorCodes.NoError && !string.IsNullOrWhiteSpace(response.Response) && JObject.Parse(response.Response).ContainsKey("data"))
                 {
                     var dataItems = CheckServiceResponseDataAsync(response.Response);
@@ -639,7 +639,7 @@ namespace TalmeDor.UK.BusinessLogic
             }
             catch (Exception ex)
             {
-                diaryModel.ErrorCode = ErrorCodes.GetDiaryAttachmentException;
+                diaryModel.ErrorCode = ErrorCodes.ErrorWhileRetrievingRecords;
                 LogErrors($"{_FILE_NAME}GetDiaryAttachmentAsync()", ex);
             }
         }

@@ -52,7 +52,7 @@ namespace TalmeDor.UK.BusinessLogic
                     CancellationToken = cancellationToken
                 });
                 returnResult.ErrorCode = response.ErrorCode;
-                if (response.ErrorCode == ErrorCodes.Success)
+                if (response.ErrorCode == ErrorCodes.NoError)
                 {
                     var serviceResponseData = CheckServiceResponseDataAsync(response.Response);
                     if (serviceResponseData != default(JToken) && serviceResponseData.HasValues)
@@ -85,9 +85,9 @@ namespace TalmeDor.UK.BusinessLogic
             }
             catch (Exception ex)
             {
-                // Any failure, including cancellation, is reported as ServiceError and overwrites
+                // Any failure, including cancellation, is reported as Error and overwrites
                 // the code copied from the response.
-                returnResult.ErrorCode = ErrorCodes.ServiceError;
+                returnResult.ErrorCode = ErrorCodes.Error;
                 LogErrors(_FILE_NAME + "." + nameof(SyncDynamicPageXMLFromServiceAsync) + "()", ex);
             }
         }
@@ -115,7 +115,7 @@ namespace TalmeDor.UK.BusinessLogic
                 },
                 CancellationToken = CancellationToken.None
             });
-            if (response.ErrorCode == ErrorCodes.Success && !string.IsNullOrWhiteSpace(response.Response))
+            if (response.ErrorCode == ErrorCodes.NoError && !string.IsNullOrWhiteSpace(response.Response))
             {
                 // A response with no "data" property makes responseData null, and HasValues then
                 // throws. That exception is not caught here, so it reaches the caller of
@@ -180,7 +180,7 @@ namespace TalmeDor.UK.BusinessLogic
             }
             catch (Exception ex)
             {
-                returnResult.ErrorCode = ErrorCodes.PostDataError;
+                returnResult.ErrorCode = ErrorCodes.ErrorWhilePostRecords;
                 LogErrors(_FILE_NAME + nameof(PostDynamicPageDataToServerAsync) + "()", ex);
             }
         }
@@ -270,14 +270,14 @@ namespace TalmeDor.UK.BusinessLogic
                 }
                 else
                 {
-                    controlData.ErrorCode = ErrorCodes.NoDynamicPageInDb;
+                    controlData.ErrorCode = ErrorCodes.NotFound;
                 }
             }
             catch (Exception ex)
             {
-                // A failure in parsing or fetching is also reported as NoDynamicPageInDb, so
+                // A failure in parsing or fetching is also reported as NotFound, so
                 // callers cannot tell it apart from a page that is missing from the store.
-                controlData.ErrorCode = ErrorCodes.NoDynamicPageInDb;
+                controlData.ErrorCode = ErrorCodes.NotFound;
                 LogErrors(_FILE_NAME + nameof(GetDynamicPageContentAsync) + "()", ex);
             }
             return controlData;
@@ -334,8 +334,8 @@ namespace TalmeDor.UK.BusinessLogic
                             case DynamicControls.Time:
                                 control.Text = value[0].Value;
                                 break;
-                            case DynamicControls.Radio:
-                            case DynamicControls.Checkbox:
+                            case DynamicControls.SingleSelect:
+                            case DynamicControls.Boolset:
                                 control.SelectedIndexs = value[0].Value;
                                 break;
                             default:

@@ -47,7 +47,7 @@ namespace TalmeDor.UK.BusinessLogic
                 //Assign Error properties
                 returnResult.ErrorCode = response.ErrorCode;
 
-                if (response.ErrorCode == ErrorCodes.None)
+                if (response.ErrorCode == ErrorCodes.NoError)
                 {
                     var dataList = CheckServiceResponseDataAsync(response.Response);
 
@@ -78,7 +78,7 @@ namespace TalmeDor.UK.BusinessLogic
             catch (Exception ex)
             {
                 //Error Code And Description Assign
-                returnResult.ErrorCode = ErrorCodes.UnhandledException;
+                returnResult.ErrorCode = ErrorCodes.Error;
                 //Log Error
                 LogErrors(_FILE_NAME + ".SyncEducationContentsFromServerAsync", ex);
             }
@@ -94,12 +94,12 @@ namespace TalmeDor.UK.BusinessLogic
         {
             // Task syncs also ask the server for URLs with DoGetURLs; in-app content syncs omit
             // it, and the URL is fetched later per item through SyncURLForCustomContentItemAsync.
-            if (syncFor == DataSyncFor.EducationTasks)
+            if (syncFor == DataSyncFor.NotificationEducationContent)
             {
                 // Both queries ask for changes since the last sync with a page size of 500.
                 return new Dictionary<string, string>
                 {
-                    { "AssignedFrom",ActivityAssignedFrom.Tasks.ToString() },
+                    { "AssignedFrom",ActivityAssignedFrom.Notifications.ToString() },
                     { "DoGetURLs","1"},
                     { "ModifiedSince", lastSyncDateTime.ToString("yyyy-MM-ddTHH:mm:ss.sssZ") },
                     {"page[size]","500" }
@@ -107,7 +107,7 @@ namespace TalmeDor.UK.BusinessLogic
             }
             return new Dictionary<string, string>
                 {
-                    { "AssignedFrom",ActivityAssignedFrom.InAppContent.ToString() },
+                    { "AssignedFrom",ActivityAssignedFrom.Default.ToString() },
                     { "ModifiedSince", lastSyncDateTime.ToString("yyyy-MM-ddTHH:mm:ss.sssZ") },
                     {"page[size]","500" }
                 };
@@ -143,7 +143,7 @@ namespace TalmeDor.UK.BusinessLogic
                 returnResult.ErrorCode = response.ErrorCode;
                 returnResult.ErrorDescription = response.ErrorDescription;
 
-                if (response.ErrorCode == ErrorCodes.None)
+                if (response.ErrorCode == ErrorCodes.NoError)
                 {
                     var dataList = CheckServiceResponseDataAsync(response.Response);
 
@@ -151,7 +151,7 @@ namespace TalmeDor.UK.BusinessLogic
                     {
                         // Each row is keyed "1-" plus the record id; this matches the key
                         // MapJTokenToEducationContents builds for in-app content only while
-                        // ActivityAssignedFrom.InAppContent has the numeric value 1, so the URL
+                        // ActivityAssignedFrom.Default has the numeric value 1, so the URL
                         // row lands on the existing item.
                         var educationContent = new EducationDTO
                         {
@@ -159,7 +159,7 @@ namespace TalmeDor.UK.BusinessLogic
                                                .Select((dataItem) => new EducationContentModel
                                                {
                                                    ServerId = recordID,
-                                                   AssignedFrom = ActivityAssignedFrom.InAppContent,
+                                                   AssignedFrom = ActivityAssignedFrom.Default,
                                                    ID = 1 + "-" + recordID,
                                                    URL = (string)dataItem["URL"]
                                                }).ToList()
@@ -181,7 +181,7 @@ namespace TalmeDor.UK.BusinessLogic
             catch (Exception ex)
             {
                 //Error Code And Description Assign
-                returnResult.ErrorCode = ErrorCodes.UnhandledException;
+                returnResult.ErrorCode = ErrorCodes.Error;
                 //Log Error
                 LogErrors(_FILE_NAME + ".SyncURLForCustomContentItemAsync", ex);
             }
@@ -218,7 +218,7 @@ namespace TalmeDor.UK.BusinessLogic
 
             // ShowLibrary is set only for in-app content that carries the flag; any value other
             // than "Yes" sets it to false, and a missing flag leaves the model default.
-            if (educationContent.AssignedFrom == ActivityAssignedFrom.InAppContent && !string.IsNullOrWhiteSpace((string)dataItem["ShowAsDefaultEducationContent"]))
+            if (educationContent.AssignedFrom == ActivityAssignedFrom.Default && !string.IsNullOrWhiteSpace((string)dataItem["ShowAsDefaultEducationContent"]))
             {
                 educationContent.ShowLibrary = ((string)dataItem["ShowAsDefaultEducationContent"] == "Yes") ? true : false;
             }
@@ -247,9 +247,9 @@ namespace TalmeDor.UK.BusinessLogic
                         });
                     break;
 
-                // FitnessToFly items carry a link and are stored the same way as URL items.
+                // Custom items carry a link and are stored the same way as URL items.
                 case ContentItemTypes.URL:
-                case ContentItemTypes.FitnessToFly:
+                case ContentItemTypes.Custom:
                     educationContent.URL = Convert.ToString(dataItem["URL"]);
                     educationContent.URLCaption = Convert.ToString(dataItem["URL_Caption"]);
                     educationContent.URLDescription = Convert.ToString(dataItem["URL_Description"]);
@@ -361,7 +361,7 @@ namespace TalmeDor.UK.BusinessLogic
                                 content.Icon = "TalmeDor.UK.Images.Edu-doc.svg";
                                 break;
 
-                            case ContentItemTypes.FitnessToFly:
+                            case ContentItemTypes.Custom:
                                 content.Icon = "TalmeDor.UK.Images.Edu-comp.svg";
                                 break;
                             case ContentItemTypes.QuestionnaireURL:
@@ -373,7 +373,7 @@ namespace TalmeDor.UK.BusinessLogic
                         }
                     });
 
-                    educationData.ErrorCode = ErrorCodes.None;
+                    educationData.ErrorCode = ErrorCodes.NoError;
                 }
                 else
                 {
@@ -384,7 +384,7 @@ namespace TalmeDor.UK.BusinessLogic
             }
             catch (Exception ex)
             {
-                educationData.ErrorCode = ErrorCodes.SystemError;
+                educationData.ErrorCode = ErrorCodes.Error;
                 educationData.ErrorDescription = GetErrorDescription(educationData.ErrorCode.ToString());
                 LogErrors(_FILE_NAME + ".GetEducationsAsync()", ex);
             }
@@ -405,7 +405,7 @@ namespace TalmeDor.UK.BusinessLogic
                     GetPageResources(true, resourceGroups),
                    GetPageSettings("EducationContentGroup"),
                     //Tasks
-                    (workflowActivityType == WorkFlowActivityType.Tasks || workflowActivityType == WorkFlowActivityType.Unknown) ? (new EducationContentDatabase()).GetEducationContentAsync(educationId, isTaskDetailRequest, educationData) : ((new TasksService()).GetTaskDataAsync(educationId, uiDataDTOinstance))
+                    (workflowActivityType == WorkFlowActivityType.ContentItem || workflowActivityType == WorkFlowActivityType.Default) ? (new EducationContentDatabase()).GetEducationContentAsync(educationId, isTaskDetailRequest, educationData) : ((new TasksService()).GetTaskDataAsync(educationId, uiDataDTOinstance))
                 }).ConfigureAwait(false);
 
                 // Only the first record is checked for a missing URL; Educations being null leaves
@@ -413,18 +413,18 @@ namespace TalmeDor.UK.BusinessLogic
                 var content = educationData.Educations?[0];
 
                 // A missing URL is fetched only for a library (not task-detail) view of in-app URL
-                // or FitnessToFly content that was found locally, has an empty URL and has
+                // or Custom content that was found locally, has an empty URL and has
                 // internet access; all other cases go straight to mapping.
                 if (!isTaskDetailRequest && educationData.RecordCount > 0
-                    && content != null && content.AssignedFrom == ActivityAssignedFrom.InAppContent
-                    && (content.Type == ContentItemTypes.URL || content.Type == ContentItemTypes.FitnessToFly)
+                    && content != null && content.AssignedFrom == ActivityAssignedFrom.Default
+                    && (content.Type == ContentItemTypes.URL || content.Type == ContentItemTypes.Custom)
                     && string.IsNullOrWhiteSpace(content.URL)  && CheckInternet())
                 {
                     // RecordCount is cleared so that only a non-zero count set by the URL sync
                     // triggers the reload from the database below.
                     educationData.RecordCount = 0;
                     await (new EducationService()).SyncURLForCustomContentItemAsync(educationData, httpClientInstance, educationId, CancellationTokenSourceInstance.Token);
-                    if (educationData.ErrorCode == ErrorCodes.None)
+                    if (educationData.ErrorCode == ErrorCodes.NoError)
                     {
                         if (educationData.RecordCount > 0)
                         {
@@ -453,7 +453,7 @@ namespace TalmeDor.UK.BusinessLogic
             }
             catch (Exception ex)
             {
-                uiDataDTOinstance.ErrorCode = ErrorCodes.SystemError;
+                uiDataDTOinstance.ErrorCode = ErrorCodes.Error;
                 uiDataDTOinstance.ErrorDescription = GetErrorDescription(uiDataDTOinstance.ErrorCode.ToString());
                 LogErrors(_FILE_NAME + ".GetEducationTaskContentAsync()", ex);
             }
@@ -513,7 +513,7 @@ namespace TalmeDor.UK.BusinessLogic
 
 
                         case ContentItemTypes.URL:
-                        case ContentItemTypes.FitnessToFly:
+                        case ContentItemTypes.Custom:
                             uiDataDTOinstance.ContentUrl = content.URL;
 
                             uiDataDTOinstance.ErrorDescription += GenericMethods.MergeStringValues(GetSettingValueByKey("UrlBodyTextKey"), new string[] { string.IsNullOrWhiteSpace(content.URLCaption) ? content.Name : content.URLCaption, content.URL });
@@ -526,19 +526,19 @@ namespace TalmeDor.UK.BusinessLogic
                 // The built HTML or text is passed to the web view through WebViewContent;
                 // ErrorDescription only carries it while building.
                 uiDataDTOinstance.WebViewContent = uiDataDTOinstance.ErrorDescription;
-                uiDataDTOinstance.ErrorCode = ErrorCodes.None;
+                uiDataDTOinstance.ErrorCode = ErrorCodes.NoError;
                 uiDataDTOinstance.RecordCount = educationData.Educations.Count;
             }
             else
             {
                 // D-2413 : Task in On Demand - Bug fix: Educational content appears as no educational content available based on the update internal in background.
-                if (uiDataDTOinstance.RecordCount > 0 && workflowActivityType == WorkFlowActivityType.Tasks)
+                if (uiDataDTOinstance.RecordCount > 0 && workflowActivityType == WorkFlowActivityType.ContentItem)
                 {
-                    uiDataDTOinstance.ErrorCode = ErrorCodes.None;
+                    uiDataDTOinstance.ErrorCode = ErrorCodes.NoError;
                 }
                 else
                 {
-                    uiDataDTOinstance.ErrorDescription = GetErrorDescription((workflowActivityType == WorkFlowActivityType.Tasks) ? "NoTaskExplainationFoundKey" : "NotFoundEducationContentKey");
+                    uiDataDTOinstance.ErrorDescription = GetErrorDescription((workflowActivityType == WorkFlowActivityType.ContentItem) ? "NoTaskExplainationFoundKey" : "NotFoundEducationContentKey");
                     uiDataDTOinstance.RecordCount = 0;
                 }
             }

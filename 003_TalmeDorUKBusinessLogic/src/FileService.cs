@@ -40,7 +40,7 @@ namespace TalmeDor.UK.BusinessLogic
                 });
 
                 // The server's error code is copied before parsing, so a parse failure in the
-                // catch block overwrites it with DataError.
+                // catch block overwrites it with Error.
                 returnResult.ErrorCode = response.ErrorCode;
 
                 if (response.ErrorCode == Utilities.Enums.ErrorCodes.NoError)
@@ -67,7 +67,7 @@ namespace TalmeDor.UK.BusinessLogic
             }
             catch (Exception ex)
             {
-                returnResult.ErrorCode = Utilities.Enums.ErrorCodes.DataError;
+                returnResult.ErrorCode = Utilities.Enums.ErrorCodes.Error;
                 LogErrors(_FILE_NAME + ".SyncFilesFromServerAsync()", ex);
             }
         }
@@ -192,7 +192,7 @@ namespace TalmeDor.UK.BusinessLogic
 
         #region UPDATE
         /// <summary>
-        /// A failed update sets UpdateFileIDError on the DTO; success leaves its error code
+        /// A failed update sets ErrorWhileUpdatingRecords on the DTO; success leaves its error code
         /// untouched.
         /// </summary>
         public async Task UpdateFileStatus(FilesDTO fileData)
@@ -203,7 +203,7 @@ namespace TalmeDor.UK.BusinessLogic
             }
             catch (Exception ex)
             {
-                fileData.ErrorCode = Utilities.Enums.ErrorCodes.UpdateFileIDError;
+                fileData.ErrorCode = Utilities.Enums.ErrorCodes.ErrorWhileUpdatingRecords;
                 LogErrors(_FILE_NAME + ".UpdateFileStatus()", ex);
             }
         }
@@ -245,7 +245,7 @@ namespace TalmeDor.UK.BusinessLogic
                     await new FileDatabase().AddFileBase64Async(fileData);
 
                     // When Attachments is null here the call throws and the catch block reports
-                    // DataError.
+                    // Error.
                     fileData.Attachments.ForEach(item =>
                     {
                         item.FileExtension = string.IsNullOrWhiteSpace(item.FileName) ? "" : item.FileName.Split('.').LastOrDefault();
@@ -258,7 +258,7 @@ namespace TalmeDor.UK.BusinessLogic
             }
             catch (Exception ex)
             {
-                fileData.ErrorCode = Utilities.Enums.ErrorCodes.DataError;
+                fileData.ErrorCode = Utilities.Enums.ErrorCodes.Error;
                 LogErrors(_FILE_NAME + ".GetFilesFromServerAsync()", ex);
             }
         }

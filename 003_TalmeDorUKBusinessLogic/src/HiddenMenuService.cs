@@ -35,7 +35,7 @@ namespace TalmeDor.UK.BusinessLogic
             }
             catch (Exception ex)
             {
-                returnResult.ErrorCode = Utilities.Enums.ErrorCodes.DataError;
+                returnResult.ErrorCode = Utilities.Enums.ErrorCodes.Error;
                 LogErrors(_FILE_NAME + ".SyncHiddenMenuDataFromServiceAsync()", ex);
             }
         }
@@ -54,9 +54,9 @@ namespace TalmeDor.UK.BusinessLogic
             }
             catch (Exception ex)
             {
-                // Any failure marks the dashboard settings with DataError; the log entry uses the
+                // Any failure marks the dashboard settings with Error; the log entry uses the
                 // sync method's name.
-                dashboardSettingData.ErrorCode = Utilities.Enums.ErrorCodes.DataError;
+                dashboardSettingData.ErrorCode = Utilities.Enums.ErrorCodes.Error;
                 LogErrors(_FILE_NAME + ".SyncHiddenMenuDataFromServiceAsync()", ex);
             }
         }
@@ -73,9 +73,9 @@ namespace TalmeDor.UK.BusinessLogic
             }
             catch (Exception ex)
             {
-                // On failure the menu data gets DataError, so callers should check ErrorCode
+                // On failure the menu data gets Error, so callers should check ErrorCode
                 // before trusting the hidden flags.
-                menuData.ErrorCode = Utilities.Enums.ErrorCodes.DataError;
+                menuData.ErrorCode = Utilities.Enums.ErrorCodes.Error;
                 LogErrors(_FILE_NAME + ".SyncHiddenMenuDataFromServiceAsync()", ex);
             }
         }
@@ -92,7 +92,7 @@ namespace TalmeDor.UK.BusinessLogic
             }
             catch (Exception ex)
             {
-                menuData.ErrorCode = Utilities.Enums.ErrorCodes.DataError;
+                menuData.ErrorCode = Utilities.Enums.ErrorCodes.Error;
                 LogErrors(_FILE_NAME + ".SyncHiddenMenuDataFromServiceAsync()", ex);
             }
         }

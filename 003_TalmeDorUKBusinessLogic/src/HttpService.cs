@@ -112,7 +112,7 @@ namespace TalmeDor.UK.BusinessLogic
                                         // This assumes "meta" always holds a "page" object. If
                                         // "page" is missing, the indexer returns null, ToString
                                         // throws, and the general catch turns the whole call into
-                                        // ServiceCallGeneralExceptionError.
+                                        // Error.
                                         string pageText = joItem["meta"]["page"].ToString();
                                         if (!string.IsNullOrWhiteSpace(pageText))
                                         {
@@ -177,7 +177,7 @@ namespace TalmeDor.UK.BusinessLogic
             }
             catch (Exception ex)
             {
-                responseData.ErrorCode = ErrorCodes.ServiceCallGeneralExceptionError;
+                responseData.ErrorCode = ErrorCodes.Error;
                 LogErrors($"{_FILE_NAME}.GetAsync()", ex);
             }
         }
@@ -232,7 +232,7 @@ namespace TalmeDor.UK.BusinessLogic
             }
             catch (Exception ex)
             {
-                responseData.ErrorCode = ErrorCodes.ServiceCallNetworkExceptionError;
+                responseData.ErrorCode = ErrorCodes.ConnectFailure;
                 LogErrors($"{_FILE_NAME}.SendAsync()", ex);
             }
         }
@@ -247,14 +247,14 @@ namespace TalmeDor.UK.BusinessLogic
         {
             switch (responseData.ErrorCode)
             {
-                case ErrorCodes.BearerTokenExpired:
+                case ErrorCodes.TokenExpired:
                     //Request new token
                     if (!Preferences.Get("TokenRefreshInProgress", false))
                     {
                         Preferences.Set("TokenRefreshInProgress", true);
                         var newToken = await ReniewExpiredTokenAsync();
                         // The refresh result replaces the error, so a failed refresh reports the
-                        // refresh error rather than BearerTokenExpired.
+                        // refresh error rather than TokenExpired.
                         responseData.ErrorCode = newToken.ErrorCode;
                         responseData.ErrorDescription = newToken.ErrorDescription;
                         Preferences.Set("TokenRefreshInProgress", false);
@@ -278,7 +278,7 @@ namespace TalmeDor.UK.BusinessLogic
                     await RetryServiceCallAsync(responseData, httpRequestData, retryCount, isGetRequest);
                     return true;
 
-                case ErrorCodes.BearerTokenStateRejected:
+                case ErrorCodes.TokenRevoked:
                     //Wait for another call to bring new token
                     await CheckIsTokenRefreshingAndWaitAsync();
                     var storedToken = await new SecureStorageService().Retrieve(StorageKeys.AccessTokenKey.ToString());
@@ -302,7 +302,7 @@ namespace TalmeDor.UK.BusinessLogic
                     await RetryServiceCallAsync(responseData, httpRequestData, retryCount, isGetRequest);
                     return true;
 
-                case ErrorCodes.BearerTokenInvalid:
+                case ErrorCodes.InvalidToken:
                     //Retry service call 3 times here
                     if (retryCount < 2)
                     {
@@ -367,7 +367,7 @@ namespace TalmeDor.UK.BusinessLogic
                                                         break;
 
                                                     case "invalid_grant":
-                                                        responseData.ErrorCode = ErrorCodes.InvalidGrant;
+                                                        responseData.ErrorCode = ErrorCodes.InvalidCredentials;
                                                         break;
 
                                                     //Seen in OAuth2 invalid grant_type cases, e.g. Refresh Token API call. It can also be from any other API with missing mandatory request headers
@@ -400,17 +400,17 @@ namespace TalmeDor.UK.BusinessLogic
                                                     {
                                                         if (responseData.ErrorDescription.Contains("Authentication failed: Bearer token has expired"))
                                                         {
-                                                            responseData.ErrorCode = ErrorCodes.BearerTokenExpired;
+                                                            responseData.ErrorCode = ErrorCodes.TokenExpired;
                                                             // These break statements leave the switch early. The
                                                             // ErrorCode set here is final, apart from the
-                                                            // InvalidGrant check that follows.
+                                                            // InvalidCredentials check that follows.
                                                             break;
                                                         }
 
                                                         if (responseData.ErrorDescription.Contains("Authentication failed: Unknown Bearer token")
                                                             || responseData.ErrorDescription.Contains("Authentication failed: Bearer token status is Failed"))
                                                         {
-                                                            responseData.ErrorCode = ErrorCodes.BearerTokenInvalid;
+                                                            responseData.ErrorCode = ErrorCodes.InvalidToken;
                                                             break;
                                                         }
 
@@ -418,7 +418,7 @@ namespace TalmeDor.UK.BusinessLogic
                                                             || responseData.ErrorDescription.Contains("Authentication failed: Bearer token status is Rejected")
                                                             || responseData.ErrorDescription.Contains("Authentication failed: Bearer token status is Rejected|Revoked"))
                                                         {
-                                                            responseData.ErrorCode = ErrorCodes.BearerTokenStateRejected;
+                                                            responseData.ErrorCode = ErrorCodes.TokenRevoked;
                                                             break;
                                                         }
                                                     }
@@ -464,7 +464,7 @@ namespace TalmeDor.UK.BusinessLogic
                         }
 
                         //Validate if 'error' -> 'invalid_grant' is not really an 'invalid_grant' but a 'invalid refresh token' case
-                        if (responseData.ErrorCode == ErrorCodes.InvalidGrant && responseData.ErrorDescription == "Invalid refresh token")
+                        if (responseData.ErrorCode == ErrorCodes.InvalidCredentials && responseData.ErrorDescription == "Invalid refresh token")
                         {
                             responseData.ErrorCode = ErrorCodes.InvalidRefreshToken;
                         }
@@ -473,7 +473,7 @@ namespace TalmeDor.UK.BusinessLogic
                 else
                 {
                     //no response data from service
-                    responseData.ErrorCode = ErrorCodes.EmptyResponseError;
+                    responseData.ErrorCode = ErrorCodes.NullServiceResponse;
                 }
             }
             catch (Exception ex)
@@ -516,7 +516,7 @@ namespace TalmeDor.UK.BusinessLogic
             }
             catch (Exception ex)
             {
-                accessToken.ErrorCode = ErrorCodes.ServiceCallNetworkExceptionError;
+                accessToken.ErrorCode = ErrorCodes.ConnectFailure;
                 LogErrors($"{_FILE_NAME}.ReniewExpiredTokenAsync()", ex);
             }
 
@@ -547,7 +547,7 @@ namespace TalmeDor.UK.BusinessLogic
             catch (Exception ex)
             {
                 LogErrors($"{_FILE_NAME}.SendDataAsync()", ex);
-                return (Tout)new BaseDTO() { ErrorCode = ErrorCodes.ServiceCallNetworkExceptionError };
+                return (Tout)new BaseDTO() { ErrorCode = ErrorCodes.ConnectFailure };
             }
         }
 
@@ -557,7 +557,7 @@ namespace TalmeDor.UK.BusinessLogic
             HttpResponseMessage httpResponseData;
             if ((httpRequestData.AuthType == AuthorizationType.Basic) || (!Preferences.Get("TokenRefreshInProgress", false)))
             {
-                if (httpRequestData.ContentType == HttpContentType.FormUrlEncoded)
+                if (httpRequestData.ContentType == HttpContentType.FormEncoded)
                 {
                     // DELETE is exempt, so it may send form-encoded requests with no list.
                     if ((httpRequestData.ContentToSend.GetType() != typeof(List<KeyValuePair<string, string>>)) && (httpRequestData.HttpMethod != HttpMethod.Delete.Method))
@@ -598,7 +598,7 @@ namespace TalmeDor.UK.BusinessLogic
                     AddDefaultHeaders(httpRequestData, httpClient, requestUri);
 
                     // Specify request body data
-                    if (httpRequestData.ContentType == HttpContentType.FormUrlEncoded)
+                    if (httpRequestData.ContentType == HttpContentType.FormEncoded)
                     {
                         // Content-Type is added with TryAddWithoutValidation because it is
                         // normally a content header and cannot be set as a request header in the
@@ -650,8 +650,8 @@ namespace TalmeDor.UK.BusinessLogic
                         LogErrors($"{_FILE_NAME}.SendHttpCallAsync()", ex);
                     }
                     // On a transport failure or timeout this returns null. MapHTTPResponseAsync
-                    // turns null into EmptyResponseError, while SendDataAsync would throw on the
-                    // null and report ServiceCallNetworkExceptionError.
+                    // turns null into NullServiceResponse, while SendDataAsync would throw on the
+                    // null and report ConnectFailure.
                     return res;
                 }
             }
@@ -705,11 +705,11 @@ namespace TalmeDor.UK.BusinessLogic
                     break;
 
                 case HttpStatusCode.BadRequest:
-                    baseData.ErrorCode = ErrorCodes.BadRequestError;
+                    baseData.ErrorCode = ErrorCodes.BadRequest;
                     break;
 
                 case HttpStatusCode.NotFound:
-                    baseData.ErrorCode = ErrorCodes.NotFoundError;
+                    baseData.ErrorCode = ErrorCodes.NotFound;
                     break;
             }
 

@@ -36,7 +36,7 @@ namespace TalmeDor.UK.BusinessLogic
                 // Set data
                 await httpService.GetAsync(response, new HttpRequestModel<List<KeyValuePair<string, string>>>
                 {
-                    AuthType = Enums.AuthorizationType.None,
+                    AuthType = Enums.AuthorizationType.Basic,
                     URLWithoutBaseURL = await new SettingsService().GetSettingsValueByKeyAsync("GetLanguagesUrlKey"),
                     QueryParameters = new Dictionary<string, string>
                     {
@@ -48,7 +48,7 @@ namespace TalmeDor.UK.BusinessLogic
 
                 returnResult.ErrorCode = response.ErrorCode;
 
-                if (response.ErrorCode == Enums.ErrorCodes.Success)
+                if (response.ErrorCode == Enums.ErrorCodes.NoError)
                 {
                     // The shared response check extracts the data token, and it may return null.
                     JToken dsLanguages = CheckServiceResponseDataAsync(response.Response);
@@ -80,7 +80,7 @@ namespace TalmeDor.UK.BusinessLogic
             }
             catch (Exception exce)
             {
-                returnResult.ErrorCode = Enums.ErrorCodes.Sync_Failed;
+                returnResult.ErrorCode = Enums.ErrorCodes.ErrorWhileDataSynchroniztion;
 
                 LogErrors($"{_FILE_NAME}.SyncLanguagesFromServerAsync()", exce);
             }
@@ -111,7 +111,7 @@ namespace TalmeDor.UK.BusinessLogic
                             if (language.LanguageCode == selectedLanguageCode)
                             {
                                 // The resource keys must exist in the application resources, or
-                                // the indexer throws and the catch sets Exception_Occurred.
+                                // the indexer throws and the catch sets Error.
                                 language.TextColor = Color.FromHex(Application.Current.Resources["darkPrimaryBackgroundColor"].ToString());
                                 language.CellBackgroundColor = Color.FromHex(Application.Current.Resources["darkBackgroundListItemTitle1RowColor"].ToString());
                             }
@@ -124,12 +124,12 @@ namespace TalmeDor.UK.BusinessLogic
                     }
 
                     // An empty language list still counts as Success.
-                    languageData.ErrorCode = Enums.ErrorCodes.Success;
+                    languageData.ErrorCode = Enums.ErrorCodes.NoError;
                 }
             }
             catch (Exception exce)
             {
-                languageData.ErrorCode = Enums.ErrorCodes.Exception_Occurred;
+                languageData.ErrorCode = Enums.ErrorCodes.Error;
                 LogErrors($"{_FILE_NAME}.GetSupportedLanguagesAsync()", exce);
             }
         }
@@ -149,7 +149,7 @@ namespace TalmeDor.UK.BusinessLogic
             catch (Exception exce)
             {
                 LogErrors($"{_FILE_NAME}.GetLanguagesByLanguageCodeAsync()", exce);
-                return new LanguageModel { ErrorCode = Enums.ErrorCodes.Exception_Occurred };
+                return new LanguageModel { ErrorCode = Enums.ErrorCodes.Error };
             }
         }
     }

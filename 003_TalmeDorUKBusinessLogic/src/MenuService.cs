@@ -51,10 +51,10 @@ namespace TalmeDor.UK.BusinessLogic
                 }, 0);
 
                 // The service error code is copied first, so an OK response with no usable rows
-                // still reports OkResult with RecordCount left unchanged.
+                // still reports NoError with RecordCount left unchanged.
                 returnResult.ErrorCode = response.ErrorCode;
 
-                if (response.ErrorCode == ErrorCodes.OkResult)
+                if (response.ErrorCode == ErrorCodes.NoError)
                 {
                     var data = CheckServiceResponseDataAsync(response.Response);
                     if (data != null && data.HasValues)
@@ -73,7 +73,7 @@ namespace TalmeDor.UK.BusinessLogic
                                 TitleFontSize = string.IsNullOrWhiteSpace((string)dataItem["FontSize"]) ? Device.GetNamedSize(NamedSize.Small, typeof(Label))
                                     : Device.GetNamedSize(((string)dataItem["FontSize"]).ToEnum<NamedSize>(true), typeof(Label)),
                                 TitleColor = (string)dataItem["FontColor"],
-                                ItemLocation = string.IsNullOrWhiteSpace((string)dataItem["Location"]) ? MenuActionLocation.GroupMenu : ((string)dataItem["Location"]).ToEnum<MenuActionLocation>(true),
+                                ItemLocation = string.IsNullOrWhiteSpace((string)dataItem["Location"]) ? MenuActionLocation.Content : ((string)dataItem["Location"]).ToEnum<MenuActionLocation>(true),
                                 GroupKey = (string)dataItem["GroupKey"],
                                 Icon = (string)dataItem["NodeIcon"],
                                 Key = (string)dataItem["NodeCaption"],
@@ -99,7 +99,7 @@ namespace TalmeDor.UK.BusinessLogic
             {
                 // Any failure, including a cast of a malformed field, marks the whole sync as a
                 // service error, and nothing is saved.
-                returnResult.ErrorCode = ErrorCodes.ServiceError;
+                returnResult.ErrorCode = ErrorCodes.Error;
                 LogErrors($"{_FILE_NAME}.SyncMenuDataFromServiceAsync()", ex);
             }
         }
@@ -138,7 +138,7 @@ namespace TalmeDor.UK.BusinessLogic
                     // from here on.
                     ApplyGroupingAsync(menuPageData);
 
-                    menuPageData.ErrorCode = ErrorCodes.OkResult;
+                    menuPageData.ErrorCode = ErrorCodes.NoError;
                 }
                 else
                 {
@@ -147,9 +147,9 @@ namespace TalmeDor.UK.BusinessLogic
             }
             catch (Exception ex)
             {
-                // Failures while loading or shaping data are reported as ResourceNotFound with a
+                // Failures while loading or shaping data are reported as NotFound with a
                 // description looked up from that code's name.
-                menuPageData.ErrorCode = ErrorCodes.ResourceNotFound;
+                menuPageData.ErrorCode = ErrorCodes.NotFound;
                 menuPageData.ErrorDescription = GetErrorDescription(menuPageData.ErrorCode.ToString());
                 LogErrors($"{_FILE_NAME}.GetMenuGroupsAsync()", ex);
             }
@@ -177,7 +177,7 @@ namespace TalmeDor.UK.BusinessLogic
 
                     menuData.MenuItems = await ApplyResourcesAsync(menuData.MenuItems);
 
-                    menuData.ErrorCode = ErrorCodes.OkResult;
+                    menuData.ErrorCode = ErrorCodes.NoError;
                 }
                 else
                 {
@@ -186,7 +186,7 @@ namespace TalmeDor.UK.BusinessLogic
             }
             catch (Exception ex)
             {
-                menuData.ErrorCode = ErrorCodes.ResourceNotFound;
+                menuData.ErrorCode = ErrorCodes.NotFound;
                 menuData.ErrorDescription = GetErrorDescription(menuData.ErrorCode.ToString());
                 LogErrors($"{_FILE_NAME}.GetPageAndActionListAsync()", ex);
             }
@@ -207,14 +207,14 @@ namespace TalmeDor.UK.BusinessLogic
                 // database read runs alone.
                 if (isResourceLoaded)
                 {
-                    await new MenuDatabase().GetMenuDataAsync(menuList, menuKey, await new SecureStorageService().Retrieve("UserNameKey"), MenuActionLocation.PageHeader);
+                    await new MenuDatabase().GetMenuDataAsync(menuList, menuKey, await new SecureStorageService().Retrieve("UserNameKey"), MenuActionLocation.Header);
                 }
                 else
                 {
                     var pageResources = GetPageResources(true, "MenuGroup");
 
                     await Task.WhenAll(pageResources
-                    , new MenuDatabase().GetMenuDataAsync(menuList, menuKey, await new SecureStorageService().Retrieve("UserNameKey"), MenuActionLocation.PageHeader));
+                    , new MenuDatabase().GetMenuDataAsync(menuList, menuKey, await new SecureStorageService().Retrieve("UserNameKey"), MenuActionLocation.Header));
                 }
 
                 if (menuList.MenuItems?.Count > 0)
@@ -236,7 +236,7 @@ namespace TalmeDor.UK.BusinessLogic
 
                         menuUIData.RightHeaderData = menuList.MenuItems?.FirstOrDefault(x => x.GroupKey == menuUIData.ContentData.Key && x.SequenceNumber == 2);
 
-                        menuUIData.ErrorCode = ErrorCodes.OkResult;
+                        menuUIData.ErrorCode = ErrorCodes.NoError;
                     }
                 }
                 else
@@ -246,7 +246,7 @@ namespace TalmeDor.UK.BusinessLogic
             }
             catch (Exception ex)
             {
-                menuUIData.ErrorCode = ErrorCodes.ResourceNotFound;
+                menuUIData.ErrorCode = ErrorCodes.NotFound;
                 menuUIData.ErrorDescription = GetResourceValueByKey(menuUIData.ErrorCode.ToString());
                 LogErrors($"{_FILE_NAME}.GetPageHeaderByMenuKeyAsync()", ex);
             }
@@ -276,7 +276,7 @@ namespace TalmeDor.UK.BusinessLogic
                 // All three conditions must hold before any setting is read; otherwise the error
                 // code and description copied from the menu lookup are kept and NoDataFound is
                 // set.
-                if (menuData.ErrorCode == ErrorCodes.OkResult && menuData.MenuItems?.Count > 0 && _pageSettings?.Settings?.Count > 0)
+                if (menuData.ErrorCode == ErrorCodes.NoError && menuData.MenuItems?.Count > 0 && _pageSettings?.Settings?.Count > 0)
                 {
                     // Percentages are parsed with the invariant culture so that a value such as
                     // "8.5" reads the same whatever the device locale is.
@@ -287,7 +287,7 @@ namespace TalmeDor.UK.BusinessLogic
                     masterPageData.StartupPageIndex = Convert.ToInt16(GetSettingValueByKey("StartUpIndexKey"));
                     masterPageData.IconSize = Convert.ToInt16(GetSettingValueByKey("IconSizeKey"));
                     masterPageData.HeaderDivisionPercentage = new GenericMethods().StringToDoubleList(GetSettingValueByKey("HeaderDivisionPercentageKey"), '|');
-                    masterPageData.DefaultHeaderData = menuData.MenuItems.FirstOrDefault(x => x.ItemLocation == MenuActionLocation.PageHeader);
+                    masterPageData.DefaultHeaderData = menuData.MenuItems.FirstOrDefault(x => x.ItemLocation == MenuActionLocation.Header);
 
                     var moreMenuOption = menuData.MenuItems.FirstOrDefault(x => x.Key == "ShowMoreMenuGroup" && x.ItemLocation == MenuActionLocation.Footer);
 
@@ -310,7 +310,7 @@ namespace TalmeDor.UK.BusinessLogic
                         masterPageData.MoreOptionIndex = masterPageData.FooterData.IndexOf(moreMenuOption);
                     }
 
-                    masterPageData.ErrorCode = ErrorCodes.OkResult;
+                    masterPageData.ErrorCode = ErrorCodes.NoError;
 
                     if (masterPageData.FooterData?.Count > 0)
                     {
@@ -318,10 +318,10 @@ namespace TalmeDor.UK.BusinessLogic
 
                         // StartupPageIndex comes straight from a setting and indexes FooterData
                         // with no range check, so a value at or beyond the footer count throws and
-                        // the catch below reports ResourceNotFound. Resources were already loaded
+                        // the catch below reports NotFound. Resources were already loaded
                         // by GetPageAndActionListAsync, so true skips loading them again.
                         await GetPageHeaderByMenuKeyAsync(masterPageData.HeaderMenuData, masterPageData.FooterData[masterPageData.StartupPageIndex].SettingKey, true);
-                        // The header lookup's result replaces the OkResult set above, so the
+                        // The header lookup's result replaces the NoError set above, so the
                         // master page reports success only if the startup page header was also
                         // found.
                         masterPageData.ErrorCode = masterPageData.HeaderMenuData.ErrorCode;
@@ -340,7 +340,7 @@ namespace TalmeDor.UK.BusinessLogic
             }
             catch (Exception ex)
             {
-                masterPageData.ErrorCode = ErrorCodes.ResourceNotFound;
+                masterPageData.ErrorCode = ErrorCodes.NotFound;
                 masterPageData.ErrorDescription = GetErrorDescription(masterPageData.ErrorCode.ToString());
                 LogErrors($"{_FILE_NAME}.GetMasterPageData()", ex);
             }

@@ -49,7 +49,7 @@ namespace TalmeDor.UK.BusinessLogic
                 // leaves that code in place and RecordCount unchanged.
                 returnResult.ErrorCode = response.ErrorCode;
 
-                if (response.ErrorCode == Enums.ErrorCodes.Success)
+                if (response.ErrorCode == Enums.ErrorCodes.NoError)
                 {
                     // A payload without a "data" member yields null here and is treated as nothing
                     // to sync.
@@ -90,9 +90,9 @@ namespace TalmeDor.UK.BusinessLogic
             }
             catch (Exception exce)
             {
-                // Any parse or save failure reports Sync_Failed, replacing whatever code the HTTP
+                // Any parse or save failure reports ErrorWhileDataSynchroniztion, replacing whatever code the HTTP
                 // call had set.
-                returnResult.ErrorCode = Enums.ErrorCodes.Sync_Failed;
+                returnResult.ErrorCode = Enums.ErrorCodes.ErrorWhileDataSynchroniztion;
 
                 LogErrors($"{_FILE_NAME}.PatientConsentDataSyncFromServer()", exce);
             }
@@ -125,7 +125,7 @@ namespace TalmeDor.UK.BusinessLogic
             }
             catch (Exception exce)
             {
-                informedConsents.ErrorCode = Enums.ErrorCodes.Exception_Occurred;
+                informedConsents.ErrorCode = Enums.ErrorCodes.Error;
                 LogErrors($"{_FILE_NAME}.GetInformedConsents()", exce);
             }
         }
@@ -144,7 +144,7 @@ namespace TalmeDor.UK.BusinessLogic
                     await db.GetApprovalPendingConsentsAsync(pendingConsentData);
                 }
 
-                if (pendingConsentData.ErrorCode == Enums.ErrorCodes.Success)
+                if (pendingConsentData.ErrorCode == Enums.ErrorCodes.NoError)
                 {
                     if (pendingConsentData.Consents?.Count > 0)
                     {
@@ -175,7 +175,7 @@ namespace TalmeDor.UK.BusinessLogic
             }
             catch (Exception exce)
             {
-                consentModel.ErrorCode = Enums.ErrorCodes.Exception_Occurred;
+                consentModel.ErrorCode = Enums.ErrorCodes.Error;
                 LogErrors($"{_FILE_NAME}.SaveInformationConsent()", exce);
             }
 
@@ -211,7 +211,7 @@ namespace TalmeDor.UK.BusinessLogic
                         // after the loop.
                         consent.ErrorCode = response.ErrorCode;
 
-                        if (response.ErrorCode == Enums.ErrorCodes.Success)
+                        if (response.ErrorCode == Enums.ErrorCodes.NoError)
                         {
                             consent.IsSynced = true;
                         }
@@ -231,12 +231,12 @@ namespace TalmeDor.UK.BusinessLogic
                     // synced.
                     await new InformedConsentDatabase().UpdateConsentsSyncStatusAsync(consentData);
                     MapErrorResponse(returnResult, consentData.Consents.Count,
-                        consentData.Consents.FirstOrDefault(c => c.ErrorCode != Enums.ErrorCodes.Success));
+                        consentData.Consents.FirstOrDefault(c => c.ErrorCode != Enums.ErrorCodes.NoError));
                 }
             }
             catch (Exception exce)
             {
-                returnResult.ErrorCode = Enums.ErrorCodes.Exception_Occurred;
+                returnResult.ErrorCode = Enums.ErrorCodes.Error;
 
                 LogErrors($"{_FILE_NAME}.SyncConsentsToServerAsync()", exce);
             }

@@ -69,7 +69,7 @@ namespace TalmeDor.UK.BusinessLogic
             {
                 // On an exception the returned DTO is the one from the try block, or a fresh one
                 // if the post itself threw.
-                result.ErrorCode = ErrorCodes.SystemError;
+                result.ErrorCode = ErrorCodes.Error;
                 LogErrors("PushNotificationService.RegisterDeviceAsync()", ex);
             }
             return result;
@@ -110,7 +110,7 @@ namespace TalmeDor.UK.BusinessLogic
             }
             catch (Exception ex)
             {
-                response.ErrorCode = ErrorCodes.SystemError;
+                response.ErrorCode = ErrorCodes.Error;
                 LogErrors("PushNotificationService.RegisterDeviceAsync", ex);
             }
 
@@ -148,7 +148,7 @@ namespace TalmeDor.UK.BusinessLogic
             }
             catch (Exception ex)
             {
-                returnResult.ErrorCode = ErrorCodes.SystemError;
+                returnResult.ErrorCode = ErrorCodes.Error;
                 LogErrors("PushNotificationService.UnregisterFromPushNotificationAsync", ex);
             }
         }

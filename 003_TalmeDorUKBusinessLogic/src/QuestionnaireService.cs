@@ -32,7 +32,7 @@ namespace TalmeDor.UK.BusinessLogic
                 // An Init request sends only the workflow identifier and action. Later actions
                 // also send the current question and its answer so the server can pick the next
                 // one.
-                if (questionData.Action != QuestionnaireAction.Init)
+                if (questionData.Action != QuestionnaireAction.StartQuestionnaire)
                 {
                     requestBody.Add("QuestionnaireIdentifier", questionData.QuestionnaireIdentifier);
                     requestBody.Add("CurrentQuestionID", questionData.CurrentQuestionID);
@@ -64,13 +64,13 @@ namespace TalmeDor.UK.BusinessLogic
                         questionControlData.InstructionText = (string)questionDataResult[0]["InstructionText"];
 
                         var controlType = (string)questionDataResult[0]["DataType"];
-                        // SlideBar from the server is mapped to the Slider control name. Any other
-                        // data type is passed through unchanged.
-                        questionControlData.ControlType = controlType.Equals(DynamicControls.SlideBar.ToString()) ? DynamicControls.Slider.ToString() : controlType;
+                        // Slidebar from the server keeps the Slidebar control name. Any other data
+                        // type is passed through unchanged.
+                        questionControlData.ControlType = controlType.Equals(DynamicControls.Slidebar.ToString()) ? DynamicControls.Slidebar.ToString() : controlType;
                         
                         // Flags arrive as numeric strings. "1" or any non-zero number gives true,
                         // and empty gives false. Text such as "true" makes Convert.ToInt16 throw,
-                        // which is reported as NoDataFound.
+                        // which is reported as NotFound.
                         questionControlData.IsMandatory = !string.IsNullOrWhiteSpace((string)questionDataResult[0]["IsMandatory"]) && Convert.ToBoolean(Convert.ToInt16((string)questionDataResult[0]["IsMandatory"]));
                         questionControlData.IsReadOnly = !string.IsNullOrWhiteSpace((string)questionDataResult[0]["IsReadOnly"]) && Convert.ToBoolean(Convert.ToInt16((string)questionDataResult[0]["IsReadOnly"]));
                         // The en-US culture is used so that "2.5" parses the same whatever the
@@ -104,9 +104,9 @@ namespace TalmeDor.UK.BusinessLogic
             }
             catch (Exception ex)
             {
-                // Any parse or network exception is reported as NoDataFound, overwriting the
+                // Any parse or network exception is reported as NotFound, overwriting the
                 // service error code set above.
-                questionControlData.ErrorCode = ErrorCodes.NoDataFound;
+                questionControlData.ErrorCode = ErrorCodes.NotFound;
                 LogErrors("QuestionnaireService.GetNextQuestionFromServerAsync()", ex);
             }
         }

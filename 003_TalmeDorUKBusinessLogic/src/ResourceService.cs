@@ -36,7 +36,7 @@ namespace TalmeDor.UK.BusinessLogic
                 await new HttpService().GetAsync(response, new HttpRequestModel<List<KeyValuePair<string, string>>>
                 {
                     CancellationToken = cancellationToken,
-                    AuthType = AuthorizationType.Client,
+                    AuthType = AuthorizationType.Basic,
                     URLWithoutBaseURL = await new SettingsService().GetSettingsValueByKeyAsync("GetResourcesUrlKey"),
                     QueryParameters = new Dictionary<string, string>()
                     {
@@ -93,7 +93,7 @@ namespace TalmeDor.UK.BusinessLogic
             {
                 // Any exception, including a bad cast of "id" or "_deleted", is reported as a save
                 // failure.
-                returnResult.ErrorCode = ErrorCodes.ErrorWhileSavingRecords;
+                returnResult.ErrorCode = ErrorCodes.ErrorWhileInsertingRecords;
                 LogErrors(_FILE_NAME + ".SyncResourcesFromServerAsync()", ex);
             }
         }
@@ -157,7 +157,7 @@ namespace TalmeDor.UK.BusinessLogic
             catch (Exception ex)
             {
                 // Callers must check ErrorCode, since failures are not rethrown.
-                resourceData.ErrorCode = ErrorCodes.LocalDatabaseError;
+                resourceData.ErrorCode = ErrorCodes.ErrorWhileRetrievingRecords;
                 LogErrors(_FILE_NAME + ".GetResourcesByGroupsAsync()", ex);
             }
         }
@@ -195,7 +195,7 @@ namespace TalmeDor.UK.BusinessLogic
             catch (Exception ex)
             {
                 LogErrors(_FILE_NAME + ".VerifyResourcesConfigAsync()", ex);
-                configData.ErrorCode = ErrorCodes.LocalDatabaseError;
+                configData.ErrorCode = ErrorCodes.ErrorWhileRetrievingRecords;
             }
         }
     }

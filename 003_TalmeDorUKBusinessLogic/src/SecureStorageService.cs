@@ -24,16 +24,16 @@ namespace TalmeDor.UK.BusinessLogic
         public async Task<SecureStoreStatus> Store(string key, string value, bool overwrite)
         {
             // Only returned if neither branch nor the retry sets a status.
-            SecureStoreStatus status = SecureStoreStatus.UnknownError;
+            SecureStoreStatus status = SecureStoreStatus.Failed;
             try
             {
                 if (string.IsNullOrWhiteSpace(key))
                 {
-                    status = SecureStoreStatus.KeyNullOrWhiteSpace;
+                    status = SecureStoreStatus.EmptyKey;
                 }
                 else if (string.IsNullOrWhiteSpace(value))
                 {
-                    status = SecureStoreStatus.ValueNullOrWhiteSpace;
+                    status = SecureStoreStatus.EmptyValue;
                 }
                 else
                 {
@@ -42,7 +42,7 @@ namespace TalmeDor.UK.BusinessLogic
                     var isExist = (!string.IsNullOrWhiteSpace(await SecureStorage.GetAsync(key)));
                     if (isExist && !overwrite)
                     {
-                        status = SecureStoreStatus.AlreadyExist;
+                        status = SecureStoreStatus.Duplicate;
                     }
                     else
                     {

@@ -65,7 +65,7 @@ namespace TalmeDor.UK.BusinessLogic
                 // even when no rows are parsed.
                 returnResult.ErrorCode = response.ErrorCode;
 
-                if (response.ErrorCode == Enums.ErrorCodes.SUCCESS)
+                if (response.ErrorCode == Enums.ErrorCodes.NoError)
                 {
                     JToken jsonResultToken = CheckServiceResponseDataAsync(response.Response);
 
@@ -130,7 +130,7 @@ namespace TalmeDor.UK.BusinessLogic
             {
                 // Any exception, including a bad field in one row, fails the whole sync as ERROR,
                 // and nothing from that response is saved.
-                returnResult.ErrorCode = Enums.ErrorCodes.ERROR;
+                returnResult.ErrorCode = Enums.ErrorCodes.Error;
                 LogErrors("SettingsService.SyncSettingsFromServiceAsync()", ex);
             }
         }
@@ -164,7 +164,7 @@ namespace TalmeDor.UK.BusinessLogic
 
                 returnResult.ErrorCode = response.ErrorCode;
 
-                if (response.ErrorCode == Enums.ErrorCodes.SUCCESS)
+                if (response.ErrorCode == Enums.ErrorCodes.NoError)
                 {
                     JToken jsonResultToken = CheckServiceResponseDataAsync(response.Response);
 
@@ -191,7 +191,7 @@ namespace TalmeDor.UK.BusinessLogic
             }
             catch (Exception ex)
             {
-                returnResult.ErrorCode = Enums.ErrorCodes.ERROR;
+                returnResult.ErrorCode = Enums.ErrorCodes.Error;
                 LogErrors("SettingsService.SyncPrivacyMessageSettingsFromServerAsync()", ex);
             }
         }
@@ -300,12 +300,12 @@ namespace TalmeDor.UK.BusinessLogic
                 SettingsDatabase settingsDB = new SettingsDatabase();
                 var result = await settingsDB.GetSettingAsync(settingkey).ConfigureAwait(continueOnCapturedContext: false);
                 // When the key is not found, a new empty model is returned with its default error
-                // code, not NO_RESULT.
+                // code, not ErrorWhileRetrievingRecords.
                 settingsData = result ?? settingsData;
             }
             catch (Exception ex)
             {
-                settingsData.ErrorCode = Enums.ErrorCodes.NO_RESULT;
+                settingsData.ErrorCode = Enums.ErrorCodes.ErrorWhileRetrievingRecords;
                 LogErrors("SettingsService.GetSettingsByKeyAsync()", ex);
             }
 
@@ -323,12 +323,12 @@ namespace TalmeDor.UK.BusinessLogic
             try
             {
                 // The database call fills settingsData itself. Only a thrown exception sets
-                // NO_RESULT here.
+                // ErrorWhileRetrievingRecords here.
                 await new SettingsDatabase().GetSettingsAsync(settingsData, groups).ConfigureAwait(continueOnCapturedContext: false);
             }
             catch (Exception ex)
             {
-                settingsData.ErrorCode = Enums.ErrorCodes.NO_RESULT;
+                settingsData.ErrorCode = Enums.ErrorCodes.ErrorWhileRetrievingRecords;
                 LogErrors("SettingsService.GetSettingsByGroupsAsync()", ex);
             }
         }
@@ -352,7 +352,7 @@ namespace TalmeDor.UK.BusinessLogic
             }
             catch (Exception ex)
             {
-                syncConfigurationData.ErrorCode = Enums.ErrorCodes.NO_RESULT;
+                syncConfigurationData.ErrorCode = Enums.ErrorCodes.ErrorWhileRetrievingRecords;
                 LogErrors("SettingsService.GetSyncConfigurationsAsync()", ex);
             }
         }
@@ -404,7 +404,7 @@ namespace TalmeDor.UK.BusinessLogic
                 LogErrors("SettingsService.VerifySettingConfigAsync()", ex);
                 // The error is logged before the code is set, and the DTO passed in is the one
                 // marked.
-                configData.ErrorCode = ErrorCodes.NO_RESULT;
+                configData.ErrorCode = ErrorCodes.ErrorWhileRetrievingRecords;
             }
         }
 
@@ -426,9 +426,9 @@ namespace TalmeDor.UK.BusinessLogic
             catch (Exception ex)
             {
                 LogErrors("SettingsService.GetPrivacyMessageSettingAsync()", ex);
-                // On failure the empty placeholder is returned with NO_RESULT, so callers never
+                // On failure the empty placeholder is returned with ErrorWhileRetrievingRecords, so callers never
                 // receive null from a thrown lookup.
-                privacyMessageSetting.ErrorCode = ErrorCodes.NO_RESULT;
+                privacyMessageSetting.ErrorCode = ErrorCodes.ErrorWhileRetrievingRecords;
             }
 
             return privacyMessageSetting;

@@ -56,23 +56,23 @@ namespace TalmeDor.UK.BusinessLogic
                 // failure even when no data is processed. An exception later in this method
                 // replaces it with the method's own exception code.
                 returnResult.ErrorCode = response.ErrorCode;
-                if (response.ErrorCode == ErrorCodes.Success)
+                if (response.ErrorCode == ErrorCodes.NoError)
                 {
                     JToken resp = CheckServiceResponseDataAsync(response.Response);
                     if (resp != null && resp.HasValues)
                     {
                         #region "Process data"
 
-                        // Only IWishToKnow and WorkflowActivity items are kept; any other Type is
+                        // Only Communication and WFIActivity items are kept; any other Type is
                         // dropped before mapping. Id joins the server id with the type name so
                         // that items from different types with the same server id stay distinct in
-                        // local storage. For example, id "12" with Type "WorkflowActivity" gives
-                        // Id "12WorkflowActivity", while ServerId stays "12" for uploads.
+                        // local storage. For example, id "12" with Type "WFIActivity" gives
+                        // Id "12WFIActivity", while ServerId stays "12" for uploads.
                         TasksDTO tasksData = new TasksDTO
                         {
                             // Select data from Json Object into TasksModel
                             Tasks = (from dataItem in resp
-                                     where dataItem["Type"].ToString().ToEnum<TaskTypes>(ignoreCase: true) == TaskTypes.IWishToKnow || dataItem["Type"].ToString().ToEnum<TaskTypes>(ignoreCase: true) == TaskTypes.WorkflowActivity
+                                     where dataItem["Type"].ToString().ToEnum<TaskTypes>(ignoreCase: true) == TaskTypes.Communication || dataItem["Type"].ToString().ToEnum<TaskTypes>(ignoreCase: true) == TaskTypes.WFIActivity
                                      select new TasksModel
                                      {
                                          // Blank fields get fixed defaults: a due date and
@@ -81,9 +81,9 @@ namespace TalmeDor.UK.BusinessLogic
                                          // true. Every downloaded task is marked IsSynced so it is
                                          // not sent back up.
                                          SortOrder = Convert.ToInt32(dataItem["SortOrder"]),
-                                         TaskType = string.IsNullOrWhiteSpace(Convert.ToString(dataItem["Type"])) ? TaskTypes.IWishToKnow : Convert.ToString(dataItem["Type"]).ToEnum<TaskTypes>(ignoreCase: true),
+                                         TaskType = string.IsNullOrWhiteSpace(Convert.ToString(dataItem["Type"])) ? TaskTypes.Communication : Convert.ToString(dataItem["Type"]).ToEnum<TaskTypes>(ignoreCase: true),
                                          ServerId = (string)dataItem["id"],
-                                         Id = (string)dataItem["id"] + (string.IsNullOrWhiteSpace(Convert.ToString(dataItem["Type"])) ? TaskTypes.IWishToKnow : Convert.ToString(dataItem["Type"]).ToEnum<TaskTypes>(ignoreCase: true)).ToString(),
+                                         Id = (string)dataItem["id"] + (string.IsNullOrWhiteSpace(Convert.ToString(dataItem["Type"])) ? TaskTypes.Communication : Convert.ToString(dataItem["Type"]).ToEnum<TaskTypes>(ignoreCase: true)).ToString(),
                                          ShortDescription = (string)(dataItem["Description2"]),
                                          Description = (string)(dataItem["Description1"]),
                                          EndDate = string.IsNullOrWhiteSpace(Convert.ToString(dataItem["DateTimeDue"])) ? GenericMethods.GetUTCDateTime() : (DateTimeOffset)(dataItem["DateTimeDue"]),
@@ -116,7 +116,7 @@ namespace TalmeDor.UK.BusinessLogic
             {
                 // Exceptions are logged and reported through returnResult and never rethrown, so
                 // the caller has to check ErrorCode.
-                returnResult.ErrorCode = ErrorCodes.TasksService_SyncTasksFromServerAsync_Exception;
+                returnResult.ErrorCode = ErrorCodes.ErrorWhileDataSynchroniztion;
                 LogErrors($"{_FILE_NAME}.{nameof(SyncTasksFromServerAsync)}", ex);
             }
         }
@@ -149,7 +149,7 @@ namespace TalmeDor.UK.BusinessLogic
                         #region Get Education Content notification and all data into a json string
 
                         //Check if the workflow activity is viewed, then finish it on the server
-                        if (task.TaskStatus == TaskStatus.Viewed && task.TaskType == TaskTypes.WorkflowActivity)
+                        if (task.TaskStatus == TaskStatus.Read && task.TaskType == TaskTypes.WFIActivity)
                         {
                             // Both ShowExplanation and Explanation activities are finished on the
                             // server once they are viewed. Other activity types get no post here.
@@ -186,7 +186,7 @@ namespace TalmeDor.UK.BusinessLogic
                         task.ErrorCode = response.ErrorCode;
 
                         //Update the code into local database for Task
-                        if (response.ErrorCode == ErrorCodes.Success)
+                        if (response.ErrorCode == ErrorCodes.NoError)
                         {
                             task.IsSynced = true;
                         }
@@ -202,12 +202,12 @@ namespace TalmeDor.UK.BusinessLogic
                     await new TasksDatabase().UpdateTasksSyncStatusAsync(tasksData);
 
                     //Prepare the error response, if there are any records failed to sync                
-                    MapErrorResponse(returnResult, tasksData.Tasks.Count, tasksData.Tasks.FirstOrDefault(c => c.ErrorCode != ErrorCodes.Success));
+                    MapErrorResponse(returnResult, tasksData.Tasks.Count, tasksData.Tasks.FirstOrDefault(c => c.ErrorCode != ErrorCodes.NoError));
                 }
             }
             catch (Exception ex)
             {
-                returnResult.ErrorCode = ErrorCodes.TasksService_SyncTasksToServerAsync_Exception;
+                returnResult.ErrorCode = ErrorCodes.ErrorWhileDataSynchroniztion;
                 LogErrors($"{nameof(TasksService)}{nameof(SyncTasksToServerAsync)}()", ex);
             }
         }
@@ -333,13 +333,13 @@ namespace TalmeDor.UK.BusinessLogic
                         // Workflow activities choose their icon by activity type, and other tasks
                         // by task type. The setting value is appended to the embedded image
                         // namespace.
-                        taskdata.TaskIcon = taskdata.TaskType != TaskTypes.WorkflowActivity ?
+                        taskdata.TaskIcon = taskdata.TaskType != TaskTypes.WFIActivity ?
                                                 "TalmeDor.UK.Images." + GetSettingValueByKey(taskdata.TaskType.ToString()) :
                                                 "TalmeDor.UK.Images." + GetSettingValueByKey(taskdata.WFActivityType.ToString());
                     });
                     // ErrorCode is set to Success only when tasks were found. In the empty case
                     // only ErrorDescription is set.
-                    tasksPageData.ErrorCode = ErrorCodes.Success;
+                    tasksPageData.ErrorCode = ErrorCodes.NoError;
                 }
                 else
                 {
@@ -352,7 +352,7 @@ namespace TalmeDor.UK.BusinessLogic
             {
                 // The error description is looked up from the error code so the screen can display
                 // it.
-                tasksPageData.ErrorCode = ErrorCodes.TasksService_GetTasksListDataAsync_Exception;
+                tasksPageData.ErrorCode = ErrorCodes.ErrorWhileRetrievingRecords;
                 tasksPageData.ErrorDescription = GetErrorDescription(tasksPageData.ErrorCode.ToString());
                 LogErrors($"{nameof(TasksService)}.{nameof(GetTasksListDataAsync)}()", ex);
             }
@@ -375,7 +375,7 @@ namespace TalmeDor.UK.BusinessLogic
             }
             catch (Exception ex)
             {
-                returnResult.ErrorCode = ErrorCodes.TasksService_UpdateTaskStatusAsync_Exception;
+                returnResult.ErrorCode = ErrorCodes.ErrorWhileUpdatingRecords;
                 LogErrors($"{nameof(TasksService)}.{nameof(UpdateTaskStatusAsync)}()", ex);
             }
         }
@@ -406,11 +406,11 @@ namespace TalmeDor.UK.BusinessLogic
                 }
                 // A missing task still reports Success; RecordCount of 0 is what tells the caller
                 // that nothing was found.
-                tasksUIData.ErrorCode = ErrorCodes.Success;
+                tasksUIData.ErrorCode = ErrorCodes.NoError;
             }
             catch (Exception ex)
             {
-                tasksUIData.ErrorCode = ErrorCodes.TasksService_GetTasksListDataAsync_Exception;
+                tasksUIData.ErrorCode = ErrorCodes.ErrorWhileRetrievingRecords;
                 LogErrors($"{nameof(TasksService)}.{nameof(GetTaskDataAsync)}", ex);
             }
         }

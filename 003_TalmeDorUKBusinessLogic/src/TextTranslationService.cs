@@ -43,7 +43,7 @@ namespace TalmeDor.UK.BusinessLogic
         public async Task SyncTextTranslationsFromServerAsync(BaseDTO returnResult, HttpClient httpClient, DateTimeOffset? lastSyncDateTime, CancellationToken cancellationToken)
         {
             // Any failure, including a cancelled token or a bad number in the data, leaves
-            // returnResult as DataSyncFailedFromServer; nothing is rethrown to the caller.
+            // returnResult as ErrorWhileDataSynchroniztion; nothing is rethrown to the caller.
             try
             {
                 ServiceDTO response = new ServiceDTO();
@@ -54,7 +54,7 @@ namespace TalmeDor.UK.BusinessLogic
                 var httpRequestModel = new HttpRequestModel<List<KeyValuePair<string, string>>>
                 {
                     CancellationToken = cancellationToken,
-                    AuthType = AuthorizationType.Anonymous,
+                    AuthType = AuthorizationType.Basic,
                     URLWithoutBaseURL = await new SettingsService().GetSettingsValueByKeyAsync("GetTextTranslationsUrlKey"),
                     QueryParameters = new Dictionary<string, string>() { { "MobileApp", Preferences.Get("AppName", null) },
                         { "LanguageCode", Preferences.Get("UserPrefLanguage", string.Empty) }, {"page[size]", "500"},
@@ -63,10 +63,10 @@ namespace TalmeDor.UK.BusinessLogic
 
                 // The call fills response rather than returning a value; its ErrorCode is copied
                 // to returnResult before any data is read.
-                await httpService.GetAsync<List<KeyValuePair<string, string>>>(response, httpRequestModel, ErrorCodes.None);
+                await httpService.GetAsync<List<KeyValuePair<string, string>>>(response, httpRequestModel, ErrorCodes.NoError);
 
                 returnResult.ErrorCode = response.ErrorCode;
-                if (returnResult.ErrorCode == ErrorCodes.None)
+                if (returnResult.ErrorCode == ErrorCodes.NoError)
                 {
                     // An empty or missing data array is not an error: ErrorCode stays None and
                     // RecordCount is left untouched.
@@ -98,7 +98,7 @@ namespace TalmeDor.UK.BusinessLogic
             }
             catch (Exception ex)
             {
-                returnResult.ErrorCode = ErrorCodes.DataSyncFailedFromServer;
+                returnResult.ErrorCode = ErrorCodes.ErrorWhileDataSynchroniztion;
 
                 LogErrors("TextTranslationService.SyncTextTranslationsFromServerAsync", ex);
             }
@@ -127,12 +127,12 @@ namespace TalmeDor.UK.BusinessLogic
                     textTranslationData = await textTranslationsDB.GetTextTranslationAsync(contentTitle, locale);
                 }
                 // If the database returns null here, setting ErrorCode throws and the catch
-                // reports CouldNotReadDataFromDevice, but the method then returns null.
-                textTranslationData.ErrorCode = ErrorCodes.None;
+                // reports ErrorWhileRetrievingRecords, but the method then returns null.
+                textTranslationData.ErrorCode = ErrorCodes.NoError;
             }
             catch (Exception ex)
             {
-                textTranslationData.ErrorCode = ErrorCodes.CouldNotReadDataFromDevice;
+                textTranslationData.ErrorCode = ErrorCodes.ErrorWhileRetrievingRecords;
 
                 LogErrors("TextTranslationService.GetTextTranslationsByContentTitleAsync", ex);
             }

@@ -26,7 +26,7 @@ namespace TalmeDor.UK.BusinessLogic
                 await httpService.GetAsync<List<KeyValuePair<string, string>>>(response, new HttpRequestModel<List<KeyValuePair<string, string>>>()
                 {
                     CancellationToken = CancellationToken.None,
-                    AuthType = AuthorizationType.None,
+                    AuthType = AuthorizationType.Basic,
                     URLWithoutBaseURL = "jsonapi/Comps/CurrentDateTime"
                 }).ConfigureAwait(false);
                 // Copies the transport result first, so a failed request skips parsing and falls
@@ -34,7 +34,7 @@ namespace TalmeDor.UK.BusinessLogic
                 operationResult.ErrorCode = response.ErrorCode;
                 operationResult.ErrorDescription = response.ErrorDescription;
 
-                if (response.ErrorCode == ErrorCodes.None)
+                if (response.ErrorCode == ErrorCodes.NoError)
                 {
                     JToken checkdateJToken = CheckServiceResponseDataAsync(response.Response);
                     // A successful call with no data leaves ErrorCode as None, so CreatedOn is not
@@ -44,13 +44,13 @@ namespace TalmeDor.UK.BusinessLogic
                         if (!string.IsNullOrWhiteSpace((string)checkdateJToken[0]["CurrentDateTime"]))
                         {
                             operationResult.CreatedOn = (DateTimeOffset)checkdateJToken[0]["CurrentDateTime"];
-                            operationResult.ErrorCode = ErrorCodes.None;
+                            operationResult.ErrorCode = ErrorCodes.NoError;
                         }
                         else
                         {
                             // A blank CurrentDateTime is treated as unreachable so the device
                             // clock is used instead.
-                            operationResult.ErrorCode = ErrorCodes.ServerNotReachable;
+                            operationResult.ErrorCode = ErrorCodes.ConnectFailure;
                         }
                     }
                 }
@@ -59,11 +59,11 @@ namespace TalmeDor.UK.BusinessLogic
             {
                 // Any parse or cast failure lands here and also triggers the device-clock
                 // fallback.
-                operationResult.ErrorCode = ErrorCodes.UnknowError;
+                operationResult.ErrorCode = ErrorCodes.Error;
                 LogErrors("UTCDateTimeService.SyncUTCDateTimeFromServerAsync()", ex);
             }
 
-            if (operationResult.ErrorCode != ErrorCodes.None)
+            if (operationResult.ErrorCode != ErrorCodes.NoError)
             {
                 operationResult.CreatedOn = System.DateTimeOffset.UtcNow;
             }

@@ -36,18 +36,18 @@ namespace TalmeDor.UK.BusinessLogic
         public void SaveUserPreferences(UserPreferencesDTO userPreferences)
         {
             // Keys are written one at a time, so a failure partway leaves the earlier keys saved
-            // while the whole call reports UnableToSaveDataToDevice.
+            // while the whole call reports ErrorWhileInsertingRecords.
             try
             {
                 foreach (var item in userPreferences.Preferences)
                 {
                     Preferences.Set(item.Key, item.Value);
                 }
-                userPreferences.ErrorCode = ErrorCodes.None;
+                userPreferences.ErrorCode = ErrorCodes.NoError;
             }
             catch (Exception ex)
             {
-                userPreferences.ErrorCode = ErrorCodes.UnableToSaveDataToDevice;
+                userPreferences.ErrorCode = ErrorCodes.ErrorWhileInsertingRecords;
                 LogErrors("UserPreferencesService.SaveUserPreferencesAsync()", ex);
             }
         }
@@ -62,11 +62,11 @@ namespace TalmeDor.UK.BusinessLogic
             {
                 //Save selected user preference
                 Preferences.Set(userPreferenceData.Key, userPreferenceData.Value);
-                userPreferenceData.ErrorCode = ErrorCodes.None;
+                userPreferenceData.ErrorCode = ErrorCodes.NoError;
             }
             catch (Exception ex)
             {
-                userPreferenceData.ErrorCode = ErrorCodes.UnableToSaveDataToDevice;
+                userPreferenceData.ErrorCode = ErrorCodes.ErrorWhileInsertingRecords;
                 LogErrors("UserPreferencesService.SaveUserPreferenceAsync()", ex);
             }
         }
@@ -87,12 +87,12 @@ namespace TalmeDor.UK.BusinessLogic
                 // A key that has never been saved reads as an empty string, not null, so callers
                 // test with IsNullOrWhiteSpace.
                 userPreferenceData.Value = Preferences.Get(key, string.Empty);
-                userPreferenceData.ErrorCode = ErrorCodes.None;
+                userPreferenceData.ErrorCode = ErrorCodes.NoError;
                 
             }
             catch (Exception ex)
             {
-                userPreferenceData.ErrorCode = ErrorCodes.CouldNotReadDataFromDevice;
+                userPreferenceData.ErrorCode = ErrorCodes.ErrorWhileRetrievingRecords;
 
                 LogErrors("UserPreferencesService.GetPreferencesByKey()", ex);
             }
@@ -109,8 +109,8 @@ namespace TalmeDor.UK.BusinessLogic
             // With no stored status or a read error, launch restarts at language selection. A
             // stored value that is not a number makes Convert.ToInt16 throw to the caller, because
             // this line has no catch.
-            if (userPreferencesData == null || userPreferencesData.ErrorCode != ErrorCodes.None || string.IsNullOrWhiteSpace(userPreferencesData.Value))
-                return AppLaunchStatus.SelectedLanguage;
+            if (userPreferencesData == null || userPreferencesData.ErrorCode != ErrorCodes.NoError || string.IsNullOrWhiteSpace(userPreferencesData.Value))
+                return AppLaunchStatus.Startup;
             else
                 return (AppLaunchStatus)(Convert.ToInt16(userPreferencesData.Value));
         }
@@ -138,7 +138,7 @@ namespace TalmeDor.UK.BusinessLogic
                 // The text translation sync date is reset only after the language is saved. The
                 // next sync then sends the default date and downloads the texts for the new
                 // language.
-                if (userPreferenceData.ErrorCode == ErrorCodes.None)
+                if (userPreferenceData.ErrorCode == ErrorCodes.NoError)
                 {
                     //Set LastSyncDateTime as empty
                     await new DataSyncService().UpdateDateSyncedFromServerAsync(resultData, DataSyncFor.TextTranslations, GetDefaultDateTime());
@@ -146,7 +146,7 @@ namespace TalmeDor.UK.BusinessLogic
             }
             catch (Exception ex)
             {
-                resultData.ErrorCode = ErrorCodes.UnableToSaveDataToDevice;
+                resultData.ErrorCode = ErrorCodes.ErrorWhileInsertingRecords;
                 LogErrors("UserPreferencesService.SaveSelectedLanguageAsync()", ex);
             }
         }
@@ -191,7 +191,7 @@ namespace TalmeDor.UK.BusinessLogic
             }
             catch (Exception ex)
             {
-                userPreferenceData.ErrorCode = ErrorCodes.UnableToSaveDataToDevice;
+                userPreferenceData.ErrorCode = ErrorCodes.ErrorWhileInsertingRecords;
                 LogErrors("UserPreferencesService.SetHealthStatusForUser()", ex);
             }
         }
@@ -202,7 +202,7 @@ namespace TalmeDor.UK.BusinessLogic
         public void ClearUsersHealthStatus()
         {
             //Clear Body Weight status
-            UpdateHealthStatus(ObservationType.BodyWeight, "0");
+            UpdateHealthStatus(ObservationType.Weight, "0");
 
             //Clear Oxygen saturation status
             UpdateHealthStatus(ObservationType.OxygenSaturation, "0");
@@ -231,7 +231,7 @@ namespace TalmeDor.UK.BusinessLogic
             }
             catch (Exception ex)
             {
-                userPreferenceData.ErrorCode = ErrorCodes.UnableToSaveDataToDevice;
+                userPreferenceData.ErrorCode = ErrorCodes.ErrorWhileInsertingRecords;
                 LogErrors("UserPreferencesService.UpdateHealthStatusAsync()", ex);
             }
         }
@@ -253,10 +253,10 @@ namespace TalmeDor.UK.BusinessLogic
                 SaveUserPreference(appLaunchStatusData);
 
                 //Set IsFirstSyncComplete key value to update the user of the start of the app
-                if (appLaunchStatus == AppLaunchStatus.DataSyncComplete)
+                if (appLaunchStatus == AppLaunchStatus.AfterDashboard)
                 {
                     // IsFirstSyncComplete is true only while the stored launch status is
-                    // DataSyncComplete; any other status turns it back to false.
+                    // AfterDashboard; any other status turns it back to false.
                     Preferences.Set("IsFirstSyncComplete", true);
                 }
                 else
@@ -282,7 +282,7 @@ namespace TalmeDor.UK.BusinessLogic
             var userPreferencesData = GetPreferencesByKey($"{observationType.ToString()}EnabledStatus");
             // A read error, an empty value and statuses 1 to 3 or 5 all count as connected here;
             // only "0" and "4" return false.
-            if ((userPreferencesData.ErrorCode == ErrorCodes.None) && (userPreferencesData != null))
+            if ((userPreferencesData.ErrorCode == ErrorCodes.NoError) && (userPreferencesData != null))
             {
                 if ((userPreferencesData.Value == "0") || (userPreferencesData.Value == "4"))
                 {

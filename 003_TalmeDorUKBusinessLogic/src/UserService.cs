@@ -86,7 +86,7 @@ namespace TalmeDor.UK.BusinessLogic
                 // Any exception, including a cast or base64 failure in one record, fails the whole
                 // batch under this single code. Nothing is saved, because mapping finishes before
                 // the save.
-                returnResult.ErrorCode = Enums.ErrorCodes.ProviderProfilesSyncFromServerFailed;
+                returnResult.ErrorCode = Enums.ErrorCodes.ErrorWhileDataSynchroniztion;
                 LogErrors($"{_FILE_NAME}.{nameof(SyncProfessionalsProfilesFromServerAsync)}()", ex);
             }
         }
@@ -127,14 +127,14 @@ namespace TalmeDor.UK.BusinessLogic
         /// <summary>
         /// Downloads either the patient's own profile or the linked provider profiles, chosen by
         /// syncDataFor, and stores them with the second argument of SaveUserDataAsync set to false.
-        /// Any value other than UserProfileData takes the provider path.
+        /// Any value other than Patient takes the provider path.
         /// </summary>
         internal async Task SyncProfilesFromServerAsync(BaseDTO returnResult, Enums.DataSyncFor syncDataFor, DateTimeOffset lastSyncedDate, CancellationToken cancellationToken)
         {
             try
             {
                 UserDTO profileData = new UserDTO();
-                if (syncDataFor == Enums.DataSyncFor.UserProfileData)
+                if (syncDataFor == Enums.DataSyncFor.Patient)
                 {
                     await GetUserProfileFromServerAsync(profileData, lastSyncedDate, cancellationToken);
                 }
@@ -157,7 +157,7 @@ namespace TalmeDor.UK.BusinessLogic
             }
             catch (Exception ex)
             {
-                returnResult.ErrorCode = Enums.ErrorCodes.ProviderProfilesSyncFromServerFailed;
+                returnResult.ErrorCode = Enums.ErrorCodes.ErrorWhileDataSynchroniztion;
                 LogErrors($"{_FILE_NAME}.{nameof(SyncProfilesFromServerAsync)}()", ex);
             }
         }
@@ -204,7 +204,7 @@ namespace TalmeDor.UK.BusinessLogic
             }
             catch (Exception ex)
             {
-                returnResult.ErrorCode = Enums.ErrorCodes.ProfileSyncToServerFailed;
+                returnResult.ErrorCode = Enums.ErrorCodes.ErrorWhileDataSynchroniztion;
                 LogErrors($"{_FILE_NAME}{nameof(SyncUserProfileToServerAsync)}()", ex);
             }
         }
@@ -224,7 +224,7 @@ namespace TalmeDor.UK.BusinessLogic
                 // patient is found by the user name held in secure storage.
                 if (providerId > 0 || !string.IsNullOrWhiteSpace(userChatID))
                 {
-                    userDetails = await new UserDatabase().GetUserDataAsync(providerId, null, Enums.UserType.Unknown, userChatID).ConfigureAwait(false);
+                    userDetails = await new UserDatabase().GetUserDataAsync(providerId, null, Enums.UserType.AllTypes, userChatID).ConfigureAwait(false);
                 }
                 else
                 {
@@ -247,7 +247,7 @@ namespace TalmeDor.UK.BusinessLogic
             }
             catch (Exception ex)
             {
-                userDetails.ErrorCode = Enums.ErrorCodes.FailedToGetUserDetails;
+                userDetails.ErrorCode = Enums.ErrorCodes.ErrorWhileRetrievingRecords;
                 userDetails.ErrorDescription = GetErrorDescription(userDetails.ErrorCode.ToString());
                 LogErrors($"{_FILE_NAME}.{nameof(GetUserProfileAsync)}()", ex);
             }
@@ -268,7 +268,7 @@ namespace TalmeDor.UK.BusinessLogic
             }
             catch (Exception ex)
             {
-                userDetails.ErrorCode = Enums.ErrorCodes.FailedToGetUsersData;
+                userDetails.ErrorCode = Enums.ErrorCodes.ErrorWhileRetrievingRecords;
                 LogErrors($"{_FILE_NAME}.{nameof(GetUserDataAsync)}()", ex);
             }
         }
@@ -287,7 +287,7 @@ namespace TalmeDor.UK.BusinessLogic
             }
             catch (Exception ex)
             {
-                userData.ErrorCode = Enums.ErrorCodes.UserDataSaveFailed;
+                userData.ErrorCode = Enums.ErrorCodes.ErrorWhileInsertingRecords;
                 LogErrors($"{_FILE_NAME}.{nameof(SaveUserProfileDataAsync)}", ex);
             }
         }
@@ -306,7 +306,7 @@ namespace TalmeDor.UK.BusinessLogic
             }
             catch (Exception ex)
             {
-                result.ErrorCode = Enums.ErrorCodes.UserDataSaveFailed;
+                result.ErrorCode = Enums.ErrorCodes.ErrorWhileInsertingRecords;
                 LogErrors($"{_FILE_NAME}.{nameof(UpdateUserDataAsync)}()", ex);
             }
         }

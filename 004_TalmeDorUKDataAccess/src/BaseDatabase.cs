@@ -26,19 +26,19 @@ namespace TalmeDor.UK.DataAccess
             // Config types other than these two keep an expected size of zero.
             switch (configType)
             {                
-                case DataSyncFor.CarePlan:
+                case DataSyncFor.Setting:
                     expectedSize = 459;
                     break;
-                case DataSyncFor.SleepLog:
+                case DataSyncFor.LocalizationResource:
                     expectedSize = 863;
                     break;
             }
-            // SleepLog accepts any positive multiple of its size, for example 1726 but not 864.
+            // LocalizationResource accepts any positive multiple of its size, for example 1726 but not 864.
             // Other types must match the size exactly. When the expected size is zero, the modulo
             // throws DivideByZeroException.
-            if ((configType != DataSyncFor.SleepLog && configData.RecordCount != expectedSize) || (configData.RecordCount < 1 || configData.RecordCount % expectedSize != 0))
+            if ((configType != DataSyncFor.LocalizationResource && configData.RecordCount != expectedSize) || (configData.RecordCount < 1 || configData.RecordCount % expectedSize != 0))
             {
-                configData.ErrorCode = ErrorCodes.InconsistentStorage;
+                configData.ErrorCode = ErrorCodes.MismatchError;
             }
         }
     }

@@ -1,6 +1,6 @@
 using TalmeDor.UK.Models;
 using TalmeDor.UK.Utilities;
-using TalmeDor.UK.Utilities.Constants;
+using static TalmeDor.UK.Utilities.Constants;
 using static TalmeDor.UK.Utilities.Enums;
 using System.Linq;
 using System.Threading.Tasks;
@@ -111,7 +111,7 @@ namespace TalmeDor.UK.DataAccess
             });
             // This is set only after the transaction completes. An exception escapes the method
             // before this line, so ErrorCode is not changed in that case.
-            medicalRecordsData.ErrorCode = ErrorCodes.None;
+            medicalRecordsData.ErrorCode = ErrorCodes.NoError;
         }
     }
 }

@@ -47,12 +47,13 @@ namespace TalmeDor.UK.DataAccess
                         // CreatedOn is not set on update, so whatever the incoming object carries
                         // is written over the stored value.
                         chat.LastModifiedOn = chatsData.LastModifiedOn;
+                        chat.MessageID = result.MessageID;
                         transaction.Update(chat);
                     }
                 }
             });
             // Reached only when the transaction did not throw.
-            chatsData.ErrorCode = ErrorCodes.Successful;
+            chatsData.ErrorCode = ErrorCodes.NoError;
         }
 
         /// <summary>
@@ -65,7 +66,7 @@ namespace TalmeDor.UK.DataAccess
             // Marks every unread message from this sender as read; messages the user sent are
             // untouched because only SenderId is matched.
             await DataBaseConnection.SqlConnection.QueryAsync<ChatModel>("UPDATE ChatModel SET IsRead = 1 WHERE SenderId = ? AND IsRead = 0", userChatId);
-            baseDTO.ErrorCode = ErrorCodes.Successful;
+            baseDTO.ErrorCode = ErrorCodes.NoError;
         }
         /// <summary>
         /// Inserts the chat asynchronous.
@@ -107,7 +108,7 @@ namespace TalmeDor.UK.DataAccess
             // Fills three results on chatData: one summary row per provider, unread counts per
             // sender, and the total unread count from providers.
             var sqLiteAsyncConnection = DataBaseConnection.SqlConnection;
-            string userTypeString = Convert.ToString(UserType.Provider);
+            string userTypeString = Convert.ToString(UserType.Professional);
             // A RecordCount of -1 means no limit; any other value, including 0, is appended as a
             // LIMIT clause.
             string recordCount = chatData.RecordCount != -1 ? "LIMIT  " + chatData.RecordCount : "";
@@ -159,7 +160,7 @@ namespace TalmeDor.UK.DataAccess
                 // branches.
                 userChatDTO.Chats = dbChats.Take(numberOfChatToDisplay).ToList();
             }
-            userChatDTO.ErrorCode = ErrorCodes.Successful;
+            userChatDTO.ErrorCode = ErrorCodes.NoError;
         }
 
         /// <summary>
@@ -230,7 +231,7 @@ namespace TalmeDor.UK.DataAccess
                 }
             });
             // Set only after the whole transaction completes without an exception.
-            conversations.ErrorCode = ErrorCodes.Successful;
+            conversations.ErrorCode = ErrorCodes.NoError;
         }
 
         /// <summary>

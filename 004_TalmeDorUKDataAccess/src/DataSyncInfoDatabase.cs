@@ -52,7 +52,7 @@ namespace TalmeDor.UK.DataAccess
             // If any delete faults, the awaited group throws and the success code below is never
             // set.
             await Task.WhenAll(cleanUpTasks);
-            baseDTO.ErrorCode = TalmeDor.UK.Utilities.Enums.ErrorCodes.Success_0;
+            baseDTO.ErrorCode = TalmeDor.UK.Utilities.Enums.ErrorCodes.NoError;
         }
         /// <summary>
         /// Cleans master data
@@ -80,7 +80,7 @@ namespace TalmeDor.UK.DataAccess
             }
 
             await Task.WhenAll(cleanUpTasks);
-            baseDTO.ErrorCode = TalmeDor.UK.Utilities.Enums.ErrorCodes.Success_0;
+            baseDTO.ErrorCode = TalmeDor.UK.Utilities.Enums.ErrorCodes.NoError;
         }
         #endregion
 
@@ -109,8 +109,8 @@ namespace TalmeDor.UK.DataAccess
 
             syncForModel.SyncFromServerDateTime = updatedDate;
             // InsertOrReplaceAsync returns the number of rows written, so anything other than 1 is
-            // reported as Retry_4.
-            result.ErrorCode = await database.InsertOrReplaceAsync(syncForModel) == 1 ? Enums.ErrorCodes.Success_0 : Enums.ErrorCodes.Retry_4;
+            // reported as ErrorWhileInsertingRecords.
+            result.ErrorCode = await database.InsertOrReplaceAsync(syncForModel) == 1 ? Enums.ErrorCodes.NoError : Enums.ErrorCodes.ErrorWhileInsertingRecords;
         }
 
         /// <summary>
@@ -126,7 +126,7 @@ namespace TalmeDor.UK.DataAccess
                                                  .FirstOrDefaultAsync(x => x.SyncFor == dataSyncModel.SyncFor);
 
             // A new row takes the to-server time whatever the status, while an existing row only
-            // moves its to-server time forward on Completed_2, so a failed or partial upload does
+            // moves its to-server time forward on Done, so a failed or partial upload does
             // not advance it.
             if (syncForModel == null)
             {
@@ -138,7 +138,7 @@ namespace TalmeDor.UK.DataAccess
                     CreatedOn = GenericMethods.GetUTCDateTime(),
                 };
             }
-            else if (dataSyncModel.SyncToStatus == SyncStatus.Completed_2)
+            else if (dataSyncModel.SyncToStatus == SyncStatus.Done)
             {
                 syncForModel.SyncToServerDateTime = dataSyncModel.SyncToServerDateTime;
             }
@@ -146,7 +146,7 @@ namespace TalmeDor.UK.DataAccess
             // The status is copied in every case, including failures, so the next sync can see how
             // the last one ended.
             syncForModel.SyncToStatus = dataSyncModel.SyncToStatus;
-            dataSyncModel.ErrorCode = await database.InsertOrReplaceAsync(syncForModel) == 1 ? Enums.ErrorCodes.Success_0 : Enums.ErrorCodes.Retry_4;
+            dataSyncModel.ErrorCode = await database.InsertOrReplaceAsync(syncForModel) == 1 ? Enums.ErrorCodes.NoError : Enums.ErrorCodes.ErrorWhileInsertingRecords;
         }
 
         /// <summary>
@@ -173,15 +173,15 @@ namespace TalmeDor.UK.DataAccess
             dataSyncModel = await sqlConnection.Table<DataSyncModel>().FirstOrDefaultAsync(c => c.SyncFor == dataSyncFor);
 
             // Acts as a lock: while another sync is in progress and started less than waitTime
-            // minutes ago, the caller gets SyncWaitError_916 and the row is left unchanged. For
+            // minutes ago, the caller gets SyncInProgress and the row is left unchanged. For
             // example, with waitTime 5, a sync started 3 minutes before currentSyncDateTime
             // blocks, and one started 6 minutes before is taken over.
-            if (dataSyncModel?.SyncToStatus == SyncStatus.InProgress_1)
+            if (dataSyncModel?.SyncToStatus == SyncStatus.InProgress)
             {
                 var response = currentSyncDateTime - dataSyncModel.SyncToStartedDateTime;
                 if (response.TotalMinutes < waitTime)
                 {
-                    dataSyncModel.ErrorCode = Enums.ErrorCodes.SyncWaitError_916;
+                    dataSyncModel.ErrorCode = Enums.ErrorCodes.SyncInProgress;
                     return dataSyncModel;
                 }
             }
@@ -199,13 +199,13 @@ namespace TalmeDor.UK.DataAccess
 
             // Marks the sync as started now; a later UpdateDateSyncedToServerAsync call moves the
             // status on.
-            dataSyncModel.SyncToStatus = SyncStatus.InProgress_1;
+            dataSyncModel.SyncToStatus = SyncStatus.InProgress;
             dataSyncModel.SyncToStartedDateTime = currentSyncDateTime;
             dataSyncModel.LastModifiedOn = GenericMethods.GetUTCDateTime();
 
-            // A failed write here gives Failure_5 rather than Retry_4, so callers can tell a
+            // A failed write here gives ErrorWhileUpdatingRecords rather than ErrorWhileInsertingRecords, so callers can tell a
             // failed claim apart from a failed time update.
-            dataSyncModel.ErrorCode = await sqlConnection.InsertOrReplaceAsync(dataSyncModel) == 1 ? Enums.ErrorCodes.Success_0 : Enums.ErrorCodes.Failure_5;
+            dataSyncModel.ErrorCode = await sqlConnection.InsertOrReplaceAsync(dataSyncModel) == 1 ? Enums.ErrorCodes.NoError : Enums.ErrorCodes.ErrorWhileUpdatingRecords;
             return dataSyncModel;
         }
 
@@ -243,7 +243,7 @@ namespace TalmeDor.UK.DataAccess
              });
             // The success code is set only after the transaction finishes; an exception leaves it
             // unset.
-            dataSyncDTO.ErrorCode = Enums.ErrorCodes.Success_0;
+            dataSyncDTO.ErrorCode = Enums.ErrorCodes.NoError;
         }
 
         #endregion

@@ -63,7 +63,7 @@ namespace TalmeDor.UK.DataAccess
                     }
                 }
             });
-            diaryData.ErrorCode = ErrorCodes.Success_0;
+            diaryData.ErrorCode = ErrorCodes.NoError;
         }
 
         /// <summary>
@@ -150,7 +150,7 @@ namespace TalmeDor.UK.DataAccess
                     record = diaryData;
                     transaction.Update(record);
                 }
-                diaryData.ErrorCode = ErrorCodes.Success_0;
+                diaryData.ErrorCode = ErrorCodes.NoError;
             });
         }
 

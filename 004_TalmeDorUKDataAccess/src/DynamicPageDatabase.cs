@@ -56,7 +56,7 @@ namespace TalmeDor.UK.DataAccess
             });
             // The success code is set only after the transaction finishes; an exception leaves it
             // unset.
-            dynamicPageData.ErrorCode = ErrorCodes.Success_0;
+            dynamicPageData.ErrorCode = ErrorCodes.NoError;
         }
     }
 }

@@ -29,7 +29,7 @@ namespace TalmeDor.UK.DataAccess
                 educationData.Educations = await DataBaseConnection.SqlConnection.QueryAsync<EducationContentModel>($"Select * from {nameof(EducationContentModel)}" +
                 $" Where {nameof(EducationContentModel.AssignedFrom)} = ?" +
                 $" and {nameof(EducationContentModel.ShowLibrary)} = ? ORDER BY RANDOM() " +
-                $"{(noOfRecordsToDisplay > -1 ? $"LIMIT {noOfRecordsToDisplay}" : string.Empty)}", ActivityAssignedFrom.Admin, true, noOfRecordsToDisplay);
+                $"{(noOfRecordsToDisplay > -1 ? $"LIMIT {noOfRecordsToDisplay}" : string.Empty)}", ActivityAssignedFrom.Default, true, noOfRecordsToDisplay);
             }
             else
             {
@@ -40,7 +40,7 @@ namespace TalmeDor.UK.DataAccess
                                 $" Where {nameof(EducationContentModel.AssignedFrom)} = ?" +
                                 $" and {nameof(EducationContentModel.ShowLibrary)} = ?" +
                                 $" and {nameof(EducationContentModel.CategoryName)} = ? " +
-                                $"{(noOfRecordsToDisplay > -1 ? $"LIMIT {noOfRecordsToDisplay}" : string.Empty)}", ActivityAssignedFrom.Admin, true, educationCategory, noOfRecordsToDisplay);
+                                $"{(noOfRecordsToDisplay > -1 ? $"LIMIT {noOfRecordsToDisplay}" : string.Empty)}", ActivityAssignedFrom.Default, true, educationCategory, noOfRecordsToDisplay);
             }
         }
 

@@ -39,7 +39,7 @@ namespace TalmeDor.UK.DataAccess
             });
             // Success is set only after the transaction has finished. A thrown error leaves
             // ErrorCode unchanged.
-            filesData.ErrorCode = ErrorCodes.Success;
+            filesData.ErrorCode = ErrorCodes.NoError;
         }
 
         /// <summary>

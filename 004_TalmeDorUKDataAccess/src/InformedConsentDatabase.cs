@@ -43,7 +43,7 @@ namespace TalmeDor.UK.DataAccess
                     SaveConsentData(transaction, item);
                 }
             });
-            consentData.ErrorCode = ErrorCodes.Success;
+            consentData.ErrorCode = ErrorCodes.NoError;
         }
 
         /// <summary>
@@ -56,7 +56,7 @@ namespace TalmeDor.UK.DataAccess
             {
                 SaveConsentData(transaction, consentData);
             });
-            consentData.ErrorCode = ErrorCodes.Success;
+            consentData.ErrorCode = ErrorCodes.NoError;
         }
 
         /// <summary>

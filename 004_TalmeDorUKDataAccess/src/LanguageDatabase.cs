@@ -54,7 +54,7 @@ namespace TalmeDor.UK.DataAccess
             });
 
             // Set only after the transaction completes; if it throws, ErrorCode is left untouched.
-            languagesData.ErrorCode = Utilities.Enums.ErrorCodes.Success;
+            languagesData.ErrorCode = Utilities.Enums.ErrorCodes.NoError;
         }
 
 

@@ -84,7 +84,7 @@ namespace TalmeDor.UK.DataAccess
                     // items keep null PhotoOfUser and ProfileName, and items are kept even with no
                     // matching patient.
                     query = "SELECT A.*, U.UserPhoto AS PhotoOfUser, U.UserFullName AS ProfileName FROM MenuModel A " +
-                            $"LEFT JOIN UserModel U ON A.Target = '{Pages.ProfilePage}' AND U.UserName = ? AND U.UserType = '{UserType.Patient}' AND U.IsDeleted <> 1 " +
+                            $"LEFT JOIN UserModel U ON A.Target = '{Pages.UserProfilePage}' AND U.UserName = ? AND U.UserType = '{UserType.Patient}' AND U.IsDeleted <> 1 " +
                             $"WHERE A.GroupKey = ? AND A.SequenceNumber > 0 AND A.IsActive = 1 ORDER BY A.SequenceNumber ASC";
                     // Null arguments are bound as empty strings, which match no stored row instead
                     // of binding NULL.
@@ -98,9 +98,9 @@ namespace TalmeDor.UK.DataAccess
                     // that item's children at ItemLocation 1 with sequence 1 or 2. No ORDER BY, so
                     // result order is not fixed.
                     query = "SELECT A.*, U.UserPhoto AS PhotoOfUser, U.UserFullName AS ProfileName FROM MenuModel A " +
-                            $"LEFT JOIN UserModel U ON A.Target = '{Pages.ProfilePage}' AND U.UserName = ? AND U.UserType = '{UserType.Patient}' AND U.IsDeleted <> 1 " +
+                            $"LEFT JOIN UserModel U ON A.Target = '{Pages.UserProfilePage}' AND U.UserName = ? AND U.UserType = '{UserType.Patient}' AND U.IsDeleted <> 1 " +
                             $"WHERE A.SettingKey = ? AND A.SequenceNumber > 0 AND A.IsActive = 1 AND (A.Target <> '' OR A.Target <> null) UNION ALL " +
-                            $"SELECT B.*, U.UserPhoto AS PhotoOfUser, U.UserFullName AS ProfileName FROM MenuModel A, MenuModel B LEFT JOIN UserModel U ON B.Target = '{Pages.ProfilePage}' AND U.UserName = ? AND U.UserType = '{UserType.Patient}' AND U.IsDeleted <> 1 " +
+                            $"SELECT B.*, U.UserPhoto AS PhotoOfUser, U.UserFullName AS ProfileName FROM MenuModel A, MenuModel B LEFT JOIN UserModel U ON B.Target = '{Pages.UserProfilePage}' AND U.UserName = ? AND U.UserType = '{UserType.Patient}' AND U.IsDeleted <> 1 " +
                             $"WHERE A.SettingKey = ? AND A.SequenceNumber > 0 AND A.IsActive = 1 AND A.Key = B.GroupKey AND B.ItemLocation = 1 AND B.IsActive = 1 AND B.SequenceNumber IN (1,2)";
                     // Four placeholders across both halves of the union, so user name and key are
                     // each bound twice, in that order.
@@ -113,11 +113,11 @@ namespace TalmeDor.UK.DataAccess
                     // limit.
                     if (recordCount == -1)
                         query = $"SELECT A.*, U.UserPhoto AS PhotoOfUser, U.UserFullName AS ProfileName FROM MenuModel A " +
-                            $"LEFT JOIN UserModel U ON A.Target = '{Pages.ProfilePage}' AND U.UserName = ? AND U.UserType = '{UserType.Patient}' AND U.IsDeleted <> 1 " +
+                            $"LEFT JOIN UserModel U ON A.Target = '{Pages.UserProfilePage}' AND U.UserName = ? AND U.UserType = '{UserType.Patient}' AND U.IsDeleted <> 1 " +
                             $"WHERE A.GroupKey = ? AND A.ItemLocation = {(int)location} AND A.SequenceNumber > 0 AND A.IsActive = 1 ORDER BY A.SequenceNumber ASC";
                     else
                         query = $"SELECT A.*, U.UserPhoto AS PhotoOfUser, U.UserFullName AS ProfileName FROM MenuModel A " +
-                            $"LEFT JOIN UserModel U ON A.Target = '{Pages.ProfilePage}' AND U.UserName = ? AND U.UserType = '{UserType.Patient}' AND U.IsDeleted <> 1 " +
+                            $"LEFT JOIN UserModel U ON A.Target = '{Pages.UserProfilePage}' AND U.UserName = ? AND U.UserType = '{UserType.Patient}' AND U.IsDeleted <> 1 " +
                             $"WHERE A.SettingKey = ? AND A.ItemLocation = {(int)location} AND A.SequenceNumber > 0 AND A.IsActive = 1 ORDER BY A.SequenceNumber ASC";
                     parameters = new object[] { userName ?? string.Empty, key ?? string.Empty };
 
@@ -169,7 +169,7 @@ namespace TalmeDor.UK.DataAccess
             // Same filters and profile join as the top-level default query, but always by
             // GroupKey.
             string query = $"SELECT A.*, U.UserPhoto AS PhotoOfUser, U.UserFullName AS ProfileName FROM MenuModel A " +
-                            $"LEFT JOIN UserModel U ON A.Target = '{Pages.ProfilePage}' AND U.UserName = ? AND U.UserType = '{UserType.Patient}' AND U.IsDeleted <> 1 " +
+                            $"LEFT JOIN UserModel U ON A.Target = '{Pages.UserProfilePage}' AND U.UserName = ? AND U.UserType = '{UserType.Patient}' AND U.IsDeleted <> 1 " +
                             $"WHERE A.GroupKey = ? AND A.ItemLocation = {(int)location} AND A.SequenceNumber > 0 AND A.IsActive = 1 ORDER BY A.SequenceNumber ASC";
 
             menuData.AddRange(await DataBaseConnection.SqlConnection.QueryAsync<MenuModel>(query, userName ?? string.Empty, key ?? string.Empty));

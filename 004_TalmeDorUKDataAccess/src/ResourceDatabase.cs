@@ -43,7 +43,7 @@ namespace TalmeDor.UK.DataAccess
                     "WHERE R.Locale = ? " +
                     "AND R.ResourceGroup IN (" + string.Join(",", groupList.Select(x => "?")) + ")", parameters.ToArray());
 
-            resourceData.ErrorCode = ErrorCodes.Success;
+            resourceData.ErrorCode = ErrorCodes.NoError;
         }
 
         /// <summary>
@@ -144,7 +144,7 @@ namespace TalmeDor.UK.DataAccess
             }
 
             //Verify Resource Details from SyncConfiguration table
-            VerifyConfig(configData, DataSyncFor.ResourceSyncFrequency);
+            VerifyConfig(configData, DataSyncFor.LocalizationResource);
         }
 
         /// <summary>

@@ -102,7 +102,7 @@ namespace TalmeDor.UK.DataAccess
             settingsConfig.RecordCount = await DataBaseConnection.SqlConnection.ExecuteScalarAsync<int>("SELECT (SELECT COUNT(1) FROM SyncConfigurationModel) +  (SELECT COUNT(1) FROM DashboardSettingModel) + (SELECT COUNT(1) FROM SettingsModel)");
 
             //Verify Settings Details from SyncConfiguration table
-            VerifyConfig(settingsConfig, DataSyncFor.SettingsSyncFrequency);
+            VerifyConfig(settingsConfig, DataSyncFor.Setting);
         }
 
         /// <summary>

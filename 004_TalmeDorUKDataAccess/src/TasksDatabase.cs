@@ -63,7 +63,7 @@ namespace TalmeDor.UK.DataAccess
             await DataBaseConnection.SqlConnection.QueryAsync<TasksModel>(
                                                                      "UPDATE TasksModel SET TaskStatus = ? , LastModifiedOn=?, IsSynced = 0 WHERE ServerId = ? ", taskStatus, GenericMethods.GetUTCDateTime(), taskServerId);
             // Set whether or not any row matched.
-            returnResult.ErrorCode = ErrorCodes.Success;
+            returnResult.ErrorCode = ErrorCodes.NoError;
 
         }
 
@@ -103,7 +103,7 @@ namespace TalmeDor.UK.DataAccess
             // Lists holding an open status leave out QuestionnaireScore. Both queries hide tasks
             // whose VisibleFromDate is still ahead and sort by SortOrder, EndDate, TaskType, then
             // description ignoring case.
-            taskData.Tasks = (taskStatus.Contains(TaskStatus.InProgress) || taskStatus.Contains(TaskStatus.ToDo)) ?
+            taskData.Tasks = (taskStatus.Contains(TaskStatus.InProgress) || taskStatus.Contains(TaskStatus.Open)) ?
                     await DataBaseConnection.SqlConnection.QueryAsync<TasksListUIModel>(
                                                    "SELECT ServerId as TaskServerId, TaskType, TaskStatus, WFActivityType, WFInstActIdentifier, ShortDescription, Description, EndDate, SupportMobile, VisibleFromDate FROM TasksModel WHERE TaskStatus IN (" + GetStatusString(taskStatus) + ") AND VisibleFromDate <= ? ORDER BY SortOrder, EndDate, TaskType, LOWER(Description)" + limit, GenericMethods.GetUTCDateTime())
 
@@ -120,7 +120,7 @@ namespace TalmeDor.UK.DataAccess
         {
             taskData.LastModifiedOn = GenericMethods.GetUTCDateTime().ToLocalTime().Date.ToUniversalTime();
             taskData.RecordCount = await DataBaseConnection.SqlConnection.Table<TasksModel>().Where(
-                t => (t.TaskStatus == TaskStatus.InProgress || t.TaskStatus == TaskStatus.ToDo) && t.VisibleFromDate <= System.DateTimeOffset.UtcNow)?.CountAsync();
+                t => (t.TaskStatus == TaskStatus.InProgress || t.TaskStatus == TaskStatus.Open) && t.VisibleFromDate <= System.DateTimeOffset.UtcNow)?.CountAsync();
         }
 
         /// <summary>

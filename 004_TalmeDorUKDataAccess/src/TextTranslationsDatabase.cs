@@ -42,7 +42,7 @@ namespace TalmeDor.UK.DataAccess
                         }
                     }
                     // Reached only when every row was written without an exception.
-                    textTranslations.ErrorCode = ErrorCodes.Success;
+                    textTranslations.ErrorCode = ErrorCodes.NoError;
                 });
         }
 

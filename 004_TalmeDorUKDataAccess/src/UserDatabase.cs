@@ -24,7 +24,7 @@ namespace TalmeDor.UK.DataAccess
                     SaveUserData(transaction, user, isProfessional);
                 }
             });
-            userData.ErrorCode = ErrorCodes.None;
+            userData.ErrorCode = ErrorCodes.NoError;
         }
 
         /// <summary>
@@ -38,7 +38,7 @@ namespace TalmeDor.UK.DataAccess
                 SaveUserData(transaction, userData, false);
             });
 
-            userData.ErrorCode = ErrorCodes.None;
+            userData.ErrorCode = ErrorCodes.NoError;
         }
 
         /// <summary>
@@ -67,7 +67,7 @@ namespace TalmeDor.UK.DataAccess
 
             // Only one Self row is kept, so it is matched by type alone. Other users are matched
             // by server id and type together.
-            UserModel searchedUser = user.UserType == UserType.Self.ToString()
+            UserModel searchedUser = user.UserType == UserType.Patient.ToString()
                                      ? transaction.FindWithQuery<UserModel>("SELECT * FROM UserModel WHERE UserType = ?", user.UserType)
                                      : transaction.FindWithQuery<UserModel>("SELECT * FROM UserModel WHERE ServerUserID = ? AND UserType = ?",
                                                                              user.ServerUserID, user.UserType);
@@ -127,28 +127,28 @@ namespace TalmeDor.UK.DataAccess
                 {
                     switch (updateTimeFor)
                     {
-                        case UpdateUserDataFor.Login:
+                        case UpdateUserDataFor.LoginDateTime:
                             transaction.Execute("UPDATE UserModel SET LoginDateTime = ? WHERE UserName = ?", GenericMethods.GetUTCDateTime(), userName);
                             break;
-                        case UpdateUserDataFor.Passcode:
+                        case UpdateUserDataFor.PasscodeSetDateTime:
                             transaction.Execute("UPDATE UserModel SET PasscodeSetDateTime = ? WHERE UserName = ?", GenericMethods.GetUTCDateTime(), userName);
                             break;
-                        case UpdateUserDataFor.SMS:
+                        case UpdateUserDataFor.SMSEnteredDateTime:
                             transaction.Execute("UPDATE UserModel SET SMSEnteredDateTime = ? WHERE UserName = ?", GenericMethods.GetUTCDateTime(), userName);
                             break;
                     }
                 }
                 else
                 {
-                    if (updateTimeFor == UpdateUserDataFor.Login)
+                    if (updateTimeFor == UpdateUserDataFor.LoginDateTime)
                     {
-                        SaveUserData(transaction, new UserModel { UserName = userName, UserType = UserType.Self.ToString(), LoginDateTime = GenericMethods.GetUTCDateTime() }, false);
+                        SaveUserData(transaction, new UserModel { UserName = userName, UserType = UserType.Patient.ToString(), LoginDateTime = GenericMethods.GetUTCDateTime() }, false);
                     }
                 }
 
                 // Set inside the transaction delegate, so it is reached only when every statement
                 // above succeeds.
-                result.ErrorCode = ErrorCodes.None;
+                result.ErrorCode = ErrorCodes.NoError;
             });
         }
 
@@ -179,7 +179,7 @@ namespace TalmeDor.UK.DataAccess
         /// when it is not None. With all defaults, the query matches ServerUserID 0. Deleted users
         /// are never returned.
         /// </summary>
-        public async Task<UserModel> GetUserDataAsync(long userId = 0, string userName = null, UserType userType = UserType.None, string userChatId = null)
+        public async Task<UserModel> GetUserDataAsync(long userId = 0, string userName = null, UserType userType = UserType.AllTypes, string userChatId = null)
         {
             if(!string.IsNullOrWhiteSpace(userChatId))
             {
@@ -188,7 +188,7 @@ namespace TalmeDor.UK.DataAccess
 
             UserModel user;
 
-            if (userType == UserType.None)
+            if (userType == UserType.AllTypes)
             {
                 if(string.IsNullOrWhiteSpace(userName))
                 {

@@ -79,7 +79,8 @@ namespace TalmeDor.UK.Utilities
             bmp = 9,
             docx = 10,
             xlsx = 11,
-            xls = 12
+            xls = 12,
+            ico = 13
         }
 
         public enum AuthorizationType
@@ -150,7 +151,10 @@ namespace TalmeDor.UK.Utilities
             URL = 3,
             Document = 4,
             Composition = 5,
-            Custom = 6
+            Custom = 6,
+            QuestionnaireURL = 7,
+            URLFollowOnActivity = 8,
+            VideoList = 9
         }
 
         public enum DButtonCommandType
@@ -165,7 +169,8 @@ namespace TalmeDor.UK.Utilities
         {
             Carousel,
             Tiles,
-            List
+            List,
+            One
         }
 
         public enum DataSyncFor
@@ -204,7 +209,21 @@ namespace TalmeDor.UK.Utilities
             CareNetworks,
             CareNetwork,
             PushNotification,
-            Files
+            Files,
+            TokenMaster,
+            Organisations,
+            Leaflets,
+            CompleteEducation,
+            DataUpload,
+            GetEducationPageContent,
+            NAS,
+            PostAcknowledgeTask,
+            PostDynamicPageData,
+            RefreshData,
+            SaveGetUserBearerToken,
+            ServiceSyncOnOff_SettingsPage,
+            SetUserMessageAsViewed,
+            Upload
         }
 
         public enum DateFormat
@@ -310,11 +329,13 @@ namespace TalmeDor.UK.Utilities
             DateTimePicker,
             DateTime,
             Relation,
-            MultiSelectRelation
+            MultiSelectRelation,
+            Locator,
+            FlowSubmit
         }
 
         /// <summary>
-        /// Two blocks of numbers: 0–22 and 901–921. NoError is 0, so default(ErrorCodes) and a
+        /// Two blocks of numbers: 0–22 and 901–937. NoError is 0, so default(ErrorCodes) and a
         /// failed ToEnum parse both read as "no error".
         /// </summary>
         public enum ErrorCodes 
@@ -371,7 +392,23 @@ namespace TalmeDor.UK.Utilities
             /// </summary>
             Scaning = 919,
             Pairing = 920,
-            NoDeviceFound = 921
+            NoDeviceFound = 921,
+            AccountDiasbledRetryLimitReached = 922,
+            AccountLocked = 923,
+            BlockedUser = 924,
+            CompoundErrorCode = 925,
+            GenericErrorCode = 926,
+            ValidationFieldErrorCode = 927,
+            DataSynchronisationMissing = 928,
+            EnvironmentNotAllowed = 929,
+            IncorrectSecurityAnswer = 930,
+            InvalidRequest = 931,
+            InvalidServiceCallError = 932,
+            InvalidRefreshToken = 933,
+            RefreshTokenRequired = 934,
+            NoSettingsData = 935,
+            VHSRESOURCE_ERROR = 936,
+            WrongPinCode = 937
         }
         public enum FileStatus
         {
@@ -432,7 +469,9 @@ namespace TalmeDor.UK.Utilities
             Default,
             Header,
             Content,
-            Footer
+            Footer,
+            Floating,
+            TopRight
         }
 
         public enum NotificationType
@@ -497,6 +536,7 @@ namespace TalmeDor.UK.Utilities
             HeartRate = 8,
             BMI = 9,
             Tasks = 10,
+            OxygenSaturation = 11
         }
 
         /// <summary>
@@ -573,7 +613,11 @@ namespace TalmeDor.UK.Utilities
             DevicePairingPage,              // 65
             ConfigMismatchPage,             // 66
             CareNetworksView,               // 67
-            FilesListView                   // 68
+            FilesListView,                  // 68
+            None,                           // 69
+            ImmunisationListView,           // 70
+            UserProfileView,                // 71
+            VideoCallStatus                 // 72
         }
 
         /// <summary>
@@ -584,7 +628,8 @@ namespace TalmeDor.UK.Utilities
         {
             APPLE = 1,
             GOOGLE = 2,
-            WINDOWS = 3
+            WINDOWS = 3,
+            MTN = 4
         }
 
         public enum QuestionnaireAction
@@ -612,7 +657,7 @@ namespace TalmeDor.UK.Utilities
 
         /// <summary>
         /// Runs from largest to smallest, 0 to 9, so a higher number means a smaller size. Logo at
-        /// 10 sits outside that scale.
+        /// 10 and the named sizes from 11 on sit outside that scale.
         /// </summary>
         public enum SVGImageSize
         {
@@ -628,6 +673,14 @@ namespace TalmeDor.UK.Utilities
             Tiny = 9,
 
             Logo = 10,
+            CommonSize = 11,
+            IconSize = 12,
+            LandingPageSize = 13,
+            OtherSettingsNotesOrBankDetailsIconSize = 14,
+            Size_16 = 15,
+            Size_20 = 16,
+            Size_30 = 17,
+            Size_250 = 18
         }
 
         /// <summary>
@@ -649,7 +702,26 @@ namespace TalmeDor.UK.Utilities
         {
             SyncFromServerGroup,
             SyncToServerGroup,
-            SyncFromDeviceGroup
+            SyncFromDeviceGroup,
+            Both,
+            None,
+            ALL_DATA,
+            ClearNotificationForPage,
+            DashboardPageSyncGroup,
+            DashboardPageSyncJobGroup,
+            FullSyncForPatient,
+            InformedConsentConfigService,
+            MenuGroup,
+            NewChatMessages,
+            Primary,
+            QuestionaireSync,
+            SettingsGroup,
+            SleepDiaryGroup,
+            Sync,
+            TodayAll,
+            Todo,
+            UpdateOnlySync,
+            VideoCallingSync
         }
 
         public enum SupportedAttachmentType
@@ -692,7 +764,18 @@ namespace TalmeDor.UK.Utilities
             BlueColor,
             GreenColor,
             OffWhiteTintColor,
-            TransparentColor
+            TransparentColor,
+            Default,
+            Dark,
+            BACKGROUND,
+            HighlightColor,
+            Inverted,
+            LightPrimaryPrimary,
+            LightShadeColor,
+            Primary,
+            PrimaryText,
+            SecondaryIconColor,
+            iconColor
         }
 
         /// <summary>
@@ -774,6 +857,7 @@ namespace TalmeDor.UK.Utilities
             Get,
             Upload,
             Delete,
+            Unknown
         }
 
         /// <summary>
@@ -787,7 +871,9 @@ namespace TalmeDor.UK.Utilities
             Organization,
             GroupMember,
             SST_Member,
-            Clinical_Specialist
+            Clinical_Specialist,
+            NHSProvider,
+            Prescriber
         }
 
 
@@ -814,7 +900,9 @@ namespace TalmeDor.UK.Utilities
             Numeric,
             PhoneNumber,
             MinimumLength,
-            Decimal
+            Decimal,
+            NotToday,
+            IfHasValue
         }
 
         public enum VidyoCallAction
@@ -840,7 +928,21 @@ namespace TalmeDor.UK.Utilities
             ShowExplanation,
             View,
             Questionnaire,
-            CombinedActivity
+            CombinedActivity,
+            Explanation,
+            InformedConsent,
+            RespondToOpenTextBox,
+            AttachFile,
+            TakePhoto,
+            QUESTIONNAIRE_GROUP_ACTIVITY
+        }
+
+        /// <summary>
+        /// Kind of record a locally created id is for (GenericMethods.GetNewContentId).
+        /// </summary>
+        public enum ContentType
+        {
+            NoType
         }
     }
 }

@@ -14,6 +14,7 @@ using Xamarin.Forms;
 using Plugin.CurrentActivity;
 using Rg.Plugins.Popup.Extensions;
 
+[assembly: Dependency(typeof(TalmeDor.UK.Droid.AndroidApplicationInfo))]
 namespace TalmeDor.UK.Droid
 {
     /// <summary>

@@ -9,6 +9,7 @@ using TalmeDor.UK.DataAccess;
 using Xamarin.Forms;
 using Plugin.CurrentActivity;
 
+[assembly: Dependency(typeof(TalmeDor.UK.Droid.AppPackage))]
 namespace TalmeDor.UK.Droid
 {
     /// <summary>

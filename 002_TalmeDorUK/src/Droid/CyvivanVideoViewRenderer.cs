@@ -312,7 +312,7 @@ namespace TalmeDor.UK.Droid
         {
             // Reports failure to the Forms control, which informs its listeners through
             // InvokeStatusChanged.
-            FormsControl.VideoCallState = Utilities.Enums.VidyoConnectorState.Failure;
+            FormsControl.VideoCallState = Utilities.Enums.VidyoConnectorState.VidyoConnectorStateConnectionFailure;
             Element.InvokeStatusChanged(FormsControl);
         }
 
@@ -322,7 +322,7 @@ namespace TalmeDor.UK.Droid
         /// <param name="room">Room.</param>
         public void OnConnected(Room room)
         {
-            FormsControl.VideoCallState = Utilities.Enums.VidyoConnectorState.Connected;
+            FormsControl.VideoCallState = Utilities.Enums.VidyoConnectorState.VidyoConnectorStateConnected;
             Element.InvokeStatusChanged(FormsControl);
             // Stored so OnAppSleep and OnAppResume can republish the local video track.
             this._localParticipant = room.LocalParticipant;
@@ -346,7 +346,7 @@ namespace TalmeDor.UK.Droid
             // Checked because the element may already be gone when the disconnect arrives late.
             if (FormsControl != null)
             {
-                FormsControl.VideoCallState = Utilities.Enums.VidyoConnectorState.Disconnected;
+                FormsControl.VideoCallState = Utilities.Enums.VidyoConnectorState.VidyoConnectorStateDisconnected;
                 Element.InvokeStatusChanged(FormsControl);
             }
             _localParticipant = null;
@@ -503,7 +503,7 @@ namespace TalmeDor.UK.Droid
         public void OnReconnected(Room room)
         {
             // A reconnect reports the same Connected state as the first connection.
-            FormsControl.VideoCallState = Utilities.Enums.VidyoConnectorState.Connected;
+            FormsControl.VideoCallState = Utilities.Enums.VidyoConnectorState.VidyoConnectorStateConnected;
             Element.InvokeStatusChanged(FormsControl);
         }
 

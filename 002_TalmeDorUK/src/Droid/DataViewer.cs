@@ -19,6 +19,7 @@ using Xamarin.Essentials;
 using AndroidX.Core.Content;
 
 
+[assembly: Dependency(typeof(TalmeDor.UK.Droid.DataViewer))]
 namespace TalmeDor.UK.Droid
 {
     /// <summary>

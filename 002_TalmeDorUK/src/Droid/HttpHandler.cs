@@ -3,6 +3,7 @@ using System.Net.Http;
 using TalmeDor.UK.BusinessLogic;
 using Xamarin.Android.Net;
 
+[assembly: Xamarin.Forms.Dependency(typeof(TalmeDor.UK.Droid.HttpHandler))]
 namespace TalmeDor.UK.Droid
 {
     public class HttpHandler:IHttpClientHandler

@@ -5,6 +5,7 @@ using Xamarin.Essentials;
 using Android.Media;
 using TalmeDor.UK.BusinessLogic;
 
+[assembly: Xamarin.Forms.Dependency(typeof(TalmeDor.UK.Droid.ImageCompression))]
 namespace TalmeDor.UK.Droid
 {
     public class ImageCompression : ICompression

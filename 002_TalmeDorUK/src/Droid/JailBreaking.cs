@@ -1,5 +1,6 @@
 using Com.Scottyab.Rootbeer;
 
+[assembly: Xamarin.Forms.Dependency(typeof(TalmeDor.UK.Droid.JailBreaking))]
 namespace TalmeDor.UK.Droid
 {
     public class JailBreaking : IJailBreaking

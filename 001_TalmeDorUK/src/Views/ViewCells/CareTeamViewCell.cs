@@ -17,9 +17,9 @@ namespace TalmeDor.UK.Views.ViewCells
 
             // Added without a cell position, so it lands in row 0, column 0.
             Image videoImage = new CYVIVANSvgImageView("Blank.svg",
-                TalmeDor.UK.Utilities.Enums.SVGImageSize.medium,
-                TalmeDor.UK.Utilities.Enums.SVGImageSize.medium,
-                TalmeDor.UK.Utilities.Enums.SvgImageColor.White)
+                TalmeDor.UK.Utilities.Enums.SVGImageSize.Medium,
+                TalmeDor.UK.Utilities.Enums.SVGImageSize.Medium,
+                TalmeDor.UK.Utilities.Enums.SvgImageColor.WhiteColor)
             { HorizontalOptions = LayoutOptions.Start, Margin = new Thickness(10, 0, 0, 0) };
 
             CYVIVANLabel userName = new CYVIVANLabel { Style = (Style)Application.Current.Resources["listItemLeftTitle2RowStyle"] };
@@ -29,9 +29,9 @@ namespace TalmeDor.UK.Views.ViewCells
             userType.SetBinding(CYVIVANLabel.TextProperty, new Binding("UserType"));
 
             Image moreImage = new CYVIVANSvgImageView("TalmeDor.UK.Images.MoreNav.svg",
-                   TalmeDor.UK.Utilities.Enums.SVGImageSize.large,
-                                      TalmeDor.UK.Utilities.Enums.SVGImageSize.large,
-                   TalmeDor.UK.Utilities.Enums.SvgImageColor.White)
+                   TalmeDor.UK.Utilities.Enums.SVGImageSize.Large,
+                                      TalmeDor.UK.Utilities.Enums.SVGImageSize.Large,
+                   TalmeDor.UK.Utilities.Enums.SvgImageColor.WhiteColor)
             { Margin = new Thickness(0, 0, 10, 0) };
 
             Grid grid = new Grid { Style = (Style)Application.Current.Resources["ListItemGridStyle"] };
