@@ -9,6 +9,7 @@ using TalmeDor.UK.BusinessLogic;
 using Android.Opengl;
 using TalmeDor.UK.Droid;
 using TalmeDor.UK.CustomControls;
+[assembly: ExportRenderer(typeof(CYVIVANButton), typeof(TalmeDor.UK.Droid.CYVIVANButtonRenderer))]
 namespace TalmeDor.UK.Droid
 {
     /// <summary>

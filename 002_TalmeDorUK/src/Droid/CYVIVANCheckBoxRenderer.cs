@@ -12,6 +12,7 @@ using Android.Graphics;
 using Android.Graphics.Drawables;
 using Android.Util;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(CYVIVANCheckBox), typeof(TalmeDor.UK.Droid.CYVIVANCheckBoxRenderer))]
 namespace TalmeDor.UK.Droid
 {
     /// <summary>

@@ -21,6 +21,7 @@ using Java.Text;
 using Java.Util;
 using Xamarin.Forms;
 using TalmeDor.UK.Droid;
+[assembly: ExportRenderer(typeof(CYVIVANDatePicker), typeof(TalmeDor.UK.Droid.CYVIVANDatePickerRenderer))]
 namespace TalmeDor.UK.Droid
 {
     /// <summary>

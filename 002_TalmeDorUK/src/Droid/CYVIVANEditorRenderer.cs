@@ -7,6 +7,7 @@ using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using CYVIVANEditor = TalmeDor.UK.CustomControls.CYVIVANEditor;
 
+[assembly: ExportRenderer(typeof(CYVIVANEditor), typeof(TalmeDor.UK.Droid.CYVIVANEditorRenderer))]
 namespace TalmeDor.UK.Droid
 {
     /// <summary>
@@ -66,7 +67,7 @@ namespace TalmeDor.UK.Droid
                     // parents.
                     Control.SetOnTouchListener(new DroidTouchListener());
 
-                    ((TextView)Control).SetImeActionLabel("Done", ImeAction.ActionDone);
+                    ((TextView)Control).SetImeActionLabel("Done", ImeAction.Done);
 
                 }
             }

@@ -3,6 +3,7 @@ using Android.Graphics;
 using Xamarin.Forms.Platform.Android;
 using CYVIVANGradientBackgroundView = TalmeDor.UK.CustomControls.CYVIVANGradientBackgroundView;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(CYVIVANGradientBackgroundView), typeof(TalmeDor.UK.Droid.CYVIVANGradientBackgroundRenderer))]
 namespace TalmeDor.UK.Droid
 {
     /// <summary>

@@ -7,6 +7,7 @@ using TalmeDor.UK.Droid;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: ExportRenderer(typeof(TalmeDor.UK.CustomControls.CYVIVANRadioImage), typeof(TalmeDor.UK.Droid.CYVIVANRadioImageRenderer))]
 namespace TalmeDor.UK.Droid
 {
     /// <summary>

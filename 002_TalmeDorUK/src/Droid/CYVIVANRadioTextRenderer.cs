@@ -8,6 +8,7 @@ using TalmeDor.UK.Droid;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: ExportRenderer(typeof(TalmeDor.UK.CustomControls.CYVIVANRadioText), typeof(TalmeDor.UK.Droid.CYVIVANRadioTextRenderer))]
 namespace TalmeDor.UK.Droid
 {
     /// <summary>

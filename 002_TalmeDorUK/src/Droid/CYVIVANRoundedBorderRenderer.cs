@@ -3,6 +3,7 @@ using Android.Graphics;
 using Xamarin.Forms.Platform.Android;
 using CYVIVANRoundedBorderView = TalmeDor.UK.CustomControls.CYVIVANRoundedBorderView;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(CYVIVANRoundedBorderView), typeof(TalmeDor.UK.Droid.CYVIVANRoundedBorderRenderer))]
 namespace TalmeDor.UK.Droid
 {
     /// <summary>

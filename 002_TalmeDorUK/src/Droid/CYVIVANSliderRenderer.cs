@@ -6,6 +6,7 @@ using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using CYVIVANSlider = TalmeDor.UK.CustomControls.CYVIVANSlider;
 
+[assembly: ExportRenderer(typeof(CYVIVANSlider), typeof(TalmeDor.UK.Droid.CYVIVANSliderRenderer))]
 namespace TalmeDor.UK.Droid
 {
     /// <summary>

@@ -8,6 +8,7 @@ using Android.Util;
 using System.ComponentModel;
 using System;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(CYVIVANSvgImage), typeof(TalmeDor.UK.Droid.CYVIVANSvgImageRenderer))]
 namespace TalmeDor.UK.Droid
 {
     /// <summary>

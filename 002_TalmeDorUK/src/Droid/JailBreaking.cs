@@ -9,7 +9,7 @@ namespace TalmeDor.UK.Droid
         {
             if (isRoot)
             {
-                RootBeer rootbeer = new RootBeer(Plugin.CurrentActivity.CrossCurrentActivity.Current.Activity);
+                Com.Scottyab.Rootbeer.RootBeer rootbeer = new Com.Scottyab.Rootbeer.RootBeer(Plugin.CurrentActivity.CrossCurrentActivity.Current.Activity);
                 rootbeer.SetLogging(false);               
 
                 // Any single check passing marks the device. The flag is only ever set to true

@@ -18,6 +18,8 @@ using Xamarin.Forms.Platform.Android;
 using View = Android.Views.View;
 using Application = Android.App.Application;
 
+[assembly: ExportRenderer(typeof(CYVIVANLabel), typeof(TalmeDor.UK.Droid.ExtendedLabelRenderer))]
+[assembly: ExportRenderer(typeof(CYVIVANBindablePicker), typeof(TalmeDor.UK.Droid.CYVIVANBindablePickerRenderer))]
 namespace TalmeDor.UK.Droid
 {
     public class SVGImageHelper

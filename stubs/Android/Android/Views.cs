@@ -35,6 +35,7 @@ namespace Android.Views
         public bool Enabled { get; set; } = true;
         public bool LongClickable { get; set; } = true;
         public bool HorizontalScrollBarEnabled { get; set; } = true;
+        public bool FilterTouchesWhenObscured { get; set; }
 
         public event EventHandler Click;
         public event EventHandler<FocusChangeEventArgs> FocusChange;

@@ -9,6 +9,7 @@ using PremiumApp.Droid.CustomRenderer;
 using TalmeDor.UK.Resources;
 using TalmeDor.UK.Helpers;
 
+[assembly: ExportRenderer(typeof(CYVIVANEntry), typeof(PremiumApp.Droid.CustomRenderer.CYVIVANEntryRenderer))]
 namespace PremiumApp.Droid.CustomRenderer
 {
     /// <summary>

@@ -13,6 +13,7 @@ using Android.Runtime;
 using Android.Graphics.Drawables;
 using TalmeDor.UK.Helpers;
 
+[assembly: ExportRenderer(typeof(CYVIVANNumericEntry), typeof(PremiumApp.Droid.CustomRenderer.CYVIVANNumericEnrtyRenderer))]
 namespace PremiumApp.Droid.CustomRenderer
 {
     /// <summary>

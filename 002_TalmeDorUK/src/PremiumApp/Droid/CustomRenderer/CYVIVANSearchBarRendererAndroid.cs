@@ -10,6 +10,7 @@ using TalmeDor.UK.Droid.Common;
 using Android.Content.Res;
 using Xamarin.Essentials;
 
+[assembly: ExportRenderer(typeof(TalmeDor.UK.CustomControls.CYVIVANSearchBar), typeof(PremiumApp.Droid.CustomRenderer.CYVIVANSearchBarRendererAndroid))]
 namespace PremiumApp.Droid.CustomRenderer
 {
     /// <summary>

@@ -1,0 +1,4 @@
+// Namespaces that the entry renderers import and that hold nothing they use.
+namespace TalmeDor.UK.Helpers { }
+
+namespace TalmeDor.UK.Resources { }
