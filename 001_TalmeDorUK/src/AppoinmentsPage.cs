@@ -13,7 +13,7 @@ namespace TalmeDor.UK
         readonly AppointmentListView _appointmentListView = null;
 
         #region Constructor
-        public AppoinmentsPage() : base(showNavigationBar: true, barTintColor: null)
+        public AppoinmentsPage() : base(hasNavigation: true, backgroundImage: null)
         {
             // The list view is built with -1 and null as its arguments.
             _appointmentListView = new AppointmentListView(-1, null);
@@ -29,7 +29,7 @@ namespace TalmeDor.UK
             App.ShowBusyIndicator = true;
             base.OnAppearing();
 
-            await _appointmentListView.LoadUIDataAsync(isNewDataRefresh: false);
+            await _appointmentListView.LoadUIDataAsync(isRefreshRequest: false);
             App.ShowBusyIndicator = false;
         }
 

@@ -15,6 +15,10 @@ using System.Threading.Tasks;
 using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
+using Application = Xamarin.Forms.Application;
+using NavigationPage = Xamarin.Forms.NavigationPage;
+using Page = Xamarin.Forms.Page;
+using ScrollView = Xamarin.Forms.ScrollView;
 using Preferences = Xamarin.Essentials.Preferences;
 
 namespace TalmeDor.UK
@@ -1106,7 +1110,7 @@ namespace TalmeDor.UK
             ContentView appLogoView = new ContentView()
             {
                 Style = (Style)Application.Current.Resources["appLogoStyle"],
-                Content = new CYVIVANSvgImageView(svgPath: "SRC_App_logo.svg", height: SVGImageSize.Logo, width: SVGImageSize.Logo)
+                Content = new CYVIVANSvgImageView(svgPath: "SRC_App_logo.svg", svgHeight: SVGImageSize.Logo, svgWidth: SVGImageSize.Logo)
             };
             return appLogoView;
         }

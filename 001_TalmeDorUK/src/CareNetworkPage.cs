@@ -4,6 +4,7 @@ using System.Threading.Tasks;
 using Xamarin.Forms;
 using TalmeDor.UK.Models;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
+using ScrollView = Xamarin.Forms.ScrollView;
 using TalmeDor.UK.Views.ViewCells;
 using TalmeDor.UK.CustomControls;
 using TalmeDor.UK.BusinessLogic;

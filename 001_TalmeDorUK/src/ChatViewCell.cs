@@ -35,7 +35,7 @@ namespace TalmeDor.UK
 
             CYVIVANImageView imageView = new CYVIVANImageView(Color.Transparent,
                                             Color.FromHex(Xamarin.Forms.Application.Current.Resources["lightSecondaryBackgroundColor"].ToString()),
-                                            Color.FromHex(Xamarin.Forms.Application.Current.Resources["LightBackgroundTertiaryHighlightColorString"].ToString()), Utilities.Enums.SVGImageSize.XXLarge, null, string.Empty, "Blank.svg", isImageRounded: true, isAdditionalTapping: true);
+                                            Color.FromHex(Xamarin.Forms.Application.Current.Resources["LightBackgroundTertiaryHighlightColorString"].ToString()), Utilities.Enums.SVGImageSize.XXLarge, null, string.Empty, "Blank.svg", isRectangle: false);
             imageView.SetBinding(CYVIVANImageView.IsVisibleProperty, new Binding("AttachmentType", Xamarin.Forms.BindingMode.Default, new ImageThumbnailVisibilityConverter(), "AttachmentType"));
             imageView.SetBinding(CYVIVANImageView.SourceProperty, new Binding("AttachmentDetails", Xamarin.Forms.BindingMode.Default, new ChatImageSourceConverter()));
             imageView.SetBinding(CYVIVANImageView.SvgPathProperty, new Binding("CreatedBy", BindingMode.Default));
@@ -134,7 +134,7 @@ namespace TalmeDor.UK
                 _busyIndicator.IsVisible = true;
                 // The service is expected to fill item's ErrorCode, AttachmentName and data in
                 // place.
-                await new BusinessLogic.ChatService().GetAttachmentFromServerAsync(item, App.HttpClientInstance);
+                await new BusinessLogic.ChatService().GetAttachmentFromServerAsync(item, App.HttpClientInstance, System.Threading.CancellationToken.None);
                 _busyIndicator.IsVisible = false;
                 if (item.ErrorCode == ErrorCodes.NoError
                         && !string.IsNullOrWhiteSpace(item.AttachmentName))

@@ -32,7 +32,7 @@ namespace TalmeDor.UK
             // an empty key.
             if (!String.IsNullOrWhiteSpace(settingKey))
             {
-                Image navigationImage = new CYVIVANSvgImageView("TalmeDor.UK.Images.MoreNav_WhiteBack.svg", Enums.SVGImageSize.Size_16, Enums.SVGImageSize.Size_16, Enums.SvgImageColor.BACKGROUND, class_name: null)
+                Image navigationImage = new CYVIVANSvgImageView("TalmeDor.UK.Images.MoreNav_WhiteBack.svg", Enums.SVGImageSize.Size_16, Enums.SVGImageSize.Size_16, Enums.SvgImageColor.BACKGROUND, imageType: null)
                 {
                     Margin = new Thickness(0, 10, 10, 10),
                     HorizontalOptions = LayoutOptions.End,

@@ -31,5 +31,10 @@ namespace TalmeDor.UK
             };
             return _button;
         }
+
+        public KeyValuePair<string, List<string>> GetControlNameAndValues()
+        {
+            throw new System.NotImplementedException();
+        }
     }
 }

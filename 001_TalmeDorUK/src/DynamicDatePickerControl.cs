@@ -95,5 +95,10 @@ namespace TalmeDor.UK
                 return frame;
             }
         }
+
+        public KeyValuePair<string, List<string>> GetControlNameAndValues()
+        {
+            throw new NotImplementedException();
+        }
     }
 }

@@ -158,5 +158,10 @@ namespace TalmeDor.UK
                     new KeyValuePair<string, string>(_controlName, _datePicker.Date.AddTicks(_timePicker.Time.Ticks).ToUniversalTime().ToString("yyyy-MM-ddTHH:mm:ss.fffZ")) :
                     new KeyValuePair<string, string>(_controlName, string.Empty);
         }
+
+        public KeyValuePair<string, List<string>> GetControlNameAndValues()
+        {
+            throw new NotImplementedException();
+        }
     }
 }

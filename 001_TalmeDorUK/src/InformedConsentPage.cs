@@ -37,7 +37,7 @@ namespace TalmeDor.UK
         private List<InformedConsentModel> _consentList;
         private Switch _tappedSwitch;
 
-        public InformedConsentPage() : base(showNavBar: true)
+        public InformedConsentPage() : base(hasNavigation: true)
         {
             _screenHeight = Preferences.Get("ScreenHeight", 0.0);
             // Static so that the static CreateSeperatorLine can read it. It is set again from

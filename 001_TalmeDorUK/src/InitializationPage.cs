@@ -359,7 +359,7 @@ namespace TalmeDor.UK
 
                 if (funcResult.ErrorCode == ErrorCodes.NoError)
                 {
-                    BaseDTO funcSyncResult = await SyncDataAsync(DataSyncFor.Setting);
+                    BaseDTO funcSyncResult = await SyncDataAsync(DataSyncFor.Setting, Pages.InitializationPage, ServiceSyncGroups.SyncFromServerGroup, true);
 
                     // On a first launch, a configuration sync that returns no records is treated
                     // as a failure, because there is nothing local to fall back on.
@@ -417,7 +417,7 @@ namespace TalmeDor.UK
                 // reports a configuration error or no settings data.
                 if (configData.ErrorCode == ErrorCodes.MismatchError)
                 {
-                    configData = await SyncDataAsync(DataSyncFor.Setting);
+                    configData = await SyncDataAsync(DataSyncFor.Setting, Pages.InitializationPage, ServiceSyncGroups.SyncFromServerGroup, true);
 
                     if (configData.ErrorCode == ErrorCodes.MismatchError || configData.ErrorCode == ErrorCodes.NoSettingsData)
                     {
@@ -431,7 +431,7 @@ namespace TalmeDor.UK
 
                 if (configData.ErrorCode == ErrorCodes.MismatchError)
                 {
-                    configData = await SyncDataAsync(DataSyncFor.LocalizationResource);
+                    configData = await SyncDataAsync(DataSyncFor.LocalizationResource, Pages.InitializationPage, ServiceSyncGroups.SyncFromServerGroup, true);
 
                     if (configData.ErrorCode == ErrorCodes.MismatchError || configData.ErrorCode == ErrorCodes.NoSettingsData)
                     {
@@ -453,7 +453,7 @@ namespace TalmeDor.UK
             //Checking resources exist or not
             if (_redirectionPage == Pages.InitializationPage && (_isFromLanguagePage || isSyncRequired))
             {
-                BaseDTO funcSyncResult = await SyncDataAsync(DataSyncFor.LocalizationResource);
+                BaseDTO funcSyncResult = await SyncDataAsync(DataSyncFor.LocalizationResource, Pages.InitializationPage, ServiceSyncGroups.SyncFromServerGroup, true);
 
                 if (funcSyncResult.ErrorCode != ErrorCodes.NoError ||
                     funcSyncResult.RecordCount < 1)
@@ -474,7 +474,7 @@ namespace TalmeDor.UK
             }
             else if (string.IsNullOrWhiteSpace(funcResponsePrefModel.Value))
             {
-                BaseDTO funcSyncResult = await SyncDataAsync(DataSyncFor.Languages);
+                BaseDTO funcSyncResult = await SyncDataAsync(DataSyncFor.Languages, Pages.InitializationPage, ServiceSyncGroups.SyncFromServerGroup, true);
 
                 if (funcSyncResult.ErrorCode == ErrorCodes.NoError && funcSyncResult.RecordCount > 0)
                 {
@@ -524,7 +524,7 @@ namespace TalmeDor.UK
             }
             else if (await new ResourceService().CheckResourcesBasedOnLanguage(funcResponsePrefModel.Value) < 1)
             {
-                BaseDTO funcSyncResult = await SyncDataAsync(DataSyncFor.LocalizationResource);
+                BaseDTO funcSyncResult = await SyncDataAsync(DataSyncFor.LocalizationResource, Pages.InitializationPage, ServiceSyncGroups.SyncFromServerGroup, true);
 
                 if (funcSyncResult.ErrorCode != ErrorCodes.NoError ||
                     funcSyncResult.RecordCount < 1)

@@ -228,7 +228,7 @@ namespace TalmeDor.UK
                 // before the restart screen is shown.
                 if (retryCount <= 3)
                 {
-                    var result = await SyncDataAsync(DataSyncFor.DataUpload, Pages.MasterPage, default);
+                    var result = await SyncDataAsync(DataSyncFor.DataUpload, Pages.MasterPage, default, true);
 
                     // If the shared token was cancelled, nothing is shown and no retry is made.
                     // The busy indicator is left as it is.

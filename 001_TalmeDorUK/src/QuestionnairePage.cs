@@ -274,7 +274,7 @@ namespace TalmeDor.UK
                 else
                 {
                     // ExecuteTaskResultAsync() method is called in order to sync logs to server 
-                    await ExecuteTaskResultAsync(_currentQuestion);
+                    await ExecuteTaskResultAsync(_currentQuestion, Pages.QuestionnairePage, DataSyncFor.Tasks, ServiceSyncGroups.QuestionaireSync);
                     // This return comes before any error message. Once the user has cancelled an
                     // upload, the error that follows is not reported on this page.
                     if (_cancellationTokenSourceInstance.IsCancellationRequested)

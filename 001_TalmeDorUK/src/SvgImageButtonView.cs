@@ -21,8 +21,8 @@ namespace TalmeDor.UK
                 HorizontalOptions = LayoutOptions.Start;
                 VerticalOptions = LayoutOptions.Center;
                 BackgroundColor = Color.Transparent;
-                WidthRequest = new BaseContentPage().GetSvgSize(svgWidth);
-                HeightRequest = new BaseContentPage().GetSvgSize(svgHeight);
+                WidthRequest = new BaseContentPage().GetSvgSize(svgWidth, false);
+                HeightRequest = new BaseContentPage().GetSvgSize(svgHeight, true);
                 // Strips any existing namespace prefix before adding it, so "Images.a.svg" and
                 // "a.svg" both become one resource name, never a doubled prefix.
                 SvgPath = "TalmeDor.UK.Images." + svgPath.Replace("TalmeDor.UK.Images.", string.Empty);

@@ -13,7 +13,7 @@ namespace TalmeDor.UK
         protected async override void OnAppearing()
         {
             base.OnAppearing();
-            var tasksListView = new TasksListView();
+            var tasksListView = new TasksListView(-1);
 
             Content = tasksListView;
             await tasksListView.LoadUIDataAsync(false);

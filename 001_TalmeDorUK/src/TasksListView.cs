@@ -8,6 +8,7 @@ using TalmeDor.UK.Utilities;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
+using Application = Xamarin.Forms.Application;
 using ListView = Xamarin.Forms.ListView;
 
 namespace TalmeDor.UK

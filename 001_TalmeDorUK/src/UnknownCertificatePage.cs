@@ -12,9 +12,9 @@ namespace TalmeDor.UK
          private CYVIVANLabel _unauthorizedTitleText;
         private CYVIVANLabel _unauthorizedLabelText;
         /// <summary>
-        /// Passing renderHomeIcon as true keeps a route back home from this page.
+        /// Passing hasNavigation as true keeps a route back home from this page.
         /// </summary>
-        public UnknownCertificatePage() : base(renderHomeIcon:true)
+        public UnknownCertificatePage() : base(hasNavigation:true)
         {
             // Styles are loaded only when the app has no resources yet, so existing resources are
             // never replaced.
@@ -22,7 +22,7 @@ namespace TalmeDor.UK
                 Application.Current.Resources = new AppCustomStyle().LoadCustomStyle();
             }
             
-            CYVIVANSvgImageView _backGroundCYVIVANSvgImageView = new CYVIVANSvgImageView(svgImage: "Unauthorised.svg",imageWidth: SVGImageSize.Large,imageHeight: SVGImageSize.Large, svgImageColor:SvgImageColor.WhiteColor)
+            CYVIVANSvgImageView _backGroundCYVIVANSvgImageView = new CYVIVANSvgImageView(svgPath: "Unauthorised.svg",svgWidth: SVGImageSize.Large,svgHeight: SVGImageSize.Large, svgColor:SvgImageColor.WhiteColor)
             {
                 HorizontalOptions = LayoutOptions.CenterAndExpand,
                 Margin = new Thickness(0,0,0,25)

@@ -51,7 +51,7 @@ namespace TalmeDor.UK
         #region CONSTRUCTOR
 
         public UserRegistrationPage()
-        : base(navigationBar: true)
+        : base(hasNavigation: true)
         {
             _userRegistrationTitleLabel = new CustomControls.CYVIVANLabel { Style = (Style)Application.Current.Resources["DarkBackgorundHeaderLabelStyle"] };
             _firstName = new CustomControls.CYVIVANEntry { Style = (Style)Application.Current.Resources["secondaryEntryStyle"], HeightRequest = 50, Margin = new Thickness(5, 0, 0, 0) };
@@ -76,7 +76,7 @@ namespace TalmeDor.UK
             _mobileNumber.TextChanged += _mobileNumber_TextChanged;
             _nextButton = new CustomControls.CYVIVANButton { Style = (Style)Application.Current.Resources["primaryButtonStyle"], HeightRequest = 50 };
 
-            var backIcon = new CYVIVANImageView(Color.FromHex(Application.Current.Resources["lightSecondaryBackgroundColor"].ToString()), Color.FromHex(Application.Current.Resources["lightSecondaryBackgroundColor"].ToString()), Color.FromHex(Application.Current.Resources["LightBackgroundHighlightColor"].ToString()), Constants.FIXED_SIDE, icon: "Back_Icon.svg")
+            var backIcon = new CYVIVANImageView(Color.FromHex(Application.Current.Resources["lightSecondaryBackgroundColor"].ToString()), Color.FromHex(Application.Current.Resources["lightSecondaryBackgroundColor"].ToString()), Color.FromHex(Application.Current.Resources["LightBackgroundHighlightColor"].ToString()), Constants.FIXED_SIDE, svgPath: "Back_Icon.svg")
             {
                 HorizontalOptions = LayoutOptions.StartAndExpand,
                 VerticalOptions = LayoutOptions.Start,
@@ -160,7 +160,7 @@ namespace TalmeDor.UK
             StackLayout mainStackLayout = new StackLayout { Children = { _headerStack, new ScrollView() { Content = _mainStack } } };
 
             // Gradient Background applied
-            Content = SetGradientBackground(gradientWrapper: mainStackLayout);
+            Content = SetGradientBackground(pageView: mainStackLayout);
 
             // Subscribed here rather than in the constructor because OnDisappearing removes it.
             _nextButton.Clicked += OnSendButtonClick;
@@ -243,7 +243,7 @@ namespace TalmeDor.UK
             {
                 _firstNameView = _firstName;
                 _firstNameView = new DynamicValidations().ApplyBehavior(ref _firstNameView,
-                                                                            validationBehavior: new EntryValidationBehavior
+                                                                            behavior: new EntryValidationBehavior
                                                                             {
                                                                                 ValidationError = GetResourceValueByKey("FirstNameBlankErrorKey"),
                                                                                 ValidationErrorColor = Color.Red
@@ -279,7 +279,7 @@ namespace TalmeDor.UK
             {
                 _lastNameView = _lastName;
                 _lastNameView = new DynamicValidations().ApplyBehavior(ref _lastNameView,
-                                                                            validationBehavior: new EntryValidationBehavior
+                                                                            behavior: new EntryValidationBehavior
                                                                             {
                                                                                 ValidationError = GetResourceValueByKey("LastNameBlankErrorKey"),
                                                                                 ValidationErrorColor = Color.Red
@@ -311,7 +311,7 @@ namespace TalmeDor.UK
             {
                 _ssnNumberView = _ssnNumber;
                 _ssnNumberView = new DynamicValidations().ApplyBehavior(ref _ssnNumberView,
-                                                                            validationBehavior: new EntryValidationBehavior
+                                                                            behavior: new EntryValidationBehavior
                                                                             {
                                                                                 ValidationError = GetResourceValueByKey("SSNNumberBlankErrorKey"),
                                                                                 ValidationErrorColor = Color.Red
@@ -343,7 +343,7 @@ namespace TalmeDor.UK
             {
                 _emailAddressView = _emailAddress;
                 _emailAddressView = new DynamicValidations().ApplyBehavior(ref _emailAddressView,
-                                                                            validationBehavior: new EntryValidationBehavior
+                                                                            behavior: new EntryValidationBehavior
                                                                             {
                                                                                 ValidationError = GetResourceValueByKey("EmailAddressBlankErrorKey"),
                                                                                 ValidationErrorColor = Color.Red
@@ -371,7 +371,7 @@ namespace TalmeDor.UK
             {
                 _confirmEmailAddressView = _confirmEmailAddress;
                 _confirmEmailAddressView = new DynamicValidations().ApplyBehavior(ref _confirmEmailAddressView,
-                                                                            validationBehavior: new EntryValidationBehavior
+                                                                            behavior: new EntryValidationBehavior
                                                                             {
                                                                                 ValidationError = GetResourceValueByKey("EmailAddressBlankErrorKey"),
                                                                                 ValidationErrorColor = Color.Red
@@ -399,7 +399,7 @@ namespace TalmeDor.UK
             {
                 _mobilePhoneNumberView = _mobileNumber;
                 _mobilePhoneNumberView = new DynamicValidations().ApplyBehavior(ref _mobilePhoneNumberView,
-                                                                            validationBehavior: new EntryValidationBehavior
+                                                                            behavior: new EntryValidationBehavior
                                                                             {
                                                                                 ValidationError = GetResourceValueByKey("MobileNumberBlankErrorKey"),
                                                                                 ValidationErrorColor = Color.Red

@@ -30,7 +30,7 @@ namespace TalmeDor.UK
         #endregion
 
         #region Constructors
-        public VideoConsultInfoPage(string appointmentId) : base(isToDisplayMasterPage: true, pageTitle: null)
+        public VideoConsultInfoPage(string appointmentId) : base(hasNavigation: true, backgroundImage: null)
         {
             // The appointment id is carried in RecordCount; Convert.ToInt64 throws on non-numeric
             // text and turns a null id into 0.
@@ -241,7 +241,7 @@ namespace TalmeDor.UK
                 }
                 else
                 {
-                    await DisplayAlertMessageAsync(message: _appointmentData.ErrorDescription, isBackKeyToDisplay: true);
+                    await DisplayAlertMessageAsync(errorMessage: _appointmentData.ErrorDescription, isGroupCalled: true);
                     await MasterPage.Instance.PopPageAsync();
                 }
             }
@@ -291,7 +291,7 @@ namespace TalmeDor.UK
                     string.IsNullOrWhiteSpace(_appointmentData.Appointment.VideoTenantID) || 
                     string.IsNullOrWhiteSpace(_appointmentData.Appointment.VideoVisitID))
                 {
-                    await DisplayMessageAsync(displayMessageKey: "ErrorWhileVideoCallKey", isBackKeyToDisplay: true);
+                    await DisplayMessageAsync(errorConstant: "ErrorWhileVideoCallKey", isGroupCalled: true);
                 }
                 else
                 {
@@ -335,21 +335,21 @@ namespace TalmeDor.UK
                             {
                                 // Any other visit state is treated as a failure, using the
                                 // server's description if present or a generic message otherwise.
-                                await DisplayAlertMessageAsync(message: string.IsNullOrWhiteSpace(_appointmentData.ErrorDescription) ? GetResourceValueByKey("ErrorWhileRetrvingRecordsKey") : _appointmentData.ErrorDescription,
-                                                               isBackKeyToDisplay: true);
+                                await DisplayAlertMessageAsync(errorMessage: string.IsNullOrWhiteSpace(_appointmentData.ErrorDescription) ? GetResourceValueByKey("ErrorWhileRetrvingRecordsKey") : _appointmentData.ErrorDescription,
+                                                               isGroupCalled: true);
                             }
                         }
                         else
                         {
-                            await DisplayAlertMessageAsync(message: string.IsNullOrWhiteSpace(_appointmentData.ErrorDescription) ? GetResourceValueByKey("ErrorWhileRetrvingRecordsKey") : _appointmentData.ErrorDescription,
-                                                           isBackKeyToDisplay: true);
+                            await DisplayAlertMessageAsync(errorMessage: string.IsNullOrWhiteSpace(_appointmentData.ErrorDescription) ? GetResourceValueByKey("ErrorWhileRetrvingRecordsKey") : _appointmentData.ErrorDescription,
+                                                           isGroupCalled: true);
                         }
                     }
                 }
             }
             else
             {
-                await DisplayMessageAsync(displayMessageKey: "NoInternetConectivityKey", isBackKeyToDisplay: true);
+                await DisplayMessageAsync(errorConstant: "NoInternetConectivityKey", isGroupCalled: true);
             }
 
             this._joinNowButton.Clicked += JoinNowButton_Clicked;
@@ -373,8 +373,8 @@ namespace TalmeDor.UK
             }
             else
             {
-                await DisplayAlertMessageAsync(message: string.IsNullOrWhiteSpace(_appointmentData.ErrorDescription) ? GetResourceValueByKey("ErrorWhileRetrvingRecordsKey") : _appointmentData.ErrorDescription,
-                                               isBackKeyToDisplay: true);
+                await DisplayAlertMessageAsync(errorMessage: string.IsNullOrWhiteSpace(_appointmentData.ErrorDescription) ? GetResourceValueByKey("ErrorWhileRetrvingRecordsKey") : _appointmentData.ErrorDescription,
+                                               isGroupCalled: true);
             }
         }
 

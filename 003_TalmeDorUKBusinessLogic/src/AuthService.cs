@@ -384,7 +384,7 @@ namespace TalmeDor.UK.BusinessLogic
                     if (userPinExist)
                     {
                         UserDTO userInfo = new UserDTO();
-                        await new UserDatabase().GetUserDataAsync(userInfo);
+                        await new UserDatabase().GetUserDataAsync(userInfo, UserType.Patient);
                         if (userInfo.ErrorCode == ErrorCodes.NoError)
                         {
                             if (userInfo.Users?.Count > 0)

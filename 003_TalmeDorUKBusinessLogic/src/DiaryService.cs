@@ -410,8 +410,8 @@ namespace TalmeDor.UK.BusinessLogic
                 // This task starts here and is awaited inside WhenAll, so reading
                 // cultureInfo.Result below does not block.
                 var cultureInfo = GetCultureInfoAsync();
-                await Task.WhenAll(GetPageResources(true, PageKeys.DiaryGroup),
-                                   GetPageSettings(PageKeys.DiaryGroup, PageKeys.CommonGroup),
+                await Task.WhenAll(GetPageResources(true, ResourceConstants.R_DIARY_GROUP),
+                                   GetPageSettings(SettingsConstants.S_DIARY_GROUP, SettingsConstants.S_COMMON_GROUP),
                                    cultureInfo,
                                    new DiaryDatabase().GetDiaryEntriesAsync(diaryData)).ConfigureAwait(false);
 
@@ -458,7 +458,7 @@ namespace TalmeDor.UK.BusinessLogic
                 }
                 else if (_pageResources?.Resources?.Count > 0)
                 {
-                    diaryData.ErrorDescription = GetResourceValueByKey(ResourceConstants.NotFoundDiaryKey);
+                    diaryData.ErrorDescription = GetResourceValueByKey(ResourceConstants.R_NOT_FOUND_DIARY_KEY);
                 }
 
                 diaryData.ErrorCode = ErrorCodes.NoError;
@@ -482,19 +482,19 @@ namespace TalmeDor.UK.BusinessLogic
             switch (diaryModel.EntryMood)
             {
                 case DiaryMoods.Happy:
-                    diaryModel.MoodIcon = ImageConstants.HappyMood;
-                    diaryModel.IconColor = Color.FromHex(Application.Current.Resources[ResourceConstants.LightBackgroundHighlightColor].ToString());
+                    diaryModel.MoodIcon = ImageConstants.I_MOOD_HAPPY_SVG;
+                    diaryModel.IconColor = Color.FromHex(Application.Current.Resources[StyleConstants.ST_LIGHT_BACKGROUND_HIGHLIGHT_COLOR].ToString());
                     break;
                 case DiaryMoods.Unhappy:
-                    diaryModel.MoodIcon = ImageConstants.NotOKMood;
-                    diaryModel.IconColor = Color.FromHex(Application.Current.Resources[ResourceConstants.LightBackgroundHighlightColor].ToString());
+                    diaryModel.MoodIcon = ImageConstants.I_MOOD_NOT_OK_SVG;
+                    diaryModel.IconColor = Color.FromHex(Application.Current.Resources[StyleConstants.ST_LIGHT_BACKGROUND_HIGHLIGHT_COLOR].ToString());
                     break;
                 case DiaryMoods.JustOK:
-                    diaryModel.MoodIcon = ImageConstants.JustOKMood;
-                    diaryModel.IconColor = Color.FromHex(Application.Current.Resources[ResourceConstants.LightBackgroundHighlightColor].ToString());
+                    diaryModel.MoodIcon = ImageConstants.I_MOOD_JUST_OK_SVG;
+                    diaryModel.IconColor = Color.FromHex(Application.Current.Resources[StyleConstants.ST_LIGHT_BACKGROUND_HIGHLIGHT_COLOR].ToString());
                     break;
                 default:
-                    diaryModel.MoodIcon = ImageConstants.BlankImage;
+                    diaryModel.MoodIcon = ImageConstants.I_BLANK_SVG_IMAGE_CHECK;
                     diaryModel.IconColor = Color.Transparent;
                     break;
             }

@@ -40,7 +40,7 @@ namespace TalmeDor.UK.BusinessLogic
         #region Public Methods
 
         //Get service call
-        public async Task GetAsync<T>(ServiceDTO responseData, HttpRequestModel<T> httpRequestData, int retryCount = 0)
+        public async Task GetAsync<T>(ServiceDTO responseData, HttpRequestModel<T> httpRequestData, int retryCount = 0, bool httpExceptionLogOnClient = true)
         {
             try
             {
@@ -69,7 +69,7 @@ namespace TalmeDor.UK.BusinessLogic
                     }
 
                     var handler = DependencyService.Get<IHttpClientHandler>()?.GetHttpClientHandler();
-                    var timeoutValue = await new SettingsService().GetSettingsValueByKeyAsync(SettingsType.HttpRequestTimeoutMinsKey.ToString());
+                    var timeoutValue = await new SettingsService().GetSettingsValueByKeyAsync(SettingsConstants.S_HTTP_REQUEST_TIMEOUT_MINS_KEY);
                     // This client is never disposed, and it uses the platform handler from
                     // DependencyService, unlike SendHttpRequest, which builds its own handler. An
                     // empty timeout setting falls back to 1 minute, and a non-numeric value throws
@@ -178,7 +178,10 @@ namespace TalmeDor.UK.BusinessLogic
             catch (Exception ex)
             {
                 responseData.ErrorCode = ErrorCodes.Error;
-                LogErrors($"{_FILE_NAME}.GetAsync()", ex);
+                if (httpExceptionLogOnClient)
+                {
+                    LogErrors($"{_FILE_NAME}.GetAsync()", ex);
+                }
             }
         }
 
@@ -281,7 +284,7 @@ namespace TalmeDor.UK.BusinessLogic
                 case ErrorCodes.TokenRevoked:
                     //Wait for another call to bring new token
                     await CheckIsTokenRefreshingAndWaitAsync();
-                    var storedToken = await new SecureStorageService().Retrieve(StorageKeys.AccessTokenKey.ToString());
+                    var storedToken = await new SecureStorageService().Retrieve(PreferencesAndSecureStorageConstants.SS_ACCESS_TOKEN_KEY);
                     // The stored token is compared with the token this request actually sent. If
                     // they are equal, the token did not change and only limited retries are
                     // allowed.
@@ -491,7 +494,7 @@ namespace TalmeDor.UK.BusinessLogic
             AccessToken accessToken = new AccessToken();
             try
             {
-                var refreshToken = await new SecureStorageService().Retrieve(StorageKeys.RefreshTokenKey.ToString());
+                var refreshToken = await new SecureStorageService().Retrieve(PreferencesAndSecureStorageConstants.SS_REFRESH_TOKEN_KEY);
                 // Without a stored refresh token, no refresh request is sent and BadRequest is
                 // returned.
                 if (string.IsNullOrWhiteSpace(refreshToken))
@@ -507,10 +510,10 @@ namespace TalmeDor.UK.BusinessLogic
                 {
                     if (!string.IsNullOrWhiteSpace(accessToken.Token))
                     {
-                        await new SecureStorageService().Store(StorageKeys.AccessTokenKey.ToString(), accessToken.Token, true);
+                        await new SecureStorageService().Store(PreferencesAndSecureStorageConstants.SS_ACCESS_TOKEN_KEY, accessToken.Token, true);
                         // A response with no refresh token stores null, so the next refresh stops
                         // at the empty-token check above.
-                        await new SecureStorageService().Store(StorageKeys.RefreshTokenKey.ToString(), string.IsNullOrWhiteSpace(accessToken.RefreshToken) ? null : accessToken.RefreshToken, true);
+                        await new SecureStorageService().Store(PreferencesAndSecureStorageConstants.SS_REFRESH_TOKEN_KEY, string.IsNullOrWhiteSpace(accessToken.RefreshToken) ? null : accessToken.RefreshToken, true);
                     }
                 }
             }
@@ -641,7 +644,7 @@ namespace TalmeDor.UK.BusinessLogic
                     HttpResponseMessage res = null;
                     try
                     {
-                        var timeoutValue = await new SettingsService().GetSettingsValueByKeyAsync(SettingsType.HttpRequestTimeoutMinsKey.ToString());
+                        var timeoutValue = await new SettingsService().GetSettingsValueByKeyAsync(SettingsConstants.S_HTTP_REQUEST_TIMEOUT_MINS_KEY);
                         httpClient.Timeout = new TimeSpan(0, string.IsNullOrWhiteSpace(timeoutValue) ? 1 : Convert.ToInt32(timeoutValue), 0);
                         res = await httpClient.SendAsync(new HttpRequestMessage(method, requestUri) { Content = requestBody }, httpRequestData.CancellationToken).ConfigureAwait(false);
                     }
@@ -784,11 +787,11 @@ namespace TalmeDor.UK.BusinessLogic
             {
                 if (httpRequestData.AuthType == AuthorizationType.Bearer)
                 {
-                    httpRequestData.AuthToken = await new SecureStorageService().Retrieve(StorageKeys.AccessTokenKey.ToString());
+                    httpRequestData.AuthToken = await new SecureStorageService().Retrieve(PreferencesAndSecureStorageConstants.SS_ACCESS_TOKEN_KEY);
                 }
                 else
                 {
-                    var userPreference = new UserPreferencesService().GetPreferencesByKey(UserPreferencesType.SelectedEnvironment.ToString()).Value;
+                    var userPreference = new UserPreferencesService().GetPreferencesByKey(PreferencesAndSecureStorageConstants.PR_USER_PREF_SELECTED_ENVIRONMENT_KEY).Value;
                     if (string.IsNullOrWhiteSpace(userPreference))
                     {
                         httpRequestData.AuthToken = Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format("{0}:{1}", "YOUR_CLIENT_ID", "YOUR_CLIENT_SECRET")));
@@ -797,7 +800,7 @@ namespace TalmeDor.UK.BusinessLogic
                     {
                         // Client id and secret settings are looked up under keys that carry the
                         // selected environment name as a suffix.
-                        httpRequestData.AuthToken = Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format("{0}:{1}", await new SettingsService().GetSettingsValueByKeyAsync(SettingsType.AppClientIDKey.ToString() + userPreference), await new SettingsService().GetSettingsValueByKeyAsync(SettingsType.AppClientSecretKey.ToString() + userPreference))));
+                        httpRequestData.AuthToken = Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format("{0}:{1}", await new SettingsService().GetSettingsValueByKeyAsync(SettingsConstants.S_APP_CLIENT_ID_KEY + userPreference), await new SettingsService().GetSettingsValueByKeyAsync(SettingsConstants.S_APP_CLIENT_SECRET_KEY + userPreference))));
                     }
                 }
             }

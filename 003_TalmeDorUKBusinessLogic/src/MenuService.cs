@@ -283,7 +283,7 @@ namespace TalmeDor.UK.BusinessLogic
                     masterPageData.FooterHeightPercentage = Convert.ToDouble(GetSettingValueByKey("FooterHeightPercentageKey"), CultureInfo.InvariantCulture);
                     masterPageData.HeaderHeightPercentage = Convert.ToDouble(GetSettingValueByKey(Device.RuntimePlatform == Xamarin.Forms.Device.Android ? "HeaderHeightAndroidPercentageKey"
                         : "HeaderHeightiOSPercentageKey"), CultureInfo.InvariantCulture);
-                    masterPageData.FooterBackgroundColor = Color.FromHex(value: GetSettingValueByKey("FooterBackgroundColorKey"));
+                    masterPageData.FooterBackgroundColor = Color.FromHex(GetSettingValueByKey("FooterBackgroundColorKey"));
                     masterPageData.StartupPageIndex = Convert.ToInt16(GetSettingValueByKey("StartUpIndexKey"));
                     masterPageData.IconSize = Convert.ToInt16(GetSettingValueByKey("IconSizeKey"));
                     masterPageData.HeaderDivisionPercentage = new GenericMethods().StringToDoubleList(GetSettingValueByKey("HeaderDivisionPercentageKey"), '|');

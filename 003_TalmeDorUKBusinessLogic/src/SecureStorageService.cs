@@ -21,7 +21,7 @@ namespace TalmeDor.UK.BusinessLogic
         /// <param name="value">The value.</param>
         /// <param name="overwrite">if set to <c>true</c> [overwrite].</param>
         /// <returns>Task&lt;SecureStoreStatus&gt;.</returns>
-        public async Task<SecureStoreStatus> Store(string key, string value, bool overwrite)
+        public async Task<SecureStoreStatus> Store(string key, string value, bool overwrite = true)
         {
             // Only returned if neither branch nor the retry sets a status.
             SecureStoreStatus status = SecureStoreStatus.Failed;

@@ -12,6 +12,7 @@ using TalmeDor.UK.DataAccess;
 using TalmeDor.UK.Models;
 using TalmeDor.UK.Utilities;
 using Xamarin.Forms;
+using static TalmeDor.UK.Utilities.Enums;
 using TaskStatus = TalmeDor.UK.Utilities.Enums.TaskStatus;
 
 namespace TalmeDor.UK.BusinessLogic
@@ -427,8 +428,8 @@ namespace TalmeDor.UK.BusinessLogic
                 // following lines may run off the UI thread; they only read values that have
                 // already been loaded.
                 await Task.WhenAll(
-                    GetPageResources(isEnglish: true, checkResourceGroups: new[] { "TasksGroup", "MenuGroup" }),
-                    GetPageSettings(checkResourceGroups: new[] { "TasksGroup" })
+                    GetPageResources(getCommonResources: true, groups: new[] { "TasksGroup", "MenuGroup" }),
+                    GetPageSettings(groups: new[] { "TasksGroup" })
                 ).ConfigureAwait(false);
 
                 // Each tab entry has the form "ResourceKey:Status1,Status2", and entries are

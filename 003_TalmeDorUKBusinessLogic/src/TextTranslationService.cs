@@ -63,7 +63,7 @@ namespace TalmeDor.UK.BusinessLogic
 
                 // The call fills response rather than returning a value; its ErrorCode is copied
                 // to returnResult before any data is read.
-                await httpService.GetAsync<List<KeyValuePair<string, string>>>(response, httpRequestModel, ErrorCodes.NoError);
+                await httpService.GetAsync<List<KeyValuePair<string, string>>>(response, httpRequestModel);
 
                 returnResult.ErrorCode = response.ErrorCode;
                 if (returnResult.ErrorCode == ErrorCodes.NoError)

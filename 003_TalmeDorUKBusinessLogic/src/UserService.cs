@@ -228,7 +228,7 @@ namespace TalmeDor.UK.BusinessLogic
                 }
                 else
                 {
-                    userDetails = await new UserDatabase().GetUserDataAsync(0, await new SecureStorageService().Retrieve(EAppSecureStorageKeys.UserNameKey.ToString()), Enums.UserType.Patient).ConfigureAwait(false);
+                    userDetails = await new UserDatabase().GetUserDataAsync(0, await new SecureStorageService().Retrieve(PreferencesAndSecureStorageConstants.SS_USERNAME_KEY), Enums.UserType.Patient).ConfigureAwait(false);
                 }
                 if (userDetails != null)
                 {

@@ -1,3 +1,5 @@
+using static TalmeDor.UK.Utilities.Enums;
+
 namespace TalmeDor.UK.Models
 {
     /// <summary>
@@ -11,9 +13,9 @@ namespace TalmeDor.UK.Models
         public string DeviceHandle { get; set; }
 
         /// <summary>
-        /// Push notification service name.
+        /// Push notification service of the device.
         /// </summary>
-        public string PNS { get; set; }
+        public PushNotificationServerType PNS { get; set; }
 
         /// <summary>
         /// Id of the notification hub.

@@ -24,7 +24,7 @@ namespace BusinessLogic.Tests
             Preferences.Set("SelectedEnvironment", "prod");
             await new SettingsDatabase().SaveAppSettingsAsync(new SettingsDTO
             {
-                Settings = settings.Append(("prod", server.BaseUrl)).Select((s, i) => new SettingsModel { SettingId = i + 1, SettingsKey = s.Key, SettingsValue = s.Value, GroupName = "CommonGroup" }).ToList()
+                Settings = settings.Append((Key: "prod", Value: server.BaseUrl)).Select((s, i) => new SettingsModel { SettingId = i + 1, SettingsKey = s.Key, SettingsValue = s.Value, GroupName = "CommonGroup" }).ToList()
             }, GenericMethods.GetDefaultDateTime());
         }
 

@@ -13,7 +13,7 @@ namespace TalmeDor.UK.CustomControls
         public static readonly BindableProperty TextProperty = BindableProperty.Create(nameof(Text), typeof(string), typeof(CYVIVANCheckBox), string.Empty);
         public static readonly BindableProperty DefaultTextProperty = BindableProperty.Create(nameof(DefaultText), typeof(string), typeof(CYVIVANCheckBox), string.Empty, propertyChanged: OnDefaultTextChanged);
         public static readonly BindableProperty TextColorProperty = BindableProperty.Create(nameof(TextColor), typeof(Color), typeof(CYVIVANCheckBox), Color.Default);
-        public static readonly BindableProperty FontSizeProperty = BindableProperty.Create(nameof(FontSize), typeof(double), typeof(CYVIVANCheckBox), Device.GetNamedSize(NamedSize.Default, typeof(Label)));
+        public static readonly BindableProperty FontSizeProperty = BindableProperty.Create(nameof(FontSize), typeof(double), typeof(CYVIVANCheckBox), 0d, defaultValueCreator: b => Device.GetNamedSize(NamedSize.Default, typeof(Label)));
         public static readonly BindableProperty DefaultRadiusProperty = BindableProperty.Create(nameof(DefaultRadius), typeof(int), typeof(CYVIVANCheckBox), 0);
         public static readonly BindableProperty DefaultBorderProperty = BindableProperty.Create(nameof(DefaultBorder), typeof(int), typeof(CYVIVANCheckBox), 0);
         public static readonly BindableProperty DefaultSizeProperty = BindableProperty.Create(nameof(DefaultSize), typeof(int), typeof(CYVIVANCheckBox), 0);

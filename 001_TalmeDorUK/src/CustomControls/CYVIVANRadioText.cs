@@ -11,7 +11,7 @@ namespace TalmeDor.UK.CustomControls
         public static readonly BindableProperty CheckedProperty = BindableProperty.Create(nameof(Checked), typeof(bool), typeof(CYVIVANRadioText), false, BindingMode.TwoWay);
         public static readonly BindableProperty TextProperty = BindableProperty.Create(nameof(Text), typeof(string), typeof(CYVIVANRadioText), string.Empty);
         public static readonly BindableProperty TextColorProperty = BindableProperty.Create(nameof(TextColor), typeof(Color), typeof(CYVIVANRadioText), Color.Default);
-        public static readonly BindableProperty FontSizeProperty = BindableProperty.Create(nameof(FontSize), typeof(double), typeof(CYVIVANRadioText), Device.GetNamedSize(NamedSize.Default, typeof(Label)));
+        public static readonly BindableProperty FontSizeProperty = BindableProperty.Create(nameof(FontSize), typeof(double), typeof(CYVIVANRadioText), 0d, defaultValueCreator: b => Device.GetNamedSize(NamedSize.Default, typeof(Label)));
         public static readonly BindableProperty SelectedBackgroundColorProperty = BindableProperty.Create(nameof(SelectedBackgroundColor), typeof(Color), typeof(CYVIVANRadioText), Color.Default);
         public static readonly BindableProperty DefaultRadiusProperty = BindableProperty.Create(nameof(DefaultRadius), typeof(double), typeof(CYVIVANRadioText), 0d);
         public static readonly BindableProperty DefaultSizeProperty = BindableProperty.Create(nameof(DefaultSize), typeof(double), typeof(CYVIVANRadioText), 0d);

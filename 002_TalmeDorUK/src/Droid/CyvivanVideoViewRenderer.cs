@@ -122,7 +122,7 @@ namespace TalmeDor.UK.Droid
                     // on.
                     MuteUnmuteAudio(videoView.IsMuteButtonClicked);
                 }
-                if (e.PropertyName == CYVIVANVideoView.IsVideoDisabledProperty.PropertyName)
+                if (e.PropertyName == CYVIVANVideoView.IsVideoEnabledProperty.PropertyName)
                 {
                     EnableDisableVideo(videoView);
                 }

@@ -30,7 +30,7 @@ namespace TalmeDor.UK.Droid
                 // Exif.GetOrientation yields degrees. The switch below accepts both forms.
                 if (Preferences.Get("AppVersion", 0) > 23)
                 {
-                    using (Stream stream = new MemoryStream(imageData))
+                    using (System.IO.Stream stream = new MemoryStream(imageData))
                     {
                         ExifInterface exifInterface = new ExifInterface(stream);
                         orientationValue = exifInterface.GetAttributeInt(ExifInterface.TagOrientation, (int)Android.Media.Orientation.Normal);

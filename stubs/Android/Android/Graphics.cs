@@ -391,6 +391,13 @@ namespace Android.Media
     }
 }
 
-// Imported by 002 files that use nothing of them.
-namespace Android.Media.Audiofx { }
-namespace Android.Opengl { }
+// Imported by 002 files that use nothing of them; a namespace exists in an assembly only with a type in it.
+namespace Android.Media.Audiofx
+{
+    public class AudioEffect : Java.Lang.Object { }
+}
+
+namespace Android.Opengl
+{
+    public static class GLES20 { }
+}

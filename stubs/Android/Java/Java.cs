@@ -117,6 +117,13 @@ namespace Java.IO
     }
 }
 
-// Imported by 002 files that use nothing of them.
-namespace Java.Text { }
-namespace Java.Util { }
+// Imported by 002 files that use nothing of them; a namespace exists in an assembly only with a type in it.
+namespace Java.Text
+{
+    public class SimpleDateFormat : Java.Lang.Object { }
+}
+
+namespace Java.Util
+{
+    public sealed class Locale : Java.Lang.Object { }
+}

@@ -1,8 +1,7 @@
 // Stand-in of NGraphics with its Android platform, which 002 uses to turn the app's embedded SVG
-// images into bitmaps: an SVG graphic is read (its size kept) and drawn on an image canvas whose
+// images into bitmaps: an SVG graphic is read and drawn on an image canvas whose
 // image is a blank bitmap of the canvas size in pixels. The drawing itself does nothing.
 using System;
-using System.Globalization;
 using System.IO;
 using System.Xml.Linq;
 
@@ -53,24 +52,13 @@ namespace NGraphics
         }
     }
 
-    /// <summary>A vector graphic read from SVG: its size from the width/height (or viewBox) of the svg element.</summary>
+    /// <summary>A vector graphic read from SVG (the document must be well-formed XML).</summary>
     public class Graphic
     {
-        private Graphic(Size size) { Size = size; }
-
-        public Size Size { get; }
-
         public static Graphic LoadSvg(TextReader reader)
         {
-            var svg = XDocument.Load(reader).Root;
-            var viewBox = ((string)svg.Attribute("viewBox"))?.Split(new[] { ' ', ',' }, StringSplitOptions.RemoveEmptyEntries);
-            double Length(string name, int viewBoxIndex)
-            {
-                var text = ((string)svg.Attribute(name))?.Replace("px", string.Empty);
-                if (text != null && double.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out var value)) return value;
-                return viewBox?.Length == 4 ? double.Parse(viewBox[viewBoxIndex], CultureInfo.InvariantCulture) : 0;
-            }
-            return new Graphic(new Size(Length("width", 2), Length("height", 3)));
+            XDocument.Load(reader);
+            return new Graphic();
         }
 
         public void Draw(ICanvas canvas) { }

@@ -19,5 +19,8 @@ namespace Com.Scottyab.Rootbeer
     }
 }
 
-// The binding assembly's own namespace, imported by 002.
-namespace RootBeer.Binding { }
+// The binding assembly's own namespace, imported by 002: it holds the binding's resource class.
+namespace RootBeer.Binding
+{
+    public partial class Resource { }
+}

@@ -179,5 +179,8 @@ namespace TwilioVideo
     }
 }
 
-// Imported by 002 files that use nothing of it.
-namespace Com.Twilio.Video { }
+// Imported by 002 files that use nothing of it; a namespace exists in an assembly only with a type in it.
+namespace Com.Twilio.Video
+{
+    public sealed class BuildConfig : Java.Lang.Object { }
+}

@@ -34,6 +34,8 @@ namespace Stubs.Common
     {
         private readonly string _fileName;
         private readonly object _lock = new object();
+        private Dictionary<string, string> _cache;
+        private string _cachePath;
 
         public KeyValueFile(string fileName) { _fileName = fileName; }
 
@@ -64,10 +66,14 @@ namespace Stubs.Common
             }
         }
 
+        /// <summary>Reads the file once per app-data folder and keeps it in memory; changes are written through.</summary>
         private Dictionary<string, string> Load()
         {
-            var data = new Dictionary<string, string>();
             var path = AppData.PathOf(_fileName);
+            if (_cache != null && _cachePath == path) return _cache;
+            var data = new Dictionary<string, string>();
+            _cache = data;
+            _cachePath = path;
             if (!File.Exists(path)) return data;
             foreach (var line in File.ReadAllText(path, Encoding.UTF8).Split('\n'))
             {
