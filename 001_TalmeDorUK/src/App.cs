@@ -154,7 +154,8 @@ namespace TalmeDor.UK
                 SleepDateTime = GenericMethods.GetUTCDateTime();
             }
 
-            MainPage = new InitializationPage(false);
+            // The server address entered on ServerUrl is asked for until one is stored.
+            MainPage = string.IsNullOrWhiteSpace(Preferences.Get(PreferencesAndSecureStorageConstants.PR_TEMP_URL, string.Empty)) ? (Xamarin.Forms.Page)new ServerUrl() : new InitializationPage(false);
         }
 
         /// <summary>

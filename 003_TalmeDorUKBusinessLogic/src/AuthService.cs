@@ -488,7 +488,8 @@ namespace TalmeDor.UK.BusinessLogic
             var url = await new SettingsService().GetSettingsValueByKeyAsync(currentPreference);
             if (string.IsNullOrWhiteSpace(url))
             {
-                return "https://sleepsupport.example/";
+                // Until the server's settings name the environment's address, the one entered on ServerUrl is used.
+                return Preferences.Get(PreferencesAndSecureStorageConstants.PR_TEMP_URL, "https://sleepsupport.example/");
             }
             return url;
         }

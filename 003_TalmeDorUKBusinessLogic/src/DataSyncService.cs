@@ -339,8 +339,8 @@ namespace TalmeDor.UK.BusinessLogic
             {
                 Settings = new List<SettingsModel>
                 {
-                    new SettingsModel { SettingId = GenericMethods.GetNewContentId(Enums.ContentType.NoType), SettingsKey = "AppClientIDKeyprod", SettingsValue = "<APP_CLIENT_ID>", GroupName = "CommonGroup" },
-                    new SettingsModel { SettingId = GenericMethods.GetNewContentId(Enums.ContentType.NoType), SettingsKey = "AppClientSecretKeyprod", SettingsValue = "<APP_CLIENT_SECRET>", GroupName = "CommonGroup" },
+                    new SettingsModel { SettingId = GenericMethods.GetNewContentId(Enums.ContentType.NoType), SettingsKey = "AppClientIDKeyprod", SettingsValue = Preferences.Get(PreferencesAndSecureStorageConstants.PR_TEMP_CLIENT_ID, "<APP_CLIENT_ID>"), GroupName = "CommonGroup" },
+                    new SettingsModel { SettingId = GenericMethods.GetNewContentId(Enums.ContentType.NoType), SettingsKey = "AppClientSecretKeyprod", SettingsValue = Preferences.Get(PreferencesAndSecureStorageConstants.PR_TEMP_CLIENT_SECRET, "<APP_CLIENT_SECRET>"), GroupName = "CommonGroup" },
                     new SettingsModel { SettingId = GenericMethods.GetNewContentId(Enums.ContentType.NoType), SettingsKey = "HttpRequestTimeoutMinsKey", SettingsValue = "1", GroupName = "CommonGroup" },
                 }
             };

@@ -794,7 +794,7 @@ namespace TalmeDor.UK.BusinessLogic
                     var userPreference = new UserPreferencesService().GetPreferencesByKey(PreferencesAndSecureStorageConstants.PR_USER_PREF_SELECTED_ENVIRONMENT_KEY).Value;
                     if (string.IsNullOrWhiteSpace(userPreference))
                     {
-                        httpRequestData.AuthToken = Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format("{0}:{1}", "YOUR_CLIENT_ID", "YOUR_CLIENT_SECRET")));
+                        httpRequestData.AuthToken = Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format("{0}:{1}", Preferences.Get(PreferencesAndSecureStorageConstants.PR_TEMP_CLIENT_ID, "YOUR_CLIENT_ID"), Preferences.Get(PreferencesAndSecureStorageConstants.PR_TEMP_CLIENT_SECRET, "YOUR_CLIENT_SECRET"))));
                     }
                     else
                     {
