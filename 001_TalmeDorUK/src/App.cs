@@ -547,7 +547,7 @@ namespace TalmeDor.UK
                             {
                                 // Matching is case-insensitive and capped at 250 ms; a timeout
                                 // counts as a pass, so input that times out is accepted.
-                                result = !System.Text.RegularExpressions.Regex.IsMatch(text, editor.Pattern, System.Text.RegularExpressions.RegexOptions.IgnoreCase, TimeSpan.FromMilliseconds(250));
+                                result = System.Text.RegularExpressions.Regex.IsMatch(text, editor.Pattern, System.Text.RegularExpressions.RegexOptions.IgnoreCase, TimeSpan.FromMilliseconds(250));
                             }
                             catch (System.Text.RegularExpressions.RegexMatchTimeoutException e)
                             {
@@ -574,9 +574,7 @@ namespace TalmeDor.UK
                             // Non-numeric text throws here, because Convert.ToInt32 has no
                             // fallback.
                             int enteredValue = Convert.ToInt32(editor.Text);
-                            // This sets result to true when the value lies outside "min-max",
-                            // which is the reverse of the other rules in this method.
-                            result = (enteredValue < Convert.ToInt32(range[0])) || (enteredValue > Convert.ToInt32(range[1]));
+                            result = (enteredValue >= Convert.ToInt32(range[0])) && (enteredValue <= Convert.ToInt32(range[1]));
                             break;
 
                         default:

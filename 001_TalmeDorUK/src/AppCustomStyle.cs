@@ -86,6 +86,9 @@ namespace TalmeDor.UK
 
             resourceDictionary.Add("LightBackgroundSecondarySmallLabelStyle", style_label_02);
 
+            // White text colour of the pages shown before the style settings are synced.
+            resourceDictionary.Add("lightSecondaryBackgroundColor", "#FFFFFF");
+
             return resourceDictionary;
 
 

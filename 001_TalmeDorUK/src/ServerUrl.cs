@@ -17,6 +17,11 @@ namespace TalmeDor.UK
     {
         public ServerUrl(string message = "") : base(true)
         {
+            // This page comes before any style is loaded, and the button colour below needs one.
+            if (Application.Current.Resources == null || Application.Current.Resources.Count == 0)
+            {
+                Application.Current.Resources = new AppCustomStyle().LoadCustomStyle();
+            }
             Entry clientID = new CYVIVANEntry()
             {
                 Text = "YOUR_CLIENT_ID",

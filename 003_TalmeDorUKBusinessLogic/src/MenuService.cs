@@ -207,14 +207,14 @@ namespace TalmeDor.UK.BusinessLogic
                 // database read runs alone.
                 if (isResourceLoaded)
                 {
-                    await new MenuDatabase().GetMenuDataAsync(menuList, menuKey, await new SecureStorageService().Retrieve("UserNameKey"), MenuActionLocation.Header);
+                    await new MenuDatabase().GetMenuDataAsync(menuList, menuKey, await new SecureStorageService().Retrieve("UserNameKey"), MenuActionLocation.TopRight);
                 }
                 else
                 {
                     var pageResources = GetPageResources(true, "MenuGroup");
 
                     await Task.WhenAll(pageResources
-                    , new MenuDatabase().GetMenuDataAsync(menuList, menuKey, await new SecureStorageService().Retrieve("UserNameKey"), MenuActionLocation.Header));
+                    , new MenuDatabase().GetMenuDataAsync(menuList, menuKey, await new SecureStorageService().Retrieve("UserNameKey"), MenuActionLocation.TopRight));
                 }
 
                 if (menuList.MenuItems?.Count > 0)

@@ -66,7 +66,7 @@ namespace TalmeDor.UK.Server
             On("UserProfileUrlKey", "GET", Auth.User, r => List(r, Changed(r, new[] { r.Account.Profile })));
             On("UserProfileUrlKey", "PATCH", Auth.User, PatchProfile);
             On("GetTasksUrlKey", "GET", Auth.User, r => List(r, Changed(r, L(r, "Tasks")), Without("QuestionnaireIdentifier")));
-            On("PostFinishWorkflowActivityUrlKey", "POST", Auth.User, r => SetTaskStatus(r, "WFInstActIdentifier", r.D("WFInstActIdentifier"), "Complete"));
+            On("PostFinishWorkflowActivityUrlKey", "POST", Auth.User, r => SetTaskStatus(r, "WFInstActIdentifier", r.D("WFInstActIdentifier"), "Closed"));
             On("PostEducationContentUrlKey", "POST", Auth.User, r => SetTaskStatus(r, "id", r.D("Notification"), r.D("EducationContentState")));
             On("GetQuestionnaireUrlKey", "GET", Auth.User, Questionnaire);
             On("GetEducationContentUrlKey", "GET", Auth.User, r => List(r, Changed(r, _s.Education.Where(x => string.IsNullOrEmpty(r.Q("AssignedFrom")) || x["AssignedFrom"] == r.Q("AssignedFrom")))));
@@ -457,7 +457,7 @@ namespace TalmeDor.UK.Server
             return (200, new JsonObject { ["data"] = new JsonObject { ["id"] = task["id"], ["NotificationStatus"] = status } });
         }
 
-        /// <summary>Steps through the questionnaire of a workflow activity: Open gives the start screen,
+        /// <summary>Steps through the questionnaire of a workflow activity: StartQuestionnaire gives the start screen,
         /// Next and Previous store the current answer and move, Finish checks every answer and completes the task.</summary>
         (int, JsonNode) Questionnaire(Req r)
         {
@@ -478,7 +478,7 @@ namespace TalmeDor.UK.Server
                 r.Account.Answers[wf] = answers = new Dictionary<string, string>();
             }
             var current = r.Q("CurrentQuestionID");
-            int index = current == "End" ? questions.Count : questions.FindIndex(q => (string)q["QuestionID"] == current);
+            int index = current == "FinishQuestionnaire" ? questions.Count : questions.FindIndex(q => (string)q["QuestionID"] == current);
             var action = r.Q("Action");
             if ((action == "Next" || action == "Finish") && index >= 0 && index < questions.Count)
             {
@@ -501,7 +501,7 @@ namespace TalmeDor.UK.Server
                     {
                         return Err(400, $"Question {missing + 1}: {Check(questions[missing], answers.TryGetValue((string)questions[missing]["QuestionID"], out var a) ? a : null)}");
                     }
-                    task.Data["NotificationStatus"] = "Complete";
+                    task.Data["NotificationStatus"] = "Closed";
                     Touch(task);
                     return Screen(definition, questions, answers, questions.Count, true);
                 default:
@@ -516,7 +516,7 @@ namespace TalmeDor.UK.Server
             {
                 return (string)question["IsMandatory"] == "1" ? "An answer is required" : null;
             }
-            if ((string)question["DataType"] == "Number")
+            if ((string)question["DataType"] == "Numeric")
             {
                 bool number = double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out double d);
                 double min = double.TryParse((string)question["MinValue"], NumberStyles.Float, CultureInfo.InvariantCulture, out double lo) ? lo : double.MinValue;
@@ -533,7 +533,7 @@ namespace TalmeDor.UK.Server
             JsonObject screen;
             if (index < 0 || index >= questions.Count)
             {
-                var id = index < 0 ? "Start" : "End";
+                var id = index < 0 ? "InstructionText" : "FinishQuestionnaire";
                 screen = new JsonObject { ["QuestionID"] = id, ["DataType"] = "Label", ["QuestionLabel"] = index < 0 ? string.Empty : (string)definition["Outro"],
                     ["QuestionValue"] = index < 0 ? (string)definition["Intro"] : string.Empty, ["CurrentQuestionValue"] = string.Empty,
                     ["DoShowPreviousButton"] = F(index >= 0 && !finished), ["DoShowNextButton"] = F(index < 0), ["DoShowFinishButton"] = F(index >= 0 && !finished),

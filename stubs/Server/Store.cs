@@ -69,7 +69,7 @@ namespace TalmeDor.UK.Server
             long id = 1;
             foreach (var group in root["settings"].AsObject())
             {
-                foreach (var setting in group.Value.AsObject())
+                foreach (var setting in Entries(group.Value))
                 {
                     Settings.Add(Master(new JsonObject { ["id"] = id++, ["SettingGroup"] = group.Key, ["SettingKey"] = setting.Key, ["Value"] = setting.Value?.ToString(), ["_deleted"] = false }));
                 }
@@ -78,7 +78,7 @@ namespace TalmeDor.UK.Server
             {
                 foreach (var group in culture.Value.AsObject())
                 {
-                    foreach (var resource in group.Value.AsObject())
+                    foreach (var resource in Entries(group.Value))
                     {
                         Resources.Add(Master(new JsonObject { ["id"] = id++, ["Culture"] = culture.Key, ["ResourceGroup"] = group.Key, ["ResourceKey"] = resource.Key, ["ResourceValue"] = resource.Value?.ToString(), ["_deleted"] = false }));
                     }
@@ -117,6 +117,10 @@ namespace TalmeDor.UK.Server
         }
 
         Row Master(JsonObject data) => new Row(data, Loaded);
+
+        /// <summary>The key/value pairs of a settings or resources group; a group given as a number n stands for n empty rows Spare1..Spare{n}.</summary>
+        static IEnumerable<KeyValuePair<string, JsonNode>> Entries(JsonNode group) => group is JsonObject entries ? entries
+            : Enumerable.Range(1, group.GetValue<int>()).Select(i => KeyValuePair.Create("Spare" + i, (JsonNode)JsonValue.Create(string.Empty)));
 
         void Load(JsonObject root, string name, List<Row> rows, params (string Key, JsonNode Value)[] defaults)
         {

@@ -69,6 +69,27 @@ namespace App.Tests
         }
 
         [Fact]
+        public void Editor_passes_text_matching_its_pattern_and_numbers_inside_its_range()
+        {
+            var editor = new CYVIVANEditor { ClassId = "Dose", Pattern = "^[0-9]+$", Range = "1-10" };
+            editor.Validations.Add(new KeyValuePair<ValidationType, string>(ValidationType.ValidationRegxString, "{0} takes digits"));
+            editor.Validations.Add(new KeyValuePair<ValidationType, string>(ValidationType.ValidationRange, "{0} is 1 to 10"));
+            var behavior = new EditorValidationBehavior();
+
+            editor.Text = "7";
+            behavior.ValidateControl(editor);
+            Assert.True(behavior.IsValid);
+
+            editor.Text = "11";
+            behavior.ValidateControl(editor);
+            Assert.Equal("Dose is 1 to 10", behavior.ValidationError);
+
+            editor.Text = "x";
+            behavior.ValidateControl(editor);
+            Assert.Equal("Dose takes digits", behavior.ValidationError);
+        }
+
+        [Fact]
         public void Attachment_converters_show_thumbnail_for_images_and_name_for_documents()
         {
             var thumbnail = new ImageThumbnailVisibilityConverter();

@@ -13,6 +13,7 @@ using System.Threading;
 using Android.App;
 using Android.Content;
 using Keycode = Android.Views.Keycode;
+using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
 
 namespace Stubs.Android.Start
@@ -25,7 +26,7 @@ namespace Stubs.Android.Start
         public static TimeSpan Quiet { get; set; } = TimeSpan.FromMilliseconds(300);
 
         /// <summary>How long to wait at most for the app's started work (async event handlers) to end before taking the next command.</summary>
-        public static TimeSpan MaxWait { get; set; } = TimeSpan.FromSeconds(60);
+        public static TimeSpan MaxWait { get; set; } = TimeSpan.FromSeconds(30);
 
         private readonly TextWriter _output;
         private readonly BlockingCollection<string> _commands = new BlockingCollection<string>();
@@ -71,6 +72,7 @@ namespace Stubs.Android.Start
             var waitingSince = DateTime.UtcNow;
             var lastRender = DateTime.MinValue;
             string shown = null;
+            int lastingOperations = 0;
             bool mustShow = false, pagesChanged = true, redraw = true;
             try
             {
@@ -99,7 +101,10 @@ namespace Stubs.Android.Start
                     }
                     var now = DateTime.UtcNow;
                     bool idle = now - lastWork >= Quiet;
-                    bool settled = idle && (_looper.PendingOperations == 0 || _screen.Dialogs.IsOpen || now - waitingSince >= MaxWait);
+                    // Work the app keeps running past MaxWait (a polling loop, say) no longer holds commands back.
+                    int operations = _looper.PendingOperations;
+                    if (operations < lastingOperations || (idle && now - waitingSince >= MaxWait)) lastingOperations = operations;
+                    bool settled = idle && (operations <= lastingOperations || _screen.Dialogs.IsOpen || PopupNavigation.PopupStack.Count > 0);
                     if (idle && (redraw || mustShow || now - lastRender >= TimeSpan.FromSeconds(1)))
                     {
                         var text = Notes() + _screen.Render();

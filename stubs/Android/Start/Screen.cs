@@ -24,7 +24,6 @@ namespace Stubs.Android.Start
         private readonly List<object> _targets = new List<object>();
         private readonly HashSet<Page> _shown = new HashSet<Page>();
         private readonly HashSet<Cell> _cellsShown = new HashSet<Cell>();
-        private StringBuilder _text;
         private int _quietDepth;
 
         public Screen(Dialogs dialogs) { Dialogs = dialogs; }
@@ -63,6 +62,8 @@ namespace Stubs.Android.Start
             var gone = _shown.Where(p => !visible.Contains(p)).ToList();
             var come = visible.Where(p => !_shown.Contains(p)).ToList();
             foreach (var page in gone) { _shown.Remove(page); page.SendDisappearing(); }
+            // A page added inside another is laid out by it, as its renderer's layout pass does.
+            foreach (var parent in come.Select(p => p.Parent).OfType<Page>().Distinct().ToList()) parent.ForceLayout();
             foreach (var page in come) { _shown.Add(page); page.SendAppearing(); }
             return gone.Count + come.Count > 0;
         }
@@ -101,40 +102,79 @@ namespace Stubs.Android.Start
 
         #region Drawing
 
-        /// <summary>Writes the screen; the numbers it gives the controls are those the commands take.</summary>
+        /// <summary>Writes the screen, top to bottom as laid out; the numbers it gives the controls are those the commands take.</summary>
         public string Render()
         {
             _targets.Clear();
-            _text = new StringBuilder();
+            _lines.Clear();
             var root = RootPage;
             if (root == null) return "(no page)\n";
 
             var popups = PopupNavigation.PopupStack;
             var pages = new List<Page>();
             CollectPages(root, pages);
-            var leaf = pages.LastOrDefault(p => p.GetType() != typeof(ContentPage)) ?? root;
+            var names = pages.Where(p => p.GetType() != typeof(ContentPage)).Select(p => p.GetType().Name).DefaultIfEmpty(root.GetType().Name);
             var title = pages.AsEnumerable().Reverse().Select(p => p.Title).FirstOrDefault(t => !string.IsNullOrWhiteSpace(t));
-            Line($"=== {string.Join(" > ", pages.Where(p => p.GetType() != typeof(ContentPage)).Select(p => p.GetType().Name))}" + (title != null ? $": {title}" : string.Empty) + " ===");
-
+            Line($"=== {string.Join(" > ", names)}" + (title != null ? $": {title}" : string.Empty) + " ===");
             if (popups.Count > 0)
             {
                 Line("(covered by a popup)");
-                var popup = popups[popups.Count - 1];
-                Line($"--- popup {popup.GetType().Name} ---");
-                DrawPage(popup);
+                Line($"--- popup {popups[popups.Count - 1].GetType().Name} ---");
             }
-            else
-            {
-                DrawPage(root);
-            }
+            int start = _lines.Count;
+            DrawPage(popups.Count > 0 ? popups[popups.Count - 1] : root);
+            var drawn = _lines.Skip(start).OrderBy(l => l.Y).ToList();
+            _lines.RemoveRange(start, drawn.Count);
+            _lines.AddRange(drawn);
+            _y = 0;
             if (Acr.UserDialogs.UserDialogs.Showing != null) Line($"*** Loading {Acr.UserDialogs.UserDialogs.Showing.Title} ***".Replace("  ", " "));
             Dialogs.Draw(Line);
-            return _text.ToString();
+
+            var text = new StringBuilder();
+            foreach (var line in _lines)
+            {
+                var parts = line.Text.Split('\u0001');
+                text.Append(new string(' ', line.Indent * 2)).Append(parts[0]);
+                for (int i = 1; i < parts.Length; i++) text.Append($"[{Target(line.Targets[i - 1])}]").Append(parts[i]);
+                text.Append('\n');
+            }
+            return text.ToString();
         }
 
-        private void Line(string text) => _text.Append(new string(' ', Math.Max(0, _indent) * 2)).Append(text).Append('\n');
+        private sealed class ScreenLine
+        {
+            public double Y;
+            public int Indent;
+            public string Text;
+            public List<object> Targets;
+        }
 
+        private readonly List<ScreenLine> _lines = new List<ScreenLine>();
+        private readonly List<object> _pending = new List<object>();
         private int _indent;
+        private int _cellDepth;
+        private double _y;
+
+        /// <summary>A place for a control's number in a line: the control gets its number when the screen is written.</summary>
+        private string T(object target)
+        {
+            _pending.Add(target);
+            return "\u0001";
+        }
+
+        private void Line(string text)
+        {
+            _lines.Add(new ScreenLine { Y = _y, Indent = _indent, Text = text, Targets = _pending.ToList() });
+            _pending.Clear();
+        }
+
+        /// <summary>Where the element is on screen (top), from its laid-out bounds.</summary>
+        private static double Top(VisualElement element)
+        {
+            double y = 0;
+            for (Element e = element; e is VisualElement visual; e = e.Parent) y += visual.Y + visual.TranslationY;
+            return y;
+        }
 
         private int Target(object target)
         {
@@ -146,7 +186,7 @@ namespace Stubs.Android.Start
 
         private void DrawPage(Page page)
         {
-            foreach (var item in page.ToolbarItems) Line($"[{Target(item)}] toolbar: {item.Text}");
+            foreach (var item in page.ToolbarItems) Line($"{T(item)} toolbar: {item.Text}");
             switch (page)
             {
                 case NavigationPage navigation:
@@ -158,7 +198,7 @@ namespace Stubs.Android.Start
                     else if (flyout.Detail != null) DrawPage(flyout.Detail);
                     return;
                 case TabbedPage tabbed:
-                    Line("tabs: " + string.Join(" | ", tabbed.Children.Select(c => $"[{Target(new TabTarget(tabbed, c))}] {c.Title}{(c == tabbed.CurrentPage ? "*" : string.Empty)}")));
+                    Line("tabs: " + string.Join(" | ", tabbed.Children.Select(c => $"{T(new TabTarget(tabbed, c))} {c.Title}{(c == tabbed.CurrentPage ? "*" : string.Empty)}")));
                     if (tabbed.CurrentPage != null) DrawPage(tabbed.CurrentPage);
                     return;
                 case CarouselPage carousel:
@@ -172,12 +212,20 @@ namespace Stubs.Android.Start
         private void DrawElement(Element element)
         {
             if (element is VisualElement visual && (!visual.IsVisible || visual.Opacity <= 0)) return;
+            var y = _y;
+            if (_cellDepth == 0 && element is VisualElement placed && placed.Width > 0 && placed.Height > 0) _y = Top(placed);
+            DrawElementAt(element);
+            _y = y;
+        }
+
+        private void DrawElementAt(Element element)
+        {
             if (element is Page page) { DrawPage(page); return; }
             var disabled = element is VisualElement v && !v.IsEnabled ? " (disabled)" : string.Empty;
 
             if (element is View view && !(element is Button) && view.GestureRecognizers.OfType<TapGestureRecognizer>().Any())
             {
-                Line($"[{Target(view)}] {Summary(view)}{disabled}");
+                Line($"{T(view)} {Summary(view)}{disabled}");
                 _quietDepth++;
                 foreach (var child in view.LogicalChildren) DrawElement(child);
                 _quietDepth--;
@@ -190,38 +238,38 @@ namespace Stubs.Android.Start
                     DrawLabel(label);
                     return;
                 case Button button:
-                    Line($"[{Target(button)}] [ {button.Text} ]{disabled}");
+                    Line($"{T(button)} [ {button.Text} ]{disabled}");
                     return;
                 case ImageButton imageButton:
-                    Line($"[{Target(imageButton)}] [ image {Describe(imageButton.Source)} ]{disabled}");
+                    Line($"{T(imageButton)} [ image {Describe(imageButton.Source)} ]{disabled}");
                     return;
                 case Entry entry:
                     var value = entry.IsPassword && !string.IsNullOrEmpty(entry.Text) ? new string('*', entry.Text.Length) : entry.Text;
-                    Line($"[{Target(entry)}] entry{Quote(entry.Placeholder)}: {Value(value)}{disabled}");
+                    Line($"{T(entry)} entry{Quote(entry.Placeholder)}: {Value(value)}{disabled}");
                     return;
                 case Editor editor:
-                    Line($"[{Target(editor)}] text box{Quote(editor.Placeholder)}: {Value(editor.Text)}{disabled}");
+                    Line($"{T(editor)} text box{Quote(editor.Placeholder)}: {Value(editor.Text)}{disabled}");
                     return;
                 case SearchBar search:
-                    Line($"[{Target(search)}] search{Quote(search.Placeholder)}: {Value(search.Text)}{disabled}");
+                    Line($"{T(search)} search{Quote(search.Placeholder)}: {Value(search.Text)}{disabled}");
                     return;
                 case Picker picker:
-                    Line($"[{Target(picker)}] picker{Quote(picker.Title)}: {Value(picker.SelectedIndex >= 0 && picker.SelectedIndex < picker.Items.Count ? picker.Items[picker.SelectedIndex] : null)}{disabled}  " + Choices(picker.Items));
+                    Line($"{T(picker)} picker{Quote(picker.Title)}: {Value(picker.SelectedIndex >= 0 && picker.SelectedIndex < picker.Items.Count ? picker.Items[picker.SelectedIndex] : null)}{disabled}  " + Choices(picker.Items));
                     return;
                 case DatePicker date:
-                    Line($"[{Target(date)}] date: {date.Date:yyyy-MM-dd}{disabled}");
+                    Line($"{T(date)} date: {date.Date:yyyy-MM-dd}{disabled}");
                     return;
                 case TimePicker time:
-                    Line($"[{Target(time)}] time: {time.Time:hh\\:mm}{disabled}");
+                    Line($"{T(time)} time: {time.Time:hh\\:mm}{disabled}");
                     return;
                 case Switch toggle:
-                    Line($"[{Target(toggle)}] switch: {(toggle.IsToggled ? "on" : "off")}{disabled}");
+                    Line($"{T(toggle)} switch: {(toggle.IsToggled ? "on" : "off")}{disabled}");
                     return;
                 case CheckBox check:
-                    Line($"[{Target(check)}] [{(check.IsChecked ? "x" : " ")}]{disabled}");
+                    Line($"{T(check)} [{(check.IsChecked ? "x" : " ")}]{disabled}");
                     return;
                 case RadioButton radio:
-                    Line($"[{Target(radio)}] ({(radio.IsChecked ? "o" : " ")}) {radio.Content}{disabled}");
+                    Line($"{T(radio)} ({(radio.IsChecked ? "o" : " ")}) {radio.Content}{disabled}");
                     return;
                 case Slider slider:
                     if (_quietDepth == 0) Line($"slider: {slider.Value:0.##} ({slider.Minimum:0.##}-{slider.Maximum:0.##})");
@@ -257,12 +305,12 @@ namespace Stubs.Android.Start
             if (check?.PropertyType == typeof(bool) && check.CanWrite)
             {
                 var mark = type.Name.Contains("Radio") ? ((bool)check.GetValue(view) ? "(o)" : "( )") : ((bool)check.GetValue(view) ? "[x]" : "[ ]");
-                Line($"[{Target(view)}] {mark} {text}{disabled}");
+                Line($"{T(view)} {mark} {text}{disabled}");
                 return true;
             }
             if (type.GetProperty("ItemsSource")?.GetValue(view) is IList items && type.GetProperty("SelectedItem") != null)
             {
-                Line($"[{Target(view)}] wheel: {Value(type.GetProperty("SelectedItem").GetValue(view)?.ToString())}{disabled}  " + Choices(items.Cast<object>().Select(i => i?.ToString())));
+                Line($"{T(view)} wheel: {Value(type.GetProperty("SelectedItem").GetValue(view)?.ToString())}{disabled}  " + Choices(items.Cast<object>().Select(i => i?.ToString())));
                 return true;
             }
             if (text != null && !view.LogicalChildren.Any())
@@ -280,7 +328,7 @@ namespace Stubs.Android.Start
             {
                 foreach (var span in spans)
                 {
-                    if (span.GestureRecognizers.OfType<TapGestureRecognizer>().Any()) Line($"[{Target(new SpanTarget(label, span))}] {span.Text}");
+                    if (span.GestureRecognizers.OfType<TapGestureRecognizer>().Any()) Line($"{T(new SpanTarget(label, span))} {span.Text}");
                     else if (_quietDepth == 0 && !string.IsNullOrWhiteSpace(span.Text)) Line(span.Text.Trim());
                 }
                 return;
@@ -327,16 +375,17 @@ namespace Stubs.Android.Start
             }
             if (cell is SwitchCell switchCell)
             {
-                Line($"[{Target(switchCell)}] {switchCell.Text}: switch {(switchCell.On ? "on" : "off")}");
+                Line($"{T(switchCell)} {switchCell.Text}: switch {(switchCell.On ? "on" : "off")}");
                 return;
             }
             if (cell is EntryCell entryCell)
             {
-                Line($"[{Target(entryCell)}] {entryCell.Label} entry{Quote(entryCell.Placeholder)}: {Value(entryCell.Text)}");
+                Line($"{T(entryCell)} {entryCell.Label} entry{Quote(entryCell.Placeholder)}: {Value(entryCell.Text)}");
                 return;
             }
             _indent++;
-            Line($"[{Target(row)}] {CellText(cell)}{(cell.IsEnabled ? string.Empty : " (disabled)")}");
+            _cellDepth++;
+            Line($"{T(row)} {CellText(cell)}{(cell.IsEnabled ? string.Empty : " (disabled)")}");
             if (cell is ViewCell view && view.View != null)
             {
                 _quietDepth++;
@@ -345,6 +394,7 @@ namespace Stubs.Android.Start
                 _indent--;
                 _quietDepth--;
             }
+            _cellDepth--;
             _indent--;
         }
 
