@@ -99,7 +99,10 @@ namespace TalmeDor.UK
             dictionary[StyleConstants.ST_LISTITEM_LEFT_SUBTITLE_2_ROW_STYLE] = LabelStyle("LightBackgroundSecondaryTextColor", NamedSize.Small, true);
             dictionary[StyleConstants.ST_LISTITEM_RIGHT_TITLE_2_ROW_STYLE] = LabelStyle("LightBackgroundPrimaryTextColor", NamedSize.Small, true, horizontalAlignment: TextAlignment.End);
             dictionary[StyleConstants.ST_LISTITEM_RIGHT_SUBTITLE_2_ROW_STYLE] = LabelStyle("LightBackgroundSecondaryTextColor", NamedSize.Micro, true, horizontalAlignment: TextAlignment.End);
-            dictionary[StyleConstants.ST_LISTVIEW_HEADER_LABEL_STYLE] = LabelStyle("LightBackgroundPrimaryTextColor", NamedSize.Medium, true, FontAttributes.Bold);
+            // List headers size their row from this label's HeightRequest: one list row high.
+            var headerLabelStyle = LabelStyle("LightBackgroundPrimaryTextColor", NamedSize.Medium, true, FontAttributes.Bold);
+            headerLabelStyle.Setters.Add(new Setter { Property = VisualElement.HeightRequestProperty, Value = Number(StyleConstants.ST_LISTVIEW_1_ROW_HEIGHT_STYLE) });
+            dictionary[StyleConstants.ST_LISTVIEW_HEADER_LABEL_STYLE] = headerLabelStyle;
             dictionary[StyleConstants.ST_FIELD_HEADER_STYLE] = LabelStyle("LightBackgroundSecondaryTextColor", NamedSize.Small, true);
             dictionary[StyleConstants.ST_FIELD_PRIMARY_LABEL_STYLE] = LabelStyle("LightBackgroundPrimaryTextColor", NamedSize.Medium, true);
             dictionary["noRecordsLabelStyle"] = LabelStyle("LightBackgroundSecondaryTextColor", NamedSize.Medium, false);

@@ -156,7 +156,8 @@ namespace TalmeDor.UK
             });
 
             backgroundWorkerThread.IsBackground = true;
-            backgroundWorkerThread.SetApartmentState(ApartmentState.MTA);
+            // Try: runtimes without apartments (.NET on Linux) refuse MTA by throwing; Mono keeps it.
+            backgroundWorkerThread.TrySetApartmentState(ApartmentState.MTA);
             backgroundWorkerThread.Start();
 
             // Cleared before the background sync finishes; the sync banner shows progress after

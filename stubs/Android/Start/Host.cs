@@ -157,7 +157,7 @@ namespace Stubs.Android.Start
             var notes = new System.Text.StringBuilder();
             lock (_looper.Crashes)
             {
-                foreach (var crash in _looper.Crashes.Skip(_crashesShown)) notes.Append($"!!! the app threw {crash.GetType().Name}: {crash.Message}\n{crash.StackTrace?.Split('\n').FirstOrDefault()?.Trim()}\n");
+                foreach (var crash in _looper.Crashes.Skip(_crashesShown)) notes.Append($"!!! the app threw {crash.GetType().Name}: {crash.Message}\n{string.Join("\n", (crash.StackTrace ?? string.Empty).Split('\n').Take(4).Select(l => "    " + l.Trim()))}\n");
                 _crashesShown = _looper.Crashes.Count;
             }
             lock (PlatformServices.OpenedUris)
@@ -189,6 +189,10 @@ namespace Stubs.Android.Start
                     case "exit":
                         return false;
                     case "show":
+                        return true;
+                    case "tree":
+                        void Dump(Element e, int d) { _output.WriteLine(new string(' ', d * 2) + e.GetType().Name + (e is VisualElement v ? $" vis={v.IsVisible} op={v.Opacity} b={v.Bounds}" : "") + (e is Label l ? " '" + l.Text + "'" : "")); foreach (var c in e.LogicalChildren) Dump(c, d + 1); }
+                        Dump(Screen.RootPage, 0);
                         return true;
                     case "help":
                         _output.WriteLine(Help);

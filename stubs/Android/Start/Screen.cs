@@ -13,6 +13,7 @@ using System.Text;
 using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
+using Xamarin.Forms.Platform.Android;
 
 namespace Stubs.Android.Start
 {
@@ -91,11 +92,15 @@ namespace Stubs.Android.Start
             foreach (var child in page.InternalChildren.OfType<Page>()) CollectPages(child, pages);
         }
 
-        /// <summary>Marks the element and everything in it as having a native view, as renderers do.</summary>
+        /// <summary>Gives the element and everything in it a (text) renderer and marks it as having a native view, as Android's renderers do.</summary>
         private static void EnablePlatform(Element element)
         {
-            if (element is VisualElement visual && !visual.IsPlatformEnabled) visual.IsPlatformEnabled = true;
-            foreach (var child in element.LogicalChildren) EnablePlatform(child);
+            if (element is VisualElement visual)
+            {
+                if (Platform.GetRenderer(visual) == null) Platform.SetRenderer(visual, nameof(Screen));
+                if (!visual.IsPlatformEnabled) visual.IsPlatformEnabled = true;
+            }
+            foreach (var child in element.LogicalChildren.ToList()) EnablePlatform(child);
         }
 
         #endregion
@@ -122,6 +127,7 @@ namespace Stubs.Android.Start
                 Line($"--- popup {popups[popups.Count - 1].GetType().Name} ---");
             }
             int start = _lines.Count;
+            (_y, _clipTop, _clipBottom) = (0, 0, double.MaxValue);
             DrawPage(popups.Count > 0 ? popups[popups.Count - 1] : root);
             var drawn = _lines.Skip(start).OrderBy(l => l.Y).ToList();
             _lines.RemoveRange(start, drawn.Count);
@@ -154,6 +160,8 @@ namespace Stubs.Android.Start
         private int _indent;
         private int _cellDepth;
         private double _y;
+        private double _clipTop;
+        private double _clipBottom = double.MaxValue;
 
         /// <summary>A place for a control's number in a line: the control gets its number when the screen is written.</summary>
         private string T(object target)
@@ -212,10 +220,15 @@ namespace Stubs.Android.Start
         private void DrawElement(Element element)
         {
             if (element is VisualElement visual && (!visual.IsVisible || visual.Opacity <= 0)) return;
-            var y = _y;
-            if (_cellDepth == 0 && element is VisualElement placed && placed.Width > 0 && placed.Height > 0) _y = Top(placed);
+            var (y, clipTop, clipBottom) = (_y, _clipTop, _clipBottom);
+            if (_cellDepth == 0 && element is VisualElement placed && placed.Width > 0 && placed.Height > 0)
+            {
+                // What a scroll view holds stays inside it on screen, however far down it is laid out.
+                _y = Math.Min(Math.Max(Top(placed), _clipTop), _clipBottom);
+                if (element is ScrollView) (_clipTop, _clipBottom) = (_y, Math.Min(_clipBottom, _y + placed.Height - 0.01));
+            }
             DrawElementAt(element);
-            _y = y;
+            (_y, _clipTop, _clipBottom) = (y, clipTop, clipBottom);
         }
 
         private void DrawElementAt(Element element)
@@ -238,10 +251,10 @@ namespace Stubs.Android.Start
                     DrawLabel(label);
                     return;
                 case Button button:
-                    Line($"{T(button)} [ {button.Text} ]{disabled}");
+                    Line($"{T(button)} [ {(!string.IsNullOrEmpty(button.Text) ? button.Text : $"<{ImageOf(button, button.ImageSource) ?? button.CommandParameter}>")} ]{disabled}");
                     return;
                 case ImageButton imageButton:
-                    Line($"{T(imageButton)} [ image {Describe(imageButton.Source)} ]{disabled}");
+                    Line($"{T(imageButton)} [ <{ImageOf(imageButton, imageButton.Source)}> ]{disabled}");
                     return;
                 case Entry entry:
                     var value = entry.IsPassword && !string.IsNullOrEmpty(entry.Text) ? new string('*', entry.Text.Length) : entry.Text;
@@ -427,10 +440,11 @@ namespace Stubs.Android.Start
                     case Label label: texts.Add(TextOf(label)); return;
                     case Button button: texts.Add(button.Text); return;
                     case Entry entry: texts.Add(entry.IsPassword ? null : entry.Text ?? entry.Placeholder); return;
-                    case Image image: images.Add(Describe(image.Source)); return;
+                    case Image image: images.Add(ImageOf(image, image.Source)); return;
                 }
                 var text = element.GetType().GetProperty("Text")?.GetValue(element) as string;
                 if (text != null && !element.LogicalChildren.Any()) texts.Add(text);
+                if (element is View other && !(element is Layout)) images.Add(ImageOf(other, null));
                 foreach (var child in element.LogicalChildren) Collect(child);
             }
             Collect(view);
@@ -441,6 +455,14 @@ namespace Stubs.Android.Start
         }
 
         private static string TextOf(Label label) => label.FormattedText != null ? string.Concat(label.FormattedText.Spans.Select(s => s.Text)) : label.Text;
+
+        /// <summary>The image a view shows: its source, else an image path of the app's own controls (SvgPath, say).</summary>
+        private static string ImageOf(View view, ImageSource source)
+        {
+            if (source != null) return Describe(source);
+            var path = view.GetType().GetProperties().FirstOrDefault(p => p.PropertyType == typeof(string) && (p.Name.EndsWith("Path") || p.Name.Contains("Svg")) && p.GetIndexParameters().Length == 0);
+            return path?.GetValue(view) as string;
+        }
 
         private static string Describe(object source)
         {

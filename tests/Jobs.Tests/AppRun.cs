@@ -1,0 +1,69 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using Xunit;
+
+namespace Jobs.Tests
+{
+    /// <summary>
+    /// Runs the app as the README starts it (Start.dll, from MainActivity) with a fresh app-data
+    /// folder, feeds it typed commands and returns everything the text screen showed.
+    /// The server replacement's address comes from TALMEDOR_SERVER_URL (CI starts the server).
+    /// </summary>
+    public static class AppRun
+    {
+        public static string Server
+        {
+            get
+            {
+                var url = Environment.GetEnvironmentVariable("TALMEDOR_SERVER_URL");
+                Assert.False(string.IsNullOrWhiteSpace(url), "TALMEDOR_SERVER_URL must name the running server replacement (see README).");
+                return url;
+            }
+        }
+
+        /// <summary>The commands that get a fresh install to the login page: the server address and client credentials on ServerUrl.</summary>
+        public static string[] ToLogin => new[] { $"type 1 {Server}", "type 2 patient-app", "type 3 patient-app-secret", "tap 4" };
+
+        /// <summary>The passcode LoginAsPatient sets (keypad buttons 1..9 are the digits 1..9, [10] is 0).</summary>
+        public const string Passcode = "1357";
+
+        /// <summary>The keypad taps that enter the passcode once.</summary>
+        public static string[] EnterPasscode => new[] { "tap 1", "tap 3", "tap 5", "tap 7" };
+
+        /// <summary>
+        /// From a fresh install to the MasterPage (dashboard): log in as patient, set the passcode
+        /// (entered twice), and go on from the consent page with its "Next" [5].
+        /// </summary>
+        public static string[] LoginAsPatient => ToLogin
+            .Concat(new[] { "type 1 patient", "type 2 Patient2024", "tap 3" })
+            .Concat(EnterPasscode).Concat(EnterPasscode)
+            .Concat(new[] { "tap 5" }).ToArray();
+
+        /// <summary>Runs the commands in a new app-data folder (or the given one, to start again on the same install).</summary>
+        public static string Run(string appData, params string[] commands)
+        {
+            appData = appData ?? Path.Combine(Path.GetTempPath(), "jobs-" + Guid.NewGuid().ToString("N"));
+            var start = new ProcessStartInfo("dotnet", $"\"{Path.Combine(AppContext.BaseDirectory, "Start.dll")}\"")
+            {
+                RedirectStandardInput = true,
+                RedirectStandardOutput = true,
+                UseShellExecute = false,
+            };
+            start.Environment["TALMEDOR_APPDATA"] = appData;
+            using (var process = Process.Start(start))
+            {
+                foreach (var command in commands.Concat(new[] { "quit" })) process.StandardInput.WriteLine(command);
+                process.StandardInput.Close();
+                var screen = process.StandardOutput.ReadToEnd();
+                Assert.True(process.WaitForExit(180000));
+                Assert.DoesNotContain("!!! the app threw", screen);
+                return screen;
+            }
+        }
+
+        /// <summary>The last screen shown.</summary>
+        public static string Last(string screen) => screen.Substring(Math.Max(0, screen.LastIndexOf("=== ", StringComparison.Ordinal)));
+    }
+}
