@@ -381,6 +381,12 @@ namespace TalmeDor.UK
                         MasterPage.Instance.IsNavigating = false;
                         MasterPage.Instance.InvokeActionClicked();
                     }
+                    else if (menuData.ContentData.Target.StartsWith("http"))
+                    {
+                        // An external link leaves the current page shown, so it is not stacked:
+                        // going back must not open the link again.
+                        await PushPageAsync(menuData, paramValue);
+                    }
                     else
                     {
                         // The parent is pushed before the child, so the child ends up on top of

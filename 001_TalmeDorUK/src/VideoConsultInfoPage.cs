@@ -201,7 +201,7 @@ namespace TalmeDor.UK
                     // The cutoff is 00:00:01 local time today, converted to UTC. Any scheduled
                     // appointment ending at any time today, even one that ended hours ago, still
                     // counts as current.
-                    if (_appointmentData.Appointment.AppointmentStatus == AppointmentStatus.Scheduled
+                    if (_appointmentData.Appointment.AppointmentStatus == AppointmentStatus.Active
                         && (_appointmentData.Appointment.AppointmentEndDate >= new DateTime(currentDate.Year, currentDate.Month, currentDate.Day, 0, 0, 1).ToUniversalTime()))
                     {
                         // This value is negative once the start time has passed, so it stays below

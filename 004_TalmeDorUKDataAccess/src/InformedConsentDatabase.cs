@@ -23,11 +23,11 @@ namespace TalmeDor.UK.DataAccess
         }
 		
 		 /// <summary>
-		 /// Returns primary consents in any status except Revoked.
+		 /// Returns primary consents not yet granted (open or revoked).
 		 /// </summary>
 		 public async Task GetApprovalPendingConsentsAsync(InformedConsentDTO consentData)
         {
-            consentData.Consents = await DataBaseConnection.SqlConnection.QueryAsync<InformedConsentModel>($"SELECT * FROM {nameof(InformedConsentModel)} WHERE {nameof(InformedConsentModel.IsPrimary)} = ? AND {nameof(InformedConsentModel.Status)} != ?",true,ConsentStatus.Revoked);
+            consentData.Consents = await DataBaseConnection.SqlConnection.QueryAsync<InformedConsentModel>($"SELECT * FROM {nameof(InformedConsentModel)} WHERE {nameof(InformedConsentModel.IsPrimary)} = ? AND {nameof(InformedConsentModel.Status)} != ?",true,ConsentStatus.Granted);
         }
 
         /// <summary>

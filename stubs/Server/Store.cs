@@ -107,9 +107,10 @@ namespace TalmeDor.UK.Server
                 var profile = (JsonObject)def["Profile"].DeepClone();
                 profile["UserName"] = account.UserName;
                 account.Profile = Master(profile);
+                // An account may carry its own copy of a list (consentpatient: Consents) in place of the shared one.
                 foreach (var list in root["patientData"].AsObject())
                 {
-                    account.Lists[list.Key] = list.Value.AsArray()
+                    account.Lists[list.Key] = (def[list.Key] ?? list.Value).AsArray()
                         .Select(item => Master((JsonObject)JsonNode.Parse(item.ToJsonString().Replace("{self}", account.ChatId)))).ToList();
                 }
                 Accounts.Add(account);

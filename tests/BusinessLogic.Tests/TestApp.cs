@@ -4,18 +4,11 @@ using System.IO;
 using System.Net;
 using System.Net.Http;
 using System.Net.Sockets;
-using System.Reflection;
 using System.Text;
-using System.Threading;
 using System.Threading.Tasks;
-using SQLite;
 using TalmeDor.UK.BusinessLogic;
-using TalmeDor.UK.DataAccess;
+using Tests.Shared;
 using Xamarin.Forms;
-using Xamarin.Forms.Internals;
-using Xunit;
-
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace BusinessLogic.Tests
 {
@@ -26,47 +19,16 @@ namespace BusinessLogic.Tests
 
         public static Task EnsureStartedAsync() => _started.Value;
 
-        private static async Task StartAsync()
+        private static Task StartAsync()
         {
-            var folder = Path.Combine(Path.GetTempPath(), "bl-tests-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(folder);
-            Environment.SetEnvironmentVariable("TALMEDOR_APPDATA", folder);
-            Device.PlatformServices = new TestPlatformServices();
             DependencyService.Register<IHttpClientHandler, TestHttpClientHandler>();
-            DependencyService.Register<ISqliteDatabase, TestSqliteDatabase>();
-            await new DataBaseConnection().InitializeDatabaseAsync();
+            return TestPlatform.StartWithDatabaseAsync("bl-tests-");
         }
     }
 
     public class TestHttpClientHandler : IHttpClientHandler
     {
         public HttpMessageHandler GetHttpClientHandler() => new HttpClientHandler();
-    }
-
-    public class TestSqliteDatabase : ISqliteDatabase
-    {
-        public Task<SQLiteAsyncConnection> GetNativeSqlConnectionAsync() =>
-            Task.FromResult(new SQLiteAsyncConnection(Path.Combine(Environment.GetEnvironmentVariable("TALMEDOR_APPDATA"), "app.db3")));
-    }
-
-    internal sealed class TestPlatformServices : IPlatformServices
-    {
-        public bool IsInvokeRequired => false;
-        public OSAppTheme RequestedTheme => OSAppTheme.Light;
-        public string RuntimePlatform => Device.Android;
-        public void BeginInvokeOnMainThread(Action action) => action();
-        public Ticker CreateTicker() => throw new NotSupportedException();
-        public Assembly[] GetAssemblies() => AppDomain.CurrentDomain.GetAssemblies();
-        public string GetHash(string input) => input;
-        public string GetMD5Hash(string input) => input;
-        public double GetNamedSize(NamedSize size, Type targetElementType, bool useOldSizes) => 14;
-        public Color GetNamedColor(string name) => Color.Default;
-        public Task<Stream> GetStreamAsync(Uri uri, CancellationToken cancellationToken) => throw new NotSupportedException();
-        public IIsolatedStorageFile GetUserStoreForApplication() => throw new NotSupportedException();
-        public void OpenUriAction(Uri uri) { }
-        public void StartTimer(TimeSpan interval, Func<bool> callback) { }
-        public void QuitApplication() { }
-        public SizeRequest GetNativeSize(VisualElement view, double widthConstraint, double heightConstraint) => default(SizeRequest);
     }
 
     /// <summary>A local HTTP server on 127.0.0.1: answers each request with what the test's function returns and records the requests.</summary>

@@ -33,13 +33,15 @@ namespace Jobs.Tests
         public static string[] EnterPasscode => new[] { "tap 1", "tap 3", "tap 5", "tap 7" };
 
         /// <summary>
-        /// From a fresh install to the MasterPage (dashboard): log in as patient, set the passcode
-        /// (entered twice), and go on from the consent page with its "Next" [5].
+        /// From a fresh install to the MasterPage (dashboard): log in as patient and set the passcode
+        /// (entered twice). Patient's primary consent is granted on the server, so no consent page comes.
         /// </summary>
-        public static string[] LoginAsPatient => ToLogin
-            .Concat(new[] { "type 1 patient", "type 2 Patient2024", "tap 3" })
-            .Concat(EnterPasscode).Concat(EnterPasscode)
-            .Concat(new[] { "tap 5" }).ToArray();
+        public static string[] LoginAsPatient => LoginAs("patient");
+
+        /// <summary>Log in as the given account (password Patient2024) and set the passcode.</summary>
+        public static string[] LoginAs(string user) => ToLogin
+            .Concat(new[] { $"type 1 {user}", "type 2 Patient2024", "tap 3" })
+            .Concat(EnterPasscode).Concat(EnterPasscode).ToArray();
 
         /// <summary>Runs the commands in a new app-data folder (or the given one, to start again on the same install).</summary>
         public static string Run(string appData, params string[] commands)

@@ -74,8 +74,6 @@ namespace Android.App
         public void PerformResume() => OnResume();
         public void PerformPause() => OnPause();
         public void PerformStop() => OnStop();
-        public void PerformNewIntent(Intent intent) => OnNewIntent(intent);
-        public void PerformActivityResult(int requestCode, Result resultCode, Intent data) => OnActivityResult(requestCode, resultCode, data);
 
         /// <summary>A key press: OnKeyDown first; a Back it does not consume goes to OnBackPressed.</summary>
         public void PerformKeyDown(Keycode keyCode)

@@ -81,10 +81,8 @@ namespace Stubs.Android
         /// <summary>The size a native control would ask for: text by its length and font size, others a fixed size.</summary>
         public SizeRequest GetNativeSize(VisualElement view, double widthConstraint, double heightConstraint)
         {
-            var fontSize = view.GetType().GetProperty("FontSize")?.GetValue(view) as double? ?? 14;
-            var text = view is Label label ? label.FormattedText?.ToString() ?? label.Text
-                : view is Button button ? button.Text
-                : view is InputView input ? input.GetType().GetProperty("Text")?.GetValue(input) as string : null;
+            var fontSize = view.GetType().GetProperties().FirstOrDefault(p => p.Name == "FontSize" && p.PropertyType == typeof(double))?.GetValue(view) as double? ?? 14;
+            var text = view is Label label ? label.FormattedText?.ToString() ?? label.Text : (view as Button)?.Text;
             double lineHeight = Math.Ceiling(fontSize * 1.3);
             double width, height;
             if (view is Label || view is Button)

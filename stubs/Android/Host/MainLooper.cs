@@ -100,12 +100,6 @@ namespace Stubs.Android
             if (wait > TimeSpan.Zero) _signal.WaitOne(wait);
         }
 
-        /// <summary>True when a timer falls due within the given time.</summary>
-        public bool HasTimerWithin(TimeSpan time)
-        {
-            lock (_lock) return _timers.Exists(t => t.Due - DateTime.UtcNow <= time);
-        }
-
         #region SynchronizationContext
 
         public override void Post(SendOrPostCallback d, object state) => Post(() => d(state));

@@ -34,7 +34,7 @@ namespace Stubs.Android.Start
                     line("answer: " + string.Join(" | ", new[] { alert.Accept, alert.Cancel }.Where(b => b != null)));
                     break;
                 case ActionSheetArguments sheet:
-                    line($"*** {sheet.Title} ***");
+                    line($"*** {(string.IsNullOrWhiteSpace(sheet.Title) ? "choose" : sheet.Title)} ***");
                     line("answer: " + string.Join(" | ", new[] { sheet.Destruction }.Concat(sheet.Buttons ?? Enumerable.Empty<string>()).Concat(new[] { sheet.Cancel }).Where(b => b != null)));
                     break;
                 case PromptArguments prompt:

@@ -20,13 +20,13 @@ namespace Stubs.Android.Start
 {
     public sealed class Host
     {
-        public const string Help = "commands: tap N | type N text | pick N index | toggle N | date N yyyy-mm-dd | time N hh:mm | back | answer ok/cancel/<button or text> | sleep | resume | show | quit";
+        public const string Help = "commands: tap N | type N text | pick N index | toggle N | date N yyyy-mm-dd | time N hh:mm | back | answer ok/cancel/<button or text> | sleep | resume | wait seconds | show | quit";
 
         /// <summary>How long the main thread must be idle before the screen is shown.</summary>
-        public static TimeSpan Quiet { get; set; } = TimeSpan.FromMilliseconds(300);
+        private static readonly TimeSpan Quiet = TimeSpan.FromMilliseconds(300);
 
         /// <summary>How long to wait at most for the app's started work (async event handlers) to end before taking the next command.</summary>
-        public static TimeSpan MaxWait { get; set; } = TimeSpan.FromSeconds(30);
+        private static readonly TimeSpan MaxWait = TimeSpan.FromSeconds(30);
 
         private readonly TextWriter _output;
         private readonly BlockingCollection<string> _commands = new BlockingCollection<string>();
@@ -36,6 +36,8 @@ namespace Stubs.Android.Start
         private int _crashesShown;
         private int _urisShown;
         private int _activitiesShown;
+        private DateTime _waitUntil;
+        private bool _background;
 
         private Host(TextWriter output) { _output = output; }
 
@@ -104,10 +106,10 @@ namespace Stubs.Android.Start
                     // Work the app keeps running past MaxWait (a polling loop, say) no longer holds commands back.
                     int operations = _looper.PendingOperations;
                     if (operations < lastingOperations || (idle && now - waitingSince >= MaxWait)) lastingOperations = operations;
-                    bool settled = idle && (operations <= lastingOperations || _screen.Dialogs.IsOpen || PopupNavigation.PopupStack.Count > 0);
+                    bool settled = idle && now >= _waitUntil && (operations <= lastingOperations || _screen.Dialogs.IsOpen || PopupNavigation.PopupStack.Count > 0);
                     if (idle && (redraw || mustShow || now - lastRender >= TimeSpan.FromSeconds(1)))
                     {
-                        var text = Notes() + _screen.Render();
+                        var text = Notes() + (_background ? "(the app is in the background; resume brings it back)\n" : _screen.Render());
                         lastRender = now;
                         redraw = false;
                         if (text != shown || (mustShow && settled))
@@ -190,25 +192,36 @@ namespace Stubs.Android.Start
                         return false;
                     case "show":
                         return true;
-                    case "tree":
-                        void Dump(Element e, int d) { _output.WriteLine(new string(' ', d * 2) + e.GetType().Name + (e is VisualElement v ? $" vis={v.IsVisible} op={v.Opacity} b={v.Bounds}" : "") + (e is Label l ? " '" + l.Text + "'" : "")); foreach (var c in e.LogicalChildren) Dump(c, d + 1); }
-                        Dump(Screen.RootPage, 0);
+                    case "wait":
+                        // Lets the app's timers run for that many seconds before the next command.
+                        _waitUntil = DateTime.UtcNow.AddSeconds(parts.Length > 1 && int.TryParse(parts[1], out var seconds) ? seconds : 1);
                         return true;
                     case "help":
                         _output.WriteLine(Help);
                         return true;
+                    case "resume":
+                        if (!_background) { Say("the app is in the foreground"); return true; }
+                        _background = false;
+                        _activity.PerformRestart();
+                        _activity.PerformStart();
+                        _activity.PerformResume();
+                        return true;
+                }
+                if (_background)
+                {
+                    Say("the app is in the background: resume");
+                    return true;
+                }
+                switch (verb)
+                {
                     case "back":
                         // Back cancels an open dialog; otherwise the activity gets the key.
                         if (!_screen.Dialogs.Cancel()) _activity.PerformKeyDown(Keycode.Back);
                         return true;
                     case "sleep":
+                        _background = true;
                         _activity.PerformPause();
                         _activity.PerformStop();
-                        return true;
-                    case "resume":
-                        _activity.PerformRestart();
-                        _activity.PerformStart();
-                        _activity.PerformResume();
                         return true;
                     case "answer":
                         if (!_screen.Dialogs.Answer(command.Substring(parts[0].Length).Trim())) Say("no dialog takes that answer");
@@ -290,7 +303,7 @@ namespace Stubs.Android.Start
                 case RadioButton _:
                     Toggle(target);
                     return;
-                case View view when view.GetType().GetProperty("Checked")?.PropertyType == typeof(bool):
+                case View view when Screen.Property(view, "Checked")?.PropertyType == typeof(bool):
                     Toggle(target);
                     return;
             }
@@ -339,9 +352,9 @@ namespace Stubs.Android.Start
                     picker.SelectedIndex = index;
                     picker.SetValue(VisualElement.IsFocusedPropertyKey, false);
                     return;
-                case View view when view.GetType().GetProperty("ItemsSource")?.GetValue(view) is System.Collections.IList items:
+                case View view when Screen.Property(view, "ItemsSource")?.GetValue(view) is System.Collections.IList items:
                     if (index < 0 || index >= items.Count) throw new CommandException($"the wheel has {items.Count} items (0-{items.Count - 1})");
-                    view.GetType().GetProperty("SelectedItem").SetValue(view, items[index]);
+                    Screen.Property(view, "SelectedItem").SetValue(view, items[index]);
                     return;
             }
             throw new CommandException("that control is not a picker");
@@ -355,7 +368,7 @@ namespace Stubs.Android.Start
                 case SwitchCell cell: cell.On = !cell.On; return;
                 case CheckBox check: check.IsChecked = !check.IsChecked; return;
                 case RadioButton radio: radio.IsChecked = true; return;
-                case View view when view.GetType().GetProperty("Checked") is PropertyInfo check && check.PropertyType == typeof(bool):
+                case View view when Screen.Property(view, "Checked") is PropertyInfo check && check.PropertyType == typeof(bool):
                     // A radio button is checked by a tap; a check box flips.
                     check.SetValue(view, view.GetType().Name.Contains("Radio") || !(bool)check.GetValue(view));
                     return;

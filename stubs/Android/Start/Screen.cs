@@ -25,6 +25,7 @@ namespace Stubs.Android.Start
         private readonly List<object> _targets = new List<object>();
         private readonly HashSet<Page> _shown = new HashSet<Page>();
         private readonly HashSet<Cell> _cellsShown = new HashSet<Cell>();
+        private Application _app;
         private int _quietDepth;
 
         public Screen(Dialogs dialogs) { Dialogs = dialogs; }
@@ -50,6 +51,12 @@ namespace Stubs.Android.Start
         /// </summary>
         public bool Update()
         {
+            if (Application.Current != null && Application.Current != _app)
+            {
+                // A scroll view gets its renderer as it enters the app's pages, before it is drawn.
+                _app = Application.Current;
+                _app.DescendantAdded += (sender, e) => { if (e.Element is ScrollView scroll) AnswerScrolls(scroll); };
+            }
             var visible = new List<Page>();
             var root = RootPage;
             if (root != null) CollectPages(root, visible);
@@ -95,12 +102,29 @@ namespace Stubs.Android.Start
         /// <summary>Gives the element and everything in it a (text) renderer and marks it as having a native view, as Android's renderers do.</summary>
         private static void EnablePlatform(Element element)
         {
+            if (element is ScrollView scroll) AnswerScrolls(scroll);
             if (element is VisualElement visual)
             {
                 if (Platform.GetRenderer(visual) == null) Platform.SetRenderer(visual, nameof(Screen));
                 if (!visual.IsPlatformEnabled) visual.IsPlatformEnabled = true;
             }
             foreach (var child in element.LogicalChildren.ToList()) EnablePlatform(child);
+        }
+
+        /// <summary>What a scroll view's renderer does for ScrollToAsync: it moves to the asked place and reports the scroll finished.</summary>
+        private static void AnswerScrolls(ScrollView scroll)
+        {
+            var controller = (IScrollViewController)scroll;
+            controller.ScrollToRequested -= OnScrollToRequested;
+            controller.ScrollToRequested += OnScrollToRequested;
+        }
+
+        private static void OnScrollToRequested(object sender, ScrollToRequestedEventArgs e)
+        {
+            var controller = (IScrollViewController)sender;
+            var point = e.Mode == ScrollToMode.Position ? new Point(e.ScrollX, e.ScrollY) : controller.GetScrollPositionForElement((VisualElement)e.Element, e.Position);
+            controller.SetScrolledPosition(Math.Max(0, point.X), Math.Max(0, point.Y));
+            controller.SendScrollFinished();
         }
 
         #endregion
@@ -294,7 +318,7 @@ namespace Stubs.Android.Start
                     if (indicator.IsRunning && _quietDepth == 0) Line("(working...)");
                     return;
                 case WebView web:
-                    if (_quietDepth == 0) Line($"(web page: {Describe(web.Source)})");
+                    if (_quietDepth == 0) Line(web.Source is HtmlWebViewSource html ? "(web page) " + System.Net.WebUtility.HtmlDecode(System.Text.RegularExpressions.Regex.Replace(html.Html ?? string.Empty, "<[^>]*>", " ")).Trim() : $"(web page: {Describe(web.Source)})");
                     return;
                 case ListView list:
                     DrawList(list);
@@ -311,22 +335,22 @@ namespace Stubs.Android.Start
         /// </summary>
         private bool DrawCustom(View view, string disabled)
         {
-            if (view == null || view is Layout) return false;
+            if (view == null || view is Layout || view.LogicalChildren.Any()) return false;
             var type = view.GetType();
-            var text = type.GetProperty("Text")?.GetValue(view) as string;
-            var check = type.GetProperty("Checked");
+            var text = Property(view, "Text")?.GetValue(view) as string;
+            var check = Property(view, "Checked");
             if (check?.PropertyType == typeof(bool) && check.CanWrite)
             {
                 var mark = type.Name.Contains("Radio") ? ((bool)check.GetValue(view) ? "(o)" : "( )") : ((bool)check.GetValue(view) ? "[x]" : "[ ]");
                 Line($"{T(view)} {mark} {text}{disabled}");
                 return true;
             }
-            if (type.GetProperty("ItemsSource")?.GetValue(view) is IList items && type.GetProperty("SelectedItem") != null)
+            if (Property(view, "ItemsSource")?.GetValue(view) is IList items && Property(view, "SelectedItem") != null)
             {
-                Line($"{T(view)} wheel: {Value(type.GetProperty("SelectedItem").GetValue(view)?.ToString())}{disabled}  " + Choices(items.Cast<object>().Select(i => i?.ToString())));
+                Line($"{T(view)} wheel: {Value(Property(view, "SelectedItem").GetValue(view)?.ToString())}{disabled}  " + Choices(items.Cast<object>().Select(i => i?.ToString())));
                 return true;
             }
-            if (text != null && !view.LogicalChildren.Any())
+            if (text != null)
             {
                 if (_quietDepth == 0 && !string.IsNullOrWhiteSpace(text)) Line(text);
                 return true;
@@ -442,7 +466,7 @@ namespace Stubs.Android.Start
                     case Entry entry: texts.Add(entry.IsPassword ? null : entry.Text ?? entry.Placeholder); return;
                     case Image image: images.Add(ImageOf(image, image.Source)); return;
                 }
-                var text = element.GetType().GetProperty("Text")?.GetValue(element) as string;
+                var text = Property(element, "Text")?.GetValue(element) as string;
                 if (text != null && !element.LogicalChildren.Any()) texts.Add(text);
                 if (element is View other && !(element is Layout)) images.Add(ImageOf(other, null));
                 foreach (var child in element.LogicalChildren) Collect(child);
@@ -462,6 +486,17 @@ namespace Stubs.Android.Start
             if (source != null) return Describe(source);
             var path = view.GetType().GetProperties().FirstOrDefault(p => p.PropertyType == typeof(string) && (p.Name.EndsWith("Path") || p.Name.Contains("Svg")) && p.GetIndexParameters().Length == 0);
             return path?.GetValue(view) as string;
+        }
+
+        /// <summary>The public property of that name, the most derived one where a class hides another.</summary>
+        internal static PropertyInfo Property(object target, string name)
+        {
+            for (var type = target.GetType(); type != null; type = type.BaseType)
+            {
+                var property = type.GetProperty(name, BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly);
+                if (property != null) return property;
+            }
+            return null;
         }
 
         private static string Describe(object source)

@@ -1,0 +1,84 @@
+using System;
+using System.IO;
+using System.Linq;
+using Xunit;
+
+namespace Jobs.Tests
+{
+    /// <summary>
+    /// Account jobs: reset a forgotten password (J4), forced change of an expired password (J5),
+    /// SMS verification at log-in (J6), change password when signed in (J23) and log out (J28).
+    /// The server mails reset codes and texts SMS codes to its console only, so J4 and J6 go as far
+    /// as a wrong code. J5 and J23 change their account's password (expiredpatient, changepatient):
+    /// they pass once per server start.
+    /// </summary>
+    public class AccountTests
+    {
+        static string[] Commands(params string[][] parts) => parts.SelectMany(p => p).ToArray();
+
+        [Fact]
+        public void J4_ResetForgottenPassword_AsksTheSecurityQuestionAndRefusesAWrongCode()
+        {
+            var screen = AppRun.Run(null, Commands(AppRun.ToLogin, new[] { "tap 4", "type 1 patient", "type 2 patient@mail.example", "tap 3", "answer ok",
+                "type 1 rex", "type 2 00000000", "type 3 NewPass2025", "type 4 NewPass2026", "tap 5", "answer ok", "type 4 NewPass2025", "tap 5" }));
+            Assert.Contains("A reset code has been sent.", screen);
+            Assert.Contains("=== SetNewPasswordPage ===\nSet a new password\nName of your first pet?", screen);
+            Assert.Contains("The passwords differ.", screen);
+            Assert.Contains("The details are not correct.", AppRun.Last(screen));
+        }
+
+        [Fact]
+        public void J4_ForgotPassword_UnknownEmailIsRefused()
+        {
+            var screen = AppRun.Run(null, Commands(AppRun.ToLogin, new[] { "tap 4", "type 1 patient", "type 2 someone@mail.example", "tap 3" }));
+            Assert.Contains("=== ForgotPasswordPage ===", AppRun.Last(screen));
+            Assert.Contains("The details are not correct.", AppRun.Last(screen));
+        }
+
+        [Fact]
+        public void J5_ExpiredPassword_MustBeChangedBeforeLogIn()
+        {
+            var screen = AppRun.Run(null, Commands(AppRun.ToLogin, new[] { "type 1 expiredpatient", "type 2 Patient2024", "tap 3",
+                "type 1 Expired2025", "type 2 Expired2026", "tap 3", "answer ok", "type 2 Expired2025", "tap 3", "answer ok",
+                "type 1 expiredpatient", "type 2 Expired2025", "tap 3" }));
+            Assert.Contains("=== NewPasswordPage ===\nYour password has expired", screen);
+            Assert.Contains("The new passwords differ.", screen);
+            Assert.Contains("The password has been changed.", screen);
+            Assert.Contains("=== BaseKeyPadPage ===\nEnter a passcode of 4 digits", AppRun.Last(screen));
+        }
+
+        [Fact]
+        public void J6_SmsCode_WrongCodeIsRefusedAndTheCodeCanBeSentAgain()
+        {
+            var screen = AppRun.Run(null, Commands(AppRun.ToLogin, new[] { "type 1 smspatient", "type 2 Patient2024", "tap 3" },
+                Enumerable.Repeat("tap 10", 6).ToArray(), new[] { "answer ok", "wait 31", "tap 1", "wait 2" }));
+            Assert.Contains("=== BaseKeyPadPage ===\nEnter the code we sent to your mobile.", screen);
+            Assert.Contains("Something went wrong. Please try again.", screen);
+            Assert.Contains("[1] Resend code", screen);
+            Assert.Contains("Resend the code in", AppRun.Last(screen));
+        }
+
+        [Fact]
+        public void J23_ChangePassword_FromTheMoreMenu()
+        {
+            var screen = AppRun.Run(null, Commands(AppRun.LoginAs("changepatient"),
+                new[] { "tap 11", "tap 9", "type 2 WrongPass1", "type 3 Changed2025", "type 4 Changed2025", "tap 5", "answer ok",
+                    "type 2 Patient2024", "tap 5", "answer ok", "type 1 changepatient", "type 2 Changed2025", "tap 3" }));
+            Assert.Contains("=== MasterPage > NewPasswordPage ===", screen);
+            Assert.Contains("The current password is wrong.", screen);
+            Assert.Contains("The password has been changed.", screen);
+            Assert.Contains("=== BaseKeyPadPage ===\nEnter a passcode of 4 digits", AppRun.Last(screen));
+        }
+
+        [Fact]
+        public void J28_LogOut_AfterConfirming()
+        {
+            var appData = Path.Combine(Path.GetTempPath(), "jobs-" + Guid.NewGuid().ToString("N"));
+            var screen = AppRun.Run(appData, Commands(AppRun.LoginAsPatient, new[] { "tap 11", "tap 11", "answer cancel", "tap 11", "answer log out" }));
+            Assert.Contains("Do you want to log out?", screen);
+            Assert.Contains("> answer cancel\n=== MasterPage > MoreOptionPage ===", screen);
+            Assert.Contains("=== LoginPage ===", AppRun.Last(screen));
+            Assert.Contains("=== LoginPage ===", AppRun.Last(AppRun.Run(appData, "show")));
+        }
+    }
+}
