@@ -938,9 +938,9 @@ namespace TalmeDor.UK
             if (_currentQuestion.TotalNumberQuestions > 0)
             {
                 // The result is a percentage of questions done. With progress 3 of 6 the bar shows
-                // 50, on the assumption the division keeps fractions. The bar is left as it was
+                // 50. The bar is left as it was
                 // when the total is zero or less, which also avoids dividing by zero.
-                _progressBar.CurrentProgressPercent = (_currentQuestion.ProgressQuestionnaire / _currentQuestion.TotalNumberQuestions) * 100;
+                _progressBar.CurrentProgressPercent = ((double)_currentQuestion.ProgressQuestionnaire / _currentQuestion.TotalNumberQuestions) * 100;
             }
         }
 

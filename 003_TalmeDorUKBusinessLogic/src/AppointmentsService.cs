@@ -360,7 +360,7 @@ namespace TalmeDor.UK.BusinessLogic
                     var uiDateFormat = GetDateFormat("AppointmentDateFormatKey");
                     var uiTimeFormat = GetTimeFormat();
 
-                    // Index 0 is the colour for Missed, and index 1 is used for every other
+                    // Index 0 is the colour for NoShow, and index 1 is used for every other
                     // status.
                     var appointmentStatusColors = GetSettingValueByKey("AppointmentStatusColor").Split('|');
                     var appointmentTextColor = GetSettingValueByKey("TertiaryButtonStyleKey").Split('|')[0];

@@ -69,7 +69,7 @@ namespace TalmeDor.UK.BusinessLogic
                                             }).ToList()
                         };
                         // Nothing is saved when every item was filtered out. In that case
-                        // ErrorCode stays Success from the service call and RecordCount is not
+                        // ErrorCode stays NoError from the service call and RecordCount is not
                         // set.
                         if (dynamicPageData.DynamicPages?.Count > 0)
                         {

@@ -532,7 +532,7 @@ namespace TalmeDor.UK.BusinessLogic
             else
             {
                 // D-2413 : Task in On Demand - Bug fix: Educational content appears as no educational content available based on the update internal in background.
-                if (uiDataDTOinstance.RecordCount > 0 && workflowActivityType == WorkFlowActivityType.ContentItem)
+                if (uiDataDTOinstance.RecordCount > 0)
                 {
                     uiDataDTOinstance.ErrorCode = ErrorCodes.NoError;
                 }

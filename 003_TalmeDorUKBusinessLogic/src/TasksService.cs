@@ -144,8 +144,7 @@ namespace TalmeDor.UK.BusinessLogic
                     foreach (TasksModel task in tasksData.Tasks)
                     {
                         // A new response is created for each task, so one task's result never
-                        // carries over to the next. Viewed and Read are different statuses, so at
-                        // most one of the two posts below runs for a given task.
+                        // carries over to the next.
                         var response = new ServiceDTO();                                                
                         #region Get Education Content notification and all data into a json string
 
@@ -338,7 +337,7 @@ namespace TalmeDor.UK.BusinessLogic
                                                 "TalmeDor.UK.Images." + GetSettingValueByKey(taskdata.TaskType.ToString()) :
                                                 "TalmeDor.UK.Images." + GetSettingValueByKey(taskdata.WFActivityType.ToString());
                     });
-                    // ErrorCode is set to Success only when tasks were found. In the empty case
+                    // ErrorCode is set to NoError only when tasks were found. In the empty case
                     // only ErrorDescription is set.
                     tasksPageData.ErrorCode = ErrorCodes.NoError;
                 }

@@ -68,7 +68,7 @@ namespace TalmeDor.UK.BusinessLogic
                 returnResult.ErrorCode = response.ErrorCode;
                 if (returnResult.ErrorCode == ErrorCodes.NoError)
                 {
-                    // An empty or missing data array is not an error: ErrorCode stays None and
+                    // An empty or missing data array is not an error: ErrorCode stays NoError and
                     // RecordCount is left untouched.
                     var dataArray = CheckServiceResponseDataAsync(response.Response);
                     if (dataArray != null && dataArray.HasValues)

@@ -37,7 +37,7 @@ namespace TalmeDor.UK.BusinessLogic
                 if (response.ErrorCode == ErrorCodes.NoError)
                 {
                     JToken checkdateJToken = CheckServiceResponseDataAsync(response.Response);
-                    // A successful call with no data leaves ErrorCode as None, so CreatedOn is not
+                    // A successful call with no data leaves ErrorCode as NoError, so CreatedOn is not
                     // replaced by the fallback.
                     if (checkdateJToken != null && checkdateJToken.HasValues)
                     {

@@ -13,7 +13,7 @@ namespace TalmeDor.UK.DataAccess
     {
         /// <summary>
         /// Saves every user in the DTO inside one transaction, so if one save throws, the whole
-        /// batch rolls back and ErrorCode is never set to None.
+        /// batch rolls back and ErrorCode is never set to NoError.
         /// </summary>
         public async Task SaveUserDataAsync(UserDTO userData, bool isProfessional)
         {

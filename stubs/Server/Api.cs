@@ -69,7 +69,9 @@ namespace TalmeDor.UK.Server
             On("PostFinishWorkflowActivityUrlKey", "POST", Auth.User, r => SetTaskStatus(r, "WFInstActIdentifier", r.D("WFInstActIdentifier"), "Closed"));
             On("PostEducationContentUrlKey", "POST", Auth.User, r => SetTaskStatus(r, "id", r.D("Notification"), r.D("EducationContentState")));
             On("GetQuestionnaireUrlKey", "GET", Auth.User, Questionnaire);
-            On("GetEducationContentUrlKey", "GET", Auth.User, r => List(r, Changed(r, _s.Education.Where(x => string.IsNullOrEmpty(r.Q("AssignedFrom")) || x["AssignedFrom"] == r.Q("AssignedFrom")))));
+            // URLs only when asked for (DoGetURLs=1); the app fetches an in-app item's URL later by itself.
+            On("GetEducationContentUrlKey", "GET", Auth.User, r => List(r, Changed(r, _s.Education.Where(x => string.IsNullOrEmpty(r.Q("AssignedFrom")) || x["AssignedFrom"] == r.Q("AssignedFrom"))),
+                r.Q("DoGetURLs") == "1" ? null : Without("URL")));
             On("GetURLForCustomContentItemKey", "GET", Auth.User, r => List(r, _s.Education.Where(x => x["id"] == r.Q("RecordIID") && x["URL"] != "")
                 .Select(x => new JsonObject { ["id"] = x["id"], ["URL"] = x["URL"] })));
             On("GetMessageUrlKey", "GET", Auth.User, r => r.Rest.Length == 3 ? Download(L(r, "Messages").FirstOrDefault(m => m["id"] == r.Rest[0] && m["FileName"] == r.Rest[2]))
@@ -544,7 +546,10 @@ namespace TalmeDor.UK.Server
                 screen = (JsonObject)questions[index].DeepClone();
                 var id = (string)screen["QuestionID"];
                 screen["QuestionNumber"] = (index + 1).ToString(CultureInfo.InvariantCulture);
-                screen["CurrentQuestionValue"] = answers.TryGetValue(id, out var answer) ? answer : string.Empty;
+                // The stored answer comes back as the question's value, which the app's answer controls show.
+                var value = answers.TryGetValue(id, out var answer) ? answer : string.Empty;
+                screen["CurrentQuestionValue"] = value;
+                screen["QuestionValue"] = value;
                 screen["DoShowPreviousButton"] = F(index > 0);
                 screen["DoShowNextButton"] = F(index < questions.Count - 1);
                 screen["DoShowFinishButton"] = F(index == questions.Count - 1);

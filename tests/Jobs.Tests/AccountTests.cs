@@ -1,5 +1,3 @@
-using System;
-using System.IO;
 using System.Linq;
 using Xunit;
 
@@ -58,12 +56,22 @@ namespace Jobs.Tests
             Assert.Contains("Resend the code in", AppRun.Last(screen));
         }
 
+        /// <summary>A fresh install signed in as the user: its folder and the dashboard and More page a later start shows.</summary>
+        static (string AppData, string Dashboard, string More) SignedIn(string user)
+        {
+            var appData = ShellInstall.NewFolder();
+            AppRun.Run(appData, AppRun.LoginAs(user).Concat(new[] { "wait 5" }).ToArray());
+            var dashboard = AppRun.Last(AppRun.Run(appData, ShellInstall.Unlock));
+            return (appData, dashboard, AppRun.Last(AppRun.Run(appData, ShellInstall.Unlock.Append(ShellInstall.Tap(dashboard, "More")).ToArray())));
+        }
+
         [Fact]
         public void J23_ChangePassword_FromTheMoreMenu()
         {
-            var screen = AppRun.Run(null, Commands(AppRun.LoginAs("changepatient"),
-                new[] { "tap 11", "tap 9", "type 2 WrongPass1", "type 3 Changed2025", "type 4 Changed2025", "tap 5", "answer ok",
-                    "type 2 Patient2024", "tap 5", "answer ok", "type 1 changepatient", "type 2 Changed2025", "tap 3" }));
+            var (appData, dashboard, more) = SignedIn("changepatient");
+            var screen = AppRun.Run(appData, Commands(ShellInstall.Unlock, new[] { ShellInstall.Tap(dashboard, "More"), ShellInstall.Tap(more, "Change password"),
+                "type 2 WrongPass1", "type 3 Changed2025", "type 4 Changed2025", "tap 5", "answer ok",
+                "type 2 Patient2024", "tap 5", "answer ok", "type 1 changepatient", "type 2 Changed2025", "tap 3" }));
             Assert.Contains("=== MasterPage > NewPasswordPage ===", screen);
             Assert.Contains("The current password is wrong.", screen);
             Assert.Contains("The password has been changed.", screen);
@@ -73,8 +81,9 @@ namespace Jobs.Tests
         [Fact]
         public void J28_LogOut_AfterConfirming()
         {
-            var appData = Path.Combine(Path.GetTempPath(), "jobs-" + Guid.NewGuid().ToString("N"));
-            var screen = AppRun.Run(appData, Commands(AppRun.LoginAsPatient, new[] { "tap 11", "tap 11", "answer cancel", "tap 11", "answer log out" }));
+            var (appData, dashboard, more) = SignedIn("patient");
+            var logOut = new[] { ShellInstall.Tap(dashboard, "More"), ShellInstall.Tap(more, "Log out") };
+            var screen = AppRun.Run(appData, Commands(ShellInstall.Unlock, logOut, new[] { "answer cancel" }, logOut.Skip(1).ToArray(), new[] { "answer Log out" }));
             Assert.Contains("Do you want to log out?", screen);
             Assert.Contains("> answer cancel\n=== MasterPage > MoreOptionPage ===", screen);
             Assert.Contains("=== LoginPage ===", AppRun.Last(screen));

@@ -32,6 +32,9 @@ namespace Jobs.Tests
         /// <summary>The keypad taps that enter the passcode once.</summary>
         public static string[] EnterPasscode => new[] { "tap 1", "tap 3", "tap 5", "tap 7" };
 
+        /// <summary>The passcode on a later start: its keypad has "Forgot passcode?" as [1], so digit d is [d+1].</summary>
+        public static string[] Unlock => new[] { "tap 2", "tap 4", "tap 6", "tap 8" };
+
         /// <summary>
         /// From a fresh install to the MasterPage (dashboard): log in as patient and set the passcode
         /// (entered twice). Patient's primary consent is granted on the server, so no consent page comes.

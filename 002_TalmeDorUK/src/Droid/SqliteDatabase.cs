@@ -22,7 +22,9 @@ namespace TalmeDor.UK.Droid
         public Task<SQLiteAsyncConnection> GetNativeSqlConnectionAsync()
         {
             string path = Path.Combine(FileSystem.AppDataDirectory, DATABASE_FILE_NAME);
-            return Task.FromResult(new SQLiteAsyncConnection(path));
+            // Without FullMutex the async connection locks around each call, so a write and its
+            // row count are read together while the parallel syncs share the connection.
+            return Task.FromResult(new SQLiteAsyncConnection(path, SQLiteOpenFlags.ReadWrite | SQLiteOpenFlags.Create));
         }
     }
 }

@@ -20,7 +20,7 @@ namespace Stubs.Android.Start
 {
     public sealed class Host
     {
-        public const string Help = "commands: tap N | type N text | pick N index | toggle N | date N yyyy-mm-dd | time N hh:mm | back | answer ok/cancel/<button or text> | sleep | resume | wait seconds | show | quit";
+        public const string Help = "commands: tap N | type N text | pick N index | toggle N | date N yyyy-mm-dd | time N hh:mm | back | answer ok/cancel/<button or text> | sleep | resume | push key=value ... | notification N | network none/wifi/cellular | wait seconds | show | quit";
 
         /// <summary>How long the main thread must be idle before the screen is shown.</summary>
         private static readonly TimeSpan Quiet = TimeSpan.FromMilliseconds(300);
@@ -36,6 +36,7 @@ namespace Stubs.Android.Start
         private int _crashesShown;
         private int _urisShown;
         private int _activitiesShown;
+        private readonly System.Collections.Generic.HashSet<Notification> _notificationsShown = new System.Collections.Generic.HashSet<Notification>();
         private DateTime _waitUntil;
         private bool _background;
 
@@ -172,6 +173,10 @@ namespace Stubs.Android.Start
                 foreach (var intent in Context.StartedActivities.Skip(_activitiesShown)) notes.Append($"(the app started {intent.ComponentType?.Name ?? intent.Action} {intent.Data})\n");
                 _activitiesShown = Context.StartedActivities.Count;
             }
+            foreach (var posted in _activity == null ? new global::Android.Service.Notification.StatusBarNotification[0] : Notifications.GetActiveNotifications().Where(n => _notificationsShown.Add(n.Notification)).ToArray())
+            {
+                notes.Append($"(notification {posted.Id}: {posted.Notification.Extras.GetString(Notification.ExtraTitle)} - {posted.Notification.Extras.GetString(Notification.ExtraText)})\n");
+            }
             return notes.ToString();
         }
 
@@ -198,6 +203,16 @@ namespace Stubs.Android.Start
                         return true;
                     case "help":
                         _output.WriteLine(Help);
+                        return true;
+                    case "network":
+                        // The phone's network going down or coming back (read by the connectivity stand-in).
+                        Environment.SetEnvironmentVariable(Plugin.Connectivity.CrossConnectivity.StateVariable, parts.Length > 1 ? parts[1] : "wifi");
+                        return true;
+                    case "push":
+                        Push(command.Substring(parts[0].Length));
+                        return true;
+                    case "notification":
+                        OpenNotification(parts.Length > 1 && int.TryParse(parts[1], out var id) ? id : -1);
                         return true;
                     case "resume":
                         if (!_background) { Say("the app is in the foreground"); return true; }
@@ -263,6 +278,52 @@ namespace Stubs.Android.Start
         }
 
         private void Say(string text) => _output.WriteLine("(" + text + ")");
+
+        private NotificationManager Notifications => (NotificationManager)_activity.GetSystemService(Context.NotificationService);
+
+        /// <summary>"push key=value ...": FCM hands the data message to the app's messaging service (values run to the next key=).</summary>
+        private void Push(string pairs)
+        {
+            var data = new JavaMap();
+            foreach (System.Text.RegularExpressions.Match pair in System.Text.RegularExpressions.Regex.Matches(pairs, @"(\w+)=(.*?)(?=\s+\w+=|\s*$)")) data[pair.Groups[1].Value] = pair.Groups[2].Value;
+            var type = _activity.GetType().Assembly.GetTypes().FirstOrDefault(t => typeof(Firebase.Messaging.FirebaseMessagingService).IsAssignableFrom(t))
+                ?? throw new CommandException("the app has no messaging service");
+            ((Firebase.Messaging.FirebaseMessagingService)Activator.CreateInstance(type)).OnMessageReceived(new Firebase.Messaging.RemoteMessage(data));
+        }
+
+        /// <summary>
+        /// "notification N": a tap on a posted notification sends its content intent. An intent for the running
+        /// activity (standard launch mode, ClearTop) finishes it and creates it anew with that intent, as Android does.
+        /// </summary>
+        private void OpenNotification(int id)
+        {
+            var posted = Notifications.GetActiveNotifications().FirstOrDefault(n => n.Id == id) ?? throw new CommandException($"no notification {id}");
+            int started = Context.StartedActivities.Count;
+            posted.Notification.ContentIntent?.Send();
+            var intent = Context.StartedActivities.Skip(started).LastOrDefault(i => i.ComponentType == _activity.GetType());
+            if (intent == null) return;
+            if (!_background)
+            {
+                _activity.PerformPause();
+                _activity.PerformStop();
+            }
+            _background = false;
+            _activity = (Activity)Activator.CreateInstance(intent.ComponentType);
+            _activity.Intent = intent;
+            _activity.PerformCreate(null);
+            _activity.PerformStart();
+            _activity.PerformResume();
+        }
+
+        /// <summary>A Java map as the bindings give it: a missing key reads as null.</summary>
+        private sealed class JavaMap : System.Collections.Generic.Dictionary<string, string>, System.Collections.Generic.IDictionary<string, string>
+        {
+            string System.Collections.Generic.IDictionary<string, string>.this[string key]
+            {
+                get => TryGetValue(key, out var value) ? value : null;
+                set => this[key] = value;
+            }
+        }
 
         private void Tap(object target)
         {

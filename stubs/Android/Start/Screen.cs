@@ -384,7 +384,11 @@ namespace Stubs.Android.Start
                 for (int g = 0; g < items.Count; g++)
                 {
                     var group = (TemplatedItemsList<ItemsView<Cell>, Cell>)((ITemplatedItemsList<Cell>)items).GetGroup(g);
-                    Line($"-- {CellText(group.HeaderContent)} --");
+                    // A group header with a title that the app made tappable (a tap gesture on its view) is numbered like any tappable view.
+                    var headerView = (group.HeaderContent as ViewCell)?.View;
+                    var headerText = CellText(group.HeaderContent);
+                    bool tappable = headerView != null && !headerText.StartsWith("<") && headerView.GestureRecognizers.OfType<TapGestureRecognizer>().Any();
+                    Line((tappable ? T(headerView) + " " : string.Empty) + $"-- {headerText} --");
                     for (int i = 0; i < group.Count; i++) DrawCell(list, group[i], new RowTarget(list, g, i));
                 }
             }

@@ -4,9 +4,9 @@ namespace Xamarin.Essentials
 {
     public static class DeviceInfo
     {
-        public static string Model => "Pixel 5";
-        public static string Manufacturer => "Google";
-        public static string Name => "Pixel 5";
+        public static string Model => "Android phone";
+        public static string Manufacturer => "Generic";
+        public static string Name => "Android phone";
     }
 
     public static class DeviceDisplay

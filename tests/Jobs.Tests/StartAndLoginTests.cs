@@ -1,0 +1,108 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using Xunit;
+
+namespace Jobs.Tests
+{
+    /// <summary>
+    /// Start and sign-in jobs: start the app (J1), log in (J3), set a passcode (J7), unlock on a later
+    /// start or forget the passcode (J8) and get past "no network" (J10). The server has one
+    /// language, so the first-run language page (J2) does not come.
+    /// </summary>
+    public class StartAndLoginTests
+    {
+        static string[] Commands(params string[][] parts) => parts.SelectMany(p => p).ToArray();
+
+        static string[] LogIn(string password) => new[] { "type 1 patient", $"type 2 {password}", "tap 3" };
+
+        static string NewFolder() => Path.Combine(Path.GetTempPath(), "jobs-login-" + Guid.NewGuid().ToString("N"));
+
+        [Fact]
+        public void J1_FirstStart_GoesFromServerUrlToLogIn()
+        {
+            var screen = AppRun.Run(null, AppRun.ToLogin);
+            Assert.Contains("=== ServerUrl ===\nEnter server Url", screen);
+            Assert.Contains("=== LoginPage ===\n[1] entry \"User name\": ____\n[2] entry \"Password\": ____\n[3] [ Log in ]", AppRun.Last(screen));
+        }
+
+        [Fact]
+        public void J1_NoServer_ShowsTheConfigurationPage()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var closed = new UriBuilder(AppRun.Server) { Port = ((IPEndPoint)listener.LocalEndpoint).Port };
+            listener.Stop();
+            var screen = AppRun.Run(null, $"type 1 {closed.Uri}", "type 2 patient-app", "type 3 patient-app-secret", "tap 4");
+            Assert.Contains("=== AppStaticPage ===\nConfiguration Mismatch", AppRun.Last(screen));
+        }
+
+        [Fact]
+        public void J3_BlankFields_AreRequired()
+        {
+            var screen = AppRun.Last(AppRun.Run(null, Commands(AppRun.ToLogin, new[] { "tap 3" })));
+            Assert.Contains("User name is required.", screen);
+            Assert.Contains("Password is required.", screen);
+        }
+
+        [Fact]
+        public void J3_WrongPassword_CountsAttemptsAndLocksLogInAtTheLimit()
+        {
+            var appData = NewFolder();
+            var screen = AppRun.Run(appData, Commands(AppRun.ToLogin, LogIn("Wrong2024"), new[] { "tap 3", "tap 3", "answer ok" }));
+            Assert.Contains("Attempt 1 of 3", screen);
+            Assert.Contains("Attempt 3 of 3\n[4] Forgot password?\n*** Notice ***\nThe user name or password is wrong.", screen);
+            Assert.Contains("--- popup CustomPopup ---\nLog in disabled", AppRun.Last(screen));
+            // The lock outlasts a restart.
+            Assert.Contains("--- popup CustomPopup ---\nLog in disabled", AppRun.Last(AppRun.Run(appData)));
+        }
+
+        [Fact]
+        public void J7_FirstLogIn_SetsThePasscodeAndOpensTheShell()
+        {
+            var screen = AppRun.Run(null, AppRun.LoginAsPatient);
+            Assert.Contains("=== BaseKeyPadPage ===\nEnter a passcode of 4 digits", screen);
+            Assert.Contains("Enter the passcode again", screen);
+            Assert.StartsWith("=== MasterPage > DashboardPage ===", AppRun.Last(screen));
+        }
+
+        [Fact]
+        public void J7_DifferentConfirmation_IsAWrongAttempt()
+        {
+            var screen = AppRun.Last(AppRun.Run(null, Commands(AppRun.ToLogin, LogIn("Patient2024"), AppRun.EnterPasscode, AppRun.Unlock)));
+            Assert.Contains("Enter a passcode of 4 digits\nWrong passcode. Attempt 1 of 3.", screen);
+        }
+
+        [Fact]
+        public void J8_LaterStart_UnlocksWithThePasscode_AndForgettingItGoesToLogIn()
+        {
+            var appData = NewFolder();
+            AppRun.Run(appData, AppRun.LoginAsPatient);
+            var screen = AppRun.Run(appData, AppRun.Unlock);
+            Assert.Contains("=== BaseKeyPadPage ===\nLog in with your password\n[1] Forgot passcode?", screen);
+            Assert.StartsWith("=== MasterPage > DashboardPage ===", AppRun.Last(screen));
+            Assert.StartsWith("=== LoginPage ===", AppRun.Last(AppRun.Run(appData, "tap 1")));
+        }
+
+        [Fact]
+        public void J8_WrongPasscodeAtTheLimit_GoesToLogIn()
+        {
+            var appData = NewFolder();
+            AppRun.Run(appData, AppRun.LoginAsPatient);
+            var screen = AppRun.Run(appData, Enumerable.Repeat("tap 3", 12).Append("answer ok").ToArray());
+            Assert.Contains("Wrong passcode. Attempt 3 of 3.", screen);
+            Assert.StartsWith("=== LoginPage ===", AppRun.Last(screen));
+        }
+
+        [Fact]
+        public void J10_NoNetwork_TryAgainWaitsForTheNetwork()
+        {
+            var screen = AppRun.Run(null, "type 1 " + AppRun.Server, "type 2 patient-app", "type 3 patient-app-secret", "network none", "tap 4", "tap 1", "answer ok", "network wifi", "tap 1");
+            Assert.Contains("=== AppStaticPage ===\nNo Internet!", screen);
+            Assert.Contains("No Internet Connectivity!", screen);
+            Assert.StartsWith("=== LoginPage ===", AppRun.Last(screen));
+        }
+    }
+}
