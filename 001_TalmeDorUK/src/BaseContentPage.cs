@@ -688,7 +688,9 @@ namespace TalmeDor.UK
         {
             try
             {
-                return MasterPage.Instance?.CurrentPage != null && MasterPage.Instance?.CurrentPage is DashboardPage;
+                // The stored shell, not Instance: this runs on sync threads too, and creating the shell
+                // there races the UI thread's and leaves two of them.
+                return App.MasterPageInstance?.CurrentPage != null && App.MasterPageInstance?.CurrentPage is DashboardPage;
             }
             catch
             {

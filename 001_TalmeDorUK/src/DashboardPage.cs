@@ -521,8 +521,8 @@ namespace TalmeDor.UK
             this._progressLabel.Text = await resourceService.GetResourceValueByKeyAsync("BackgroundSyncMessageKey");
 
             // The banner is shown again when a sync that started earlier is still running on
-            // reappearance.
-            if (_backgroundSyncCount > 0)
+            // reappearance, if the setting shows it at all (only then do later syncs hide it).
+            if (_showBackgroundSync && _backgroundSyncCount > 0)
             {
                 this.ShowSyncProgress();
             }

@@ -26,12 +26,11 @@ namespace TalmeDor.UK.BusinessLogic
         public void GetCareTeamList(CareNetworksDTO careNetworksDTO)
         {
             // Members link to a network by CareNetworkId matching MedicalRecordId (1 or 2).
-            // CareTeamMemberId is 1 for all four, so it cannot tell members apart.
             List<CareTeamIndividualModel> careTeamIndividualModele = new List<CareTeamIndividualModel>() {
             new CareTeamIndividualModel(){ CareTeamMemberId = 1,FirstName ="William",LastName="Smith",Designation="General Practitioner", CareNetworkId = 1},
-            new CareTeamIndividualModel(){ CareTeamMemberId = 1,FirstName ="Tanya",LastName="Peters",Designation="Practice Nurse", CareNetworkId = 1},
-            new CareTeamIndividualModel(){ CareTeamMemberId = 1,FirstName ="Jason",LastName="Bourne",Designation="General Practitioner", CareNetworkId = 2},
-            new CareTeamIndividualModel(){ CareTeamMemberId = 1,FirstName ="Jill",LastName="Jonas",Designation="Practice Nurse", CareNetworkId = 2}
+            new CareTeamIndividualModel(){ CareTeamMemberId = 2,FirstName ="Tanya",LastName="Peters",Designation="Practice Nurse", CareNetworkId = 1},
+            new CareTeamIndividualModel(){ CareTeamMemberId = 3,FirstName ="Jason",LastName="Bourne",Designation="General Practitioner", CareNetworkId = 2},
+            new CareTeamIndividualModel(){ CareTeamMemberId = 4,FirstName ="Jill",LastName="Jonas",Designation="Practice Nurse", CareNetworkId = 2}
             };
             careNetworksDTO.CareTeamList = careTeamIndividualModele;
         }

@@ -51,7 +51,6 @@ namespace Jobs.Tests
             var screen = AppRun.Run(appData, ShellInstall.Unlock.Concat(new[] { "tap 2", "tap 2", "tap 3", "tap 6",
                 "tap 4", "answer ok", "type 2 30", "tap 4", "type 2 7.5", "tap 4", "tap 4", "tap 4", "type 3 Fine", "tap 5", "tap 2" }).ToArray());
 
-            File.WriteAllText("/tmp/g4-j14.txt", screen);
             Assert.Contains("(web page) A few questions about your sleep last week.\n[2] [ Start ]", screen);
             Assert.Contains("How did you sleep last week?", screen);
             Assert.Contains("An answer is required.", screen);

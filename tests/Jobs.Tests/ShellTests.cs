@@ -15,12 +15,12 @@ namespace Jobs.Tests
         /// <summary>The passcode on a later start: its keypad has "Forgot passcode?" as [1], so digit d is [d+1].</summary>
         public static readonly string[] Unlock = { "tap 2", "tap 4", "tap 6", "tap 8" };
 
-        public readonly string AppData = NewFolder(), Dashboard, More;
+        public readonly string AppData = NewFolder(), FirstDashboard, Dashboard, More;
 
         public ShellInstall()
         {
             // The first log-in syncs the rest in the background: wait for it, so later starts show it all.
-            AppRun.Run(AppData, AppRun.LoginAs("shellpatient").Concat(new[] { "wait 5" }).ToArray());
+            FirstDashboard = AppRun.Last(AppRun.Run(AppData, AppRun.LoginAs("shellpatient").Concat(new[] { "wait 5" }).ToArray()));
             Dashboard = AppRun.Last(AppRun.Run(AppData, Unlock));
             More = AppRun.Last(AppRun.Run(AppData, Unlock.Concat(new[] { Tap(Dashboard, "More") }).ToArray()));
         }
@@ -60,37 +60,36 @@ namespace Jobs.Tests
         [Fact]
         public void J9_GrantAndRevokeConsentsWithReason()
         {
-            // consentpatient's primary consent is open (or revoked by the last run): the consent page comes after the passcode.
+            // consentpatient's consents start open, so the consent page comes after the passcode. The test grants
+            // the primary one on the server: it passes once per server start.
             var appData = ShellInstall.NewFolder();
-            var unlock = ShellInstall.Unlock;
             var granted = AppRun.Run(appData, AppRun.LoginAs("consentpatient").Concat(new[] {
-                "tap 5", "answer ok",                         // Next before the primary consent is granted
-                "tap 1", "tap 1",                             // its text, and back
-                "toggle 2", "tap 5", "wait 5" }).ToArray());  // grant, Next: synced, dashboard
-            var dashboard = AppRun.Last(AppRun.Run(appData, unlock));
-            var more = AppRun.Last(AppRun.Run(appData, unlock.Concat(new[] { Tap(dashboard, "More") }).ToArray()));
-            // More > Consents, revoke: the reason popup; then log out, which pushes the revoke.
-            var revoked = AppRun.Run(appData, unlock.Concat(new[] { Tap(dashboard, "More"), Tap(more, "Consents"), "toggle 3",
-                "type 2 I changed my mind", "tap 3", "tap 10", Tap(more, "Log out"), "answer Log out" }).ToArray());
+                "tap 5", "answer ok",                // Next before the primary consent is granted
+                "tap 1", "tap 1",                    // its text, and back
+                "toggle 2", "toggle 4", "tap 5",     // grant both, Next: synced, dashboard
+                "wait 5" }).ToArray());
+            var dashboard = AppRun.Last(AppRun.Run(appData, ShellInstall.Unlock));
+            // More > Consents (the consent page itself, outside the shell): revoking research asks a reason.
+            var revoked = AppRun.Run(appData, ShellInstall.Unlock.Concat(new[] { Tap(dashboard, "More"), Tap(_install.More, "Consents"),
+                "toggle 4", "type 2 I changed my mind", "tap 3", "tap 5" }).ToArray());
 
             Assert.Contains("Please grant the required consent.", granted);
             Assert.Contains("=== TextTranslationPage ===\nConsent to treatment", granted);
             Assert.DoesNotContain("(web page: html, 0 characters)", granted);
-            Assert.Contains("=== MasterPage > DashboardPage ===", granted);
             Assert.StartsWith("=== MasterPage > DashboardPage ===", dashboard);
-            Assert.Contains("[2] Consent to treatment *\n[3] switch: on", revoked);
-            Assert.Contains("--- popup InformedConsentPopup ---", revoked);
-            Assert.Contains("[2] Consent to treatment *\n[3] switch: off", revoked);
-            Assert.StartsWith("=== LoginPage ===", AppRun.Last(revoked));
+            Assert.Contains("[1] Consent to treatment *\n[2] switch: on", revoked);
+            Assert.Contains("--- popup InformedConsentPopup ---\nReason", revoked);
+            Assert.Contains("[3] Consent to research use\n[4] switch: off", revoked);
+            Assert.StartsWith("=== MasterPage > DashboardPage ===", AppRun.Last(revoked));
         }
 
         [Fact]
         public void J11_MoveAroundFooterMoreMenuAndBack()
         {
-            var screen = _install.Run(Tap(_install.Dashboard, "More"), Tap(_install.More, "Consents"), "tap 1", Tap(_install.More, "To-dos"));
+            var screen = _install.Run(Tap(_install.Dashboard, "More"), Tap(_install.More, "Privacy"), "tap 1", Tap(_install.More, "To-dos"));
 
             Assert.StartsWith("=== MasterPage > MoreOptionPage ===\nMore", _install.More);
-            Assert.Contains("=== MasterPage > InformedConsentPage ===\n[1] Back", screen);
+            Assert.Contains("=== MasterPage > StaticContentPage ===\n[1] Back\nPrivacy", screen);
             Assert.Contains("> tap 1\n=== MasterPage > MoreOptionPage ===", screen);
             Assert.StartsWith("=== MasterPage > TasksListPage ===\nTo-dos", AppRun.Last(screen));
         }
@@ -105,6 +104,8 @@ namespace Jobs.Tests
             Assert.Contains("Anna Clark | Hello, your sleep test is booked.", dashboard);
             Assert.Contains("Sleep test | Sleep clinic", dashboard);
             Assert.Contains("To-dos | 3", dashboard);
+            // ShowBackgroundSyncMessageKey is off: no sync banner, not even while the first log-in syncs.
+            Assert.DoesNotContain("Synchronising your data...", _install.FirstDashboard);
         }
 
         [Fact]
@@ -134,7 +135,7 @@ namespace Jobs.Tests
         public void J30_OpenAnExternalLinkFromTheMoreMenu()
         {
             // Help opens the browser and leaves More shown; Back from a page opened after it does not open it again.
-            var screen = _install.Run(Tap(_install.Dashboard, "More"), Tap(_install.More, "Help"), Tap(_install.More, "Consents"), "tap 1");
+            var screen = _install.Run(Tap(_install.Dashboard, "More"), Tap(_install.More, "Help"), Tap(_install.More, "Privacy"), "tap 1");
 
             Assert.Single(Regex.Matches(screen, Regex.Escape($"(the app opened {AppRun.Server}help)")));
             Assert.StartsWith("=== MasterPage > MoreOptionPage ===", AppRun.Last(screen));

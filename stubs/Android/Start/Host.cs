@@ -20,7 +20,7 @@ namespace Stubs.Android.Start
 {
     public sealed class Host
     {
-        public const string Help = "commands: tap N | type N text | pick N index | toggle N | date N yyyy-mm-dd | time N hh:mm | back | answer ok/cancel/<button or text> | sleep | resume | push key=value ... | notification N | network none/wifi/cellular | wait seconds | show | quit";
+        public const string Help = "commands: tap N | type N text | pick N index | toggle N | date N yyyy-mm-dd | time N hh:mm | back | answer ok/cancel/<button or text> | sleep | resume | push key=value ... | notification N | token [value] | network none/wifi/cellular | wait seconds | show | quit";
 
         /// <summary>How long the main thread must be idle before the screen is shown.</summary>
         private static readonly TimeSpan Quiet = TimeSpan.FromMilliseconds(300);
@@ -211,6 +211,9 @@ namespace Stubs.Android.Start
                     case "push":
                         Push(command.Substring(parts[0].Length));
                         return true;
+                    case "token":
+                        MessagingService().OnNewToken(parts.Length > 1 ? parts[1] : Guid.NewGuid().ToString("N"));
+                        return true;
                     case "notification":
                         OpenNotification(parts.Length > 1 && int.TryParse(parts[1], out var id) ? id : -1);
                         return true;
@@ -286,9 +289,15 @@ namespace Stubs.Android.Start
         {
             var data = new JavaMap();
             foreach (System.Text.RegularExpressions.Match pair in System.Text.RegularExpressions.Regex.Matches(pairs, @"(\w+)=(.*?)(?=\s+\w+=|\s*$)")) data[pair.Groups[1].Value] = pair.Groups[2].Value;
+            MessagingService().OnMessageReceived(new Firebase.Messaging.RemoteMessage(data));
+        }
+
+        /// <summary>The app's FCM service, as FCM starts it to hand over a message or a new token ("token [value]").</summary>
+        private Firebase.Messaging.FirebaseMessagingService MessagingService()
+        {
             var type = _activity.GetType().Assembly.GetTypes().FirstOrDefault(t => typeof(Firebase.Messaging.FirebaseMessagingService).IsAssignableFrom(t))
                 ?? throw new CommandException("the app has no messaging service");
-            ((Firebase.Messaging.FirebaseMessagingService)Activator.CreateInstance(type)).OnMessageReceived(new Firebase.Messaging.RemoteMessage(data));
+            return (Firebase.Messaging.FirebaseMessagingService)Activator.CreateInstance(type);
         }
 
         /// <summary>
