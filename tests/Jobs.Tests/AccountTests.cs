@@ -49,7 +49,7 @@ namespace Jobs.Tests
         public void J6_SmsCode_WrongCodeIsRefusedAndTheCodeCanBeSentAgain()
         {
             var screen = AppRun.Run(null, Commands(AppRun.ToLogin, new[] { "type 1 smspatient", "type 2 Patient2024", "tap 3" },
-                Enumerable.Repeat("tap 10", 6).ToArray(), new[] { "answer ok", "wait 31", "tap 1", "wait 2" }));
+                Enumerable.Repeat("tap 11", 6).ToArray(), new[] { "answer ok", "wait 31", "tap 1", "wait 2" }));
             Assert.Contains("=== BaseKeyPadPage ===\nEnter the code we sent to your mobile.", screen);
             Assert.Contains("Something went wrong. Please try again.", screen);
             Assert.Contains("[1] Resend code", screen);

@@ -26,7 +26,7 @@ namespace Jobs.Tests
         /// <summary>The commands that get a fresh install to the login page: the server address and client credentials on ServerUrl.</summary>
         public static string[] ToLogin => new[] { $"type 1 {Server}", "type 2 patient-app", "type 3 patient-app-secret", "tap 4" };
 
-        /// <summary>The passcode LoginAsPatient sets (keypad buttons 1..9 are the digits 1..9, [10] is 0).</summary>
+        /// <summary>The passcode LoginAsPatient sets (keypad buttons 1..9 are the digits 1..9, [11] is 0).</summary>
         public const string Passcode = "1357";
 
         /// <summary>The keypad taps that enter the passcode once.</summary>

@@ -40,6 +40,9 @@ namespace Stubs.Android.Start
         private DateTime _waitUntil;
         private bool _background;
 
+        /// <summary>HTTP requests in flight on any thread (a background sync too): the app has not settled while one runs.</summary>
+        private static int _httpRequests;
+
         private Host(TextWriter output) { _output = output; }
 
         /// <summary>Starts the app with its activity TActivity, and runs it until "quit", the end of input or the app closing.</summary>
@@ -52,6 +55,13 @@ namespace Stubs.Android.Start
         {
             var previousContext = SynchronizationContext.Current;
             _looper = MainLooper.Prepare();
+            System.Diagnostics.ActivitySource.AddActivityListener(new System.Diagnostics.ActivityListener
+            {
+                ShouldListenTo = source => source.Name == "System.Net.Http",
+                Sample = (ref System.Diagnostics.ActivityCreationOptions<System.Diagnostics.ActivityContext> options) => System.Diagnostics.ActivitySamplingResult.PropagationData,
+                ActivityStarted = activity => Interlocked.Increment(ref _httpRequests),
+                ActivityStopped = activity => Interlocked.Decrement(ref _httpRequests),
+            });
             _screen = new Screen(new Dialogs());
             var reader = new Thread(() =>
             {
@@ -105,7 +115,7 @@ namespace Stubs.Android.Start
                     var now = DateTime.UtcNow;
                     bool idle = now - lastWork >= Quiet;
                     // Work the app keeps running past MaxWait (a polling loop, say) no longer holds commands back.
-                    int operations = _looper.PendingOperations;
+                    int operations = _looper.PendingOperations + Volatile.Read(ref _httpRequests);
                     if (operations < lastingOperations || (idle && now - waitingSince >= MaxWait)) lastingOperations = operations;
                     bool settled = idle && now >= _waitUntil && (operations <= lastingOperations || _screen.Dialogs.IsOpen || PopupNavigation.PopupStack.Count > 0);
                     if (idle && (redraw || mustShow || now - lastRender >= TimeSpan.FromSeconds(1)))

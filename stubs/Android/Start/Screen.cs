@@ -105,10 +105,20 @@ namespace Stubs.Android.Start
             if (element is ScrollView scroll) AnswerScrolls(scroll);
             if (element is VisualElement visual)
             {
-                if (Platform.GetRenderer(visual) == null) Platform.SetRenderer(visual, nameof(Screen));
+                if (Platform.GetRenderer(visual) == null) Platform.SetRenderer(visual, NativeRenderer(visual) ?? (object)nameof(Screen));
                 if (!visual.IsPlatformEnabled) visual.IsPlatformEnabled = true;
             }
             foreach (var child in element.LogicalChildren.ToList()) EnablePlatform(child);
+        }
+
+        /// <summary>A plain View of the app (a native surface such as a video view, which text cannot show) gets the renderer the app exports for it, made as Android makes it.</summary>
+        private static object NativeRenderer(VisualElement visual)
+        {
+            var type = visual.GetType().BaseType == typeof(View) ? Registrar.Registered.GetHandlerType(visual.GetType()) : null;
+            if (type == null || !typeof(IVisualElementRenderer).IsAssignableFrom(type)) return null;
+            var renderer = (IVisualElementRenderer)Activator.CreateInstance(type, Plugin.CurrentActivity.CrossCurrentActivity.Current.Activity);
+            renderer.SetElement(visual);
+            return renderer;
         }
 
         /// <summary>What a scroll view's renderer does for ScrollToAsync: it moves to the asked place and reports the scroll finished.</summary>
@@ -264,7 +274,7 @@ namespace Stubs.Android.Start
             {
                 Line($"{T(view)} {Summary(view)}{disabled}");
                 _quietDepth++;
-                foreach (var child in view.LogicalChildren) DrawElement(child);
+                foreach (var child in Children(view)) DrawElement(child);
                 _quietDepth--;
                 return;
             }
@@ -326,8 +336,11 @@ namespace Stubs.Android.Start
             }
 
             if (DrawCustom(element as View, disabled)) return;
-            foreach (var child in element.LogicalChildren) DrawElement(child);
+            foreach (var child in Children(element)) DrawElement(child);
         }
+
+        /// <summary>An element's children in screen order: a Grid's by row, then column (else as added).</summary>
+        private static IEnumerable<Element> Children(Element element) => element is Grid ? element.LogicalChildren.OrderBy(Grid.GetRow).ThenBy(Grid.GetColumn) : element.LogicalChildren;
 
         /// <summary>
         /// Controls of the app drawn natively by their renderers: a view with a bool Checked is a

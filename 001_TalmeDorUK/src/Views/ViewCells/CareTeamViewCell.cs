@@ -23,10 +23,10 @@ namespace TalmeDor.UK.Views.ViewCells
             { HorizontalOptions = LayoutOptions.Start, Margin = new Thickness(10, 0, 0, 0) };
 
             CYVIVANLabel userName = new CYVIVANLabel { Style = (Style)Application.Current.Resources["listItemLeftTitle2RowStyle"] };
-            userName.SetBinding(CYVIVANLabel.TextProperty, new Binding("UserFullName"));
+            userName.SetBinding(CYVIVANLabel.TextProperty, new Binding("FullName"));
 
             CYVIVANLabel userType = new CYVIVANLabel { Style = (Style)Application.Current.Resources["listItemLeftSubTitle2RowStyle"] };
-            userType.SetBinding(CYVIVANLabel.TextProperty, new Binding("UserType"));
+            userType.SetBinding(CYVIVANLabel.TextProperty, new Binding("SubHeader"));
 
             Image moreImage = new CYVIVANSvgImageView("TalmeDor.UK.Images.MoreNav.svg",
                    TalmeDor.UK.Utilities.Enums.SVGImageSize.Large,
