@@ -134,7 +134,9 @@ namespace TalmeDor.UK
                     }
                 case nameof(TextColor):
                     {
-                        _intialLabel.TextColor = Color.FromHex(TextColor);
+                        // A list cell losing its item (BindingContext null) binds no colour; the
+                        // static callback skips null too.
+                        if (TextColor != null) _intialLabel.TextColor = Color.FromHex(TextColor);
                         break;
                     }
                 default:

@@ -116,9 +116,18 @@ namespace Stubs.Android.Start
         {
             var type = visual.GetType().BaseType == typeof(View) ? Registrar.Registered.GetHandlerType(visual.GetType()) : null;
             if (type == null || !typeof(IVisualElementRenderer).IsAssignableFrom(type)) return null;
-            var renderer = (IVisualElementRenderer)Activator.CreateInstance(type, Plugin.CurrentActivity.CrossCurrentActivity.Current.Activity);
-            renderer.SetElement(visual);
-            return renderer;
+            try
+            {
+                var renderer = (IVisualElementRenderer)Activator.CreateInstance(type, Plugin.CurrentActivity.CrossCurrentActivity.Current.Activity);
+                renderer.SetElement(visual);
+                return renderer;
+            }
+            catch (Exception ex)
+            {
+                // A renderer that throws would crash the app on a phone.
+                lock (Stubs.Android.MainLooper.Current.Crashes) Stubs.Android.MainLooper.Current.Crashes.Add(ex is TargetInvocationException { InnerException: { } inner } ? inner : ex);
+                return null;
+            }
         }
 
         /// <summary>What a scroll view's renderer does for ScrollToAsync: it moves to the asked place and reports the scroll finished.</summary>
