@@ -267,7 +267,7 @@ namespace Stubs.Android.Start
                 }
                 var target = _screen.TargetOf(number);
                 var argument = parts.Length > 2 ? parts[2] : string.Empty;
-                if (target is VisualElement visual && !visual.IsEnabled) { Say($"[{number}] is disabled"); return true; }
+                if (target is Element element && Screen.Disabled(element)) { Say($"[{number}] is disabled"); return true; }
                 switch (verb)
                 {
                     case "tap": Tap(target); break;

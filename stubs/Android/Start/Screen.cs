@@ -274,10 +274,17 @@ namespace Stubs.Android.Start
             (_y, _clipTop, _clipBottom) = (y, clipTop, clipBottom);
         }
 
+        /// <summary>Disabled, or inside a disabled view: Android's renderer of a disabled view takes its children's touches.</summary>
+        public static bool Disabled(Element element)
+        {
+            for (var e = element; e != null; e = e.Parent) if (e is VisualElement visual && !visual.IsEnabled) return true;
+            return false;
+        }
+
         private void DrawElementAt(Element element)
         {
             if (element is Page page) { DrawPage(page); return; }
-            var disabled = element is VisualElement v && !v.IsEnabled ? " (disabled)" : string.Empty;
+            var disabled = Disabled(element) ? " (disabled)" : string.Empty;
 
             if (element is View view && !(element is Button) && view.GestureRecognizers.OfType<TapGestureRecognizer>().Any())
             {
