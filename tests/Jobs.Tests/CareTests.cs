@@ -8,25 +8,9 @@ namespace Jobs.Tests
     /// One install logged in as carepatient (an account no other job uses), its dashboard and More
     /// page as a later start shows them; each test goes on from a copy of it.
     /// </summary>
-    public class CareInstall
+    public class CareInstall : ShellInstall
     {
-        public readonly string AppData = ShellInstall.NewFolder(), Dashboard, More;
-
-        public CareInstall()
-        {
-            AppRun.Run(AppData, AppRun.LoginAs("carepatient").Concat(new[] { "wait 5" }).ToArray());
-            Dashboard = AppRun.Last(AppRun.Run(AppData, ShellInstall.Unlock));
-            More = AppRun.Last(Run(ShellInstall.Tap(Dashboard, "More")));
-        }
-
-        /// <summary>Starts a copy of the install, unlocks it and gives it the commands.</summary>
-        public string Run(params string[] commands)
-        {
-            var copy = ShellInstall.NewFolder();
-            Directory.CreateDirectory(copy);
-            foreach (var file in Directory.GetFiles(AppData)) File.Copy(file, Path.Combine(copy, Path.GetFileName(file)));
-            return AppRun.Run(copy, ShellInstall.Unlock.Concat(commands).ToArray());
-        }
+        public CareInstall() : base("carepatient") { }
     }
 
     /// <summary>

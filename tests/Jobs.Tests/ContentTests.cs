@@ -9,25 +9,9 @@ namespace Jobs.Tests
     /// page as a later start shows them; each test goes on from a copy of it. None of these tests
     /// changes on the server what another reads.
     /// </summary>
-    public class ContentInstall
+    public class ContentInstall : ShellInstall
     {
-        public readonly string AppData = ShellInstall.NewFolder(), Dashboard, More;
-
-        public ContentInstall()
-        {
-            AppRun.Run(AppData, AppRun.LoginAs("contentpatient").Concat(new[] { "wait 5" }).ToArray());
-            Dashboard = AppRun.Last(AppRun.Run(AppData, ShellInstall.Unlock));
-            More = AppRun.Last(Run(ShellInstall.Tap(Dashboard, "More")));
-        }
-
-        /// <summary>Starts a copy of the install, unlocks it and gives it the commands.</summary>
-        public string Run(params string[] commands)
-        {
-            var copy = ShellInstall.NewFolder();
-            Directory.CreateDirectory(copy);
-            foreach (var file in Directory.GetFiles(AppData)) File.Copy(file, Path.Combine(copy, Path.GetFileName(file)));
-            return AppRun.Run(copy, ShellInstall.Unlock.Concat(commands).ToArray());
-        }
+        public ContentInstall() : base("contentpatient") { }
     }
 
     /// <summary>

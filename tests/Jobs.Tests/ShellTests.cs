@@ -17,12 +17,15 @@ namespace Jobs.Tests
 
         public readonly string AppData = NewFolder(), FirstDashboard, Dashboard, More;
 
-        public ShellInstall()
+        public ShellInstall() : this("shellpatient", moreOnCopy: false) { }
+
+        /// <summary>An install of another account; moreOnCopy reads the More page on a copy, leaving the install as it was.</summary>
+        protected ShellInstall(string user, bool moreOnCopy = true)
         {
             // The first log-in syncs the rest in the background: wait for it, so later starts show it all.
-            FirstDashboard = AppRun.Last(AppRun.Run(AppData, AppRun.LoginAs("shellpatient").Concat(new[] { "wait 5" }).ToArray()));
+            FirstDashboard = AppRun.Last(AppRun.Run(AppData, AppRun.LoginAs(user).Concat(new[] { "wait 5" }).ToArray()));
             Dashboard = AppRun.Last(AppRun.Run(AppData, Unlock));
-            More = AppRun.Last(AppRun.Run(AppData, Unlock.Concat(new[] { Tap(Dashboard, "More") }).ToArray()));
+            More = AppRun.Last(moreOnCopy ? Run(Tap(Dashboard, "More")) : AppRun.Run(AppData, Unlock.Concat(new[] { Tap(Dashboard, "More") }).ToArray()));
         }
 
         public static string NewFolder() => Path.Combine(Path.GetTempPath(), "jobs-shell-" + Guid.NewGuid().ToString("N"));
