@@ -316,7 +316,7 @@ namespace CYVIVAN.DeviceManager
             return default;
         }
         /// <summary>
-        /// Writes year, month, day, hour, minute, second, day of week (Sunday = 0) and a zero byte.
+        /// Writes year, month, day, hour, minute, second, day of week (Monday 1 to Sunday 7) and a zero byte.
         /// Then the offset in 15-minute units follows, as one byte or as a zero byte plus one byte,
         /// giving 10 or 11 bytes.
         /// </summary>
@@ -332,7 +332,7 @@ namespace CYVIVAN.DeviceManager
                 Uint8ToByte(dateTimeOffset.Hour),
                 Uint8ToByte(dateTimeOffset.Minute),
                 Uint8ToByte(dateTimeOffset.Second),
-                Uint8ToByte((int)dateTimeOffset.DayOfWeek),
+                Uint8ToByte(dateTimeOffset.DayOfWeek == DayOfWeek.Sunday ? 7 : (int)dateTimeOffset.DayOfWeek),
                 0x00
             };
 

@@ -349,7 +349,6 @@ namespace CYVIVAN.DeviceManager
                                         }
 
                                         var measurement = new DeviceObservationModel();
-                                        tries = 0;
                                         scrollBlock = IsDeviceST ? 1 : scrollBlock;
                                         // Byte 0 of the record: the top bit selects the unit (1
                                         // means mg/dL), and the low 7 bits hold the year since
@@ -459,6 +458,7 @@ namespace CYVIVAN.DeviceManager
                                         // so comparing it to lastReadingDataTime assumes that time
                                         // was stored the same way.
                                         measurement.ObservationDateTime = new DateTime(Convert.ToInt32("20" + year), Convert.ToInt32(month), Convert.ToInt32(date), Convert.ToInt32(hours), Convert.ToInt32(min), 0).ToUniversalTime();
+                                        tries = 0;
                                         measurement.ObservationType = ObservationType.Glucose;
 
                                         // On the framed protocol, reaching the last stored reading

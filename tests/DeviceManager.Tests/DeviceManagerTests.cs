@@ -1,6 +1,6 @@
 // Each device manager reads a stand-in device (stubs/Libraries: Plugin.BLE, CYVIVAN.Nfc) that answers
 // with sample bytes, so the manager's own protocol and decoding run; one test per kind of device,
-// then the error path of a device out of range.
+// then faults in reading and setting devices, and the error path of a device out of range.
 using System;
 using System.Linq;
 using System.Reflection;
@@ -52,17 +52,23 @@ namespace DeviceManager.Tests
             Assert.Equal(1, result.SequenceNumber);
         }
 
-        [Fact]
-        public async Task NfcGlucometerRecordIsDecoded()
+        /// <summary>A framed meter tag that answers the read of record 1 with the record bytes and the checksum byte 31.</summary>
+        static void HoldFramedTag(string record, byte checksum)
         {
             Device.PlatformServices = DispatchProxy.Create<IPlatformServices, NoPlatform>();
             var reader = new NfcHelper();
             DependencyService.RegisterSingleton<INfcHelper>(reader);
-            // Framed meter: record 1 is 120 mg/dL of 2024-03-15 08:30 before a meal; byte 31 is the checksum.
             var answer = new byte[32];
-            Hex("00DD00 98320F79012014").CopyTo(answer, 0);
-            answer[31] = 0x87;
+            Hex("00DD00" + record).CopyTo(answer, 0);
+            answer[31] = checksum;
             reader.PresentTag(new NfcTag(Hex("04112233445566")).Answer(Hex("02A22B100BAA10 0100 000000000000 11 1F"), answer));
+        }
+
+        [Fact]
+        public async Task NfcGlucometerRecordIsDecoded()
+        {
+            // Record 1 is 120 mg/dL of 2024-03-15 08:30 before a meal.
+            HoldFramedTag("98320F79012014", 0x87);
             using var meter = new MenariniGlucofixManager();
 
             var result = await meter.GetObservationsFromDeviceAsync(1, 1, ObservationType.Glucose);
@@ -126,6 +132,26 @@ namespace DeviceManager.Tests
             Assert.Equal(DeviceErrorCodes.NoError, result.ErrorCode);
             var reading = Assert.Single(result.DeviceObservations);
             Assert.Equal((72.0, new DateTimeOffset(2024, 3, 15, 8, 30, 0, TimeSpan.Zero)), (reading.ObservationValue2, reading.ObservationDateTime));
+        }
+
+        [Fact(Timeout = 20000)]
+        public async Task SundayIsWrittenAsSevenAndAnUnreadableNfcRecordEndsTheRead()
+        {
+            // Setting the clock to Sunday 2024-03-17 08:30 UTC writes day of week 7, a zero byte and offset 0.
+            var clock = new StandInCharacteristic(BleConstants.BLE_CHAR_CURRENT_TIME);
+            InRange("Contour plus one", new StandInService(BleConstants.BLE_SERVICE_CURRENT_TIME, clock));
+            using var contour = new ContourPlusOneManager { BleDevice = Adapter.Devices.Single() };
+            Assert.Equal(DeviceErrorCodes.NoError, (await contour.SetDeviceDateTimeAsync(new DateTimeOffset(2024, 3, 17, 8, 30, 0, TimeSpan.Zero))).ErrorCode);
+            Assert.Equal(Hex("E807 03 11 08 1E 00 07 00 0000"), clock.Value);
+
+            // Record 1 joins its value parts with a comma (2C), neither space nor dot: after 8 failed tries the read ends unfinished.
+            HoldFramedTag("98320F79012C14", 0x93);
+            using var meter = new MenariniGlucofixManager();
+
+            var result = await meter.GetObservationsFromDeviceAsync(1, 1, ObservationType.Glucose);
+
+            Assert.Equal(DeviceErrorCodes.PartialRead, result.ErrorCode);
+            Assert.Empty(result.DeviceObservations);
         }
 
         [Fact]
