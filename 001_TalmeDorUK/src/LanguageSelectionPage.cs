@@ -352,7 +352,13 @@ namespace TalmeDor.UK
                         if (CheckInternetConnection())
                         {
                             App.ShowBusyIndicator = true;
-                            _savePreferenceDTO = await SyncDataAsync(Enums.DataSyncFor.ServiceSyncOnOff_SettingsPage, Pages.DashboardPage, Enums.ServiceSyncGroups.None, true, null);
+                            // The chosen language's resources and text translations are pulled
+                            // before the pages show them.
+                            _savePreferenceDTO = await SyncDataAsync(Enums.DataSyncFor.LocalizationResource, Pages.DashboardPage, Enums.ServiceSyncGroups.SyncFromServerGroup, true, null);
+                            if (_savePreferenceDTO.ErrorCode == ErrorCodes.NoError)
+                            {
+                                _savePreferenceDTO = await SyncDataAsync(Enums.DataSyncFor.TextTranslations, Pages.DashboardPage, Enums.ServiceSyncGroups.SyncFromServerGroup, true, null);
+                            }
                             App.ShowBusyIndicator = false;
                             if (_savePreferenceDTO.ErrorCode == ErrorCodes.NoError)
                             {

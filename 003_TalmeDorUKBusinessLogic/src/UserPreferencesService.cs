@@ -135,12 +135,13 @@ namespace TalmeDor.UK.BusinessLogic
                 SaveUserPreference(userPreferenceData);
 
                 resultData.ErrorCode = userPreferenceData.ErrorCode;
-                // The text translation sync date is reset only after the language is saved. The
-                // next sync then sends the default date and downloads the texts for the new
-                // language.
+                // The resource and text translation sync dates are reset only after the language
+                // is saved. The next syncs then send the default date and download the texts for
+                // the new language.
                 if (userPreferenceData.ErrorCode == ErrorCodes.NoError)
                 {
                     //Set LastSyncDateTime as empty
+                    await new DataSyncService().UpdateDateSyncedFromServerAsync(resultData, DataSyncFor.LocalizationResource, GetDefaultDateTime());
                     await new DataSyncService().UpdateDateSyncedFromServerAsync(resultData, DataSyncFor.TextTranslations, GetDefaultDateTime());
                 }
             }

@@ -221,7 +221,6 @@ namespace TalmeDor.UK.Utilities
             PostDynamicPageData,
             RefreshData,
             SaveGetUserBearerToken,
-            ServiceSyncOnOff_SettingsPage,
             SetUserMessageAsViewed,
             Upload
         }

@@ -23,8 +23,11 @@ namespace Jobs.Tests
             }
         }
 
-        /// <summary>The commands that get a fresh install to the login page: the server address and client credentials on ServerUrl.</summary>
-        public static string[] ToLogin => new[] { $"type 1 {Server}", "type 2 patient-app", "type 3 patient-app-secret", "tap 4" };
+        /// <summary>The commands that get a fresh install to the language page: the server address and client credentials on ServerUrl.</summary>
+        public static string[] ToLanguage => new[] { $"type 1 {Server}", "type 2 patient-app", "type 3 patient-app-secret", "tap 4" };
+
+        /// <summary>The commands that get a fresh install to the login page: English [1] and Next [3] on the language page.</summary>
+        public static string[] ToLogin => ToLanguage.Concat(new[] { "tap 1", "tap 3" }).ToArray();
 
         /// <summary>The passcode LoginAsPatient sets (keypad buttons 1..9 are the digits 1..9, [11] is 0).</summary>
         public const string Passcode = "1357";

@@ -31,16 +31,19 @@ namespace Jobs.Tests
             return "tap " + match.Groups[1].Value;
         }
 
+        /// <summary>A copy of the shared install, to start more than once.</summary>
+        public (string AppData, string Dashboard, string More) Copy()
+        {
+            var appData = ShellInstall.NewFolder();
+            Directory.CreateDirectory(appData);
+            foreach (var file in Directory.GetFiles(Install.AppData)) File.Copy(file, Path.Combine(appData, Path.GetFileName(file)));
+            return (appData, Install.Dashboard, Install.More);
+        }
+
         /// <summary>Starts the install (or a copy of the shared one), unlocks it, opens More and gives it the commands.</summary>
         public string Run(string[] commands, (string AppData, string Dashboard, string More)? install = null)
         {
-            var (appData, dashboard, _) = install ?? Install;
-            if (install == null)
-            {
-                appData = ShellInstall.NewFolder();
-                Directory.CreateDirectory(appData);
-                foreach (var file in Directory.GetFiles(Install.AppData)) File.Copy(file, Path.Combine(appData, Path.GetFileName(file)));
-            }
+            var (appData, dashboard, _) = install ?? Copy();
             return AppRun.Run(appData, AppRun.Unlock.Append(Tap(dashboard, "More")).Concat(commands).ToArray());
         }
     }
@@ -113,12 +116,24 @@ namespace Jobs.Tests
         }
 
         [Fact]
-        public void J24_ChangeLanguage_TheOneLanguageOfTheDataCanBeChosenAndSaved()
+        public void J24_ChangeLanguage_MoreFooterAndDashboardShowItAtOnceAndAfterARestart_AndBack()
         {
-            var screen = _install.Run(new[] { Tap(More, "Language"), "tap 2", "tap 3" });
-            Assert.Contains("=== MasterPage > LanguageSelectionPage ===\n[1] Back\nChoose your language\n  [2] English\n[3] [ Save ] (disabled)\n", screen);
-            Assert.Contains("> tap 2\n=== MasterPage > LanguageSelectionPage ===\n[1] Back\nChoose your language\n  [2] English\n[3] [ Save ]\n", screen);
-            Assert.StartsWith("=== MasterPage > MoreOptionPage ===", AppRun.Last(screen));
+            // Nederlands [3] and Save [4] show More and its footer in Dutch; Home (Start) the dashboard.
+            var install = _install.Copy();
+            var screen = _install.Run(new[] { Tap(More, "Language"), "tap 3", "tap 4", Tap(More, "Home") }, install);
+            Assert.Contains("Choose your language\n  [2] English\n  [3] Nederlands\n[4] [ Save ] (disabled)\n", screen);
+            Assert.Contains("=== MasterPage > MoreOptionPage ===\nMeer\n-- <Grid> --\n  [1] Dagboek\n", screen);
+            Assert.Contains("  [13] Taal\n", screen);
+            Assert.Contains("[17] Start\n[18] Taken", screen);
+            Assert.StartsWith("=== MasterPage > DashboardPage ===\nStart\n[1] TAKEN\n", AppRun.Last(screen));
+
+            // A restart keeps it; English [2] and Save (Opslaan) [4] switch back.
+            screen = _install.Run(new[] { Tap(More, "Language"), "tap 2", "tap 4" }, install);
+            Assert.Contains("=== BaseKeyPadPage ===\nInloggen met uw wachtwoord\n[1] Pincode vergeten?", screen);
+            Assert.Contains("=== MasterPage > DashboardPage ===\nStart\n[1] TAKEN\n", screen);
+            Assert.Contains("[1] Terug\nKies uw taal\n  [2] English\n  [3] Nederlands\n[4] [ Opslaan ] (disabled)\n", screen);
+            Assert.StartsWith("=== MasterPage > MoreOptionPage ===\nMore\n-- <Grid> --\n  [1] Diary\n", AppRun.Last(screen));
+            Assert.Contains("[17] Home\n[18] To-dos", AppRun.Last(screen));
         }
 
         [Fact]

@@ -8,9 +8,9 @@ using Xunit;
 namespace Jobs.Tests
 {
     /// <summary>
-    /// Start and sign-in jobs: start the app (J1), log in (J3), set a passcode (J7), unlock on a later
-    /// start or forget the passcode (J8) and get past "no network" (J10). The server has one
-    /// language, so the first-run language page (J2) does not come.
+    /// Start and sign-in jobs: start the app (J1), pick the language on the first start (J2), log in
+    /// (J3), set a passcode (J7), unlock on a later start or forget the passcode (J8) and get past
+    /// "no network" (J10).
     /// </summary>
     public class StartAndLoginTests
     {
@@ -37,6 +37,17 @@ namespace Jobs.Tests
             listener.Stop();
             var screen = AppRun.Run(null, $"type 1 {closed.Uri}", "type 2 patient-app", "type 3 patient-app-secret", "tap 4");
             Assert.Contains("=== AppStaticPage ===\nConfiguration Mismatch", AppRun.Last(screen));
+        }
+
+        [Fact]
+        public void J2_FirstStart_NextWaitsForALanguage_AndTheChosenOneShowsOnLogInNowAndLater()
+        {
+            var appData = NewFolder();
+            var screen = AppRun.Run(appData, Commands(AppRun.ToLanguage, new[] { "tap 3", "tap 2", "tap 3" }));
+            const string login = "=== LoginPage ===\n[1] entry \"Gebruikersnaam\": ____\n[2] entry \"Wachtwoord\": ____\n[3] [ Inloggen ]\n[4] Wachtwoord vergeten?";
+            Assert.Contains("=== LanguageSelectionPage ===\nSelect Language\n  [1] English\n  [2] Nederlands\n[3] [ Next ] (disabled)\n> tap 3\n([3] is disabled)", screen);
+            Assert.StartsWith(login, AppRun.Last(screen));
+            Assert.StartsWith(login, AppRun.Last(AppRun.Run(appData)));
         }
 
         [Fact]
@@ -99,7 +110,7 @@ namespace Jobs.Tests
         [Fact]
         public void J10_NoNetwork_TryAgainWaitsForTheNetwork()
         {
-            var screen = AppRun.Run(null, "type 1 " + AppRun.Server, "type 2 patient-app", "type 3 patient-app-secret", "network none", "tap 4", "tap 1", "answer ok", "network wifi", "tap 1");
+            var screen = AppRun.Run(null, "type 1 " + AppRun.Server, "type 2 patient-app", "type 3 patient-app-secret", "network none", "tap 4", "tap 1", "answer ok", "network wifi", "tap 1", "tap 1", "tap 3");
             Assert.Contains("=== AppStaticPage ===\nNo Internet!", screen);
             Assert.Contains("No Internet Connectivity!", screen);
             Assert.StartsWith("=== LoginPage ===", AppRun.Last(screen));
