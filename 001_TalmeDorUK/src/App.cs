@@ -29,6 +29,7 @@ namespace TalmeDor.UK
 
         #endregion
         public static string NotificationTarget = string.Empty;
+        public static string NotificationIdentifier = string.Empty;
         public static string LastPageBeforeSleep = string.Empty;
        
         private static HttpClient _httpClientInstance;

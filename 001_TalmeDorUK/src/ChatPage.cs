@@ -229,6 +229,10 @@ namespace TalmeDor.UK
                 return;
             }
 
+            // When the page was opened from a notification, clear its target so the pages shown
+            // after it (the dashboard on Back) load as usual.
+            App.NotificationTarget = string.Empty;
+
             // The gate is created and completed before the timer starts, so the first Elapsed tick
             // always finds a task to await. RefreshListAsync and LoadMoreButtonClicked each wait
             // on the current task before replacing it, which keeps a refresh and a load-more from

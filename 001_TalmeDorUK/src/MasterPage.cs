@@ -218,7 +218,7 @@ namespace TalmeDor.UK
                     else
                     {
                         NavigationStack.Clear();
-                        await PushPageByMenuKeyAsync(App.NotificationTarget);
+                        await PushPageByMenuKeyAsync(App.NotificationTarget, App.NotificationIdentifier, true);
                     }
                 }
             }

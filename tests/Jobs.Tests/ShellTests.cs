@@ -107,6 +107,8 @@ namespace Jobs.Tests
             Assert.Contains("Anna Clark | Hello, your sleep test is booked.", dashboard);
             Assert.Contains("Sleep test | Sleep clinic", dashboard);
             Assert.Contains("To-dos | 3", dashboard);
+            // The first dashboard after the log-in already lists the conversation the server holds.
+            Assert.Contains("MESSAGES\n  [6] AC | Anna Clark | Hello, your sleep test is booked.", _install.FirstDashboard);
             // ShowBackgroundSyncMessageKey is off: no sync banner, not even while the first log-in syncs.
             Assert.DoesNotContain("Synchronising your data...", _install.FirstDashboard);
         }
@@ -128,10 +130,18 @@ namespace Jobs.Tests
         public void J29_OpenTheAppFromAPushNotification()
         {
             // A push for the to-dos (menu key M2) arrives with the app in the background; tapping it opens the to-dos.
-            var screen = _install.Run("push title=To-dos message=You have a new to-do category=M2 notificationID=7", "sleep", "notification 7");
+            // A push naming the chat page (M45) and a conversation (its provider's chat id) opens that conversation;
+            // Back goes to the dashboard.
+            var screen = _install.Run("push title=To-dos message=You have a new to-do category=M2 notificationID=7", "sleep", "notification 7",
+                "push title=New message=Hello category=M45 notificationIdentifier=P501 notificationID=8", "sleep", "notification 8", "back");
+            var steps = screen.Split("\n> ");
+            var toDos = steps.First(step => step.StartsWith("notification 7\n"));
+            var chat = steps.First(step => step.StartsWith("notification 8\n"));
 
             Assert.Contains("(notification 7: To-dos - You have a new to-do)", screen);
-            Assert.StartsWith("=== MasterPage > TasksListPage ===\nTo-dos\n[1] Open", AppRun.Last(screen));
+            Assert.Contains("=== MasterPage > TasksListPage ===\nTo-dos\n[1] Open", toDos);
+            Assert.Contains("=== MasterPage > ChatPage ===\n[1] Back\nAC\nAnna Clark\n  [2] Hello, your sleep test is booked. |", chat);
+            Assert.StartsWith("=== MasterPage > DashboardPage ===\nHome\n[1] TO-DOS", AppRun.Last(screen));
         }
 
         [Fact]

@@ -89,9 +89,11 @@ namespace TalmeDor.UK.Droid
             CreateNotificationChannel();
             PlotViewRenderer.Init();
 
-            // The tap target comes from the launch intent's "category" extra. When that extra is
-            // absent an empty string is stored, so App.NotificationTarget is never null.
+            // The tap target comes from the launch intent's "category" extra and the item it names
+            // from its "notificationIdentifier" extra. When an extra is absent an empty string is
+            // stored, so neither is ever null.
             App.NotificationTarget = this.Intent.GetStringExtra("category") ?? string.Empty;
+            App.NotificationIdentifier = this.Intent.GetStringExtra("notificationIdentifier") ?? string.Empty;
             NotificationCenter.CreateNotificationChannel(new NotificationChannelRequest { });
 
             var root = new FrameLayout.LayoutParams(FrameLayout.LayoutParams.MatchParent, FrameLayout.LayoutParams.MatchParent);
