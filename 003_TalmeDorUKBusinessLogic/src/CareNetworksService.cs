@@ -1,5 +1,5 @@
 using System;
-
+using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Net.Http;
@@ -31,30 +31,60 @@ namespace TalmeDor.UK.BusinessLogic
         {
             try
             {
-                var careNetworkDto = new CareNetworksDTO();
-                var dataStub = new DataStub();
-                // The list is filled from DataStub, so httpClient, lastSyncedDate and the token
-                // play no part here.
-                dataStub.GetCareNetworksList(careNetworkDto);
-                // An empty or null list saves nothing and leaves RecordCount unchanged.
-                if (careNetworkDto.CareNetworksList?.Count > 0)
+                var response = new ServiceDTO();
+                await new HttpService().GetAsync(response, new HttpRequestModel<List<KeyValuePair<string, string>>>
                 {
-                    await new CareNetworksDatabase().SaveCareNetworksAsync(careNetworkDto);
-                    returnResult.RecordCount = careNetworkDto.CareNetworksList.Count;
+                    CancellationToken = cancellationToken,
+                    URLWithoutBaseURL = await new SettingsService().GetSettingsValueByKeyAsync("GetCareNetworkUrlKey"),
+                    QueryParameters = new Dictionary<string, string>
+                    {
+                        { "ModifiedSince", lastSyncedDate.ToString("yyyy-MM-ddTHH:mm:ss.sssZ") },
+                        { "page[size]", "500" },
+                    }
+                });
+                returnResult.ErrorCode = response.ErrorCode;
+
+                if (response.ErrorCode == Utilities.Enums.ErrorCodes.NoError)
+                {
+                    var dataResponse = CheckServiceResponseDataAsync(response.Response);
+                    if (dataResponse != null && dataResponse.HasValues)
+                    {
+                        var careNetworkDto = new CareNetworksDTO { CareTeamList = new List<CareTeamIndividualModel>() };
+                        careNetworkDto.CareNetworksList = dataResponse.Where(dataItem => !string.IsNullOrWhiteSpace((string)dataItem["id"]))
+                                                                      .Select(dataItem => MapJTokenToCareNetwork(careNetworkDto, dataItem)).ToList();
+                        // An empty list saves nothing and leaves RecordCount unchanged.
+                        if (careNetworkDto.CareNetworksList.Count > 0)
+                        {
+                            await new CareNetworksDatabase().SaveCareNetworksAsync(careNetworkDto);
+                            returnResult.RecordCount = careNetworkDto.CareNetworksList.Count;
+                        }
+                    }
                 }
             }
             catch (Exception ex)
             {
-                // The error is logged under the "SyncMedicationFromServerAsync" label.
                 returnResult.ErrorCode = Utilities.Enums.ErrorCodes.ErrorWhileHttpGET;
-                LogErrors($"{_FILE_NAME}.SyncMedicationFromServerAsync", ex);
+                LogErrors($"{_FILE_NAME}.SyncCareNetworksFromServerAsync", ex);
             }
         }
 
+        /// <summary>
+        /// Fills the model's UrlHtmlContent with the HTML of the page at the address the
+        /// CareNetworkViewerUrlKey setting names; on a failure it stays empty.
+        /// </summary>
         public async Task GetWebViewResultForCareNetwork(CareNetworkModel careNetworkModel)
         {
-            DataStub dataStub = new DataStub();
-            dataStub.GetCareNetworkUrl();
+            try
+            {
+                using (var httpClient = new HttpClient())
+                {
+                    careNetworkModel.UrlHtmlContent = await httpClient.GetStringAsync(await new SettingsService().GetSettingsValueByKeyAsync("CareNetworkViewerUrlKey"));
+                }
+            }
+            catch (Exception ex)
+            {
+                LogErrors($"{_FILE_NAME}.GetWebViewResultForCareNetwork", ex);
+            }
         }
 
         public async Task GetCareNetworksListAsync(CareNetworksDTO careNetworksListData, int recordCount)
@@ -132,6 +162,33 @@ namespace TalmeDor.UK.BusinessLogic
                 LogErrors($"{_FILE_NAME}.GetCareNetworkAsync", ex);
             }
         }
+        #endregion
+
+        #region Private Methods
+
+        /// <summary>
+        /// Maps a network of the server's answer; its team members come inside it and are added
+        /// to the DTO's team list, each carrying the network's id.
+        /// </summary>
+        private CareNetworkModel MapJTokenToCareNetwork(CareNetworksDTO careNetworkDto, JToken dataItem)
+        {
+            var careNetwork = new CareNetworkModel
+            {
+                MedicalRecordId = (int)dataItem["id"],
+                MedicalRecordHeader = (string)dataItem["MedicalRecordHeader"],
+                MedicalRecordSubHeader = (string)dataItem["MedicalRecordSubHeader"]
+            };
+            careNetworkDto.CareTeamList.AddRange(dataItem["CareTeam"].Select(member => new CareTeamIndividualModel
+            {
+                CareTeamMemberId = (int)member["id"],
+                FirstName = (string)member["FirstName"],
+                LastName = (string)member["LastName"],
+                Designation = (string)member["Designation"],
+                CareNetworkId = careNetwork.MedicalRecordId
+            }));
+            return careNetwork;
+        }
+
         #endregion
     }
 }

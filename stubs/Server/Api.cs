@@ -92,6 +92,7 @@ namespace TalmeDor.UK.Server
             On("PostDynamicPageDataUrlKey", "POST", Auth.User, SavePageData);
             On("PostDynamicPageDataUrlKey", "PATCH", Auth.User, SavePageData);
             On("GetFilesUrlKey", "GET", Auth.User, r => List(r, Changed(r, L(r, "Files")), FileOut));
+            On("GetCareNetworkUrlKey", "GET", Auth.User, r => List(r, Changed(r, L(r, "CareNetworks"))));
             On("DocumentsWithAttachmentsUrlKey", "GET", Auth.User, Document);
             On("RegisterDeviceForNotificationUrlKey", "POST", Auth.User, RegisterDevice);
             On("UnRegisterDeviceForNotificationUrlKey", "POST", Auth.User, r => (200, new JsonObject { ["data"] = new JsonObject { ["Removed"] = r.Account.Devices.RemoveAll(d => (string)d["DeviceID"] == r.D("DeviceID")) } }));
@@ -146,8 +147,9 @@ namespace TalmeDor.UK.Server
             }
             Console.WriteLine($"{DateTime.Now:HH:mm:ss} {r.Method} /{r.Path}{http.Request.QueryString} -> {reply.status}");
             http.Response.StatusCode = reply.status;
-            http.Response.ContentType = "application/json; charset=utf-8";
-            await http.Response.WriteAsync(reply.body?.ToJsonString(_json) ?? "{}");
+            var page = reply.body is JsonValue value && value.TryGetValue(out string html) ? html : null;
+            http.Response.ContentType = page != null ? "text/html; charset=utf-8" : "application/json; charset=utf-8";
+            await http.Response.WriteAsync(page ?? reply.body?.ToJsonString(_json) ?? "{}");
         }
 
         (int, JsonNode) Dispatch(Req r)
@@ -159,6 +161,11 @@ namespace TalmeDor.UK.Server
             if (r.Method == "POST" && Uri.TryCreate(_s.Setting("NotificationServiceUrlKey"), UriKind.Absolute, out var service) && r.Path == Normalize(service.AbsolutePath))
             {
                 return RegisterExternal(r);
+            }
+            // The care network viewer is a web page: its HTML goes out as a string value (see HandleAsync).
+            if (r.Method == "GET" && Uri.TryCreate(_s.Setting("CareNetworkViewerUrlKey"), UriKind.Absolute, out var viewer) && r.Path == Normalize(viewer.AbsolutePath))
+            {
+                return (200, JsonValue.Create(_s.CareNetworkRecordPage));
             }
             // The longest path that the request path equals or starts with (followed by '/') decides.
             var routes = _handlers.Keys.Select(k => k.Key).Distinct()

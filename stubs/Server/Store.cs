@@ -56,6 +56,8 @@ namespace TalmeDor.UK.Server
             Professionals = new List<Row>(), Education = new List<Row>();
         public readonly JsonObject PrivacyMessage;
         public readonly JsonArray Questionnaires;
+        /// <summary>The HTML page of a care network's medical record (the viewer's address, CareNetworkViewerUrlKey).</summary>
+        public readonly string CareNetworkRecordPage;
         public readonly List<Account> Accounts = new List<Account>();
         public readonly Dictionary<string, Token> Tokens = new Dictionary<string, Token>();
         public readonly Dictionary<string, JsonObject> Visits = new Dictionary<string, JsonObject>();
@@ -101,6 +103,7 @@ namespace TalmeDor.UK.Server
             Load(root, "menus", Menus, ("NodeHide", true), ("IsMaster", false), ("FontSize", ""), ("FontColor", ""), ("IsOnlyIcon", ""));
             PrivacyMessage = root["privacyMessage"].AsObject();
             Questionnaires = root["questionnaires"].AsArray();
+            CareNetworkRecordPage = (string)root["careNetworkRecordPage"];
             foreach (var def in root["accounts"].AsArray())
             {
                 var account = new Account { Def = def.AsObject() };

@@ -78,10 +78,11 @@ namespace Jobs.Tests
         {
             var screen = _install.Run(ShellInstall.Tap(_install.Dashboard, "More"), ShellInstall.Tap(_install.More, "Care networks"), "tap 3", "tap 2");
 
-            Assert.Contains("=== MasterPage > CareNetworksPage ===\n[1] Back\nCare networks\n  [2] Care4You | Minesota\n  [3] UMCY Hospital | Minesota Rochester", screen);
-            Assert.Contains("UMCY Hospital\nMEDICAL RECORD\n[2] View medical record | Last synchronised ", screen);
-            Assert.Contains("CARE TEAM\n  [3] Jason Bourne | General Practitioner, UMCY Hospital\n  [4] Jill Jonas | Practice Nurse, UMCY Hospital\n", screen);
-            Assert.StartsWith("=== MasterPage > CareNetworkVIPPViewerPage ===\n[1] Back\nMedical record", AppRun.Last(screen));
+            // The networks, their teams and the medical record page are the server's.
+            Assert.Contains("=== MasterPage > CareNetworksPage ===\n[1] Back\nCare networks\n  [2] Sleep Care Network | London\n  [3] St Anne's Practice | London Camden", screen);
+            Assert.Contains("St Anne's Practice\nMEDICAL RECORD\n[2] View medical record | Last synchronised ", screen);
+            Assert.Contains("CARE TEAM\n  [3] Sarah Green | General Practitioner, St Anne's Practice\n[", screen);
+            Assert.StartsWith("=== MasterPage > CareNetworkVIPPViewerPage ===\n[1] Back\nMedical record\n(web page) Medical record  Sleep study of 10 December", AppRun.Last(screen));
         }
     }
 }
