@@ -357,19 +357,35 @@ namespace TalmeDor.UK.BusinessLogic
             }
         }
 
-        public Task ResendSmsAsync(BaseDTO result, HttpClient httpClient)
+        public async Task ResendSmsAsync(BaseDTO result, HttpClient httpClient)
         {
             try
             {
-                result.ErrorCode = ErrorCodes.NoError;
-                result.ErrorDescription = "";
+                var loginId = await new SecureStorageService().Retrieve("AccessTokenKey");
+                if (string.IsNullOrWhiteSpace(loginId))
+                {
+                    result.ErrorCode = ErrorCodes.InputError;
+                    return;
+                }
+
+                var response = new ServiceDTO();
+                var request = new HttpRequestModel<List<KeyValuePair<string, string>>>
+                {
+                    URLWithoutBaseURL = await new SettingsService().GetSettingsValueByKeyAsync("ResendSmsCodeUrlKey"),
+                    ContentToSend = new List<KeyValuePair<string, string>> { new KeyValuePair<string, string>("login_id", loginId) },
+                    ContentType = Enums.HttpContentType.FormEncoded,
+                    AuthType = Enums.AuthorizationType.Basic
+                };
+                await new HttpService().PostAsync(response, request).ConfigureAwait(false);
+
+                result.ErrorCode = response.ErrorCode;
+                result.ErrorDescription = response.ErrorDescription;
             }
             catch (Exception ex)
             {
                 result.ErrorCode = ErrorCodes.ErrorWhileHttpPost;
                 LogErrors($"{_FILE_NAME}.ResendSmsAsync()", ex);
             }
-            return Task.CompletedTask;
         }
 
         public async Task<UserAuthenticationStatus> CheckUserAuthenticationStatus()

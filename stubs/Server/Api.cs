@@ -54,6 +54,7 @@ namespace TalmeDor.UK.Server
             On("GetPrivacyMessageSettingsUrlKey", "GET", Auth.Client, r => List(r, new[] { _s.PrivacyMessage }));
             On("AccessTokenUrlKey", "POST", Auth.Client, TokenGrant);
             On("VerifySmsCodeUrlKey", "POST", Auth.Client, TokenGrant);
+            On("ResendSmsCodeUrlKey", "POST", Auth.Client, ResendSmsCode);
             On("ForgotPasswordUrlKey", "POST", Auth.None, ForgotPassword);
             On("SetNewPasswordUrlKey", "POST", Auth.None, SetNewPassword);
             On("ChangePasswordUrlKey", "POST", Auth.None, ChangePassword);
@@ -254,17 +255,14 @@ namespace TalmeDor.UK.Server
                     }
                     if ((string)account.Def["TwoFactor"] == "SMS")
                     {
-                        int length = int.TryParse(_s.Setting("SmsCodeLengthKey"), out int n) && n > 0 ? n : 6;
-                        var code = string.Concat(Enumerable.Range(0, length).Select(_ => (char)('0' + RandomNumberGenerator.GetInt32(10))));
-                        var mobile = account.Profile["UserMobileNumber"];
-                        token = _s.Issue(account, "login", TimeSpan.FromMinutes(_s.ServerInt("SmsCodeMinutes")), code);
-                        Console.WriteLine($"[SMS to {mobile}] Your log-in code is {code}");
-                        var digits = new string(mobile.Where(char.IsDigit).ToArray());
+                        token = _s.Issue(account, "login", TimeSpan.FromMinutes(_s.ServerInt("SmsCodeMinutes")));
+                        SendSmsCode(token);
+                        var digits = new string(account.Profile["UserMobileNumber"].Where(char.IsDigit).ToArray());
                         return (200, new JsonObject { ["access_token"] = token.Value, ["token_type"] = "bearer", ["factor2type"] = "SMS", ["phonenumber_endswith"] = digits.Substring(Math.Max(0, digits.Length - 4)) });
                     }
                     return (200, IssueTokens(account));
                 case "multifactor":
-                    if (!_s.Tokens.TryGetValue(r.F("login_id") ?? string.Empty, out token) || token.Kind != "login" || token.Expires <= DateTime.UtcNow)
+                    if ((token = PendingLogin(r)) == null)
                     {
                         return (400, OAuth("invalid_grant", "The log-in has expired, please log in again"));
                     }
@@ -284,6 +282,29 @@ namespace TalmeDor.UK.Server
                 default:
                     return (400, OAuth("unsupported_grant_type", "Unknown grant_type"));
             }
+        }
+
+        /// <summary>Texts a new code for the log-in waiting for it (printed on the console); the code sent before no longer verifies.</summary>
+        void SendSmsCode(Token login)
+        {
+            int length = int.TryParse(_s.Setting("SmsCodeLengthKey"), out int n) && n > 0 ? n : 6;
+            login.SmsCode = string.Concat(Enumerable.Range(0, length).Select(_ => (char)('0' + RandomNumberGenerator.GetInt32(10))));
+            login.Expires = DateTime.UtcNow.AddMinutes(_s.ServerInt("SmsCodeMinutes"));
+            Console.WriteLine($"[SMS to {login.Account.Profile["UserMobileNumber"]}] Your log-in code is {login.SmsCode}");
+        }
+
+        /// <summary>The log-in waiting for its SMS code that the request's login_id names, or null when there is none or it has expired.</summary>
+        Token PendingLogin(Req r) => _s.Tokens.TryGetValue(r.F("login_id") ?? string.Empty, out var token) && token.Kind == "login" && token.Expires > DateTime.UtcNow ? token : null;
+
+        (int, JsonNode) ResendSmsCode(Req r)
+        {
+            var token = PendingLogin(r);
+            if (token == null)
+            {
+                return (400, OAuth("invalid_grant", "The log-in has expired, please log in again"));
+            }
+            SendSmsCode(token);
+            return (200, new JsonObject());
         }
 
         JsonObject IssueTokens(Account account)

@@ -179,10 +179,10 @@ namespace TalmeDor.UK.Server
         public static string NewSecret(int bytes = 24) => Convert.ToBase64String(RandomNumberGenerator.GetBytes(bytes)).Replace('+', '-').Replace('/', '_').TrimEnd('=');
 
         /// <summary>Issues a token of the given kind for the account and keeps it until it expires.</summary>
-        public Token Issue(Account account, string kind, TimeSpan life, string smsCode = null)
+        public Token Issue(Account account, string kind, TimeSpan life)
         {
             foreach (var old in Tokens.Values.Where(t => t.Expires < DateTime.UtcNow.AddDays(-1)).ToList()) Tokens.Remove(old.Value);
-            var token = new Token { Value = NewSecret(), Kind = kind, Account = account, Expires = DateTime.UtcNow.Add(life), SmsCode = smsCode };
+            var token = new Token { Value = NewSecret(), Kind = kind, Account = account, Expires = DateTime.UtcNow.Add(life) };
             Tokens[token.Value] = token;
             return token;
         }

@@ -1,4 +1,10 @@
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using Xunit;
 
 namespace Jobs.Tests
@@ -6,9 +12,9 @@ namespace Jobs.Tests
     /// <summary>
     /// Account jobs: reset a forgotten password (J4), forced change of an expired password (J5),
     /// SMS verification at log-in (J6), change password when signed in (J23) and log out (J28).
-    /// The server mails reset codes and texts SMS codes to its console only, so J4 and J6 go as far
-    /// as a wrong code. J5 and J23 change their account's password (expiredpatient, changepatient):
-    /// they pass once per server start.
+    /// The server mails reset codes and texts SMS codes to its console only, so J4 goes as far as a
+    /// wrong code and J6 starts a server of its own to read the codes there. J5 and J23 change their
+    /// account's password (expiredpatient, changepatient): they pass once per server start.
     /// </summary>
     public class AccountTests
     {
@@ -46,14 +52,67 @@ namespace Jobs.Tests
         }
 
         [Fact]
-        public void J6_SmsCode_WrongCodeIsRefusedAndTheCodeCanBeSentAgain()
+        public void J6_SmsCode_ResentCodeReachesThePasscodeSetupAndTheFirstOneIsRefused()
         {
-            var screen = AppRun.Run(null, Commands(AppRun.ToLogin, new[] { "type 1 smspatient", "type 2 Patient2024", "tap 3" },
-                Enumerable.Repeat("tap 11", 6).ToArray(), new[] { "answer ok", "wait 31", "tap 1", "wait 2" }));
-            Assert.Contains("=== BaseKeyPadPage ===\nEnter the code we sent to your mobile.", screen);
-            Assert.Contains("Something went wrong. Please try again.", screen);
-            Assert.Contains("[1] Resend code", screen);
-            Assert.Contains("Resend the code in", AppRun.Last(screen));
+            using (var server = new TextingServer())
+            {
+                var screen = AppRun.Run(null, ResendAndEnterBoth(server));
+                Assert.Contains("=== BaseKeyPadPage ===\nEnter the code we sent to your mobile.\n[1] Resend code", screen);
+                Assert.Contains("Something went wrong. Please try again.", screen);
+                Assert.Contains("=== BaseKeyPadPage ===\nEnter a passcode of 4 digits", AppRun.Last(screen));
+            }
+        }
+
+        /// <summary>Log in as smspatient, resend the code once the link shows, enter the first code, then the resent one (digit d is [d], 0 is [11]).</summary>
+        static IEnumerable<string> ResendAndEnterBoth(TextingServer server)
+        {
+            foreach (var command in AppRun.ToLoginAt(server.Url).Concat(new[] { "type 1 smspatient", "type 2 Patient2024", "tap 3", "wait 31", "tap 1" }))
+            {
+                yield return command;
+            }
+            var (sent, resent) = (server.NextCode(), server.NextCode());
+            foreach (var command in Keypad(sent).Append("answer ok").Concat(Keypad(resent)))
+            {
+                yield return command;
+            }
+        }
+
+        static IEnumerable<string> Keypad(string code) => code.Select(d => d == '0' ? "tap 11" : $"tap {d}");
+
+        /// <summary>A server replacement of the test's own on a free port; it reads the codes the server texts to its console.</summary>
+        sealed class TextingServer : IDisposable
+        {
+            readonly Process _process;
+            readonly BlockingCollection<string> _codes = new BlockingCollection<string>();
+            public readonly string Url = $"http://127.0.0.1:{AppRun.FreePort()}/";
+
+            public TextingServer()
+            {
+                var start = new ProcessStartInfo("dotnet", $"\"{Path.Combine(AppContext.BaseDirectory, "Server.dll")}\" {new Uri(Url).Port}") { RedirectStandardOutput = true, UseShellExecute = false };
+                var listening = new BlockingCollection<bool>();
+                _process = Process.Start(start);
+                _process.OutputDataReceived += (sender, e) =>
+                {
+                    var code = Regex.Match(e.Data ?? string.Empty, @"Your log-in code is (\d+)");
+                    if (code.Success) _codes.Add(code.Groups[1].Value);
+                    if (e.Data?.StartsWith("Backend replacement listening", StringComparison.Ordinal) == true) listening.Add(true);
+                };
+                _process.BeginOutputReadLine();
+                Assert.True(listening.TryTake(out _, 60000), "the test's server did not start");
+            }
+
+            /// <summary>The next code the server texts.</summary>
+            public string NextCode()
+            {
+                Assert.True(_codes.TryTake(out var code, 120000), "the server texted no code");
+                return code;
+            }
+
+            public void Dispose()
+            {
+                _process.Kill();
+                _process.Dispose();
+            }
         }
 
         /// <summary>A fresh install signed in as the user: its folder and the dashboard and More page a later start shows.</summary>

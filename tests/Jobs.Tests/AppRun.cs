@@ -1,7 +1,10 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using Xunit;
 
 namespace Jobs.Tests
@@ -24,7 +27,20 @@ namespace Jobs.Tests
         }
 
         /// <summary>The commands that get a fresh install to the login page: the server address and client credentials on ServerUrl.</summary>
-        public static string[] ToLogin => new[] { $"type 1 {Server}", "type 2 patient-app", "type 3 patient-app-secret", "tap 4" };
+        public static string[] ToLogin => ToLoginAt(Server);
+
+        /// <summary>The same for the server at the given address.</summary>
+        public static string[] ToLoginAt(string server) => new[] { $"type 1 {server}", "type 2 patient-app", "type 3 patient-app-secret", "tap 4" };
+
+        /// <summary>A loopback port that nothing listens on.</summary>
+        public static int FreePort()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
+        }
 
         /// <summary>The passcode LoginAsPatient sets (keypad buttons 1..9 are the digits 1..9, [11] is 0).</summary>
         public const string Passcode = "1357";
@@ -47,7 +63,10 @@ namespace Jobs.Tests
             .Concat(EnterPasscode).Concat(EnterPasscode).ToArray();
 
         /// <summary>Runs the commands in a new app-data folder (or the given one, to start again on the same install).</summary>
-        public static string Run(string appData, params string[] commands)
+        public static string Run(string appData, params string[] commands) => Run(appData, (IEnumerable<string>)commands);
+
+        /// <summary>The same with commands that may be made while the app runs (the screen is read meanwhile).</summary>
+        public static string Run(string appData, IEnumerable<string> commands)
         {
             appData = appData ?? Path.Combine(Path.GetTempPath(), "jobs-" + Guid.NewGuid().ToString("N"));
             var start = new ProcessStartInfo("dotnet", $"\"{Path.Combine(AppContext.BaseDirectory, "Start.dll")}\"")
@@ -59,9 +78,10 @@ namespace Jobs.Tests
             start.Environment["TALMEDOR_APPDATA"] = appData;
             using (var process = Process.Start(start))
             {
+                var output = process.StandardOutput.ReadToEndAsync();
                 foreach (var command in commands.Concat(new[] { "quit" })) process.StandardInput.WriteLine(command);
                 process.StandardInput.Close();
-                var screen = process.StandardOutput.ReadToEnd();
+                var screen = output.Result;
                 Assert.True(process.WaitForExit(180000));
                 Assert.DoesNotContain("!!! the app threw", screen);
                 return screen;
