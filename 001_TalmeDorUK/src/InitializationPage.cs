@@ -235,6 +235,10 @@ namespace TalmeDor.UK
                 case Pages.LanguageSelectionPage:
                     Application.Current.MainPage = new LanguageSelectionPage(_languages);
                     break;
+                case Pages.ServerUrl:
+                    App.ShowBusyIndicator = false;
+                    Application.Current.MainPage = new ServerUrl("The server could not be reached. Check the values and try again.");
+                    break;
                 case Pages.ConfigMismatchPage:
                     Application.Current.MainPage = new AppStaticPage(ErrorCodes.MismatchError.ToString(), "Config_Icon.svg", null);
                     break;
@@ -362,12 +366,13 @@ namespace TalmeDor.UK
                     BaseDTO funcSyncResult = await SyncDataAsync(DataSyncFor.Setting, Pages.InitializationPage, ServiceSyncGroups.SyncFromServerGroup, true);
 
                     // On a first launch, a configuration sync that returns no records is treated
-                    // as a failure, because there is nothing local to fall back on.
+                    // as a failure, because there is nothing local to fall back on. The server
+                    // given on ServerUrl is then asked for again, since it could not be reached.
                     if (funcSyncResult.ErrorCode != ErrorCodes.NoError ||
                         (_appLaunchStatus == AppLaunchStatus.Startup && funcSyncResult.RecordCount < 1))
                     {
-                        _redirectionPage = funcSyncResult.ErrorCode == ErrorCodes.MismatchError ?
-                            Pages.ConfigMismatchPage : Pages.RestartAppPage;
+                        _redirectionPage = _appLaunchStatus == AppLaunchStatus.Startup ? Pages.ServerUrl :
+                            funcSyncResult.ErrorCode == ErrorCodes.MismatchError ? Pages.ConfigMismatchPage : Pages.RestartAppPage;
 
                         return;
                     }

@@ -24,19 +24,19 @@ namespace TalmeDor.UK
             }
             Entry clientID = new CYVIVANEntry()
             {
-                Text = "YOUR_CLIENT_ID",
+                Text = Preferences.Get("ClientId", "YOUR_CLIENT_ID"),
                 Placeholder = "Enter Client Id",
                 IsPassword = true
             };
             Entry clientSecret = new CYVIVANEntry()
             {
-                Text = "YOUR_CLIENT_SECRET",
+                Text = Preferences.Get("ClientSecret", "YOUR_CLIENT_SECRET"),
                 Placeholder = "Enter Client Secret",
                 IsPassword = true
             };
             Entry baseUrlEntry = new CYVIVANEntry()
             {
-                Text = "https://portal.example/",
+                Text = Preferences.Get("TempUrl", "https://portal.example/"),
                 Placeholder = "Enter server Url"
             };
             Button continueButton = new CYVIVANButton()

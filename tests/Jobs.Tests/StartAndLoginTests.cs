@@ -1,8 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using Xunit;
 
 namespace Jobs.Tests
@@ -29,14 +27,18 @@ namespace Jobs.Tests
         }
 
         [Fact]
-        public void J1_NoServer_ShowsTheConfigurationPage()
+        public void J1_NoServer_ComesBackToServerUrlAndTheAddressCanBeCorrected()
         {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            var closed = new UriBuilder(AppRun.Server) { Port = ((IPEndPoint)listener.LocalEndpoint).Port };
-            listener.Stop();
-            var screen = AppRun.Run(null, $"type 1 {closed.Uri}", "type 2 patient-app", "type 3 patient-app-secret", "tap 4");
-            Assert.Contains("=== AppStaticPage ===\nConfiguration Mismatch", AppRun.Last(screen));
+            var appData = NewFolder();
+            var closed = new UriBuilder(AppRun.Server) { Port = AppRun.FreePort() }.Uri;
+            var screen = AppRun.Run(appData, AppRun.ToLoginAt(closed.ToString()).Concat(new[] { "show", $"type 1 {AppRun.Server}", "tap 4" }).ToArray());
+            Assert.Contains($"> show\n=== ServerUrl ===\nEnter server Url\n[1] entry \"Enter server Url\": {closed}\nEnter Client Id\n[2] entry \"Enter Client Id\": ***********\n"
+                + "Enter Client Secret\n[3] entry \"Enter Client Secret\": ******************\n[4] [ Continue ]\nThe server could not be reached.", screen);
+            Assert.StartsWith("=== LoginPage ===", AppRun.Last(screen));
+            // A later start goes straight on.
+            var later = AppRun.Run(appData);
+            Assert.DoesNotContain("ServerUrl", later);
+            Assert.StartsWith("=== LoginPage ===", AppRun.Last(later));
         }
 
         [Fact]
