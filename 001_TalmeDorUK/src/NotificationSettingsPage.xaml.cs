@@ -48,6 +48,11 @@ namespace TalmeDor.UK
         private Switch _noNotificationSwitch;
 
         /// <summary>
+        /// The user preference keys that keep the state of the three switches
+        /// </summary>
+        private const string ReceiveNotificationPreferenceKey = "ReceiveNotificationPreference", MinutePreferenceKey = "NotificationTimePreference", NoNotificationPreferenceKey = "NoNotificationsPreference";
+
+        /// <summary>
         /// Initializes a new instance of the <see cref="NotificationSettingsPage" /> class.
         /// </summary>
 		public NotificationSettingsPage() : base()
@@ -100,7 +105,9 @@ namespace TalmeDor.UK
                 HorizontalOptions = LayoutOptions.EndAndExpand,
                 VerticalOptions = LayoutOptions.Center
             };
-            
+            _recieveNotificationSwitch.Toggled += (sender, e) => SaveSwitchState(ReceiveNotificationPreferenceKey, e.Value);
+            _minuteSwitch.Toggled += (sender, e) => SaveSwitchState(MinutePreferenceKey, e.Value);
+            _noNotificationSwitch.Toggled += (sender, e) => SaveSwitchState(NoNotificationPreferenceKey, e.Value);
 
             //Set grid row and column definations
             var grid = new Grid
@@ -163,6 +170,9 @@ namespace TalmeDor.UK
             _notificationLabel.Text = GetResourceValueByKey(RecieveNotificationLabelTextKey);
             _timeLabel.Text = GetResourceValueByKey(NotificationSettingsTimeLabelTextKey);
             _noNotificationsLabel.Text = GetResourceValueByKey(NoNotificationsTextKey);
+            _recieveNotificationSwitch.IsToggled = GetSwitchState(ReceiveNotificationPreferenceKey);
+            _minuteSwitch.IsToggled = GetSwitchState(MinutePreferenceKey);
+            _noNotificationSwitch.IsToggled = GetSwitchState(NoNotificationPreferenceKey);
             App.ShowBusyIndicator = false;
         }
 
@@ -173,6 +183,26 @@ namespace TalmeDor.UK
         {
             base.OnDisappearing();
             MasterPage.Instance.ShowFooter = true;
+        }
+
+        /// <summary>
+        /// Saves the state of a switch as a user preference.
+        /// </summary>
+        /// <param name="key">The preference key of the switch.</param>
+        /// <param name="isToggled">Whether the switch is on.</param>
+        private void SaveSwitchState(string key, bool isToggled)
+        {
+            new UserPreferencesService().SaveUserPreference(new UserPreferencesModel { Key = key, Value = isToggled.ToString() });
+        }
+
+        /// <summary>
+        /// Gets the saved state of a switch; a switch never saved is off.
+        /// </summary>
+        /// <param name="key">The preference key of the switch.</param>
+        /// <returns>Returns true when the switch was saved on</returns>
+        private bool GetSwitchState(string key)
+        {
+            return new UserPreferencesService().GetPreferencesByKey(key).Value == bool.TrueString;
         }
 
         /// <summary>

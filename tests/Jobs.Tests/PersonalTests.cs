@@ -34,14 +34,17 @@ namespace Jobs.Tests
         /// <summary>Starts the install (or a copy of the shared one), unlocks it, opens More and gives it the commands.</summary>
         public string Run(string[] commands, (string AppData, string Dashboard, string More)? install = null)
         {
-            var (appData, dashboard, _) = install ?? Install;
-            if (install == null)
-            {
-                appData = ShellInstall.NewFolder();
-                Directory.CreateDirectory(appData);
-                foreach (var file in Directory.GetFiles(Install.AppData)) File.Copy(file, Path.Combine(appData, Path.GetFileName(file)));
-            }
+            var (appData, dashboard, _) = install ?? Copy();
             return AppRun.Run(appData, AppRun.Unlock.Append(Tap(dashboard, "More")).Concat(commands).ToArray());
+        }
+
+        /// <summary>A copy of the shared install, to start more than once.</summary>
+        public (string AppData, string Dashboard, string More) Copy()
+        {
+            var appData = ShellInstall.NewFolder();
+            Directory.CreateDirectory(appData);
+            foreach (var file in Directory.GetFiles(Install.AppData)) File.Copy(file, Path.Combine(appData, Path.GetFileName(file)));
+            return (appData, Install.Dashboard, Install.More);
         }
     }
 
@@ -122,11 +125,14 @@ namespace Jobs.Tests
         }
 
         [Fact]
-        public void J25_NotificationSettings_ShowsItsThreeSwitches()
+        public void J25_NotificationSettings_TheSwitchesKeepTheirStateAfterReopeningAndRestarting()
         {
-            var screen = AppRun.Last(_install.Run(new[] { Tap(More, "Notifications") }));
-            Assert.StartsWith("=== MasterPage > NotificationSettingsPage ===\n[1] Back\nNotifications\n", screen);
-            Assert.Contains("[2] switch: off\nReceive notifications\n[3] switch: off\nTime\n[4] switch: off\nNo notifications\n", screen);
+            var copy = _install.Copy();
+            var screen = _install.Run(new[] { Tap(More, "Notifications"), "toggle 2", "toggle 4", "tap 1", Tap(More, "Notifications") }, copy);
+            Assert.Contains("=== MasterPage > NotificationSettingsPage ===\n[1] Back\nNotifications\n[2] switch: off\nReceive notifications\n[3] switch: off\nTime\n[4] switch: off\n", screen);
+            const string TwoOn = "=== MasterPage > NotificationSettingsPage ===\n[1] Back\nNotifications\n[2] switch: on\nReceive notifications\n[3] switch: off\nTime\n[4] switch: on\nNo notifications\n";
+            Assert.StartsWith(TwoOn, AppRun.Last(screen));
+            Assert.StartsWith(TwoOn, AppRun.Last(_install.Run(new[] { Tap(More, "Notifications") }, copy)));
         }
 
         [Fact]
