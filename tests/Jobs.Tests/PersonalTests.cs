@@ -137,11 +137,14 @@ namespace Jobs.Tests
         }
 
         [Fact]
-        public void J25_NotificationSettings_ShowsItsThreeSwitches()
+        public void J25_NotificationSettings_TheSwitchesKeepTheirStateAfterReopeningAndRestarting()
         {
-            var screen = AppRun.Last(_install.Run(new[] { Tap(More, "Notifications") }));
-            Assert.StartsWith("=== MasterPage > NotificationSettingsPage ===\n[1] Back\nNotifications\n", screen);
-            Assert.Contains("[2] switch: off\nReceive notifications\n[3] switch: off\nTime\n[4] switch: off\nNo notifications\n", screen);
+            var copy = _install.Copy();
+            var screen = _install.Run(new[] { Tap(More, "Notifications"), "toggle 2", "toggle 4", "tap 1", Tap(More, "Notifications") }, copy);
+            Assert.Contains("=== MasterPage > NotificationSettingsPage ===\n[1] Back\nNotifications\n[2] switch: off\nReceive notifications\n[3] switch: off\nTime\n[4] switch: off\n", screen);
+            const string TwoOn = "=== MasterPage > NotificationSettingsPage ===\n[1] Back\nNotifications\n[2] switch: on\nReceive notifications\n[3] switch: off\nTime\n[4] switch: on\nNo notifications\n";
+            Assert.StartsWith(TwoOn, AppRun.Last(screen));
+            Assert.StartsWith(TwoOn, AppRun.Last(_install.Run(new[] { Tap(More, "Notifications") }, copy)));
         }
 
         [Fact]
