@@ -254,7 +254,7 @@ namespace TalmeDor.UK
                 {
                     // Sync is started without awaiting it, so the page closes at once while sync
                     // runs on.
-                    SyncDataAsync(DataSyncFor.Diary, Pages.DiaryPage, ServiceSyncGroups.SleepDiaryGroup, false);
+                    SyncDataAsync(DataSyncFor.Diary, Pages.DiaryPage, ServiceSyncGroups.SyncToServerGroup, false);
                     await MasterPage.Instance.PopPageAsync();
                 }
                 else
@@ -281,7 +281,7 @@ namespace TalmeDor.UK
                 if (result.ErrorCode == ErrorCodes.NoError)
                 {
                     // The same sync group as save is used, so the removal reaches the server.
-                    SyncDataAsync(DataSyncFor.Diary, Pages.DiaryPage, ServiceSyncGroups.SleepDiaryGroup, false);
+                    SyncDataAsync(DataSyncFor.Diary, Pages.DiaryPage, ServiceSyncGroups.SyncToServerGroup, false);
                     await MasterPage.Instance.PopPageAsync();
                 }
                 else

@@ -224,8 +224,8 @@ namespace TalmeDor.UK
 
             if (returnResult.ErrorCode == Enums.ErrorCodes.NoError)
             {
-                await base.SyncDataAsync(Enums.DataSyncFor.PostAcknowledgeTask, Enums.Pages.EducationContentPage,
-                                     Enums.ServiceSyncGroups.Sync, true);
+                await base.SyncDataAsync(Enums.DataSyncFor.Tasks, Enums.Pages.EducationContentPage,
+                                     Enums.ServiceSyncGroups.SyncToServerGroup, true);
 
                 // A cancelled sync means the page is already being left, so it is not popped
                 // again.

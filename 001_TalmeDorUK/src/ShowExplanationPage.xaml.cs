@@ -245,7 +245,7 @@ namespace TalmeDor.UK
                 // not synced here.
                 if (CheckInternetConnection())
                 {
-                    await SyncDataAsync(Enums.DataSyncFor.CompleteEducation, Enums.Pages.ShowExplanationPage, Enums.ServiceSyncGroups.QuestionaireSync, true);
+                    await SyncDataAsync(Enums.DataSyncFor.Tasks, Enums.Pages.ShowExplanationPage, Enums.ServiceSyncGroups.SyncToServerGroup, true);
                     // If the sync was cancelled the page stays open instead of popping.
                     if (_cancellationTokenSourceInstance.IsCancellationRequested)
                     {

@@ -216,7 +216,7 @@ namespace TalmeDor.UK
                     param = await new GenericMethods().GenerateParamAsync(new string[] { todoItem.TaskServerId, todoItem.Description, "true" });
                     await MasterPage.Instance.PushPageByMenuKeyAsync("M67", param, false);
                 }
-                else if (todoItem.TaskType == Enums.TaskTypes.WFIActivity && (todoItem.WFActivityType == Enums.WorkFlowActivityType.AttachFile || todoItem.WFActivityType == Enums.WorkFlowActivityType.TakePhoto))
+                else if (todoItem.TaskType == Enums.TaskTypes.WFIActivity && todoItem.WFActivityType == Enums.WorkFlowActivityType.ShowExplanation)
                 {
                     param = await new GenericMethods().GenerateParamAsync(new string[] { todoItem.TaskServerId, todoItem.Description, todoItem.WFActivityType.ToString() });
                     await MasterPage.Instance.PushPageByMenuKeyAsync("M95", param, false);

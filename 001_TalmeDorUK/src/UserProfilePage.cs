@@ -516,7 +516,7 @@ namespace TalmeDor.UK
                 {
                     // This call is not awaited, so the page can close while the upload continues.
                     // If cancellation has already been requested, the page is left open.
-                    SyncDataAsync(DataSyncFor.Upload, Enums.Pages.UserProfilePage, ServiceSyncGroups.Primary, false);
+                    SyncDataAsync(DataSyncFor.Patient, Enums.Pages.UserProfilePage, ServiceSyncGroups.SyncToServerGroup, false);
                     // When a cancellation is requested, the page returns without popping.
                     if (_cancellationTokenSourceInstance.IsCancellationRequested)
                     {

@@ -382,6 +382,12 @@ namespace TalmeDor.UK.BusinessLogic
                     textWriter.WritePropertyName("UserMobileNumber");
                     textWriter.WriteValue(userData.UserMobileNumber);
 
+                    textWriter.WritePropertyName("Gender");
+                    textWriter.WriteValue(userData.Gender);
+
+                    textWriter.WritePropertyName("DOB");
+                    textWriter.WriteValue(userData.DOB);
+
                     textWriter.WritePropertyName("UserCulture");
                     textWriter.WriteValue(userData.UserCulture);
 

@@ -165,8 +165,14 @@ namespace TalmeDor.UK.DataAccess
             {
                 // Throws if no entry has this id, since the record is used without a null check.
                 var record = transaction.Table<DiaryModel>().FirstOrDefault(s => s.EntryID == entryId);
-                // A soft delete keeps the row until the server confirms it through
+                // An entry the server never received (no ServerID) is removed at once. Any other
+                // gets a soft delete that keeps the row until the server confirms it through
                 // UpdateDiarySyncStatusAsync.
+                if (record.ServerID == 0)
+                {
+                    transaction.Delete(record);
+                    return;
+                }
                 record.IsDeleted = true;
                 record.LastModifiedOn = GenericMethods.GetUTCDateTime();
                 record.IsSynced = false;

@@ -213,17 +213,14 @@ namespace TalmeDor.UK.Utilities
             TokenMaster,
             Organisations,
             Leaflets,
-            CompleteEducation,
             DataUpload,
             GetEducationPageContent,
             NAS,
-            PostAcknowledgeTask,
             PostDynamicPageData,
             RefreshData,
             SaveGetUserBearerToken,
             ServiceSyncOnOff_SettingsPage,
             SetUserMessageAsViewed,
-            Upload
         }
 
         public enum DateFormat
@@ -713,10 +710,8 @@ namespace TalmeDor.UK.Utilities
             InformedConsentConfigService,
             MenuGroup,
             NewChatMessages,
-            Primary,
             QuestionaireSync,
             SettingsGroup,
-            SleepDiaryGroup,
             Sync,
             TodayAll,
             Todo,
@@ -932,8 +927,6 @@ namespace TalmeDor.UK.Utilities
             Explanation,
             InformedConsent,
             RespondToOpenTextBox,
-            AttachFile,
-            TakePhoto,
             QUESTIONNAIRE_GROUP_ACTIVITY
         }
 

@@ -39,7 +39,7 @@ namespace TalmeDor.UK.Server
         const string CurrentDateTimePath = "jsonapi/Comps/CurrentDateTime", SettingsPath = "jsonapi/Comps/Settings";
         static readonly JsonSerializerOptions _json = new JsonSerializerOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
         static readonly string[] _profileFields = { "UserLanguage", "UserFirstName", "UserMiddleName", "UserLastName", "UserFullName", "UserEmail",
-            "UserMobileNumber", "UserCulture", "UserTimeZone", "UserLoginAlias", "UserConversationContextMarker" };
+            "UserMobileNumber", "UserCulture", "UserTimeZone", "UserLoginAlias", "UserConversationContextMarker", "Gender", "DOB" };
         readonly Store _s;
         readonly Dictionary<(string Key, string Method), (Auth Auth, Func<Req, (int, JsonNode)> Run)> _handlers = new Dictionary<(string, string), (Auth, Func<Req, (int, JsonNode)>)>();
 
@@ -454,9 +454,13 @@ namespace TalmeDor.UK.Server
             {
                 return Err(404, "Task not found");
             }
-            task.Data["NotificationStatus"] = status;
-            Touch(task);
-            return (200, new JsonObject { ["data"] = new JsonObject { ["id"] = task["id"], ["NotificationStatus"] = status } });
+            // A read logged for a finished activity (the app logs it after finishing) leaves it closed.
+            if (status != "Read" || task["NotificationStatus"] != "Closed")
+            {
+                task.Data["NotificationStatus"] = status;
+                Touch(task);
+            }
+            return (200, new JsonObject { ["data"] = new JsonObject { ["id"] = task["id"], ["NotificationStatus"] = task["NotificationStatus"] } });
         }
 
         /// <summary>Steps through the questionnaire of a workflow activity: StartQuestionnaire gives the start screen,

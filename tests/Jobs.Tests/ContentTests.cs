@@ -11,7 +11,14 @@ namespace Jobs.Tests
     /// </summary>
     public class ContentInstall : ShellInstall
     {
-        public ContentInstall() : base("contentpatient") { }
+        public ContentInstall() : base(ReopenExplanationTask("contentpatient")) { }
+
+        /// <summary>Opens the explanation task (803) again on the server, as reading it in J15 closes it there.</summary>
+        static string ReopenExplanationTask(string user)
+        {
+            ServerData.Post(user, "jsonapi/Patients/EducationContentLog", "{\"data\":{\"type\":\"SaveContentNotificationAndLog\",\"Notification\":\"803\",\"EducationContentState\":\"Open\"}}");
+            return user;
+        }
     }
 
     /// <summary>
@@ -54,6 +61,9 @@ namespace Jobs.Tests
             Assert.Contains("=== MasterPage > ShowExplanationPage ===\n[1] Back\nHow to clean the mask\n(web page) Wash the mask with warm water every morning.\n[2] [ Read ]", screen);
             Assert.StartsWith("=== MasterPage > DashboardPage ===", AppRun.Last(screen));
             Assert.Contains("To-dos | 2", AppRun.Last(screen));
+            // Read finished the activity on the server; a later start gets it closed and lists it no more.
+            Assert.Equal("Closed", ServerData.Rows("contentpatient", "jsonapi/Patients/Tasks").Single(t => (string)t["id"] == "803")["NotificationStatus"].ToString());
+            Assert.DoesNotContain("How to clean the mask", AppRun.Last(_install.Run("wait 3")));
         }
 
         [Fact]

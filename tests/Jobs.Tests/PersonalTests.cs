@@ -1,6 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Text.Json.Nodes;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -31,16 +33,19 @@ namespace Jobs.Tests
             return "tap " + match.Groups[1].Value;
         }
 
+        /// <summary>A copy of the shared install, to start more than once.</summary>
+        public (string AppData, string Dashboard, string More) Copy()
+        {
+            var appData = ShellInstall.NewFolder();
+            Directory.CreateDirectory(appData);
+            foreach (var file in Directory.GetFiles(Install.AppData)) File.Copy(file, Path.Combine(appData, Path.GetFileName(file)));
+            return (appData, Install.Dashboard, Install.More);
+        }
+
         /// <summary>Starts the install (or a copy of the shared one), unlocks it, opens More and gives it the commands.</summary>
         public string Run(string[] commands, (string AppData, string Dashboard, string More)? install = null)
         {
-            var (appData, dashboard, _) = install ?? Install;
-            if (install == null)
-            {
-                appData = ShellInstall.NewFolder();
-                Directory.CreateDirectory(appData);
-                foreach (var file in Directory.GetFiles(Install.AppData)) File.Copy(file, Path.Combine(appData, Path.GetFileName(file)));
-            }
+            var (appData, dashboard, _) = install ?? Copy();
             return AppRun.Run(appData, AppRun.Unlock.Append(Tap(dashboard, "More")).Concat(commands).ToArray());
         }
     }
@@ -48,7 +53,7 @@ namespace Jobs.Tests
     /// <summary>
     /// Personal jobs from the More menu: the diary (J19), the profile (J22), the language (J24),
     /// notification settings (J25) and the static pages (J26). Diary entries and profile edits reach
-    /// the server through the push the code runs at log-out; a new install shows them from there.
+    /// the server at Save; the tests ask the server what it holds.
     /// </summary>
     public class PersonalTests : IClassFixture<PersonalInstall>
     {
@@ -60,39 +65,47 @@ namespace Jobs.Tests
 
         static string Tap(string screen, string label) => PersonalInstall.Tap(screen, label);
 
+        static List<JsonNode> Server(string path) => ServerData.Rows("personalpatient", "jsonapi/Patients/" + path);
+
         [Fact]
         public void J19_KeepADiary_AddEditAndRemoveAnEntryWithAMood()
         {
             string note = "Night " + Guid.NewGuid().ToString("N").Substring(0, 8), edited = note + " edited";
-            // Blank save, then a new entry (newest, so [5]) with mood Happy [6], edited; back [1] to More and log out (the push).
-            var screen = _install.Run(new[] { Tap(More, "Diary"), "tap 2", "tap 2", "answer ok", $"type 5 {note}", "tap 6", "tap 2",
-                "tap 5", $"type 5 {edited}", "tap 2", "tap 1", Tap(More, "Log out"), "answer Log out" });
+            // One copy started three times: a blank save, then a new entry (newest, so [5]) with mood Happy [6];
+            // the entry edited; the entry removed ([10] on its page). Each start waits for its push before it quits.
+            var install = _install.Copy();
+            var screen = _install.Run(new[] { Tap(More, "Diary"), "tap 2", "tap 2", "answer ok", $"type 5 {note}", "tap 6", "tap 2", "wait 2" }, install);
             Assert.Contains("Write something first.", screen);
-            Assert.Contains($"| {edited}\n", screen);
-            Assert.Contains("=== LoginPage ===", AppRun.Last(screen));
+            var entry = Server("Diary").Single(d => d["DiaryContents"]?.ToString() == note);
+            Assert.Equal("1", entry["HowDoYouFeel"].ToString());
 
-            // A new install gets the entry from the server; remove it ([10] on the entry page) and log out (the push).
-            var other = PersonalInstall.SignedIn();
-            screen = _install.Run(new[] { Tap(other.More, "Diary"), "tap 5", "tap 10", "answer ok", "show", "tap 1", Tap(other.More, "Log out"), "answer Log out" }, other);
+            screen = _install.Run(new[] { Tap(More, "Diary"), "tap 5", $"type 5 {edited}", "tap 2", "wait 2" }, install);
             Assert.Contains($"| {edited}\n", screen);
+            Assert.Equal(edited, Server("Diary").Single(d => d["id"].ToString() == entry["id"].ToString())["DiaryContents"].ToString());
+
+            screen = _install.Run(new[] { Tap(More, "Diary"), "tap 5", "tap 10", "answer ok", "wait 2" }, install);
             Assert.Contains("Delete this entry?", screen);
-            var list = screen.Substring(screen.LastIndexOf("> show\n", StringComparison.Ordinal));
-            Assert.StartsWith("> show\n=== MasterPage > DiaryListPage ===", list);
-            Assert.DoesNotContain(edited, list);
+            Assert.StartsWith("=== MasterPage > DiaryListPage ===", AppRun.Last(screen));
+            Assert.DoesNotContain(edited, AppRun.Last(screen));
+            Assert.Equal("true", Server("Diary").Single(d => d["id"].ToString() == entry["id"].ToString())["_deleted"].ToString());
         }
 
         [Fact]
-        public void J22_EditMyProfile_GenderAndPhotoSavedAndThePhotoReachesTheServerAndIsRemoved()
+        public void J22_EditMyProfile_GenderDateOfBirthAndPhotoReachTheServerAtSave()
         {
             var photo = Path.Combine(Path.GetTempPath(), "personal-photo.png");
             File.WriteAllBytes(photo, Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mP8z8BQDwAEhQGAhKmMIQAAAABJRU5ErkJggg=="));
             var profile = Tap(More, "Profile");
+            // The gender and date of birth the server does not hold yet, so that every run changes them.
+            bool male = Server("Profile")[0]["Gender"].ToString() != "M";
+            var (gender, dob) = male ? ("Male", "1980-02-03") : ("Female", "1975-06-20");
+            var install = _install.Copy();
             string screen;
             Environment.SetEnvironmentVariable("TALMEDOR_PICK_FILE", photo);
             try
             {
-                // The photo [2] opens the overlay, whose upload label [5] offers camera or gallery; gender [7] once Save [2] shows.
-                screen = _install.Run(new[] { profile, "tap 2", "tap 5", "answer Choose from gallery", "pick 7 1", "tap 2", profile, "tap 1", Tap(More, "Log out"), "answer Log out" });
+                // The photo [2] opens the overlay, whose upload label [5] offers camera or gallery; gender [7] and date of birth [8] once Save [2] shows.
+                screen = _install.Run(new[] { profile, "tap 2", "tap 5", "answer Choose from gallery", $"pick 7 {(male ? 1 : 0)}", $"date 8 {dob}", "tap 2", "wait 2" }, install);
             }
             finally
             {
@@ -100,16 +113,20 @@ namespace Jobs.Tests
             }
             Assert.Contains("=== MasterPage > UserProfilePage ===\n[1] Back\nProfile\n[2] RB\n", screen);
             Assert.Contains("[1] Back\n[2] Save\nProfile\n[3] <StreamImageSource>\n", screen);
-            Assert.Contains("> tap 2\n=== MasterPage > MoreOptionPage ===", screen);
-            Assert.Contains("[1] Back\nProfile\n[2] <StreamImageSource>\nRuth Baker\n", screen);
-            Assert.Contains("picker \"Gender\": Male", screen);
+            Assert.StartsWith("=== MasterPage > MoreOptionPage ===", AppRun.Last(screen));
+            var sent = Server("Profile")[0];
+            Assert.Equal(male ? "M" : "F", sent["Gender"].ToString());
+            Assert.StartsWith(dob, sent["DOB"].ToString());
+            Assert.NotEqual(string.Empty, sent["UserPhotoBase64String"].ToString());
 
-            // A new install pulls the profile with the uploaded photo; removing it [6] and saving [2] clears it there.
-            var other = PersonalInstall.SignedIn();
-            screen = _install.Run(new[] { Tap(other.More, "Profile"), "tap 2", "tap 6", "tap 2", Tap(other.More, "Log out"), "answer Log out" }, other);
-            Assert.Contains("=== MasterPage > UserProfilePage ===\n[1] Back\nProfile\n[2] <StreamImageSource>\n[3] Remove photo | Upload new photo\n", screen);
+            // A restart shows what the server holds; removing the photo [6] and saving [2] clears it there.
+            screen = _install.Run(new[] { profile, "tap 2", "tap 6", "tap 2", "wait 2" }, install);
+            Assert.Contains("=== MasterPage > UserProfilePage ===\n[1] Back\nProfile\n[2] <StreamImageSource>\n", screen);
+            Assert.Contains($"picker \"Gender\": {gender}", screen);
+            Assert.Contains($"date: {dob}", screen);
+            Assert.Contains("[3] Remove photo | Upload new photo\n", screen);
             Assert.Contains("[1] Back\n[2] Save\nProfile\n[3] RB\n", screen);
-            Assert.Contains("=== LoginPage ===", AppRun.Last(screen));
+            Assert.Equal(string.Empty, Server("Profile")[0]["UserPhotoBase64String"].ToString());
         }
 
         [Fact]
