@@ -11,13 +11,13 @@ namespace Jobs.Tests
     /// </summary>
     public class ContentInstall : ShellInstall
     {
-        public ContentInstall() : base(ReopenExplanationTask("contentpatient")) { }
+        public ContentInstall() : base(ReopenExplanationTask()) { }
 
-        /// <summary>Opens the explanation task (803) again on the server, as reading it in J15 closes it there.</summary>
-        static string ReopenExplanationTask(string user)
+        /// <summary>Opens contentpatient's explanation task (803) again on the server, as reading it in J15 closes it there.</summary>
+        public static string ReopenExplanationTask()
         {
-            ServerData.Post(user, "jsonapi/Patients/EducationContentLog", "{\"data\":{\"type\":\"SaveContentNotificationAndLog\",\"Notification\":\"803\",\"EducationContentState\":\"Open\"}}");
-            return user;
+            ServerData.Post("contentpatient", "jsonapi/Patients/EducationContentLog", "{\"data\":{\"type\":\"SaveContentNotificationAndLog\",\"Notification\":\"803\",\"EducationContentState\":\"Open\"}}");
+            return "contentpatient";
         }
     }
 
@@ -56,14 +56,22 @@ namespace Jobs.Tests
         [Fact]
         public void J15_ReadAndConfirmAnExplanationTask()
         {
-            var screen = _install.Run(ShellInstall.Tap(_install.Dashboard, "How to clean the mask"), "tap 2");
+            try
+            {
+                var screen = _install.Run(ShellInstall.Tap(_install.Dashboard, "How to clean the mask"), "tap 2");
 
-            Assert.Contains("=== MasterPage > ShowExplanationPage ===\n[1] Back\nHow to clean the mask\n(web page) Wash the mask with warm water every morning.\n[2] [ Read ]", screen);
-            Assert.StartsWith("=== MasterPage > DashboardPage ===", AppRun.Last(screen));
-            Assert.Contains("To-dos | 2", AppRun.Last(screen));
-            // Read finished the activity on the server; a later start gets it closed and lists it no more.
-            Assert.Equal("Closed", ServerData.Rows("contentpatient", "jsonapi/Patients/Tasks").Single(t => (string)t["id"] == "803")["NotificationStatus"].ToString());
-            Assert.DoesNotContain("How to clean the mask", AppRun.Last(_install.Run("wait 3")));
+                Assert.Contains("=== MasterPage > ShowExplanationPage ===\n[1] Back\nHow to clean the mask\n(web page) Wash the mask with warm water every morning.\n[2] [ Read ]", screen);
+                Assert.StartsWith("=== MasterPage > DashboardPage ===", AppRun.Last(screen));
+                Assert.Contains("To-dos | 2", AppRun.Last(screen));
+                // Read finished the activity on the server; a later start gets it closed and lists it no more.
+                Assert.Equal("Closed", ServerData.Rows("contentpatient", "jsonapi/Patients/Tasks").Single(t => (string)t["id"] == "803")["NotificationStatus"].ToString());
+                Assert.DoesNotContain("How to clean the mask", AppRun.Last(_install.Run("wait 3")));
+            }
+            finally
+            {
+                // The other tests' starts pull the tasks changed since the install: they find it open, as it was.
+                ContentInstall.ReopenExplanationTask();
+            }
         }
 
         [Fact]
