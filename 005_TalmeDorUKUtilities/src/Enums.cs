@@ -213,16 +213,13 @@ namespace TalmeDor.UK.Utilities
             TokenMaster,
             Organisations,
             Leaflets,
-            CompleteEducation,
             DataUpload,
             GetEducationPageContent,
             NAS,
-            PostAcknowledgeTask,
             PostDynamicPageData,
             RefreshData,
             SaveGetUserBearerToken,
             SetUserMessageAsViewed,
-            Upload
         }
 
         public enum DateFormat
@@ -712,10 +709,8 @@ namespace TalmeDor.UK.Utilities
             InformedConsentConfigService,
             MenuGroup,
             NewChatMessages,
-            Primary,
             QuestionaireSync,
             SettingsGroup,
-            SleepDiaryGroup,
             Sync,
             TodayAll,
             Todo,
@@ -931,8 +926,6 @@ namespace TalmeDor.UK.Utilities
             Explanation,
             InformedConsent,
             RespondToOpenTextBox,
-            AttachFile,
-            TakePhoto,
             QUESTIONNAIRE_GROUP_ACTIVITY
         }
 
