@@ -805,7 +805,8 @@ namespace TalmeDor.UK.Server
         #region Video visits
 
         /// <summary>The video visit service an appointment's VideoServiceURL points at: the patient registers as present,
-        /// the provider joins ProviderJoinsAfterSeconds later (state Active), the visit is Completed after its end time.</summary>
+        /// the provider joins ProviderJoinsAfterSeconds later (state Active), the visit is Completed after its end time.
+        /// The patient stays present while it polls; VisitorGoneAfterSeconds after its last call it must register again (Invited).</summary>
         (int, JsonNode) Video(Req r)
         {
             var parts = r.Path.Split('/');
@@ -821,6 +822,7 @@ namespace TalmeDor.UK.Server
                     _s.Visits[parts[4]] = visit = new JsonObject { ["State"] = "Invited" };
                 }
                 var state = VisitState(visit, appointment);
+                visit["SeenAt"] = Store.Iso(DateTime.UtcNow);
                 switch (parts[5])
                 {
                     case "visitorpresentpoll":
@@ -864,6 +866,10 @@ namespace TalmeDor.UK.Server
             if (ParseDate(appointment["EndDateTime"]) is DateTime end && end < DateTime.UtcNow)
             {
                 visit["State"] = "Completed";
+            }
+            else if ((string)visit["State"] != "Invited" && ParseDate((string)visit["SeenAt"]).Value.AddSeconds(_s.ServerInt("VisitorGoneAfterSeconds")) <= DateTime.UtcNow)
+            {
+                visit["State"] = "Invited";
             }
             else if ((string)visit["State"] == "Present" && ParseDate((string)visit["PresentAt"]).Value.AddSeconds(_s.ServerInt("ProviderJoinsAfterSeconds")) <= DateTime.UtcNow)
             {

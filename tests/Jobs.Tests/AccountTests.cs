@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using System.Linq;
+using System.Net.Http;
 using Xunit;
 
 namespace Jobs.Tests
@@ -7,8 +9,8 @@ namespace Jobs.Tests
     /// Account jobs: reset a forgotten password (J4), forced change of an expired password (J5),
     /// SMS verification at log-in (J6), change password when signed in (J23) and log out (J28).
     /// The server mails reset codes and texts SMS codes to its console only, so J4 and J6 go as far
-    /// as a wrong code. J5 and J23 change their account's password (expiredpatient, changepatient):
-    /// they pass once per server start.
+    /// as a wrong code. J5 changes expiredpatient's expired password: it passes once per server start.
+    /// J23 first sets back the password of changepatient that an earlier run changed.
     /// </summary>
     public class AccountTests
     {
@@ -68,6 +70,9 @@ namespace Jobs.Tests
         [Fact]
         public void J23_ChangePassword_FromTheMoreMenu()
         {
+            // Refused when the password is still Patient2024.
+            AppRun.Call(HttpMethod.Post, "account/changepassword", new FormUrlEncodedContent(new Dictionary<string, string> { ["newPassword"] = "Patient2024" }),
+                AppRun.Basic("changepatient", "Changed2025"));
             var (appData, dashboard, more) = SignedIn("changepatient");
             var screen = AppRun.Run(appData, Commands(ShellInstall.Unlock, new[] { ShellInstall.Tap(dashboard, "More"), ShellInstall.Tap(more, "Change password"),
                 "type 2 WrongPass1", "type 3 Changed2025", "type 4 Changed2025", "tap 5", "answer ok",

@@ -2,6 +2,8 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Net.Http;
+using System.Text;
 using Xunit;
 
 namespace Jobs.Tests
@@ -67,6 +69,19 @@ namespace Jobs.Tests
                 return screen;
             }
         }
+
+        static readonly HttpClient _http = new HttpClient();
+
+        /// <summary>A request of a test's own set-up to the server, with the given Authorization header.</summary>
+        public static HttpResponseMessage Call(HttpMethod method, string path, HttpContent content, string authorization)
+        {
+            var request = new HttpRequestMessage(method, new Uri(new Uri(Server), path)) { Content = content };
+            request.Headers.TryAddWithoutValidation("Authorization", authorization);
+            return _http.Send(request);
+        }
+
+        /// <summary>Basic credentials: the app's client, or a user and password.</summary>
+        public static string Basic(string user, string secret) => "Basic " + Convert.ToBase64String(Encoding.UTF8.GetBytes(user + ":" + secret));
 
         /// <summary>The last screen shown.</summary>
         public static string Last(string screen) => screen.Substring(Math.Max(0, screen.LastIndexOf("=== ", StringComparison.Ordinal)));

@@ -45,7 +45,7 @@ namespace Jobs.Tests
         [Fact]
         public void J18_JoinAVideoVisit_TheProviderJoinsTheRoom()
         {
-            // The visit is registered in the lobby on the server: this passes once per server start.
+            // The lobby forgets a patient who stopped polling 15 s ago, so each run registers afresh.
             // More > Appointments, Past (both are to come), Upcoming, the video visit, Join now; the provider joins after 10 s; end the call.
             var screen = _install.Run(ShellInstall.Tap(_install.Dashboard, "More"), ShellInstall.Tap(_install.More, "Appointments"),
                 "tap 3", "tap 2", "tap 4", "tap 2", "wait 20", "show", "tap 2");

@@ -1,6 +1,10 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net.Http;
+using System.Text;
+using System.Text.Json;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -63,8 +67,8 @@ namespace Jobs.Tests
         [Fact]
         public void J9_GrantAndRevokeConsentsWithReason()
         {
-            // consentpatient's consents start open, so the consent page comes after the passcode. The test grants
-            // the primary one on the server: it passes once per server start.
+            // consentpatient's consents are first revoked on the server, so the consent page comes after the passcode.
+            RevokeConsents("consentpatient", 1301, 1302);
             var appData = ShellInstall.NewFolder();
             var granted = AppRun.Run(appData, AppRun.LoginAs("consentpatient").Concat(new[] {
                 "tap 5", "answer ok",                // Next before the primary consent is granted
@@ -84,6 +88,19 @@ namespace Jobs.Tests
             Assert.Contains("--- popup InformedConsentPopup ---\nReason", revoked);
             Assert.Contains("[3] Consent to research use\n[4] switch: off", revoked);
             Assert.StartsWith("=== MasterPage > DashboardPage ===", AppRun.Last(revoked));
+        }
+
+        /// <summary>Revokes the account's consents on the server with a reason, through the API the app uses.</summary>
+        static void RevokeConsents(string user, params int[] consentLineIds)
+        {
+            var login = AppRun.Call(HttpMethod.Post, "oauth/token", new FormUrlEncodedContent(new Dictionary<string, string>
+                { ["grant_type"] = "password", ["username"] = user, ["password"] = "Patient2024" }), AppRun.Basic("patient-app", "patient-app-secret"));
+            var token = JsonDocument.Parse(login.Content.ReadAsStringAsync().Result).RootElement.GetProperty("access_token").GetString();
+            foreach (var id in consentLineIds)
+            {
+                var revoke = new StringContent("{\"data\":{\"Status\":\"Revoked\",\"ReasonTextRevoked\":\"Set-up\"}}", Encoding.UTF8, "application/json");
+                Assert.True(AppRun.Call(HttpMethod.Patch, $"jsonapi/Patients/Consents/{id}", revoke, "Bearer " + token).IsSuccessStatusCode);
+            }
         }
 
         [Fact]
