@@ -178,10 +178,9 @@ namespace TalmeDor.UK
                         // Signs in with the new password, using the same response object, so the
                         // later check sees the sign-in result and not the reset result.
                         await LoginAuthAsync(response, _userName, _newPasswordEntry.Text);
-                        // Account locked, password change required and password expired keep the
-                        // app away from the login page; presumably sign-in already moved to
-                        // another page for those.
-                        if (response.ErrorCode != ErrorCodes.AccountLocked && response.ErrorCode != ErrorCodes.PasswordExpired && response.ErrorCode != ErrorCodes.PasswordExpired)
+                        // Account locked and password expired keep the app away from the login page;
+                        // presumably sign-in already moved to another page for those.
+                        if (response.ErrorCode != ErrorCodes.AccountLocked && response.ErrorCode != ErrorCodes.PasswordExpired)
                         {
                             Application.Current.MainPage = new LoginPage();
                         }

@@ -193,7 +193,7 @@ namespace TalmeDor.UK
             _taskListView.ItemTapped -= TaskListviewItemTappedAsync;
             var todoItem = e.Item as TasksListUIModel;
             // Completed tasks open nothing and only restore the handler.
-            if (todoItem.TaskStatus == Enums.TaskStatus.Closed || todoItem.TaskStatus == Enums.TaskStatus.Closed)
+            if (todoItem.TaskStatus == Enums.TaskStatus.Closed)
             {
                 _taskListView.ItemTapped += TaskListviewItemTappedAsync;
                 return;
