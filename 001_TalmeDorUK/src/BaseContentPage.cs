@@ -589,8 +589,8 @@ namespace TalmeDor.UK
             DataSyncService syncServiceInstance = new DataSyncService();
             // Each configuration passes through ShouldSyncAwaited; only entries whose result
             // equals shouldAwaitCall run in this pass. A result of 0 means the entry is skipped in
-            // both passes. For example, an FirstAndRestTime/FirstAsyncRestSync entry gives 2 on first login and 1
-            // afterwards.
+            // both passes. For example, a FirstAndRestTime/FirstAsyncRestSync entry gives 2 on first
+            // login and 1 afterwards.
             BaseDTO[] tasksResults = await Task.WhenAll(syncConfigurationData.Configurations?.Where(configuration => ShouldSyncAwaited(isFirstTime, configuration) == shouldAwaitCall)
                                                                                             .OrderByDescending(configuration => configuration.GroupName)
                                                                                             .ThenByDescending(configuration => configuration.Sequence)

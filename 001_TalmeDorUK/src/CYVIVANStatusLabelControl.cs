@@ -136,7 +136,10 @@ namespace TalmeDor.UK
                     {
                         // A list cell losing its item (BindingContext null) binds no colour; the
                         // static callback skips null too.
-                        if (TextColor != null) _intialLabel.TextColor = Color.FromHex(TextColor);
+                        if (TextColor != null)
+                        {
+                            _intialLabel.TextColor = Color.FromHex(TextColor);
+                        }
                         break;
                     }
                 default:

@@ -569,7 +569,7 @@ namespace TalmeDor.UK
         }
 
         /// <summary>
-        /// With an empty messageBody, the message is saved as Media, and the attachment comes from
+        /// With an empty messageBody, the message is saved as File, and the attachment comes from
         /// mediaFile or fileData.
         /// </summary>
         private async Task SaveMessageAndAddToDisplayList(string messageBody = "", MediaFile mediaFile = null, FileData fileData = null)
@@ -701,8 +701,8 @@ namespace TalmeDor.UK
 
             var actionSheetOption = new List<string>();
 
-            // These are substring checks on the raw setting. Any value containing "Media" offers
-            // both photo options, and any value containing "File" offers upload.
+            // These are substring checks on the raw setting. Any value containing "Image" offers
+            // both photo options, and any value containing "Document" offers upload.
             if (supportedAttachments.Contains(Enums.SupportedAttachmentType.Image.ToString()))
             {
                 actionSheetOption.Add(_takePhoto);

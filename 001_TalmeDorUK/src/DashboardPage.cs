@@ -156,7 +156,7 @@ namespace TalmeDor.UK
             });
 
             backgroundWorkerThread.IsBackground = true;
-            // Try: runtimes without apartments (.NET on Linux) refuse MTA by throwing; Mono keeps it.
+            // Try: where apartments are not supported the thread keeps its default state.
             backgroundWorkerThread.TrySetApartmentState(ApartmentState.MTA);
             backgroundWorkerThread.Start();
 

@@ -306,8 +306,8 @@ namespace TalmeDor.UK
             // handler. Every exit path attaches it again.
             _tappedSwitch.Toggled -= ConsentSwitchToggled;
             InformedConsentModel consent = _consentList.Find(x => x.ConsentTypeName.ToString() == _tappedSwitch.StyleId.ToString());
-            // A change is accepted only if the consent allows that direction. Both allows either
-            // direction, Granting allows only switching on, and Revoking allows only switching off.
+            // A change is accepted only if the consent allows that direction. GrantingRevoking
+            // allows either direction, Granting only switching on, and Revoking only switching off.
             if (consent.AllowedActions == Enums.ConsentActions.GrantingRevoking || (consent.AllowedActions == Enums.ConsentActions.Granting && e.Value) || (consent.AllowedActions == Enums.ConsentActions.Revoking && !e.Value))
             {
                 // The status is updated in memory before any save. A reason popup can therefore

@@ -344,7 +344,7 @@ namespace TalmeDor.UK
                 _iconView = GenerateStatrtEndIcon("TalmeDor.UK.Images.Start_Questionnaire_Icon.svg");
                 _titleTextLabel.Text = _currentQuestion.TaskName;
                 _statusButton.Text = GetResourceValueByKey("StartButtonTextKey");
-                // Start sends Open, and OnButtonsClicked turns Open into a Next request to the
+                // Start sends StartQuestionnaire, which OnButtonsClicked turns into a Next request to the
                 // server. Done only closes the page.
                 _statusButton.CommandParameter = QuestionnaireAction.StartQuestionnaire;
                 _startAndDoneStack.Children.Add(_iconView);
@@ -938,8 +938,8 @@ namespace TalmeDor.UK
             if (_currentQuestion.TotalNumberQuestions > 0)
             {
                 // The result is a percentage of questions done. With progress 3 of 6 the bar shows
-                // 50. The bar is left as it was
-                // when the total is zero or less, which also avoids dividing by zero.
+                // 50. The bar is left as it was when the total is zero or less, which also avoids
+                // dividing by zero.
                 _progressBar.CurrentProgressPercent = ((double)_currentQuestion.ProgressQuestionnaire / _currentQuestion.TotalNumberQuestions) * 100;
             }
         }

@@ -128,7 +128,7 @@ namespace TalmeDor.UK.BusinessLogic
             }
             catch (Exception ex)
             {
-                // Any exception, including a bad field in one row, fails the whole sync as ERROR,
+                // Any exception, including a bad field in one row, fails the whole sync as Error,
                 // and nothing from that response is saved.
                 returnResult.ErrorCode = Enums.ErrorCodes.Error;
                 LogErrors("SettingsService.SyncSettingsFromServiceAsync()", ex);

@@ -70,16 +70,41 @@ namespace CYVIVAN.DeviceManager
             });
         }
 
-        /// <summary>
-        /// The reads below are left to the manager of each meter, as in BleDeviceManager.
-        /// </summary>
-        public virtual Task<BaseDTO> GetSerialNumberAsync() => throw new NotImplementedException();
-        public virtual Task<BaseDTO> GetDeviceDateTimeAsync(CancellationToken cancellationToken) => throw new NotImplementedException();
-        public virtual Task<BaseDTO> SetDeviceDateTimeAsync(DateTimeOffset dateTime) => throw new NotImplementedException();
-        public virtual Task<BaseDTO> SyncDeviceDateTimeAsync() => throw new NotImplementedException();
-        public virtual Task<DeviceObservationDTO> GetObservationsFromDeviceAsync(long lastReadingSequenceNo, int noOfRecords = -1, ObservationType observationType = ObservationType.All) => throw new NotImplementedException();
-        public virtual Task<DeviceObservationDTO> GetObservationsFromDeviceAsync(long lastReadingSequenceNo, DateTimeOffset lastReadingDataTime, ObservationType observationType = ObservationType.All) => throw new NotImplementedException();
-        public virtual Task<BaseDTO> UpdateDeviceFirmware() => throw new NotImplementedException();
+        // Left to the manager of each meter, as in BleDeviceManager.
+        public virtual Task<BaseDTO> GetSerialNumberAsync()
+        {
+            throw new NotImplementedException();
+        }
+
+        public virtual Task<BaseDTO> GetDeviceDateTimeAsync(CancellationToken cancellationToken)
+        {
+            throw new NotImplementedException();
+        }
+
+        public virtual Task<BaseDTO> SetDeviceDateTimeAsync(DateTimeOffset dateTime)
+        {
+            throw new NotImplementedException();
+        }
+
+        public virtual Task<BaseDTO> SyncDeviceDateTimeAsync()
+        {
+            throw new NotImplementedException();
+        }
+
+        public virtual Task<DeviceObservationDTO> GetObservationsFromDeviceAsync(long lastReadingSequenceNo, int noOfRecords = -1, ObservationType observationType = ObservationType.All)
+        {
+            throw new NotImplementedException();
+        }
+
+        public virtual Task<DeviceObservationDTO> GetObservationsFromDeviceAsync(long lastReadingSequenceNo, DateTimeOffset lastReadingDataTime, ObservationType observationType = ObservationType.All)
+        {
+            throw new NotImplementedException();
+        }
+
+        public virtual Task<BaseDTO> UpdateDeviceFirmware()
+        {
+            throw new NotImplementedException();
+        }
 
         private void NfcHelper_NFCTagDetected(object sender, EventArgs e)
         {
