@@ -1,6 +1,6 @@
 // Stand-in of Mono.Android's Android.App (but Activity, in Host/), Android.OS (but Bundle) and
 // Android.Resource for 002: the application object, services, the manifest attributes, the
-// notification manager that keeps the notifications and channels the app posts, pending intents
+// notification manager that keeps the notifications the app posts, pending intents
 // that deliver what they wrap when sent, and the date picker dialog.
 using System;
 using System.Collections.Generic;
@@ -90,11 +90,8 @@ namespace Android.App
 
     public class NotificationChannel : Java.Lang.Object
     {
-        public NotificationChannel(string id, string name, NotificationImportance importance) { Id = id; Name = name; Importance = importance; }
+        public NotificationChannel(string id, string name, NotificationImportance importance) { }
 
-        public string Id { get; }
-        public string Name { get; }
-        public NotificationImportance Importance { get; }
         public string Description { get; set; }
         public string Group { get; set; }
         public int LightColor { get; set; }
@@ -126,15 +123,12 @@ namespace Android.App
         }
     }
 
-    /// <summary>The status bar: notifications by id and the channels the app created.</summary>
+    /// <summary>The status bar: notifications by id.</summary>
     public class NotificationManager : Java.Lang.Object
     {
         private readonly Dictionary<int, Notification> _active = new Dictionary<int, Notification>();
-        private readonly Dictionary<string, NotificationChannel> _channels = new Dictionary<string, NotificationChannel>();
 
-        public IList<NotificationChannel> NotificationChannels { get { lock (_channels) return _channels.Values.ToList(); } }
-
-        public void CreateNotificationChannel(NotificationChannel channel) { lock (_channels) _channels[channel.Id] = channel; }
+        public void CreateNotificationChannel(NotificationChannel channel) { }
 
         public void Notify(int id, Notification notification) { lock (_active) _active[id] = notification; }
         public void Cancel(int id) { lock (_active) _active.Remove(id); }

@@ -32,9 +32,8 @@ namespace Android.Widget
             get => _text;
             set
             {
-                var old = _text;
                 _text = value ?? string.Empty;
-                TextChanged?.Invoke(this, new TextChangedEventArgs(_text, 0, old.Length, _text.Length));
+                TextChanged?.Invoke(this, new TextChangedEventArgs());
             }
         }
 
@@ -184,8 +183,7 @@ namespace Android.Widget
 
         public class ValueChangeEventArgs : EventArgs
         {
-            public ValueChangeEventArgs(int oldVal, int newVal) { OldVal = oldVal; NewVal = newVal; }
-            public int OldVal { get; }
+            public ValueChangeEventArgs(int newVal) { NewVal = newVal; }
             public int NewVal { get; }
         }
     }
@@ -238,14 +236,7 @@ namespace Android.Text
     [Flags]
     public enum InputTypes { ClassNumber = 0x2, NumberFlagDecimal = 0x2000, TextFlagNoSuggestions = 0x80000 }
 
-    public class TextChangedEventArgs : EventArgs
-    {
-        public TextChangedEventArgs(IEnumerable<char> text, int start, int before, int after) { Text = text; Start = start; BeforeCount = before; AfterCount = after; }
-        public IEnumerable<char> Text { get; }
-        public int Start { get; }
-        public int BeforeCount { get; }
-        public int AfterCount { get; }
-    }
+    public class TextChangedEventArgs : EventArgs { }
 
     public static class TextUtils
     {
@@ -310,10 +301,7 @@ namespace Android.Webkit
         public virtual void OnShowCustomView(View view, ICustomViewCallback callback) { }
         public virtual void OnHideCustomView() { }
 
-        public interface ICustomViewCallback : IJavaObject
-        {
-            void OnCustomViewHidden();
-        }
+        public interface ICustomViewCallback : IJavaObject { }
     }
 
     public class WebSettings : Java.Lang.Object

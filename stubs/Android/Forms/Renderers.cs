@@ -236,7 +236,6 @@ namespace Xamarin.Forms.Platform.Android
 
     public class NativeViewWrapper : View
     {
-        public NativeViewWrapper(AView nativeView) { NativeView = nativeView; }
-        public AView NativeView { get; }
+        public NativeViewWrapper(AView nativeView) { }
     }
 }

@@ -1,6 +1,6 @@
 // Stand-in of the Twilio Video Android binding (namespace TwilioVideo) 002 uses. There is no video
 // service here: Connect joins a room in which nobody else is, telling the listener on the main
-// thread, and Disconnect leaves it; tracks keep whether they are enabled and their renderers.
+// thread, and Disconnect leaves it; tracks keep whether they are enabled.
 using System.Collections.Generic;
 using Android.Content;
 using Android.Runtime;
@@ -103,12 +103,8 @@ namespace TwilioVideo
 
     public class VideoTrack : Java.Lang.Object
     {
-        private readonly List<IVideoRenderer> _renderers = new List<IVideoRenderer>();
-
-        public IList<IVideoRenderer> Renderers => _renderers.AsReadOnly();
-
-        public void AddRenderer(IVideoRenderer renderer) => _renderers.Add(renderer);
-        public void RemoveRenderer(IVideoRenderer renderer) => _renderers.Remove(renderer);
+        public void AddRenderer(IVideoRenderer renderer) { }
+        public void RemoveRenderer(IVideoRenderer renderer) { }
     }
 
     public class LocalVideoTrack : VideoTrack
@@ -172,7 +168,6 @@ namespace TwilioVideo
         {
             private CameraSource() { }
             public static readonly CameraSource FrontCamera = new CameraSource();
-            public static readonly CameraSource BackCamera = new CameraSource();
         }
 
         public interface IListener : IJavaObject { }

@@ -8,7 +8,6 @@ namespace Acr.UserDialogs
     public interface IProgressDialog : IDisposable
     {
         string Title { get; }
-        bool IsShowing { get; }
         void Show();
         void Hide();
     }
@@ -54,7 +53,6 @@ namespace Acr.UserDialogs
         {
             public ProgressDialog(string title) { Title = title ?? string.Empty; }
             public string Title { get; }
-            public bool IsShowing => ReferenceEquals(Showing, this);
             public void Show() => SetShowing(this);
             public void Hide() => SetShowing(null);
             public void Dispose() => Hide();

@@ -1,9 +1,8 @@
 // Stand-in of Plugin.BLE's CrossBluetoothLE and of the phone's Bluetooth adapter (the library is not
 // served and the devices are hardware). The adapter finds only the devices the caller puts in
 // StandInAdapter.Devices, each described by name, id, services and characteristics, with what each
-// characteristic answers on read and notifies on subscription or after a write, so a device
-// manager's own code runs its whole protocol on them. Notifications are raised at once, in order,
-// on the thread that writes or subscribes.
+// characteristic answers on read and notifies after a write, so a device manager's own code runs
+// its whole protocol on them. Notifications are raised at once, in order, on the thread that writes.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -197,9 +196,6 @@ namespace Plugin.BLE
         public bool IsUpdating { get; internal set; }
         public StandInDevice Device { get; internal set; }
 
-        /// <summary>Values notified, in order, when updates are started.</summary>
-        public List<byte[]> OnSubscribe { get; } = new List<byte[]>();
-
         /// <summary>
         /// When bytes starting with <paramref name="written"/> (empty: any bytes) are written, the device
         /// notifies each value on its characteristic, in order. The first matching reply is used.
@@ -251,10 +247,6 @@ namespace Plugin.BLE
                 return Task.FromException(IsConnected ? new InvalidOperationException("Characteristic does not support update") : NotConnected());
             }
             IsUpdating = true;
-            foreach (var value in OnSubscribe)
-            {
-                Notify(value);
-            }
             return Task.CompletedTask;
         }
 

@@ -9,8 +9,7 @@ namespace Plugin.FilePicker.Abstractions
 {
     public class FileData
     {
-        public FileData(string filePath, string fileName, byte[] dataArray) { FilePath = filePath; FileName = fileName; DataArray = dataArray; }
-        public string FilePath { get; }
+        public FileData(string fileName, byte[] dataArray) { FileName = fileName; DataArray = dataArray; }
         public string FileName { get; }
         public byte[] DataArray { get; }
     }
@@ -33,7 +32,7 @@ namespace Plugin.FilePicker
             {
                 var path = Environment.GetEnvironmentVariable(Plugin.Media.CrossMedia.PickFileVariable);
                 if (string.IsNullOrWhiteSpace(path) || !File.Exists(path)) return Task.FromResult<FileData>(null);
-                return Task.FromResult(new FileData(path, Path.GetFileName(path), File.ReadAllBytes(path)));
+                return Task.FromResult(new FileData(Path.GetFileName(path), File.ReadAllBytes(path)));
             }
         }
     }

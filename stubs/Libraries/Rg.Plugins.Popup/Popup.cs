@@ -1,12 +1,10 @@
 // Replacement of Rg.Plugins.Popup (not served): popup pages over the current page. PopupNavigation
-// keeps the real stack of open popups (top = last); pushing sends Appearing and popping Disappearing,
-// and the Pushed/Popped events tell a text screen to show the top popup over the page.
+// keeps the real stack of open popups (top = last); pushing sends Appearing and popping Disappearing.
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Rg.Plugins.Popup.Contracts;
-using Rg.Plugins.Popup.Events;
 using Rg.Plugins.Popup.Pages;
 using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
@@ -29,22 +27,16 @@ namespace Rg.Plugins.Popup.Pages
     }
 }
 
+// Imported by DiaryPage, which uses nothing of it; a namespace exists in an assembly only with a type in it.
 namespace Rg.Plugins.Popup.Events
 {
-    public class PopupNavigationEventArgs : EventArgs
-    {
-        public PopupNavigationEventArgs(PopupPage page, bool isAnimated) { Page = page; IsAnimated = isAnimated; }
-        public PopupPage Page { get; }
-        public bool IsAnimated { get; }
-    }
+    public class PopupNavigationEventArgs : EventArgs { }
 }
 
 namespace Rg.Plugins.Popup.Contracts
 {
     public interface IPopupNavigation
     {
-        event EventHandler<PopupNavigationEventArgs> Pushed;
-        event EventHandler<PopupNavigationEventArgs> Popped;
         IReadOnlyList<PopupPage> PopupStack { get; }
         Task PushAsync(PopupPage page, bool animate = true);
         Task PopAsync(bool animate = true);
@@ -67,9 +59,6 @@ namespace Rg.Plugins.Popup.Services
         {
             private readonly List<PopupPage> _stack = new List<PopupPage>();
 
-            public event EventHandler<PopupNavigationEventArgs> Pushed;
-            public event EventHandler<PopupNavigationEventArgs> Popped;
-
             public IReadOnlyList<PopupPage> PopupStack
             {
                 get { lock (_stack) { return _stack.ToList(); } }
@@ -86,7 +75,6 @@ namespace Rg.Plugins.Popup.Services
                 // The popup belongs to the application, so it finds the app's resources.
                 if (page.Parent == null && Application.Current != null) page.Parent = Application.Current;
                 page.SendAppearing();
-                Pushed?.Invoke(this, new PopupNavigationEventArgs(page, animate));
                 return Task.CompletedTask;
             }
 
@@ -118,7 +106,6 @@ namespace Rg.Plugins.Popup.Services
                 }
                 page.SendDisappearing();
                 if (ReferenceEquals(page.Parent, Application.Current)) page.Parent = null;
-                Popped?.Invoke(this, new PopupNavigationEventArgs(page, animate));
                 return Task.CompletedTask;
             }
         }
