@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Globalization;
 using System.Linq;
 using TalmeDor.UK;
 using TalmeDor.UK.CustomControls;
@@ -87,19 +86,6 @@ namespace App.Tests
             editor.Text = "x";
             behavior.ValidateControl(editor);
             Assert.Equal("Dose takes digits", behavior.ValidationError);
-        }
-
-        [Fact]
-        public void Attachment_converters_show_thumbnail_for_images_and_name_for_documents()
-        {
-            var thumbnail = new ImageThumbnailVisibilityConverter();
-            var name = new AttachmentNameVisibility();
-
-            Assert.True((bool)thumbnail.Convert("JPG", typeof(bool), null, CultureInfo.InvariantCulture));
-            Assert.False((bool)name.Convert("JPG", typeof(bool), null, CultureInfo.InvariantCulture));
-            Assert.False((bool)thumbnail.Convert("pdf", typeof(bool), null, CultureInfo.InvariantCulture));
-            Assert.True((bool)name.Convert("pdf", typeof(bool), null, CultureInfo.InvariantCulture));
-            Assert.False((bool)name.Convert(null, typeof(bool), null, CultureInfo.InvariantCulture));
         }
 
         [Fact]

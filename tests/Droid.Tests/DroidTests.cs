@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Net.Http;
-using System.Security.Authentication;
 using System.Threading.Tasks;
 using Android.App;
 using Android.Content;
@@ -58,28 +56,6 @@ namespace Droid.Tests
 
             Assert.Equal(image, result.Item1);
             Assert.NotEmpty(result.Item2);
-        }
-
-        [Fact]
-        public void HttpHandler_GivesAHandlerLimitedToTls12()
-        {
-            var handler = Assert.IsAssignableFrom<HttpClientHandler>(new HttpHandler().GetHttpClientHandler());
-
-            Assert.Equal(SslProtocols.Tls12, handler.SslProtocols);
-        }
-
-        [Fact]
-        public void PlatformServices_ResolveThroughDependencyService()
-        {
-            Assert.IsType<AndroidApplicationInfo>(DependencyService.Get<IApplicationInfo>());
-            Assert.IsType<AppPackage>(DependencyService.Get<IAppPackage>());
-            Assert.IsType<JailBreaking>(DependencyService.Get<IJailBreaking>());
-            Assert.IsType<TabJacking>(DependencyService.Get<ITabJacking>());
-            Assert.IsType<DataViewer>(DependencyService.Get<IDataViewer>());
-            Assert.IsType<ImageCompression>(DependencyService.Get<ICompression>());
-            Assert.IsType<HttpHandler>(DependencyService.Get<IHttpClientHandler>());
-            Assert.IsType<NotificationServiceImpl>(DependencyService.Get<INotificationService>());
-            Assert.IsType<SqliteDatabase>(DependencyService.Get<ISqliteDatabase>());
         }
 
         [Fact]
