@@ -1,10 +1,7 @@
 using System;
-using System.Collections.Concurrent;
 using System.Collections.Generic;
-using System.Diagnostics;
-using System.IO;
 using System.Linq;
-using System.Text.RegularExpressions;
+using System.Net.Http;
 using Xunit;
 
 namespace Jobs.Tests
@@ -13,8 +10,9 @@ namespace Jobs.Tests
     /// Account jobs: reset a forgotten password (J4), forced change of an expired password (J5),
     /// SMS verification at log-in (J6), change password when signed in (J23) and log out (J28).
     /// The server mails reset codes and texts SMS codes to its console only, so J4 goes as far as a
-    /// wrong code and J6 starts a server of its own to read the codes there. J5 and J23 change their
-    /// account's password (expiredpatient, changepatient): they pass once per server start.
+    /// wrong code and J6 starts a server of its own to read the codes there. J5 changes expiredpatient's
+    /// expired password, which no client can make expired again, so it too runs on a server of its own.
+    /// J23 first sets back the password of changepatient that an earlier run changed.
     /// </summary>
     public class AccountTests
     {
@@ -42,19 +40,22 @@ namespace Jobs.Tests
         [Fact]
         public void J5_ExpiredPassword_MustBeChangedBeforeLogIn()
         {
-            var screen = AppRun.Run(null, Commands(AppRun.ToLogin, new[] { "type 1 expiredpatient", "type 2 Patient2024", "tap 3",
-                "type 1 Expired2025", "type 2 Expired2026", "tap 3", "answer ok", "type 2 Expired2025", "tap 3", "answer ok",
-                "type 1 expiredpatient", "type 2 Expired2025", "tap 3" }));
-            Assert.Contains("=== NewPasswordPage ===\nYour password has expired", screen);
-            Assert.Contains("The new passwords differ.", screen);
-            Assert.Contains("The password has been changed.", screen);
-            Assert.Contains("=== BaseKeyPadPage ===\nEnter a passcode of 4 digits", AppRun.Last(screen));
+            using (var server = new OwnServer())
+            {
+                var screen = AppRun.Run(null, Commands(AppRun.ToLoginAt(server.Url), new[] { "type 1 expiredpatient", "type 2 Patient2024", "tap 3",
+                    "type 1 Expired2025", "type 2 Expired2026", "tap 3", "answer ok", "type 2 Expired2025", "tap 3", "answer ok",
+                    "type 1 expiredpatient", "type 2 Expired2025", "tap 3" }));
+                Assert.Contains("=== NewPasswordPage ===\nYour password has expired", screen);
+                Assert.Contains("The new passwords differ.", screen);
+                Assert.Contains("The password has been changed.", screen);
+                Assert.Contains("=== BaseKeyPadPage ===\nEnter a passcode of 4 digits", AppRun.Last(screen));
+            }
         }
 
         [Fact]
         public void J6_SmsCode_ResentCodeReachesThePasscodeSetupAndTheFirstOneIsRefused()
         {
-            using (var server = new TextingServer())
+            using (var server = new OwnServer())
             {
                 var screen = AppRun.Run(null, ResendAndEnterBoth(server));
                 Assert.Contains("=== BaseKeyPadPage ===\nEnter the code we sent to your mobile.\n[1] Resend code", screen);
@@ -64,7 +65,7 @@ namespace Jobs.Tests
         }
 
         /// <summary>Log in as smspatient, resend the code once the link shows, enter the first code, then the resent one (digit d is [d], 0 is [11]).</summary>
-        static IEnumerable<string> ResendAndEnterBoth(TextingServer server)
+        static IEnumerable<string> ResendAndEnterBoth(OwnServer server)
         {
             foreach (var command in AppRun.ToLoginAt(server.Url).Concat(new[] { "type 1 smspatient", "type 2 Patient2024", "tap 3", "wait 31", "tap 1" }))
             {
@@ -79,42 +80,6 @@ namespace Jobs.Tests
 
         static IEnumerable<string> Keypad(string code) => code.Select(d => d == '0' ? "tap 11" : $"tap {d}");
 
-        /// <summary>A server replacement of the test's own on a free port; it reads the codes the server texts to its console.</summary>
-        sealed class TextingServer : IDisposable
-        {
-            readonly Process _process;
-            readonly BlockingCollection<string> _codes = new BlockingCollection<string>();
-            public readonly string Url = $"http://127.0.0.1:{AppRun.FreePort()}/";
-
-            public TextingServer()
-            {
-                var start = new ProcessStartInfo("dotnet", $"\"{Path.Combine(AppContext.BaseDirectory, "Server.dll")}\" {new Uri(Url).Port}") { RedirectStandardOutput = true, UseShellExecute = false };
-                var listening = new BlockingCollection<bool>();
-                _process = Process.Start(start);
-                _process.OutputDataReceived += (sender, e) =>
-                {
-                    var code = Regex.Match(e.Data ?? string.Empty, @"Your log-in code is (\d+)");
-                    if (code.Success) _codes.Add(code.Groups[1].Value);
-                    if (e.Data?.StartsWith("Backend replacement listening", StringComparison.Ordinal) == true) listening.Add(true);
-                };
-                _process.BeginOutputReadLine();
-                Assert.True(listening.TryTake(out _, 60000), "the test's server did not start");
-            }
-
-            /// <summary>The next code the server texts.</summary>
-            public string NextCode()
-            {
-                Assert.True(_codes.TryTake(out var code, 120000), "the server texted no code");
-                return code;
-            }
-
-            public void Dispose()
-            {
-                _process.Kill();
-                _process.Dispose();
-            }
-        }
-
         /// <summary>A fresh install signed in as the user: its folder and the dashboard and More page a later start shows.</summary>
         static (string AppData, string Dashboard, string More) SignedIn(string user)
         {
@@ -127,6 +92,9 @@ namespace Jobs.Tests
         [Fact]
         public void J23_ChangePassword_FromTheMoreMenu()
         {
+            // Refused when the password is still Patient2024.
+            ServerData.Call(HttpMethod.Post, "account/changepassword", new FormUrlEncodedContent(new Dictionary<string, string> { ["newPassword"] = "Patient2024" }),
+                ServerData.Basic("changepatient", "Changed2025"));
             var (appData, dashboard, more) = SignedIn("changepatient");
             var screen = AppRun.Run(appData, Commands(ShellInstall.Unlock, new[] { ShellInstall.Tap(dashboard, "More"), ShellInstall.Tap(more, "Change password"),
                 "type 2 WrongPass1", "type 3 Changed2025", "type 4 Changed2025", "tap 5", "answer ok",

@@ -63,8 +63,8 @@ namespace Jobs.Tests
         /// </summary>
         public static string[] LoginAsPatient => LoginAs("patient");
 
-        /// <summary>Log in as the given account (password Patient2024) and set the passcode.</summary>
-        public static string[] LoginAs(string user) => ToLogin
+        /// <summary>Log in as the given account (password Patient2024) and set the passcode, at the given server or the shared one.</summary>
+        public static string[] LoginAs(string user, string server = null) => ToLoginAt(server ?? Server)
             .Concat(new[] { $"type 1 {user}", "type 2 Patient2024", "tap 3" })
             .Concat(EnterPasscode).Concat(EnterPasscode).ToArray();
 

@@ -1,5 +1,6 @@
 using System.IO;
 using System.Linq;
+using System.Net.Http;
 using Xunit;
 
 namespace Jobs.Tests
@@ -16,7 +17,7 @@ namespace Jobs.Tests
         /// <summary>Opens contentpatient's explanation task (803) again on the server, as reading it in J15 closes it there.</summary>
         public static string ReopenExplanationTask()
         {
-            ServerData.Post("contentpatient", "jsonapi/Patients/EducationContentLog", "{\"data\":{\"type\":\"SaveContentNotificationAndLog\",\"Notification\":\"803\",\"EducationContentState\":\"Open\"}}");
+            ServerData.Send("contentpatient", HttpMethod.Post, "jsonapi/Patients/EducationContentLog", "{\"data\":{\"type\":\"SaveContentNotificationAndLog\",\"Notification\":\"803\",\"EducationContentState\":\"Open\"}}");
             return "contentpatient";
         }
     }
@@ -34,13 +35,17 @@ namespace Jobs.Tests
         [Fact]
         public void J14_CompleteAQuestionnaireTask()
         {
-            // Its own account, as finishing closes the task on the server. The questionnaire is the first to-do ([2]):
-            // Start, answer Q1, Next on an empty mandatory Q2, an answer out of range, a valid one,
+            // Its own account and server, as finishing closes the task and keeps the answers there. The questionnaire is
+            // the first to-do ([2]): Start, answer Q1, Next on an empty mandatory Q2, an answer out of range, a valid one,
             // Previous from Q3 (the server gives Q2's answer back), Next, Finish, Done.
             var appData = ShellInstall.NewFolder();
-            AppRun.Run(appData, AppRun.LoginAs("questionpatient").Concat(new[] { "wait 5" }).ToArray());
-            var screen = AppRun.Run(appData, ShellInstall.Unlock.Concat(new[] { "tap 2", "tap 2", "tap 3", "tap 6",
-                "tap 4", "answer ok", "type 2 30", "tap 4", "type 2 7.5", "tap 4", "tap 4", "tap 4", "type 3 Fine", "tap 5", "tap 2" }).ToArray());
+            string screen;
+            using (var server = new OwnServer())
+            {
+                AppRun.Run(appData, AppRun.LoginAs("questionpatient", server.Url).Concat(new[] { "wait 5" }).ToArray());
+                screen = AppRun.Run(appData, ShellInstall.Unlock.Concat(new[] { "tap 2", "tap 2", "tap 3", "tap 6",
+                    "tap 4", "answer ok", "type 2 30", "tap 4", "type 2 7.5", "tap 4", "tap 4", "tap 4", "type 3 Fine", "tap 5", "tap 2" }).ToArray());
+            }
 
             Assert.Contains("(web page) A few questions about your sleep last week.\n[2] [ Start ]", screen);
             Assert.Contains("How did you sleep last week?", screen);

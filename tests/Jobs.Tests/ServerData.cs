@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net.Http;
-using System.Net.Http.Headers;
 using System.Text;
 using System.Text.Json.Nodes;
 using Xunit;
@@ -20,23 +19,26 @@ namespace Jobs.Tests
         /// <summary>The account's rows at a server path (the value of a *UrlKey setting).</summary>
         public static List<JsonNode> Rows(string user, string path) => Send(user, HttpMethod.Get, path, null)["data"].AsArray().ToList();
 
-        /// <summary>Posts a JSON body as the account, for a test that sets up its own state.</summary>
-        public static void Post(string user, string path, string json) => Send(user, HttpMethod.Post, path, json);
-
-        static JsonNode Send(string user, HttpMethod method, string path, string json)
+        /// <summary>Sends a JSON body (or none) as the account, for a test that sets up its own state; the answer must be a success.</summary>
+        public static JsonNode Send(string user, HttpMethod method, string path, string json)
         {
-            var login = new HttpRequestMessage(HttpMethod.Post, AppRun.Server + "oauth/token")
-            {
-                Content = new FormUrlEncodedContent(new Dictionary<string, string> { ["grant_type"] = "password", ["username"] = user, ["password"] = "Patient2024" })
-            };
-            login.Headers.Authorization = new AuthenticationHeaderValue("Basic", Convert.ToBase64String(Encoding.UTF8.GetBytes("patient-app:patient-app-secret")));
-            var token = (string)JsonNode.Parse(_http.Send(login).Content.ReadAsStringAsync().Result)["access_token"];
-
-            var request = new HttpRequestMessage(method, AppRun.Server + path) { Content = json == null ? null : new StringContent(json, Encoding.UTF8, "application/json") };
-            request.Headers.Authorization = new AuthenticationHeaderValue("Bearer", token);
-            var response = _http.Send(request);
+            var login = Call(HttpMethod.Post, "oauth/token", new FormUrlEncodedContent(new Dictionary<string, string> { ["grant_type"] = "password", ["username"] = user, ["password"] = "Patient2024" }),
+                Basic("patient-app", "patient-app-secret"));
+            var token = (string)JsonNode.Parse(login.Content.ReadAsStringAsync().Result)["access_token"];
+            var response = Call(method, path, json == null ? null : new StringContent(json, Encoding.UTF8, "application/json"), "Bearer " + token);
             Assert.True(response.IsSuccessStatusCode, $"{method} {path}: {(int)response.StatusCode}");
             return JsonNode.Parse(response.Content.ReadAsStringAsync().Result);
         }
+
+        /// <summary>A request to the server with the given Authorization header.</summary>
+        public static HttpResponseMessage Call(HttpMethod method, string path, HttpContent content, string authorization)
+        {
+            var request = new HttpRequestMessage(method, AppRun.Server + path) { Content = content };
+            request.Headers.TryAddWithoutValidation("Authorization", authorization);
+            return _http.Send(request);
+        }
+
+        /// <summary>Basic credentials: the app's client, or a user and password.</summary>
+        public static string Basic(string user, string secret) => "Basic " + Convert.ToBase64String(Encoding.UTF8.GetBytes(user + ":" + secret));
     }
 }

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Net.Http;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -63,8 +64,8 @@ namespace Jobs.Tests
         [Fact]
         public void J9_GrantAndRevokeConsentsWithReason()
         {
-            // consentpatient's consents start open, so the consent page comes after the passcode. The test grants
-            // the primary one on the server: it passes once per server start.
+            // consentpatient's consents are first revoked on the server, so the consent page comes after the passcode.
+            RevokeConsents("consentpatient", 1301, 1302);
             var appData = ShellInstall.NewFolder();
             var granted = AppRun.Run(appData, AppRun.LoginAs("consentpatient").Concat(new[] {
                 "tap 5", "answer ok",                // Next before the primary consent is granted
@@ -84,6 +85,15 @@ namespace Jobs.Tests
             Assert.Contains("--- popup InformedConsentPopup ---\nReason", revoked);
             Assert.Contains("[3] Consent to research use\n[4] switch: off", revoked);
             Assert.StartsWith("=== MasterPage > DashboardPage ===", AppRun.Last(revoked));
+        }
+
+        /// <summary>Revokes the account's consents on the server with a reason, through the API the app uses.</summary>
+        static void RevokeConsents(string user, params int[] consentLineIds)
+        {
+            foreach (var id in consentLineIds)
+            {
+                ServerData.Send(user, HttpMethod.Patch, $"jsonapi/Patients/Consents/{id}", "{\"data\":{\"Status\":\"Revoked\",\"ReasonTextRevoked\":\"Set-up\"}}");
+            }
         }
 
         [Fact]
