@@ -219,7 +219,7 @@ namespace TalmeDor.UK.Utilities
             PostDynamicPageData,
             RefreshData,
             SaveGetUserBearerToken,
-            SetUserMessageAsViewed,
+            SetUserMessageAsViewed
         }
 
         public enum DateFormat
