@@ -80,23 +80,14 @@ namespace Jobs.Tests
 
         static IEnumerable<string> Keypad(string code) => code.Select(d => d == '0' ? "tap 11" : $"tap {d}");
 
-        /// <summary>A fresh install signed in as the user: its folder and the dashboard and More page a later start shows.</summary>
-        static (string AppData, string Dashboard, string More) SignedIn(string user)
-        {
-            var appData = ShellInstall.NewFolder();
-            AppRun.Run(appData, AppRun.LoginAs(user).Concat(new[] { "wait 5" }).ToArray());
-            var dashboard = AppRun.Last(AppRun.Run(appData, ShellInstall.Unlock));
-            return (appData, dashboard, AppRun.Last(AppRun.Run(appData, ShellInstall.Unlock.Append(ShellInstall.Tap(dashboard, "More")).ToArray())));
-        }
-
         [Fact]
         public void J23_ChangePassword_FromTheMoreMenu()
         {
             // Refused when the password is still Patient2024.
             ServerData.Call(HttpMethod.Post, "account/changepassword", new FormUrlEncodedContent(new Dictionary<string, string> { ["newPassword"] = "Patient2024" }),
                 ServerData.Basic("changepatient", "Changed2025"));
-            var (appData, dashboard, more) = SignedIn("changepatient");
-            var screen = AppRun.Run(appData, Commands(ShellInstall.Unlock, new[] { ShellInstall.Tap(dashboard, "More"), ShellInstall.Tap(more, "Change password"),
+            var (appData, dashboard, more) = PersonalInstall.SignedIn("changepatient");
+            var screen = AppRun.Run(appData, Commands(AppRun.Unlock, new[] { ShellInstall.Tap(dashboard, "More"), ShellInstall.Tap(more, "Change password"),
                 "type 2 WrongPass1", "type 3 Changed2025", "type 4 Changed2025", "tap 5", "answer ok",
                 "type 2 Patient2024", "tap 5", "answer ok", "type 1 changepatient", "type 2 Changed2025", "tap 3" }));
             Assert.Contains("=== MasterPage > NewPasswordPage ===", screen);
@@ -108,9 +99,9 @@ namespace Jobs.Tests
         [Fact]
         public void J28_LogOut_AfterConfirming()
         {
-            var (appData, dashboard, more) = SignedIn("patient");
+            var (appData, dashboard, more) = PersonalInstall.SignedIn("patient");
             var logOut = new[] { ShellInstall.Tap(dashboard, "More"), ShellInstall.Tap(more, "Log out") };
-            var screen = AppRun.Run(appData, Commands(ShellInstall.Unlock, logOut, new[] { "answer cancel" }, logOut.Skip(1).ToArray(), new[] { "answer Log out" }));
+            var screen = AppRun.Run(appData, Commands(AppRun.Unlock, logOut, new[] { "answer cancel" }, logOut.Skip(1).ToArray(), new[] { "answer Log out" }));
             Assert.Contains("Do you want to log out?", screen);
             Assert.Contains("> answer cancel\n=== MasterPage > MoreOptionPage ===", screen);
             Assert.Contains("=== LoginPage ===", AppRun.Last(screen));

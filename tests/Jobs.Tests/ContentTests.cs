@@ -43,7 +43,7 @@ namespace Jobs.Tests
             using (var server = new OwnServer())
             {
                 AppRun.Run(appData, AppRun.LoginAs("questionpatient", server.Url).Concat(new[] { "wait 5" }).ToArray());
-                screen = AppRun.Run(appData, ShellInstall.Unlock.Concat(new[] { "tap 2", "tap 2", "tap 3", "tap 6",
+                screen = AppRun.Run(appData, AppRun.Unlock.Concat(new[] { "tap 2", "tap 2", "tap 3", "tap 6",
                     "tap 4", "answer ok", "type 2 30", "tap 4", "type 2 7.5", "tap 4", "tap 4", "tap 4", "type 3 Fine", "tap 5", "tap 2" }).ToArray());
             }
 

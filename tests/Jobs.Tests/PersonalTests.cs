@@ -14,13 +14,13 @@ namespace Jobs.Tests
     /// </summary>
     public class PersonalInstall
     {
-        public readonly (string AppData, string Dashboard, string More) Install = SignedIn();
+        public readonly (string AppData, string Dashboard, string More) Install = SignedIn("personalpatient");
 
-        /// <summary>A new install signed in as personalpatient: its folder, and the dashboard and More page of a later start.</summary>
-        public static (string AppData, string Dashboard, string More) SignedIn()
+        /// <summary>A new install signed in as the user: its folder, and the dashboard and More page of a later start.</summary>
+        public static (string AppData, string Dashboard, string More) SignedIn(string user)
         {
             var appData = ShellInstall.NewFolder();
-            AppRun.Run(appData, AppRun.LoginAs("personalpatient").Concat(new[] { "wait 5" }).ToArray());
+            AppRun.Run(appData, AppRun.LoginAs(user).Concat(new[] { "wait 5" }).ToArray());
             var dashboard = AppRun.Last(AppRun.Run(appData, AppRun.Unlock));
             return (appData, dashboard, AppRun.Last(AppRun.Run(appData, AppRun.Unlock.Append(Tap(dashboard, "More")).ToArray())));
         }

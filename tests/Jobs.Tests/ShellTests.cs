@@ -13,9 +13,6 @@ namespace Jobs.Tests
     /// </summary>
     public class ShellInstall
     {
-        /// <summary>The passcode on a later start: its keypad has "Forgot passcode?" as [1], so digit d is [d+1].</summary>
-        public static readonly string[] Unlock = { "tap 2", "tap 4", "tap 6", "tap 8" };
-
         public readonly string AppData = NewFolder(), FirstDashboard, Dashboard, More;
 
         public ShellInstall() : this("shellpatient", moreOnCopy: false) { }
@@ -25,8 +22,8 @@ namespace Jobs.Tests
         {
             // The first log-in syncs the rest in the background: wait for it, so later starts show it all.
             FirstDashboard = AppRun.Last(AppRun.Run(AppData, AppRun.LoginAs(user).Concat(new[] { "wait 5" }).ToArray()));
-            Dashboard = AppRun.Last(AppRun.Run(AppData, Unlock));
-            More = AppRun.Last(moreOnCopy ? Run(Tap(Dashboard, "More")) : AppRun.Run(AppData, Unlock.Concat(new[] { Tap(Dashboard, "More") }).ToArray()));
+            Dashboard = AppRun.Last(AppRun.Run(AppData, AppRun.Unlock));
+            More = AppRun.Last(moreOnCopy ? Run(Tap(Dashboard, "More")) : AppRun.Run(AppData, AppRun.Unlock.Concat(new[] { Tap(Dashboard, "More") }).ToArray()));
         }
 
         public static string NewFolder() => Path.Combine(Path.GetTempPath(), "jobs-shell-" + Guid.NewGuid().ToString("N"));
@@ -45,7 +42,7 @@ namespace Jobs.Tests
             var copy = NewFolder();
             Directory.CreateDirectory(copy);
             foreach (var file in Directory.GetFiles(AppData)) File.Copy(file, Path.Combine(copy, Path.GetFileName(file)));
-            return AppRun.Run(copy, Unlock.Concat(commands).ToArray());
+            return AppRun.Run(copy, AppRun.Unlock.Concat(commands).ToArray());
         }
     }
 
@@ -72,9 +69,9 @@ namespace Jobs.Tests
                 "tap 1", "tap 1",                    // its text, and back
                 "toggle 2", "toggle 4", "tap 5",     // grant both, Next: synced, dashboard
                 "wait 5" }).ToArray());
-            var dashboard = AppRun.Last(AppRun.Run(appData, ShellInstall.Unlock));
+            var dashboard = AppRun.Last(AppRun.Run(appData, AppRun.Unlock));
             // More > Consents (the consent page itself, outside the shell): revoking research asks a reason.
-            var revoked = AppRun.Run(appData, ShellInstall.Unlock.Concat(new[] { Tap(dashboard, "More"), Tap(_install.More, "Consents"),
+            var revoked = AppRun.Run(appData, AppRun.Unlock.Concat(new[] { Tap(dashboard, "More"), Tap(_install.More, "Consents"),
                 "toggle 4", "type 2 I changed my mind", "tap 3", "tap 5" }).ToArray());
 
             Assert.Contains("Please grant the required consent.", granted);
