@@ -336,6 +336,12 @@ namespace TalmeDor.UK.BusinessLogic
             try
             {
                 var loginId = await new SecureStorageService().Retrieve("AccessTokenKey");
+                if (string.IsNullOrWhiteSpace(loginId))
+                {
+                    result.ErrorCode = ErrorCodes.InputError;
+                    return;
+                }
+
                 var enveloper = await PerformSmsVerificationServiceAsync(loginId, verificationCode, httpClient).ConfigureAwait(false);
                 result.ErrorCode = enveloper.ErrorCode;
                 if (result.ErrorCode == ErrorCodes.NoError)
