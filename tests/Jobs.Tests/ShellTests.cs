@@ -138,16 +138,20 @@ namespace Jobs.Tests
         {
             // A push for the to-dos (menu key M2) arrives with the app in the background; tapping it opens the to-dos.
             // A push naming the chat page (M45) and a conversation (its provider's chat id) opens that conversation;
-            // Back goes to the dashboard.
-            var screen = _install.Run("push title=To-dos message=You have a new to-do category=M2 notificationID=7", "sleep", "notification 7",
-                "push title=New message=Hello category=M45 notificationIdentifier=P501 notificationID=8", "sleep", "notification 8", "back");
+            // Back goes to the dashboard. A notification tapped while that conversation is shown opens its own page.
+            const string toDosPush = "push title=To-dos message=You have a new to-do category=M2 notificationID=";
+            const string chatPush = "push title=New message=Hello category=M45 notificationIdentifier=P501 notificationID=";
+            var screen = _install.Run(toDosPush + 7, "sleep", "notification 7", chatPush + 8, "sleep", "notification 8",
+                toDosPush + 9, "notification 9", chatPush + 10, "notification 10", "back");
             var steps = screen.Split("\n> ");
             var toDos = steps.First(step => step.StartsWith("notification 7\n"));
             var chat = steps.First(step => step.StartsWith("notification 8\n"));
+            var toDosOverChat = steps.First(step => step.StartsWith("notification 9\n"));
 
             Assert.Contains("(notification 7: To-dos - You have a new to-do)", screen);
             Assert.Contains("=== MasterPage > TasksListPage ===\nTo-dos\n[1] Open", toDos);
             Assert.Contains("=== MasterPage > ChatPage ===\n[1] Back\nAC\nAnna Clark\n  [2] Hello, your sleep test is booked. |", chat);
+            Assert.Contains("=== MasterPage > TasksListPage ===\nTo-dos\n[1] Open", toDosOverChat);
             Assert.StartsWith("=== MasterPage > DashboardPage ===\nHome\n[1] TO-DOS", AppRun.Last(screen));
         }
 

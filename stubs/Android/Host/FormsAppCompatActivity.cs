@@ -1,6 +1,9 @@
 // Stand-in of Xamarin.Forms.Platform.Android.FormsAppCompatActivity: the activity that hosts a
 // Xamarin.Forms Application. It keeps the App that LoadApplication hands over (the host's screen
-// shows its pages) and turns the activity lifecycle into the App's Start, Sleep and Resume.
+// shows its pages) and turns the activity lifecycle into the App's Start, Sleep and Resume, and,
+// as AppCompat does by default, into Disappearing and Appearing of the pages on screen.
+using AppCompat = Xamarin.Forms.PlatformConfiguration.AndroidSpecific.AppCompat.Application;
+
 namespace Xamarin.Forms.Platform.Android
 {
     public class FormsAppCompatActivity : AndroidX.AppCompat.App.AppCompatActivity
@@ -13,6 +16,9 @@ namespace Xamarin.Forms.Platform.Android
 
         public static int TabLayoutResource { get; set; }
         public static int ToolbarResource { get; set; }
+
+        /// <summary>Host hook (not in Xamarin.Forms): the screen sends its pages Appearing (true) or Disappearing (false).</summary>
+        public static event System.Action<bool> PagesShown;
 
         /// <summary>The Application given to LoadApplication.</summary>
         public Application LoadedApplication { get; private set; }
@@ -45,11 +51,13 @@ namespace Xamarin.Forms.Platform.Android
         {
             base.OnResume();
             SetState(LifecycleState.OnResume);
+            if (LoadedApplication != null && AppCompat.GetSendAppearingEventOnResume(LoadedApplication)) PagesShown?.Invoke(true);
         }
 
         protected override void OnPause()
         {
             base.OnPause();
+            if (LoadedApplication != null && AppCompat.GetSendDisappearingEventOnPause(LoadedApplication)) PagesShown?.Invoke(false);
             SetState(LifecycleState.OnPause);
         }
 

@@ -1,9 +1,9 @@
 // Part of the start program (stubs/Android/Start), no Android type: what the phone's screen does
 // for Xamarin.Forms, as text. It finds the visible pages (through navigation, tabbed, carousel and
 // flyout pages, pages kept in a page's InternalChildren, the modal stack and the popup stack), gives
-// them a phone-sized layout, sends Appearing/Disappearing as pages come and go, and writes them as
-// lines: texts, and the controls a person can use, numbered, which the commands then act on through
-// the controls themselves.
+// them a phone-sized layout, sends Appearing/Disappearing as pages come and go and as the activity
+// pauses and resumes, and writes them as lines: texts, and the controls a person can use, numbered,
+// which the commands then act on through the controls themselves.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -28,7 +28,11 @@ namespace Stubs.Android.Start
         private Application _app;
         private int _quietDepth;
 
-        public Screen(Dialogs dialogs) { Dialogs = dialogs; }
+        public Screen(Dialogs dialogs)
+        {
+            Dialogs = dialogs;
+            FormsAppCompatActivity.PagesShown += OnActivityShown;
+        }
 
         public Dialogs Dialogs { get; }
 
@@ -57,11 +61,7 @@ namespace Stubs.Android.Start
                 _app = Application.Current;
                 _app.DescendantAdded += (sender, e) => { if (e.Element is ScrollView scroll) AnswerScrolls(scroll); };
             }
-            var visible = new List<Page>();
-            var root = RootPage;
-            if (root != null) CollectPages(root, visible);
-            foreach (var popup in PopupNavigation.PopupStack) CollectPages(popup, visible);
-
+            var visible = VisiblePages();
             foreach (var page in visible)
             {
                 EnablePlatform(page);
@@ -74,6 +74,24 @@ namespace Stubs.Android.Start
             foreach (var parent in come.Select(p => p.Parent).OfType<Page>().Distinct().ToList()) parent.ForceLayout();
             foreach (var page in come) { _shown.Add(page); page.SendAppearing(); }
             return gone.Count + come.Count > 0;
+        }
+
+        /// <summary>The activity paused (false): the pages on screen disappear, inner first; it resumed (true): those still there appear again.</summary>
+        private void OnActivityShown(bool resumed)
+        {
+            var pages = VisiblePages().Where(_shown.Contains).ToList();
+            if (resumed) pages.ForEach(page => page.SendAppearing());
+            else Enumerable.Reverse(pages).ToList().ForEach(page => page.SendDisappearing());
+        }
+
+        /// <summary>The pages on screen: the root page's, then the popups', outer first.</summary>
+        private static List<Page> VisiblePages()
+        {
+            var visible = new List<Page>();
+            var root = RootPage;
+            if (root != null) CollectPages(root, visible);
+            foreach (var popup in PopupNavigation.PopupStack) CollectPages(popup, visible);
+            return visible;
         }
 
         /// <summary>The visible pages under page, outer first (what Android attaches renderers for).</summary>
