@@ -161,14 +161,14 @@ namespace TalmeDor.UK
             {
                 _tabGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(Convert.ToDouble(Preferences.Get("ScreenWidth", 0D)) / _appointmentsData.TaskResourceKeys.Count) });
                 _tabGrid.Children.Add(GenerateTabsContent(_appointmentsData.TaskResourceKeys[index], index), index, 0);
-                // Only the first tab starts selected. Its bar is 3 high in the enabled color, and
-                // the other bars are 0 high.
+                // Only the stored selected tab starts selected. Its bar is 3 high in the enabled
+                // color, and the other bars are 0 high.
                 _tabGrid.Children.Add(new BoxView
                 {
-                    HeightRequest = index == 0 ? 3 : 0,
+                    HeightRequest = index == _selectedTabIndex ? 3 : 0,
                     VerticalOptions = LayoutOptions.End,
                     HorizontalOptions = LayoutOptions.FillAndExpand,
-                    Color = index == 0 ? Color.FromHex(Application.Current.Resources["TabEnabledColor"].ToString()) : Color.FromHex(Application.Current.Resources["TabDisabledColor"].ToString())
+                    Color = index == _selectedTabIndex ? Color.FromHex(Application.Current.Resources["TabEnabledColor"].ToString()) : Color.FromHex(Application.Current.Resources["TabDisabledColor"].ToString())
                 }, index, 1);
             }
             // As the list header, the tabs survive the ItemsSource resets made on each reload.
@@ -192,7 +192,7 @@ namespace TalmeDor.UK
         {
             var returnResult = new CYVIVANLabel
             {
-                Style = (index == 0) ? (Style)Application.Current.Resources["selectedTabStyle"] : (Style)Application.Current.Resources["TabSmallLabelStyle"],
+                Style = (index == _selectedTabIndex) ? (Style)Application.Current.Resources["selectedTabStyle"] : (Style)Application.Current.Resources["TabSmallLabelStyle"],
                 StyleId = resourceData.Key,
                 Text = resourceData.Value,
                 HeightRequest = 55
