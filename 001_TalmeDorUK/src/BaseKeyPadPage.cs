@@ -185,8 +185,9 @@ namespace TalmeDor.UK
 		{
 			// When the app resumes with a full code that was never checked, the check for the
 			// current page runs again.
-			if (this._code.Length == this._noOfDots)
+			if (!this._isClicked && this._code.Length == this._noOfDots)
 			{
+				this._isClicked = true;
 				switch (this._pageName)
 				{
 					case "SetPasscodePageKey":
@@ -201,6 +202,8 @@ namespace TalmeDor.UK
 						await this.VerifySmsAsync();
 						break;
 				}
+
+				this._isClicked = false;
 			}
 		}
 
