@@ -222,11 +222,11 @@ namespace TalmeDor.UK
         /// <param name="isButtonClick">Flag which indicates whether validation is done while button click or on text change event</param>
         public void ValidateControl(bool isButtonClick = false)
         {
-            // Only a required control can fail; it checks the date picker alone, so it needs a
-            // date picker to exist even in Time mode.
+            // Only a required control can fail; it checks the date picker alone, so a control
+            // without a date picker (Time mode) passes.
             if (_resourceData.IsRequired)
             {
-                if (!_datePicker.NullableDate.HasValue)
+                if (_datePicker != null && !_datePicker.NullableDate.HasValue)
                 {
                     _errorLabel.Text = string.Format(GetResourceValueByKey("IsRequiredKey"), _resourceData.ResourceValue);
                     _errorLabel.IsVisible = true;
