@@ -30,16 +30,14 @@ namespace TalmeDor.UK
         /// </summary>
         public CYVIVANAdvanceEditor()
         {
-            // Each instance creates its own Text property and binds it to the editor's Text, so
-            // changes flow through OnPropertyChanged.
-            TextProperty = BindableProperty.Create(propertyName: "Text", returnType: typeof(string), declaringType: typeof(CYVIVANAdvanceEntry), defaultValue: default(string), defaultBindingMode: BindingMode.TwoWay);
-
             _hasHeader = true;
             _validationError = new EditorValidationBehavior();
-            // Default height is 100; CreateEditor reads it now, so later EditorHeight values do
-            // not resize the editor.
+            // Default height is 100; CreateEditor reads it now, and later EditorHeight values
+            // resize the editor through the property setter.
             _editorHeight = 100;
             CreateEditor();
+            // The Text property is bound to the editor's Text, so changes flow through
+            // OnPropertyChanged.
             SetBinding(TextProperty, new Binding { Source = _editor, Path = "Text" });
 
             _errorLabel = new CYVIVANLabel
@@ -93,7 +91,7 @@ namespace TalmeDor.UK
         /// <summary>
         /// Bindable property for Editor
         /// </summary>
-        public readonly BindableProperty TextProperty = null;
+        public static readonly BindableProperty TextProperty = BindableProperty.Create(propertyName: "Text", returnType: typeof(string), declaringType: typeof(CYVIVANAdvanceEditor), defaultValue: default(string), defaultBindingMode: BindingMode.TwoWay);
         /// <summary>
         /// CYVIVANEditor used in the control
         /// </summary>
@@ -114,7 +112,7 @@ namespace TalmeDor.UK
         public double EditorHeight
         {
             get { return _editorHeight; }
-            set { _editorHeight = value; }
+            set { _editorHeight = value; _editor.HeightRequest = value; }
         }
 
         /// <summary>
