@@ -15,10 +15,10 @@ namespace TalmeDor.UK
     public abstract class CYVIVANBaseAdvanceContentView : ContentView
     {
         /// <summary>
-        /// An instance field, not static, so each control registers its own IsValid property
-        /// object; TwoWay lets a bound view model read the result back.
+        /// A public static field, so all controls share one IsValid property object that markup
+        /// can find; TwoWay lets a bound view model read the result back.
         /// </summary>
-        protected readonly BindableProperty IsValidProperty = BindableProperty.Create(nameof(IsValid), typeof(bool), typeof(CYVIVANBaseAdvanceContentView), default(bool), BindingMode.TwoWay);
+        public static readonly BindableProperty IsValidProperty = BindableProperty.Create(nameof(IsValid), typeof(bool), typeof(CYVIVANBaseAdvanceContentView), default(bool), BindingMode.TwoWay);
 
         protected ResourceModel _resourceData;
         protected ResourceDTO _resourceDTO;
