@@ -129,7 +129,7 @@ namespace TalmeDor.UK
                 case nameof(FrameBackgroundColor):
                     {
                         // An empty or unparsable hex string is not guarded here.
-                        BackgroundColor = Color.FromHex(FrameBackgroundColor);
+                        BackgroundColor = FrameBackgroundColor == null ? Color.Default : Color.FromHex(FrameBackgroundColor);
                         break;
                     }
                 case nameof(TextColor):
