@@ -100,8 +100,9 @@ namespace TalmeDor.UK
                 }
                 else if (_listData.RecordCount == -1)
                 {
-                    // A height of 0 hides the rows, so only the footer shows.
-                    _chatListView.HeightRequest = 0;
+                    // With no rows, the list sizes itself and shows only the footer.
+                    _chatListView.HeightRequest = -1;
+                    _chatListView.ItemsSource = null;
                     _chatListView.Footer = new NoResultView("no-chat-icon.svg", listData.ErrorDescription);
                     this.Children.Add(_chatListView);
                 }
