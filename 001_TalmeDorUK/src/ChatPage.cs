@@ -60,7 +60,7 @@ namespace TalmeDor.UK
 
         private string _mediaAttachmentCancelText;
 
-        private readonly CancellationTokenSource _serviceCallCancellationToken = new CancellationTokenSource();
+        private CancellationTokenSource _serviceCallCancellationToken = new CancellationTokenSource();
 
         private readonly string _userChatID;
 
@@ -233,6 +233,17 @@ namespace TalmeDor.UK
             // after it (the dashboard on Back) load as usual.
             App.NotificationTarget = string.Empty;
 
+            if (_serviceCallCancellationToken.IsCancellationRequested)
+            {
+                _serviceCallCancellationToken = new CancellationTokenSource();
+            }
+
+            // Attached before the load, so a load that fails and pops the page (OnDisappearing
+            // detaches it again) leaves no live handler behind.
+            _autoRefreshTimer.Elapsed -= RefreshListAsync;
+
+            _autoRefreshTimer.Elapsed += RefreshListAsync;
+
             // The gate is created and completed before the timer starts, so the first Elapsed tick
             // always finds a task to await. RefreshListAsync and LoadMoreButtonClicked each wait
             // on the current task before replacing it, which keeps a refresh and a load-more from
@@ -347,6 +358,8 @@ namespace TalmeDor.UK
                     await DisplayMessageAsync("ErrorWhileRetrvingRecordsKey");
 
                     await MasterPage.Instance.PopPageAsync();
+
+                    App.ShowBusyIndicator = false;
 
                     // This returns true so that the gate completes and any waiting refresh is not
                     // left blocked.
@@ -654,8 +667,8 @@ namespace TalmeDor.UK
 
         private async Task<bool> RefreshData()
         {
-            // The sync and fetch run off the UI thread. The collection and ItemsSource are still
-            // changed from inside this task.
+            // The sync and fetch run off the UI thread. The collection and ItemsSource are read
+            // and changed on the main thread.
             await Task.Run(async () =>
             {
                 var serviceResult = await SyncDataAsync(DataSyncFor.RefreshData, Pages.ChatDetailPage, ServiceSyncGroups.None, true, _serviceCallCancellationToken);
@@ -664,7 +677,7 @@ namespace TalmeDor.UK
                 {
                     // Only messages newer than the highest ID already shown are requested. An
                     // empty list uses 0, which requests from the start.
-                    var lastMessageID = _messagesToBeDisplayed.Count > 0 ? _messagesToBeDisplayed.Max(x => x.MessageID) : 0;
+                    var lastMessageID = await Device.InvokeOnMainThreadAsync(() => _messagesToBeDisplayed.Count > 0 ? _messagesToBeDisplayed.Max(x => x.MessageID) : 0);
 
                     var newMessages = new ChatDTO();
 
@@ -679,12 +692,15 @@ namespace TalmeDor.UK
                             _conversationID = newMessages.Chats[0].ConversationId;
                         }
 
-                        foreach (var singleMessage in newMessages.Chats)
+                        await Device.InvokeOnMainThreadAsync(() =>
                         {
-                            _messagesToBeDisplayed.Add(singleMessage);
-                        }
+                            foreach (var singleMessage in newMessages.Chats)
+                            {
+                                _messagesToBeDisplayed.Add(singleMessage);
+                            }
 
-                        _conversationListView.ItemsSource = _messagesToBeDisplayed;
+                            _conversationListView.ItemsSource = _messagesToBeDisplayed;
+                        });
 
                         // Messages are marked read only after they have been added to the display.
                         await _chatService.UpdateReadStatusAsync(_userChatID, newMessages);
