@@ -64,6 +64,11 @@ namespace TalmeDor.UK
         /// Property to hold close button visibility
         /// </summary>         
         private bool _showCloseButton;
+
+        /// <summary>
+        /// Identifies the countdown that is currently allowed to run
+        /// </summary>
+        private int _timerVersion;
         #endregion Controls
         /// <summary>
         /// Constructor to initialize PopUp
@@ -228,6 +233,7 @@ namespace TalmeDor.UK
             // The labels show 00:00 before the popups are dismissed.
             _minLabel.Text = "00";
             _secLabel.Text = "00";
+            _timerVersion++;
             Navigation.PopAllPopupAsync();
         }
 
@@ -244,8 +250,13 @@ namespace TalmeDor.UK
 
             // The callback runs once a second. Returning true keeps it running and returning false
             // stops it.
+            int version = ++_timerVersion;
             Device.StartTimer(TimeSpan.FromSeconds(1), () =>
             {
+                if (version != _timerVersion)
+                {
+                    return false;
+                }
                 // While seconds remain, only the seconds label counts down. For example, 02:10
                 // becomes 02:09.
                 if (seconds >= 1)
