@@ -350,6 +350,13 @@ namespace TalmeDor.UK
             var dashboardSettingsService = new DashboardSettingsService();
             await dashboardSettingsService.GetDashboardSettingsAsync(this._dashboardPageData, "DashboardPageGroup");
 
+            this._mainBodyGrid.Children.Clear();
+            this._mainBodyGrid.RowDefinitions.Clear();
+            if (this._addObservationBtn != null)
+            {
+                this._masterGrid.Children.Remove(this._addObservationBtn);
+            }
+
             // Tiles render only on success with at least one setting; otherwise a single
             // NoResultView shows the error description.
             if (this._dashboardPageData.ErrorCode == ErrorCodes.NoError && this._dashboardPageData.DashboardSettings?.Count > 0)
