@@ -98,6 +98,9 @@ namespace TalmeDor.UK
                     // one group; with zero groups the index is -1, and DisplayValues then does
                     // nothing.
                     _selectedGroupIndex = _diaryData.DiaryGroups.Count - 1;
+                    _diaryListView.ItemTapped -= _diaryListView_ItemTapped;
+                    _previousDate.Clicked -= OnPreviousTapAsync;
+                    _nextDate.Clicked -= OnNextTapAsync;
                     _diaryListView.ItemTapped += _diaryListView_ItemTapped;
                     _previousDate.Clicked += OnPreviousTapAsync;
                     _nextDate.Clicked += OnNextTapAsync;
@@ -185,8 +188,11 @@ namespace TalmeDor.UK
                     // _dateGrid goes in row 2 of the tab grid, under the labels (row 0) and
                     // underline bars (row 1), spanning two columns. It is only added when the day
                     // view has groups to page through.
-                    _tabGrid.Children.Add(_dateGrid, 0, 2);
-                    Grid.SetColumnSpan(_dateGrid, 2);
+                    if (!_tabGrid.Children.Contains(_dateGrid))
+                    {
+                        _tabGrid.Children.Add(_dateGrid, 0, 2);
+                        Grid.SetColumnSpan(_dateGrid, 2);
+                    }
                     _diaryListView.GroupHeaderTemplate = _dayView;
                 }
                 // Grouping is switched off while DisplayValues swaps ItemsSource, then switched
