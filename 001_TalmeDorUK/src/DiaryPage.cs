@@ -130,6 +130,7 @@ namespace TalmeDor.UK
                     // always has a valid EntryID.
                     TapGestureRecognizer removeDiary = new TapGestureRecognizer();
                     removeDiary.Tapped += OnRemoveDiaryClicked;
+                    _removeDiary.GestureRecognizers.Clear();
                     _removeDiary.GestureRecognizers.Add(removeDiary);
                 }
                 else
@@ -464,7 +465,9 @@ namespace TalmeDor.UK
         {
             // The mood grid is built here rather than in LoadUI because its icon list comes from
             // settings, which are only loaded in OnAppearing. It shares row 5 with the mood label
-            // and is right-aligned.
+            // and is right-aligned. The grid from an earlier full appearance is removed first.
+            if (_moodLayout != null)
+                _bodyGrid.Children.Remove(_moodLayout);
             Grid moodLayout = RenderMoodLayout();
             _bodyGrid.Children.Add(moodLayout, 0, 5);
             Grid.SetColumnSpan(moodLayout, 2);
