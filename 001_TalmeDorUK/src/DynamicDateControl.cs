@@ -51,7 +51,7 @@ namespace TalmeDor.UK
             };
 
             // Placeholder falls back from Placeholder to Format; only when both are blank does the
-            // display format default to "dd/mm/yyyy".
+            // display format default to "dd/MM/yyyy".
             if (!string.IsNullOrWhiteSpace(control.Placeholder))
                 _datePicker.Placeholder = control.Placeholder;
 
@@ -61,7 +61,7 @@ namespace TalmeDor.UK
             else
             {
                 _datePicker.Placeholder = "dd/mm/yyyy";
-                _datePicker.Format = "dd/mm/yyyy";
+                _datePicker.Format = "dd/MM/yyyy";
             }
 
             // An unparsable QuestionValue is ignored and the picker keeps its default date and
