@@ -17,6 +17,7 @@ namespace TalmeDor.UK
         CYVIVANDatePicker _datePicker;
         CYVIVANTimePicker _timePicker;
         string _controlName;
+        bool _isTimeSet;
 
         public View RenderControl(ControlModel control)
         {
@@ -112,19 +113,19 @@ namespace TalmeDor.UK
             }
             else
             {
-                // This fallback literal is also the "no time chosen" marker tested in
-                // GetControlNameAndValue.
                 _timePicker.Placeholder = "hh:mm tt";
                 _timePicker.Format = "hh:mm tt";
             }
+            // A time the user picks marks the answer as set; a prefilled time sets it below.
+            _timePicker.PropertyChanged += (sender, e) => _isTimeSet |= e.PropertyName == TimePicker.TimeProperty.PropertyName;
 
             DateTime questionValue1;
             if (!string.IsNullOrWhiteSpace(control.QuestionValue)
                 && DateTime.TryParse(control.QuestionValue, out questionValue1))
             {
                 _timePicker.Time = questionValue1.TimeOfDay;
-                // Showing the stored time as the placeholder also moves it off "hh:mm tt", so the
-                // answer counts as set.
+                // Set here too, since a prefilled midnight does not change Time.
+                _isTimeSet = true;
                 _timePicker.Placeholder = questionValue1.ToString(_timePicker.Format);
                 if (!string.IsNullOrWhiteSpace(control.QuestionValue))
                 {
@@ -152,9 +153,8 @@ namespace TalmeDor.UK
 
         public KeyValuePair<string, string> GetControlNameAndValue()
         {
-            // Counts as answered only if a date is set and the time placeholder no longer holds
-            // the default pattern; a placeholder or Format2 given from the server never equals it.
-            return _datePicker.NullableDate != null && _timePicker.Placeholder != "hh:mm tt" ?
+            // Counts as answered only if a date is set and a time was prefilled or picked.
+            return _datePicker.NullableDate != null && _isTimeSet ?
                     new KeyValuePair<string, string>(_controlName, _datePicker.Date.AddTicks(_timePicker.Time.Ticks).ToUniversalTime().ToString("yyyy-MM-ddTHH:mm:ss.fffZ")) :
                     new KeyValuePair<string, string>(_controlName, string.Empty);
         }
