@@ -55,6 +55,8 @@ namespace TalmeDor.UK
 
             App.ShowBusyIndicator = false;
 
+            this._pageLayout.Children.Clear();
+
             // On any error code nothing is rendered and no page id is stored, so a later post
             // would carry a null PageId.
             if (controlData.ErrorCode == Enums.ErrorCodes.NoError)
