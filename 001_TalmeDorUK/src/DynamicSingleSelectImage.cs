@@ -48,7 +48,8 @@ namespace TalmeDor.UK
                 Range = control.ValidationRange,
                 ItemsSource = _listValues.Select(x => x.ImageValue),
                 SelectedIndex = _listValues.FindIndex(x => x.IsSelected),
-                Validations = new DynamicValidations().AddValidations(control)
+                Validations = new DynamicValidations().AddValidations(control),
+                IsEnabled = !control.IsReadOnly
             };
 
             if (_singleSelect.Validations.Count > 0)
