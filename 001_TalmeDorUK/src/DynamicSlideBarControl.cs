@@ -183,7 +183,7 @@ namespace TalmeDor.UK
             // Snaps the slider back to the rounded value; min is not used in the rounding.
             this._sliAnswer.Value = steps*step;
             
-            return (steps*step).ToString();
+            return (steps*step).ToString(CultureInfo.GetCultureInfo("en-US"));
         }
     }
 }
