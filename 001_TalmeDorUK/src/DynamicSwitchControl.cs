@@ -16,8 +16,7 @@ namespace TalmeDor.UK
 
 
         /// <summary>
-        /// switchValue changes only on Toggled, so a prefilled switch left untouched reports
-        /// "False".
+        /// switchValue is seeded from the prefilled state and updated on Toggled.
         /// </summary>
         public KeyValuePair<string, string> GetControlNameAndValue()
         {
@@ -44,6 +43,7 @@ namespace TalmeDor.UK
             // The saved answer is numeric: "0" is off, any other integer is on; non-numeric text
             // throws.
             switchControl.IsToggled = string.IsNullOrWhiteSpace(control.QuestionValue) ? false : Convert.ToBoolean(Convert.ToInt32(control.QuestionValue));
+            switchValue = switchControl.IsToggled;
             switchControl.Effects.Add(new SwitchColorEffect());
             switchControl.Toggled += OnOffSwitch_Toggled;
 
