@@ -13,20 +13,20 @@ namespace TalmeDor.UK
     {
         CYVIVANTimePicker _timePicker;
         string _controlname;
+        bool _isTimeSet;
 
         /// <summary>
-        /// While the placeholder is still the default "hh:mm tt" no time was prefilled, so an empty
-        /// answer is returned.
+        /// Until a time is prefilled or picked, an empty answer is returned.
         /// </summary>
         public KeyValuePair<string, string> GetControlNameAndValue()
         {
-            if (_timePicker.Placeholder == "hh:mm tt")
+            if (!_isTimeSet)
             {
                 return new KeyValuePair<string, string>(_controlname, string.Empty);
             }
 
             // The time is treated as local and converted to UTC before formatting as HH:mm.
-            var value = new DateTime(_timePicker.Time.Ticks);
+            var value = DateTime.Today.Add(_timePicker.Time);
             value = value.ToUniversalTime();
             return new KeyValuePair<string, string>(_controlname, value.ToString("HH:mm"));
         }
@@ -61,6 +61,8 @@ namespace TalmeDor.UK
                 _timePicker.Placeholder = "hh:mm tt";
                 _timePicker.Format = "hh:mm tt";
             }
+            // A time the user picks marks the answer as set; a prefilled time sets it below.
+            _timePicker.PropertyChanged += (sender, e) => _isTimeSet |= e.PropertyName == TimePicker.TimeProperty.PropertyName;
 
 
 
@@ -69,7 +71,8 @@ namespace TalmeDor.UK
             if (!string.IsNullOrWhiteSpace(control.QuestionValue) && DateTime.TryParse(control.QuestionValue, out DateTime dateTime))
             {
                 this._timePicker.Time = dateTime.TimeOfDay;
-                // Replacing the placeholder with the formatted time marks the answer as prefilled.
+                // Set here too, since a prefilled midnight does not change Time.
+                _isTimeSet = true;
                 this._timePicker.Placeholder = dateTime.ToString(this._timePicker.Format);
 
                 if (!string.IsNullOrWhiteSpace(control.QuestionValue))
