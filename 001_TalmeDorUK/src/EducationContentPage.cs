@@ -26,6 +26,7 @@ namespace TalmeDor.UK
         private CYVIVANLabel _titleLabel;
         private CYVIVANLabel _subTitleLabel;
         private StackLayout _titleStack;
+        private PDFWebView _pdfView;
         private Enums.ContentItemTypes _contentType;
         private readonly string _educationId;
         private string _pageTitle;
@@ -286,6 +287,7 @@ namespace TalmeDor.UK
                         // stack; the title stack is only added when there is a title or subtitle.
                         this._mainGrid.Children.Remove(this._educationContentView);
                         this._mainGrid.Children.Add(this._educationContentView, 0, 0);
+                        this._mainGrid.Children.Remove(this._titleStack);
                         this._mainGrid.Children.Add(this._titleStack, 0, 1);
                     }
 
@@ -349,6 +351,12 @@ namespace TalmeDor.UK
                     FileName = base64String,
                     HeightRequest = Xamarin.Essentials.Preferences.Get("ScreenHeight", 0.0) * 0.70
                 };
+                if (this._pdfView != null)
+                {
+                    this._mainGrid.Children.Remove(this._pdfView);
+                }
+
+                this._pdfView = pdfView;
                 this._mainGrid.Children.Remove(this._educationContentView);
                 this._mainGrid.Children.Add(pdfView, 0, 0);
             }
