@@ -89,6 +89,12 @@ namespace TalmeDor.UK
 
             _listView.On<iOS>().SetSeparatorStyle(SeparatorStyle.FullWidth);
 
+            // The dashboard block sizes itself from the row height, so it keeps the style's value.
+            if (_noOfRecordsToDesplay > -1)
+            {
+                _listView.ClearValue(ListView.RowHeightProperty);
+            }
+
             if (string.IsNullOrWhiteSpace(_educationCategory))
             {
                 _listView.GroupDisplayBinding = new Binding("Title");
@@ -183,8 +189,9 @@ namespace TalmeDor.UK
                     };
                 }
 
-                // These handlers are added on every render, so repeated renders attach them more
-                // than once.
+                // These handlers are attached on every render, replacing any earlier ones.
+                _searchBar.TextChanged -= OnEducationSearch;
+                _listView.ItemTapped -= OnEducationContentClick;
                 _searchBar.TextChanged += OnEducationSearch;
                 _listView.ItemTapped += OnEducationContentClick;
             }
