@@ -85,8 +85,10 @@ namespace TalmeDor.UK
             {
                 ItemTemplate = new DataTemplate(typeof(FileViewCell));
                 ItemsSource = _patientFilesData?.Files;
-                // This handler is added on each successful render; it is removed again only by
-                // UnLoadUIData.
+                Footer = GenericMethods.GetPlatformSpecificValue("");
+                // This handler is attached once per successful render, replacing any earlier one;
+                // it is also removed by UnLoadUIData.
+                ItemTapped -= OnFileClickAsync;
                 ItemTapped += OnFileClickAsync;
 
                 if (_patientFilesData.RecordCount > -1)
@@ -96,6 +98,10 @@ namespace TalmeDor.UK
                     // height of 240.
                     HeightRequest = _patientFilesData.Files.Count * RowHeight +
                        Convert.ToInt32(Application.Current.Resources["ListView1RowHeightStyle"]);
+                }
+                else
+                {
+                    HeightRequest = -1;
                 }
             }
             else
