@@ -594,7 +594,7 @@ namespace TalmeDor.UK
         {
             // The screen is measured again before the styles load, because the styles use the
             // stored screen size.
-            await CalculateScreenDimensionsAsync().ConfigureAwait(false);
+            await CalculateScreenDimensionsAsync().ConfigureAwait(true);
 
             ResourceDictionary resourceDictionaryObj = await new AppStyles().LoadAppControlStyles();
             // An empty or null style dictionary is not applied, and the restart page is shown
