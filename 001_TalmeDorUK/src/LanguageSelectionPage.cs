@@ -329,13 +329,12 @@ namespace TalmeDor.UK
         {
             // The count of stored texts for the chosen language decides whether a switch can go
             // ahead offline.
+            // The button is disabled before checking and saving so repeated taps cannot start a
+            // second save.
+            this._actionButton.IsEnabled = false;
             var recordCount = await new ResourceService().CheckResourcesBasedOnLanguage(this._languageSelected);
             if (CheckInternetConnection() || recordCount > 0)
             { 
-                // The button is disabled before saving so repeated taps cannot start a second
-                // save.
-                this._actionButton.IsEnabled = false;
-
                 BaseDTO _savePreferenceDTO = new BaseDTO();
                 await new UserPreferencesService().SaveSelectedLanguageAsync(this._languageSelected, _savePreferenceDTO);
                 if (_savePreferenceDTO.ErrorCode == ErrorCodes.NoError)
@@ -412,6 +411,7 @@ namespace TalmeDor.UK
                     // An offline message is shown, and the page stays open so another language can
                     // be chosen.
                     await DisplayMessageAsync(StringResources.ARG_ERROR_NO_INTERNET_CONNECTION, true);
+                    this._actionButton.IsEnabled = true;
                 }
             }
 
