@@ -189,6 +189,8 @@ namespace TalmeDor.UK
                     Text = privacyMessageSettingModel.PrivacyMessage
                 };
 
+                _mainStack.Children.Add(privacyMessageLabel);
+
                 // The label is removed once, only for a positive number of seconds; zero or less
                 // keeps it for the life of the page.
                 if (privacyMessageSettingModel.SecondsToShowPrivacyMessage > 0)
