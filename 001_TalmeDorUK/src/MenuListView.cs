@@ -100,6 +100,7 @@ namespace TalmeDor.UK
                     }
 
                     _mainLayout.Children.Add(_listView);
+                    _listView.ItemTapped -= OnListItemClick;
                     _listView.ItemTapped += OnListItemClick;
                 }
                 else
