@@ -222,7 +222,7 @@ namespace TalmeDor.UK
         {
 
 
-            if (target.ToLower().StartsWith("key:"))
+            if (target != null && target.ToLower().StartsWith("key:"))
             {   
                 // Only the text between the first and second colon is used, e.g. "key:M12" gives
                 // "M12".
@@ -236,7 +236,7 @@ namespace TalmeDor.UK
                 grid.IsEnabled        = false;
 
                 // "parent" and "action" targets do not become the remembered last page.
-                if (target.ToLower() != "parent" && target.ToLower() != "action") {
+                if (target?.ToLower() != "parent" && target?.ToLower() != "action") {
                     App.LastPageBeforeSleep = menuKey;
                 }
 
