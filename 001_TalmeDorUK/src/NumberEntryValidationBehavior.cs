@@ -147,7 +147,7 @@ namespace TalmeDor.UK
 									}
 									else
 									{
-										IsValid = false;
+										returnVal = false;
 									}
 								}
 								catch (Exception)
