@@ -285,6 +285,7 @@ namespace TalmeDor.UK
                         App.ShowBusyIndicator = false;
                         return;
                     }
+                    App.ShowBusyIndicator = false;
                     // Error code 917 gets its own message and always closes the page. Any other
                     // error shows the server's description when there is one.
                     if ((int)_currentQuestion.ErrorCode == 917)
@@ -816,7 +817,7 @@ namespace TalmeDor.UK
                         {
                             await DisplayMessageAsync("MandatoryAnswerErrorKey", true, false);
                         }
-                        else
+                        else if (IsAnswerValid())
                         {
                             await GetQuestionnaireAsync(QuestionnaireAction.Finish);
                         }
