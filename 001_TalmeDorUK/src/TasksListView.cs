@@ -49,9 +49,8 @@ namespace TalmeDor.UK
                 ItemTemplate = new DataTemplate(typeof(TaskViewCell)),
                 RefreshCommand = new Command(async () =>
                 {
-                    // The tap handler is detached before reloading because RenderUIAsync attaches
-                    // it again whenever tasks exist. Without this, each pull-to-refresh would add
-                    // one more subscription and a single tap would open the page several times.
+                    // The tap handler is detached before reloading; RenderUIAsync attaches it
+                    // again, once, whenever tasks exist.
                     _taskListView.IsRefreshing = true;
                     await _baseContent.SyncDataAsync(Enums.Pages.TasksListView, false, Enums.ServiceSyncGroups.Todo);
                     _taskListView.ItemTapped -= TaskListviewItemTappedAsync;
@@ -124,6 +123,7 @@ namespace TalmeDor.UK
                 // The list height is fixed to its rows. For example, 4 tasks at a RowHeight of 60
                 // request 240.
                 _taskListView.HeightRequest = _tasksPageData.Tasks.Count * _taskListView.RowHeight;
+                _taskListView.ItemTapped -= TaskListviewItemTappedAsync;
                 _taskListView.ItemTapped += TaskListviewItemTappedAsync;
             }
             else
