@@ -65,6 +65,7 @@ namespace TalmeDor.UK.Droid
                 this.Control.SetAllCaps(false);
                 this.SetColors();
                 ApplyFontAttribute();
+                drawsvg();
             }
             if (e.NewElement != null)
             {
@@ -209,8 +210,8 @@ namespace TalmeDor.UK.Droid
             }
             else if (e.PropertyName == CYVIVANButton.SvgPathProperty.PropertyName)
             {
-                // An SvgPath change only invalidates the view; the background is redrawn only
-                // where drawsvg() is called.
+                // An SvgPath change redraws the SVG background and then invalidates the view.
+                drawsvg();
                 this.Invalidate();
             }
             else if (e.PropertyName == Button.FontAttributesProperty.PropertyName)
