@@ -66,18 +66,20 @@ namespace TalmeDor.UK.Droid
             }
             if (e.NewElement != null)
             {
+                this.Control.CheckedChange -= checkbox_CheckedChange;
+                this.Control.CheckedChange += checkbox_CheckedChange;
                 this.Invalidate();
             }
 
 
-            if (this.Control != null)
+            if (this.Control != null && e.NewElement != null)
             {
                 var imageHelper = new SVGImageHelper();
                 var metrics = imageHelper.GetDisplayMetrics();
                 // Moves the checkbox right by 3.7% of the screen width; on a 1080px-wide screen
                 // that is about 40px.
                 Control.TranslationX = metrics.WidthPixels * 0.037f;
-                // Assumes NewElement is not null whenever Control exists.
+                // NewElement is checked for null above.
                 this.Control.Text = e.NewElement.Text;
                 this.Control.Checked = e.NewElement.Checked;
                 this.Control.SetTextSize(ComplexUnitType.Dip, (float)e.NewElement.FontSize);
