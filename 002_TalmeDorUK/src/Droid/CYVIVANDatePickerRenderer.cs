@@ -64,11 +64,13 @@ namespace TalmeDor.UK.Droid
             {
                 SetDate(Element.NullableDate.Value);
             }
+            Control.Click -= OnPickerClick;
             Control.Click += OnPickerClick;
 
             // No key listener means the keyboard cannot change the text; the date can only come
             // from the dialog.
             Control.KeyListener = null;
+            Control.FocusChange -= OnPickerFocusChange;
             Control.FocusChange += OnPickerFocusChange;
             Control.Enabled = Element.IsEnabled;
             Control.TextChanged += DateView_TextChanged;
