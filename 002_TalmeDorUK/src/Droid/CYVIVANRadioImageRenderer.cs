@@ -36,6 +36,16 @@ namespace TalmeDor.UK.Droid
                 Control.CheckedChange -= radButton_CheckedChange;
             }
 
+            if (e.NewElement == null)
+            {
+                return;
+            }
+
+            if (e.OldElement != null)
+            {
+                Control.CheckedChange += radButton_CheckedChange;
+            }
+
             SVGImageHelper _ImageHelper = new SVGImageHelper();
             DisplayMetrics _displayMetrics = _ImageHelper.GetDisplayMetrics();
 
