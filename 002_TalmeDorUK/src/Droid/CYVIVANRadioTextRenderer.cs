@@ -29,7 +29,7 @@ namespace TalmeDor.UK.Droid
                 base.SetNativeControl(_radButton);
             }
 
-            if (Control != null)
+            if (Control != null && e.NewElement != null)
             {
                 SVGImageHelper _ImageHelper = new SVGImageHelper();
                 DisplayMetrics _displayMetrics = _ImageHelper.GetDisplayMetrics();
@@ -51,9 +51,9 @@ namespace TalmeDor.UK.Droid
                 Control.SetTextColor(e.NewElement.TextColor.ToAndroid());
                 Control.SetBackgroundColor(e.NewElement.BackgroundColor.ToAndroid());
             }
-            // Unhooked after the setup above, so the handler stays attached for a new element only
-            // when the control was just created.
-            if (e.OldElement != null)
+            // Unhooked only when no new element follows, so a reused control keeps updating the
+            // current element.
+            if (e.OldElement != null && e.NewElement == null)
             {
                 Control.CheckedChange -= radButton_CheckedChange;
             }
