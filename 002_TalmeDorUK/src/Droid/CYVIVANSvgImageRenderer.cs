@@ -47,13 +47,13 @@ namespace TalmeDor.UK.Droid
             {
                 // Tint is applied at creation only when no Source is set; later tint changes come
                 // through property change.
-                if (_formsControl.Source == null)
+                if (_formsControl != null && _formsControl.Source == null)
                 {
                     SetTint();
                 }
-                // Invalidate handlers are only swapped when an old element is replaced, not on
-                // first attach.
-                if (e.OldElement != null && e.NewElement != null && Control != null)
+                // Invalidate handlers are moved from the old element to the new one, including
+                // on first attach.
+                if ((e.OldElement != null || e.NewElement != null) && Control != null)
                 {
                     if (e.OldElement != null)
                     {
