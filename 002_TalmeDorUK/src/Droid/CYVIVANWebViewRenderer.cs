@@ -17,10 +17,9 @@ namespace TalmeDor.UK.Droid
     public class CYVIVANWebViewRenderer : WebViewRenderer
     {
         /// <summary>
-        /// Static, so every instance shares it; the fullscreen handlers act on whichever element
-        /// was attached most recently.
+        /// Per instance, so the fullscreen handlers act on the element attached to this renderer.
         /// </summary>
-        static CYVIVANWebView _xwebView;
+        CYVIVANWebView _xwebView;
         AWebView _androidWebkitWebView;
 
         public CYVIVANWebViewRenderer(Context context) : base(context)
@@ -42,7 +41,7 @@ namespace TalmeDor.UK.Droid
 
         void OnExitFullscreenRequested(object sender, EventArgs e)
         {
-            if (_xwebView.ExitFullScreenCommand != null && _xwebView.ExitFullScreenCommand.CanExecute(null))
+            if (_xwebView?.ExitFullScreenCommand != null && _xwebView.ExitFullScreenCommand.CanExecute(null))
             {
                 _xwebView.ExitFullScreenCommand.Execute(null);
                 // Exiting fullscreen clears IsBackHandled, which entering set to true, and returns
@@ -55,7 +54,7 @@ namespace TalmeDor.UK.Droid
 
         async void OnEnterFullscreenRequested(object sender, EnterFullScreenRequestedEventArgs e)
         {
-            if (_xwebView.EnterFullScreenCommand != null && _xwebView.EnterFullScreenCommand.CanExecute(null))
+            if (_xwebView?.EnterFullScreenCommand != null && _xwebView.EnterFullScreenCommand.CanExecute(null))
             {
                 // Orientation is switched before the command runs, so the fullscreen view is shown
                 // in landscape.
