@@ -61,7 +61,7 @@ namespace TalmeDor.UK.Droid
                         Control.SetDisplayedValues(itemSource.ToArray());
                     }
                 }
-                if (Element.SelectedItem != null)
+                if (Element.SelectedItem != null && Element.ItemsSource != null)
                 {
                     // Items are matched by string; a SelectedItem missing from the list gives
                     // index -1.
@@ -101,6 +101,7 @@ namespace TalmeDor.UK.Droid
                     // The range narrows to Count-1 slots before the new array is set, so it never
                     // spans more values than the array holds. With 5 items: 1..4, then the array
                     // of 5, then 0..4.
+                    Control.SetDisplayedValues(null);
                     Control.MinValue = (1);
                     Control.MaxValue = (Element.ItemsSource.Count - 1);
                     Control.SetDisplayedValues(Element.ItemsSource.ToArray());
