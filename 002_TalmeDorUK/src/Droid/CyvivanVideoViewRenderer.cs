@@ -138,12 +138,15 @@ namespace TalmeDor.UK.Droid
         /// </summary>
         public void OnAppSleep()
         {
-            // The call is skipped when no local participant exists yet, meaning the room has not
-            // connected.
+            // Unpublishing is skipped when no local participant exists yet, meaning the room has
+            // not connected.
             if (_localVideoTrack != null)
             {
-                if (_localParticipant == null) return;
-                _localParticipant.PublishTrack(_localVideoTrack);
+                if (_localParticipant != null)
+                    _localParticipant.UnpublishTrack(_localVideoTrack);
+                _localVideoTrack.RemoveRenderer(_localVideoView);
+                _localVideoTrack.Release();
+                _localVideoTrack = null;
             }
         }
 
@@ -152,11 +155,11 @@ namespace TalmeDor.UK.Droid
         /// </summary>
         public void OnAppResume()
         {
-            if (_localVideoTrack != null && _cameraCapturer != null)
+            if (_localVideoTrack == null && _cameraCapturer != null)
             {
-                // A new track is created from the same capturer and replaces the field; the old
-                // track is not released here.
-                _localVideoTrack = LocalVideoTrack.Create(Android.App.Application.Context, true, _cameraCapturer);
+                // A new track is created from the same capturer, on or off as the view asks; the
+                // previous one was released when the app went to sleep.
+                _localVideoTrack = LocalVideoTrack.Create(Android.App.Application.Context, Element?.IsVideoEnabled ?? true, _cameraCapturer);
                 // Draws into whichever view currently shows local video, primary or thumbnail.
                 _localVideoTrack.AddRenderer(_localVideoView);
 
@@ -247,9 +250,8 @@ namespace TalmeDor.UK.Droid
         /// <param name="disposing">Disposing.</param>
         protected override void Dispose(bool disposing)
         {
-            // While the join flag is set the local video track is kept, so the call survives the
-            // renderer being disposed.
-            if (disposing && !Element.IsCallJoinButtonClicked)
+            // The local tracks and camera capturer are released when the renderer is disposed.
+            if (disposing)
             {
                 if (_localVideoTrack != null)
                 {
@@ -257,8 +259,13 @@ namespace TalmeDor.UK.Droid
                     _localVideoTrack?.Release();
                     _localVideoTrack = null;
                 }
+                _localAudioTrack?.Release();
+                _localAudioTrack = null;
+                _cameraCapturer?.Dispose();
+                _cameraCapturer = null;
                 _localParticipant = null;
             }
+            base.Dispose(disposing);
         }
 
         /// <summary>
@@ -420,9 +427,9 @@ namespace TalmeDor.UK.Droid
         {
             if (_thumbnailVideoView.Visibility == ViewStates.Visible)
             {
-                _localVideoTrack.RemoveRenderer(_thumbnailVideoView);
+                _localVideoTrack?.RemoveRenderer(_thumbnailVideoView);
                 _thumbnailVideoView.Visibility = ViewStates.Gone;
-                _localVideoTrack.AddRenderer(_primaryVideoView);
+                _localVideoTrack?.AddRenderer(_primaryVideoView);
                 _localVideoView = _primaryVideoView;
                 // Mirroring follows the active camera, applied only to local video.
                 _primaryVideoView.SetMirror(_cameraCapturer.GetCameraSource() ==

@@ -66,6 +66,7 @@ namespace TwilioVideo
     public class LocalParticipant : Java.Lang.Object
     {
         public bool PublishTrack(LocalVideoTrack localVideoTrack) => true;
+        public bool UnpublishTrack(LocalVideoTrack localVideoTrack) => true;
     }
 
     public class RemoteParticipant : Java.Lang.Object
@@ -128,6 +129,7 @@ namespace TwilioVideo
         public static LocalAudioTrack Create(Context context, bool enabled) => new LocalAudioTrack(enabled);
 
         public void Enable(bool enabled) { IsEnabled = enabled; }
+        public void Release() { }
     }
 
     public class RemoteVideoTrack : VideoTrack { }
