@@ -170,7 +170,7 @@ namespace TalmeDor.UK.Droid
                     System.IO.File.WriteAllBytes(pdfPath, bytes);
                 }
             }
-            else
+            else if (!string.IsNullOrWhiteSpace(pdf.WebViewContent))
             {
                 // This throws when WebViewContent is not valid base64.
                 var bytes = System.Convert.FromBase64String(pdf.WebViewContent);
