@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using Android.App;
 using Android.Content;
 using Android.OS;
@@ -23,17 +24,22 @@ namespace TalmeDor.UK.Droid
             // Otherwise a fixed notification is shown with ID 1, so repeats replace each other.
             if (message.Data?.Keys.Count > 0)
             {
-                SendNotification(title: message.Data["title"], message: message.Data["message"],
-                                 notificationID: Convert.ToInt32(message.Data["notificationNumber"] ?? message.Data["notificationID"]),
-                                 badge: Convert.ToInt32(message.Data["msgcnt"] ?? message.Data["badge"]),
-                                 notificationCategory: message.Data["BackendType"] ?? message.Data["category"],
-                                 notificationIdentifier: message.Data["BackendIID"] ?? message.Data["notificationIdentifier"]);
+                SendNotification(title: GetDataValue(message.Data, "title"), message: GetDataValue(message.Data, "message"),
+                                 notificationID: Convert.ToInt32(GetDataValue(message.Data, "notificationNumber") ?? GetDataValue(message.Data, "notificationID")),
+                                 badge: Convert.ToInt32(GetDataValue(message.Data, "msgcnt") ?? GetDataValue(message.Data, "badge")),
+                                 notificationCategory: GetDataValue(message.Data, "BackendType") ?? GetDataValue(message.Data, "category"),
+                                 notificationIdentifier: GetDataValue(message.Data, "BackendIID") ?? GetDataValue(message.Data, "notificationIdentifier"));
             }
             else
             {
                 SendNotification(title: "Sleep & Respiratory Care", message: "Notification Received!!!",
                                   notificationID: 1, badge: 1, "M1", "2");
             }
+        }
+
+        private static string GetDataValue(IDictionary<string, string> data, string key)
+        {
+            return data.TryGetValue(key, out var value) ? value : null;
         }
 
         public override void OnNewToken(string p0)
