@@ -180,6 +180,10 @@ namespace TalmeDor.UK.Droid
                     // values are capped at 98.
                     adj = 85 + (int)Math.Floor(adj / 100d);
                 }
+                else if (adj < 1)
+                {
+                    adj = 1;
+                }
 
                 using (MemoryStream fileSizeCompressStream = new MemoryStream())
                 {
