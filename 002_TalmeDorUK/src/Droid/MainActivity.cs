@@ -161,6 +161,7 @@ namespace TalmeDor.UK.Droid
                 case var value when value == PickImageId:
                     if (resultCode == Result.Canceled)
                     {
+                        PickImageTaskCompletionSource.SetResult(null);
                         break;
                     }
 
@@ -259,7 +260,7 @@ namespace TalmeDor.UK.Droid
         protected override void OnResume()
         {
             var intentFilter = new IntentFilter("android.intent.action.HEADSET_PLUG");
-            // The receiver is registered on every resume, and this class never unregisters it.
+            // The receiver is registered on every resume and unregistered on every pause.
             this.RegisterReceiver(receiver, intentFilter);
 
             if (App.MasterPageInstance != null)
@@ -275,6 +276,8 @@ namespace TalmeDor.UK.Droid
         protected override void OnPause()
         {
             base.OnPause();
+
+            this.UnregisterReceiver(receiver);
 
             if (App.MasterPageInstance != null)
             {

@@ -79,6 +79,12 @@ namespace Android.Content
             return null;
         }
 
+        /// <summary>Removes every registration of the receiver.</summary>
+        public void UnregisterReceiver(BroadcastReceiver receiver)
+        {
+            lock (Receivers) Receivers.RemoveAll(registered => registered.Receiver == receiver);
+        }
+
         /// <summary>Delivers the intent to every registered receiver whose filter names its action.</summary>
         public void SendBroadcast(Intent intent)
         {
