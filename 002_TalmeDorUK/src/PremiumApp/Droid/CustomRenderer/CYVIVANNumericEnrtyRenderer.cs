@@ -63,7 +63,8 @@ namespace PremiumApp.Droid.CustomRenderer
 
             // This also builds _regex for decimal entries, which Control_TextChanged needs before
             // the first text change.
-            SetKeyBoardType(view);
+            if (view != null)
+                SetKeyBoardType(view);
 
             // The text handler checks every edit and can put back the old text when the new text
             // fails validation.
@@ -191,7 +192,7 @@ namespace PremiumApp.Droid.CustomRenderer
             if (numericEntry.NumberMaxValue != 0 && !string.IsNullOrWhiteSpace(e.NewTextValue))
             {
                 // Text that does not parse as a double makes this call throw.
-                numericEntry.Text = Convert.ToDouble(e.NewTextValue) > numericEntry.NumberMaxValue ? e.OldTextValue : e.NewTextValue;
+                numericEntry.Text = Convert.ToDouble(e.NewTextValue.Replace(',', '.'), System.Globalization.CultureInfo.InvariantCulture) > numericEntry.NumberMaxValue ? e.OldTextValue : e.NewTextValue;
             }
             else
             {
