@@ -46,7 +46,7 @@ namespace TalmeDor.UK.BusinessLogic
                     QueryParameters = new Dictionary<string, string>
                     {
                         { "MobileApp", Preferences.Get("AppName", null) },
-                        { "ModifiedSince",  lastSyncedDate.ToString("yyyy-MM-ddTHH:mm:ss.sssZ")},
+                        { "ModifiedSince",  lastSyncedDate.UtcDateTime.ToString("yyyy-MM-ddTHH:mm:ss.fffZ")},
                         { "page[size]",  "500"},
                     }
                 }, 0);
@@ -536,7 +536,7 @@ namespace TalmeDor.UK.BusinessLogic
                 // of 15, a start at 10:30 qualifies at 10:10 but not at 10:20. Later appointments
                 // get two reminders: the default one and the snooze one.
                 if ((appointment.AppointmentStatus == AppointmentStatus.Active) &&
-                    ((appointment.AppointmentStartDate.DateTime.ToLocalTime() - DateTime.Now).TotalMinutes >= defaultTimeOut))
+                    ((appointment.AppointmentStartDate.LocalDateTime - DateTime.Now).TotalMinutes >= defaultTimeOut))
                 {
                     notificationService.Show(CreateNotificationInstance(appointment, defaultTimeOut, notificationResources));
                     notificationService.Show(CreateNotificationInstance(appointment, snoozeTimeOut, notificationResources, true));
@@ -605,7 +605,7 @@ namespace TalmeDor.UK.BusinessLogic
             localNotification.ReturningData = objSerRetData.SerializeObject(returnData);
             // Fires `time` minutes before the local start. For example, a 10:30 start with time 15
             // gives 10:15.
-            localNotification.NotifyTime = appointmentModel.AppointmentStartDate.DateTime.ToLocalTime().AddMinutes(-time);
+            localNotification.NotifyTime = appointmentModel.AppointmentStartDate.LocalDateTime.AddMinutes(-time);
             return localNotification;
         }
 
