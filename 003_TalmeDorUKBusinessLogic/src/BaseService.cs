@@ -48,9 +48,9 @@ namespace TalmeDor.UK.BusinessLogic
 
         public string GetTimeFormat()
         {
-            // A missing "Is12HourFormatKey" resource returns null, which converts to false, so the
-            // 24-hour pattern is the fallback.
-            return Convert.ToBoolean(GetResourceValueByKey("Is12HourFormatKey")) ? GetResourceValueByKey("12HrTimeFormatKey") : GetResourceValueByKey("24HrTimeFormatKey");
+            // A missing, empty (resources not loaded yet) or unreadable "Is12HourFormatKey" counts
+            // as false, so the 24-hour pattern is the fallback.
+            return bool.TryParse(GetResourceValueByKey("Is12HourFormatKey"), out var is12Hour) && is12Hour ? GetResourceValueByKey("12HrTimeFormatKey") : GetResourceValueByKey("24HrTimeFormatKey");
         }
 
         /// <summary>
@@ -128,7 +128,7 @@ namespace TalmeDor.UK.BusinessLogic
             // Blank input yields null. When the root has a "data" property, only that part is
             // returned; otherwise the whole token is.
             var jsonResponseData = string.IsNullOrWhiteSpace(response) ? null : Newtonsoft.Json.Linq.JToken.Parse(response);
-            if (jsonResponseData != null && Newtonsoft.Json.Linq.JObject.Parse(response).ContainsKey("data"))
+            if (jsonResponseData is Newtonsoft.Json.Linq.JObject jsonObject && jsonObject.ContainsKey("data"))
             {
                 jsonResponseData = jsonResponseData["data"];
             }
