@@ -46,7 +46,7 @@ namespace TalmeDor.UK.BusinessLogic
                         URLWithoutBaseURL =
                             await new SettingsService().GetSettingsValueByKeyAsync("GetMessageUrlKey"),
                         QueryParameters = new Dictionary<string, string>
-                        {{"ModifiedSince", lastSyncedDate.ToString("yyyy-MM-ddTHH:mm:ss.sssZ")}, {"page[size]", "500"}}
+                        {{"ModifiedSince", lastSyncedDate.ToUniversalTime().ToString("yyyy-MM-ddTHH:mm:ss.fffZ")}, {"page[size]", "500"}}
                     };
                 await new HttpService().GetAsync(response, dynamicListHttpRequest);
                 // The server's error is copied first, so an empty or missing result still leaves
@@ -102,7 +102,7 @@ namespace TalmeDor.UK.BusinessLogic
                             await new SettingsService().GetSettingsValueByKeyAsync("GetConversationListUrlKey"),
                         CancellationToken = cancellationToken,
                         QueryParameters = new Dictionary<string, string>
-                        {{"ModifiedSince", lastSyncDateTime.ToString("yyyy-MM-ddTHH:mm:ss.sssZ")}, {"page[size]", "500"}}
+                        {{"ModifiedSince", lastSyncDateTime.ToUniversalTime().ToString("yyyy-MM-ddTHH:mm:ss.fffZ")}, {"page[size]", "500"}}
                     };
                 await new HttpService().GetAsync(response, dynamicListHttpRequest);
                 returnResult.ErrorCode = response.ErrorCode;
@@ -255,7 +255,7 @@ namespace TalmeDor.UK.BusinessLogic
                                 CancellationToken = cancellationToken,
                                 URLWithoutBaseURL = await new SettingsService().GetSettingsValueByKeyAsync("PatchConversationListUrlKey") + "/" + conversation.ParticipantConversationSettingsID,
                                 ContentToSend = CreateConversationJSON(await new SettingsService().GetSettingsValueByKeyAsync("ChatParticipantConversationSettings"),
-                                conversation.ParticipantConversationSettingsID.ToString(), conversation.MessageReadDateTime.Value.ToString("yyyy-MM-ddTHH:mm:ss.sssZ"))
+                                conversation.ParticipantConversationSettingsID.ToString(), conversation.MessageReadDateTime.Value.ToUniversalTime().ToString("yyyy-MM-ddTHH:mm:ss.fffZ"))
                             };
                             await new HttpService().PatchAsync(response, httpRequest);
                             conversation.ErrorCode = response.ErrorCode;
