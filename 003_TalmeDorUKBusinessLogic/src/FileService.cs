@@ -34,7 +34,7 @@ namespace TalmeDor.UK.BusinessLogic
                     URLWithoutBaseURL = await new SettingsService().GetSettingsValueByKeyAsync("GetFilesUrlKey"),
                     QueryParameters = new Dictionary<string, string>
                     {
-                        { "ModifiedSince", lastSyncedDate.ToString("yyyy-MM-ddTHH:mm:ss.sssZ")},
+                        { "ModifiedSince", lastSyncedDate.UtcDateTime.ToString("yyyy-MM-ddTHH:mm:ss.fffZ", CultureInfo.InvariantCulture)},
                         { "page[size]", "500"},
                     }
                 });
