@@ -40,7 +40,7 @@ namespace TalmeDor.UK.BusinessLogic
                     URLWithoutBaseURL = await new SettingsService().GetSettingsValueByKeyAsync("GetLanguagesUrlKey"),
                     QueryParameters = new Dictionary<string, string>
                     {
-                        {"ModifiedSince", lastSyncedDate.ToString("yyyy-MM-ddTHH:mm:ss.sssZ")},
+                        {"ModifiedSince", lastSyncedDate.UtcDateTime.ToString("yyyy-MM-ddTHH:mm:ss.fffZ")},
                         {"SystemId", "MasterCompany"}
                     },
                     CancellationToken = cancellationToken
