@@ -45,7 +45,7 @@ namespace TalmeDor.UK.BusinessLogic
                     QueryParameters = new Dictionary<string, string>
                     {
                         { "MobileApp", Preferences.Get("AppName", null) },
-                        { "ModifiedSince", lastSyncedDate.ToString("yyyy-MM-ddTHH:mm:ss.sssZ") },
+                        { "ModifiedSince", lastSyncedDate.ToUniversalTime().ToString("yyyy-MM-ddTHH:mm:ss.fffZ", CultureInfo.InvariantCulture) },
                         { "page[size]", "500" }
                     }
                 }, 0);
