@@ -40,7 +40,7 @@ namespace TalmeDor.UK.BusinessLogic
                     QueryParameters = new Dictionary<string, string>
                     {
                         {"MobileApp", Xamarin.Essentials.Preferences.Get("AppName", null)},
-                        {"ModifiedSince", lastSyncDateTime.ToString("yyyy-MM-ddTHH:mm:ss.sssZ")},
+                        {"ModifiedSince", lastSyncDateTime.ToUniversalTime().ToString("yyyy-MM-ddTHH:mm:ss.fffZ")},
                     },
                     CancellationToken = cancellationToken
                 });
