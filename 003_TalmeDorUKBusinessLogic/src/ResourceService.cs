@@ -43,7 +43,7 @@ namespace TalmeDor.UK.BusinessLogic
                         { "MobileApp", Preferences.Get("AppName", null) },
                         { "LanguageCode",  new UserPreferencesService().GetPreferencesByKey("UserPrefLanguage").Value  },
                         { "page[size]", "500"},
-                        { "ModifiedSince", lastSyncedDate.ToString("yyyy-MM-ddTHH:mm:ss.sssZ")}
+                        { "ModifiedSince", lastSyncedDate.ToUniversalTime().ToString("yyyy-MM-ddTHH:mm:ss.fffZ")}
                     },
                 });
 
