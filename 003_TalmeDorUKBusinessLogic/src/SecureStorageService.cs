@@ -23,7 +23,7 @@ namespace TalmeDor.UK.BusinessLogic
         /// <returns>Task&lt;SecureStoreStatus&gt;.</returns>
         public async Task<SecureStoreStatus> Store(string key, string value, bool overwrite = true)
         {
-            // Only returned if neither branch nor the retry sets a status.
+            // Returned when a storage failure prevents either branch from setting a status.
             SecureStoreStatus status = SecureStoreStatus.Failed;
             try
             {
@@ -54,9 +54,8 @@ namespace TalmeDor.UK.BusinessLogic
             catch (Exception exSecure)
             {
                 new BaseService().LogErrors(_FILE_NAME + ".Store(" + key + ")()", exSecure);
-                // Retries with the same arguments after any storage failure, with no delay or
-                // limit; it returns only once a call completes.
-                status = await Store(key, value, overwrite);
+                // Reports the storage failure to the caller instead of retrying.
+                status = SecureStoreStatus.Failed;
             }
             return status;
         }
@@ -87,8 +86,8 @@ namespace TalmeDor.UK.BusinessLogic
             {
                 new BaseService().LogErrors(_FILE_NAME + ".Retrieve(" + key + ")()", exSecure);
                 await Task.Delay(50);
-                // Waits 50 ms and retries indefinitely until the read succeeds.
-                return await Retrieve(key);
+                // Treats an unreadable value as absent and returns an empty string.
+                return string.Empty;
             }
             return value;
         }
