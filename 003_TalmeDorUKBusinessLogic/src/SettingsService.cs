@@ -56,7 +56,7 @@ namespace TalmeDor.UK.BusinessLogic
                     QueryParameters = new Dictionary<string, string>
                                         {
                                             {"MobileApp", Preferences.Get("AppName", null) },
-                                            {"ModifiedSince", lastSyncedDate.ToString("yyyy-MM-ddTHH:mm:ss.sssZ") },
+                                            {"ModifiedSince", lastSyncedDate.UtcDateTime.ToString("yyyy-MM-ddTHH:mm:ss.fffZ", CultureInfo.InvariantCulture) },
                                             {"page[size]", BusinessLogicConstants.PAGE_SIZE_500 }
                                         }
                 }, httpExceptionLogOnClient: false);
@@ -86,7 +86,7 @@ namespace TalmeDor.UK.BusinessLogic
                                             GroupName = (string)dataItem["SettingGroup"],
                                             SettingsKey = (string)dataItem["SettingKey"],
                                             SettingsValue = (string)dataItem["Value"],
-                                            IsDeleted = Convert.ToBoolean(Convert.ToString(dataItem["_deleted"]) ?? "false", CultureInfo.InvariantCulture),
+                                            IsDeleted = Convert.ToBoolean((string)dataItem["_deleted"] ?? "false", CultureInfo.InvariantCulture),
                                         }).ToList()
                         };
 
@@ -158,7 +158,7 @@ namespace TalmeDor.UK.BusinessLogic
                                     {
                                         { "MobileApp", Preferences.Get("AppName", null) },
                                         { "page[size]", BusinessLogicConstants.PAGE_SIZE_500 },
-                                        { "ModifiedSince", lastSyncedDate.ToString("yyyy-MM-ddTHH:mm:ss.sssZ") }
+                                        { "ModifiedSince", lastSyncedDate.UtcDateTime.ToString("yyyy-MM-ddTHH:mm:ss.fffZ", CultureInfo.InvariantCulture) }
                                     }
                 }, httpExceptionLogOnClient: false);
 
@@ -262,6 +262,11 @@ namespace TalmeDor.UK.BusinessLogic
 
                         await new SettingsDatabase().SaveAppSettingsAsync(settingsData, lastSyncedDate).ConfigureAwait(continueOnCapturedContext: false);
                         break;
+                }
+
+                if (settingsData.ErrorCode != Enums.ErrorCodes.NoError)
+                {
+                    settings.ErrorCode = settingsData.ErrorCode;
                 }
             }
         }
