@@ -50,7 +50,7 @@ namespace TalmeDor.UK.BusinessLogic
                                     new HttpRequestModel<List<KeyValuePair<string, string>>>
                                     {
                                         URLWithoutBaseURL = await new SettingsService().GetSettingsValueByKeyAsync("GetTasksUrlKey"),
-                                        QueryParameters = new Dictionary<string, string> { { "ModifiedSince", lastSyncedDate.ToString("yyyy-MM-ddTHH:mm:ss.sssZ") }, { "page[size]" , "500" } },
+                                        QueryParameters = new Dictionary<string, string> { { "ModifiedSince", lastSyncedDate.ToUniversalTime().ToString("yyyy-MM-ddTHH:mm:ss.fffZ") }, { "page[size]" , "500" } },
                                         CancellationToken = cancellationToken
                                     });
                 // The server's error code is copied before parsing, so the caller sees an HTTP
