@@ -45,7 +45,7 @@ namespace TalmeDor.UK.BusinessLogic
                     QueryParameters = new Dictionary<string, string>()
                     {
                         { "include" , "Photo" },
-                        { "ModifiedSince" , lastSyncedDate.ToString("yyyy-MM-ddTHH:mm:ss.sssZ") },
+                        { "ModifiedSince" , lastSyncedDate.ToUniversalTime().ToString("yyyy-MM-ddTHH:mm:ss.fffZ", CultureInfo.InvariantCulture) },
                         { "MaxHeight" , await new SettingsService().GetSettingsValueByKeyAsync(ESettingsManagement.ProfilePicSizeKey.ToString()) },
                         { "MaxWidth" , await new SettingsService().GetSettingsValueByKeyAsync(ESettingsManagement.ProfilePicSizeKey.ToString()) },
                         { "page[size]" , "500" }
@@ -441,7 +441,7 @@ namespace TalmeDor.UK.BusinessLogic
             {
                 CancellationToken = cancellationToken,
                 URLWithoutBaseURL = await new SettingsService().GetSettingsValueByKeyAsync(ESettingsManagement.UserProfileUrlKey.ToString()),
-                QueryParameters = new Dictionary<string, string>() { { "MaxHeight", profilePicSize }, { "MaxWidth", profilePicSize }, { "ModifiedSince", lastSyncedDate.ToString("yyyy-MM-ddTHH:mm:ss.sssZ") } }
+                QueryParameters = new Dictionary<string, string>() { { "MaxHeight", profilePicSize }, { "MaxWidth", profilePicSize }, { "ModifiedSince", lastSyncedDate.ToUniversalTime().ToString("yyyy-MM-ddTHH:mm:ss.fffZ", CultureInfo.InvariantCulture) } }
             };
 
             ///Invoke Service Call
@@ -520,7 +520,7 @@ namespace TalmeDor.UK.BusinessLogic
                 QueryParameters = new Dictionary<string, string>()
                 {
                     { "include" , "Photo" },
-                    { "ModifiedSince" , lastSyncedDate.ToString("yyyy-MM-ddTHH:mm:ss.sssZ") },
+                    { "ModifiedSince" , lastSyncedDate.ToUniversalTime().ToString("yyyy-MM-ddTHH:mm:ss.fffZ", CultureInfo.InvariantCulture) },
                     { "MaxHeight" , await new SettingsService().GetSettingsValueByKeyAsync(ESettingsManagement.ProfilePicSizeKey.ToString()) },
                     { "MaxWidth" , await new SettingsService().GetSettingsValueByKeyAsync(ESettingsManagement.ProfilePicSizeKey.ToString()) },
                     { "page[size]" , "500" }
