@@ -44,8 +44,8 @@ namespace TalmeDor.UK.DataAccess
                     }
                     else
                     {
-                        // CreatedOn is not set on update, so whatever the incoming object carries
-                        // is written over the stored value.
+                        // The stored row's local id and CreatedOn are kept on update.
+                        chat.CreatedOn = result.CreatedOn;
                         chat.LastModifiedOn = chatsData.LastModifiedOn;
                         chat.MessageID = result.MessageID;
                         transaction.Update(chat);
