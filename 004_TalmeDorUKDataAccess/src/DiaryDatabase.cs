@@ -147,6 +147,7 @@ namespace TalmeDor.UK.DataAccess
                     {
                         diaryData.ServerID = record.ServerID;
                     }
+                    diaryData.EntryID = record.EntryID;
                     record = diaryData;
                     transaction.Update(record);
                 }
