@@ -67,10 +67,9 @@ namespace TalmeDor.UK.DataAccess
                         if (item.LastModifiedBy != "parent" || item.LastModifiedBy != "action")
                         {
                             // "a>b>c" gives "c", and a value with no '>' is used whole. A value
-                            // with exactly one '>' has two parts, so split[2] throws and rolls
-                            // back the call.
+                            // with '>' always uses its last part.
                             var split = item.LastModifiedBy.Split('>');
-                            var value = split.Count() > 1 ? split[2] : split[0];
+                            var value = split.Count() > 1 ? split[split.Length - 1] : split[0];
                             if (transaction.FindWithQuery<HiddenMenuModel>($"SELECT * FROM {nameof(HiddenMenuModel)} WHERE Value = ? ", value) != null)
                             {
                                 item.IsActive = false;
@@ -98,9 +97,9 @@ namespace TalmeDor.UK.DataAccess
                     {
                         if (item.Target != "parent" || item.Target != "action")
                         {
-                            // A target with exactly one '>' throws on split[2].
+                            // A target with '>' uses its last part.
                             var split = item.Target.Split('>');
-                            var value = split.Count() > 1 ? split[2] : split[0];
+                            var value = split.Count() > 1 ? split[split.Length - 1] : split[0];
                             if (transaction.FindWithQuery<HiddenMenuModel>($"SELECT * FROM {nameof(HiddenMenuModel)} WHERE Value = ? ", value) != null)
                             {
                                 item.IsActive = false;
@@ -130,7 +129,7 @@ namespace TalmeDor.UK.DataAccess
                             if (subitem.Target != "parent" || subitem.Target != "action")
                             {
                                 var split = subitem.Target.Split('>');
-                                var value = split.Count() > 1 ? split[2] : split[0];
+                                var value = split.Count() > 1 ? split[split.Length - 1] : split[0];
                                 if (transaction.FindWithQuery<HiddenMenuModel>($"SELECT * FROM {nameof(HiddenMenuModel)} WHERE Value = ? ", value) != null)
                                 {
                                     subitem.IsActive = false;
