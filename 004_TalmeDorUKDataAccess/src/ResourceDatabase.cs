@@ -68,7 +68,7 @@ namespace TalmeDor.UK.DataAccess
         /// <returns></returns>
         public async Task SaveResourcesAsync(ResourceDTO resources, DateTimeOffset lastSyncedDate)
         {
-            await DataBaseConnection.SqlConnection.RunInTransactionAsync(async transaction =>
+            await DataBaseConnection.SqlConnection.RunInTransactionAsync(transaction =>
             {
                 // A default sync date means a full sync, so existing resources are cleared before
                 // the batch is applied.
@@ -108,7 +108,7 @@ namespace TalmeDor.UK.DataAccess
                 }
 
                 // Counts inside the same transaction so the rows just written are included.
-                await VerifyResourcesConfigAsync(resources, transaction);
+                VerifyResourcesConfigAsync(resources, transaction).GetAwaiter().GetResult();
             });
         }
 
