@@ -25,6 +25,7 @@ namespace TalmeDor.UK.DataAccess
             string[] validationItems = setting.SettingsValue?.Split('|');
             if (validationItems?.Length > 0)
             {
+                int itemStart = 0;
                 foreach (var item in validationItems)
                 {
                     // Each pair is split only at the first colon, so a value may itself contain
@@ -48,14 +49,16 @@ namespace TalmeDor.UK.DataAccess
                             case "MaximumValueKey":
                                 validationData.MaximumValue = Convert.ToDouble(keyAndValue[1]);
                                 break;
-                            // The expression is taken from where its text first appears up to the
+                            // The expression is taken from just after this pair's colon up to the
                             // end of the whole value, so pipes inside a pattern are kept. This
                             // assumes the regex key comes last.
                             case "RegxKey":
-                                validationData.RegularExpression = setting.SettingsValue.Substring(setting.SettingsValue.IndexOf(keyAndValue[1]))?.Trim();
+                                validationData.RegularExpression = setting.SettingsValue.Substring(itemStart + keyAndValue[0].Length + 1)?.Trim();
                                 break;
                         }
                     }
+
+                    itemStart += item.Length + 1;
                 }
             }
         }
