@@ -158,10 +158,10 @@ namespace CYVIVAN.DeviceManager
 
                     // Glucose Type & Sample Location.
                     int field = (int)Conversions.GetIntValue(characteristic.Value, BluetoothGattFormat.FORMAT_UINT8, fieldIndex + 2);
-                    // The type is taken from the high nibble of the type and sample-location byte.
+                    // The type is taken from the low nibble of the type and sample-location byte.
                     // 10 marks a control-solution reading, and anything else is stored as
                     // Observation.
-                    carbID = (field & 0xF0) >> 4;
+                    carbID = field & 0x0F;
 
                     fieldIndex += 3;
                 }
