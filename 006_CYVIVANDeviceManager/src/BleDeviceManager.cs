@@ -753,9 +753,10 @@ namespace CYVIVAN.DeviceManager
             Utilities.LogHelper.Log("Adapter_DeviceAutoConnected", $"Started expected device: {_autoConnectDeviceUUID}");
             if (e != null && e.Device != null)
             {
-                // Accepts any auto-connected device when AutoConnect is on; otherwise only the
-                // device whose reconnect is pending.
-                if (AutoConnect || (_autoConnectDeviceUUID).Equals(e.Device.Id))
+                // Accepts the manager's own device, or any device while none is set, when
+                // AutoConnect is on; otherwise only the device whose reconnect is pending.
+                if ((AutoConnect && (DeviceUUID.Equals(Guid.Empty) || DeviceUUID.Equals(e.Device.Id)))
+                    || (_autoConnectDeviceUUID).Equals(e.Device.Id))
                 {
                     Utilities.LogHelper.Log("Adapter_DeviceAutoConnected", $"Completed successfully");
 
