@@ -290,6 +290,12 @@ namespace CYVIVAN.DeviceManager
                     }
             }
 
+            // A header too short to hold the count byte falls back to zero as well.
+            if (_bt9Data.Length < startIndex + 2)
+            {
+                return 0;
+            }
+
             // Two hex characters give one byte, for example "0A" is 10.
             return Convert.ToInt32(_bt9Data.Substring(startIndex, 2), 16);
         }
