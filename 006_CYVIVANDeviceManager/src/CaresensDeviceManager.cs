@@ -55,7 +55,7 @@ namespace CYVIVAN.DeviceManager
 
                     await HandleAwaitableTask(dateTimeReadTask, ScanTimeout);
 
-                    if (!dateTimeReadTask.IsFaulted && !dateTimeReadTask.IsCanceled)
+                    if (_isDateTimeFetched && !dateTimeReadTask.IsFaulted && !dateTimeReadTask.IsCanceled)
                     {
                         result.DeviceDateTimeOffset = _deviceDateTime;
                         result.ErrorCode = DeviceErrorCodes.NoError;
