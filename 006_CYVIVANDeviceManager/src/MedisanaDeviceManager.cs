@@ -121,9 +121,9 @@ namespace CYVIVAN.DeviceManager
                         if (_weightRecordList?.Count > 0)
                         {
                             observationData.DeviceObservations = _weightRecordList.ToList();
-                            // The newest reading's sequence number is used; the readings are added
-                            // with the default value.
-                            observationData.SequenceNumber = _weightRecordList.Max(x => x.SequenceNumber);
+                            // The newest reading's timestamp in Unix seconds is used as the
+                            // sequence number.
+                            observationData.SequenceNumber = _weightRecordList.Max(x => x.ObservationDateTime.ToUnixTimeSeconds());
                         }
                         else
                         {
