@@ -269,6 +269,8 @@ namespace CYVIVAN.DeviceManager
                         catch (Exception exception1)
                         {
                             Debug.WriteLine($"ST failed: {exception1.Message}");
+                            measurementData.ErrorCode = DeviceErrorCodes.OperationFailed;
+                            throw;
                         }
                     }
 
