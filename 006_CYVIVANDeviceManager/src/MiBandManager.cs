@@ -659,11 +659,12 @@ namespace CYVIVAN.DeviceManager
                 }
 
                 //Await pairing completion
+                CancellationTokenSource pairingWaitToken = new CancellationTokenSource(20000);
                 Task pairingTask = Task.Run(() =>
                 {
                     // This busy loop holds a thread-pool thread at full load until the handler
-                    // sets one of the flags. It is bounded only by the 20-second wait below.
-                    while (!_isPaired && !_pairFailed)
+                    // sets one of the flags, or until its own 20-second limit has passed.
+                    while (!pairingWaitToken.IsCancellationRequested && !Volatile.Read(ref _isPaired) && !Volatile.Read(ref _pairFailed))
                     {
                     }
                 });
@@ -704,6 +705,7 @@ namespace CYVIVAN.DeviceManager
                 {
                     authCharacteristic.ValueUpdated -= MiBand2Characteristic_ValueUpdated;
                 }
+                _pairingProcess = 0;
             }
 
             Debug.WriteLine("============================Authenticate completed============================");
@@ -1440,12 +1442,23 @@ namespace CYVIVAN.DeviceManager
                                 if (!_allFetchCompleted)
                                 {
                                     Debug.WriteLine($"============================Now fetching steps============================");
-                                    var readResult = await StartActivityReadAsync(ObservationType.Steps);
+                                    bool readResult = false;
+                                    try
+                                    {
+                                        readResult = await StartActivityReadAsync(ObservationType.Steps);
+                                    }
+                                    catch (Exception stepsException)
+                                    {
+                                        Debug.WriteLine($"============================Steps fetch request failed: {stepsException.Message}============================");
+                                    }
                                     // This is set only after the steps fetch request has been
-                                    // written. The next finish notification then ends the read,
-                                    // and it does so whether or not that request succeeded.
+                                    // written. The next finish notification then ends the read.
+                                    // If the request failed, the read ends here instead.
                                     _allFetchCompleted = true;
-                                    return;
+                                    if (readResult)
+                                    {
+                                        return;
+                                    }
                                 }
                                 else
                                 {
@@ -1864,13 +1877,14 @@ namespace CYVIVAN.DeviceManager
                         {
                             //Step 2 
                             _firmwareStatus = FirmwareStatus.Init;
+                            CancellationTokenSource firmwareWaitToken = new CancellationTokenSource(600000);
                             Task firmwareTask = Task.Run(() =>
                             {
                                 // The update waits first for the band to report Complete or
                                 // Failed, then for the device to reconnect after rebooting. Failed
                                 // ends both loops at once.
-                                while (_firmwareStatus != FirmwareStatus.Complete && _firmwareStatus != FirmwareStatus.Failed) { }
-                                while (_firmwareStatus != FirmwareStatus.Failed && !IsDeviceConnected) { }
+                                while (!firmwareWaitToken.IsCancellationRequested && _firmwareStatus != FirmwareStatus.Complete && _firmwareStatus != FirmwareStatus.Failed) { }
+                                while (!firmwareWaitToken.IsCancellationRequested && _firmwareStatus != FirmwareStatus.Failed && !IsDeviceConnected) { }
                             });
                             Debug.WriteLine("============================HandleAwaitableTask called : firmwareTask============================");
                             
