@@ -298,13 +298,13 @@ namespace CYVIVAN.DeviceManager
                     Array.Copy(e.Characteristic.Value, 4, _currentReadingBytes, 0, Math.Min(e.Characteristic.Value.Length - 4, _expectedLength));
                     // Example: a 20-byte first packet for a 40-byte payload copies 16 bytes and
                     // sets the offset to 16. The rest comes in continuation packets.
-                    if (_expectedLength > e.Characteristic.Value.Length)
+                    if (_expectedLength > e.Characteristic.Value.Length - 4)
                     {
                         _currentReadingOffset = e.Characteristic.Value.Length - 4;
                     }
                     else
                     {
-                        ReadData(_currentReadingBytes);
+                        _currentReadingOffset = _expectedLength;
                     }
                 }
                 else
