@@ -54,7 +54,7 @@ namespace CYVIVAN.DeviceManager
                 await HandleAwaitableTask(dateTimeReadTask, ScanTimeout);
                 // On the success path the handler stays subscribed; a later notification is
                 // ignored only because _isDateTimeFetched is already true.
-                if (!dateTimeReadTask.IsFaulted && !dateTimeReadTask.IsCanceled)
+                if (_isDateTimeFetched && !dateTimeReadTask.IsFaulted && !dateTimeReadTask.IsCanceled)
                 {
                     result.DeviceDateTimeOffset = _deviceDateTime;
                     result.ErrorCode = DeviceErrorCodes.NoError;
