@@ -168,6 +168,17 @@ namespace TalmeDor.UK
             {
                 _consentList = informedConsents.Consents;
 
+                // Consent rows from an earlier appearance are removed, leaving rows 0 to 2.
+                while (_contentGrid.Children.Count > 3)
+                {
+                    _contentGrid.Children.RemoveAt(3);
+                }
+                while (_contentGrid.RowDefinitions.Count > 3)
+                {
+                    _contentGrid.RowDefinitions.RemoveAt(3);
+                }
+                _consentTaps.Clear();
+
                 foreach (var consent in _consentList)
                 {
                     AddConsentToGrid(_contentGrid, consent);
