@@ -38,7 +38,7 @@ namespace TalmeDor.UK.BusinessLogic
                     URLWithoutBaseURL = await new SettingsService().GetSettingsValueByKeyAsync("GetCareNetworkUrlKey"),
                     QueryParameters = new Dictionary<string, string>
                     {
-                        { "ModifiedSince", lastSyncedDate.ToString("yyyy-MM-ddTHH:mm:ss.sssZ") },
+                        { "ModifiedSince", lastSyncedDate.UtcDateTime.ToString("yyyy-MM-ddTHH:mm:ss.fffZ") },
                         { "page[size]", "500" },
                     }
                 });
