@@ -47,7 +47,7 @@ namespace TalmeDor.UK.BusinessLogic
                                                                         URLWithoutBaseURL = await new SettingsService().GetSettingsValueByKeyAsync(SettingsConstants.S_GET_DAIRY_DATA_URL_KEY),
                                                                         QueryParameters = new Dictionary<string, string>()
                                                                         {
-                                                                            {"ModifiedSince", lastSyncDateTime.ToString("yyyy-MM-ddTHH:mm:ss.sssZ")},
+                                                                            {"ModifiedSince", lastSyncDateTime.UtcDateTime.ToString("yyyy-MM-ddTHH:mm:ss.fffZ")},
                                                                             {"page[size]", "500"}
                                                                         }
                                                                     });
@@ -375,7 +375,7 @@ namespace TalmeDor.UK.BusinessLogic
                     writer.WriteValue("");
                 }
                 writer.WritePropertyName("DateTimeContact");
-                writer.WriteValue(diary.DateTime.ToString("yyyy-MM-ddTHH:mm:ss.sssZ"));
+                writer.WriteValue(diary.DateTime.UtcDateTime.ToString("yyyy-MM-ddTHH:mm:ss.fffZ"));
                 writer.WritePropertyName("DiaryContents");
                 writer.WriteValue(diary.EntryNote);
                 writer.WritePropertyName("HowDoYouFeel");
