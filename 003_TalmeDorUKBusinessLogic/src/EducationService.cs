@@ -101,14 +101,14 @@ namespace TalmeDor.UK.BusinessLogic
                 {
                     { "AssignedFrom",ActivityAssignedFrom.Notifications.ToString() },
                     { "DoGetURLs","1"},
-                    { "ModifiedSince", lastSyncDateTime.ToString("yyyy-MM-ddTHH:mm:ss.sssZ") },
+                    { "ModifiedSince", lastSyncDateTime.UtcDateTime.ToString("yyyy-MM-ddTHH:mm:ss.fffZ") },
                     {"page[size]","500" }
                 };
             }
             return new Dictionary<string, string>
                 {
                     { "AssignedFrom",ActivityAssignedFrom.Default.ToString() },
-                    { "ModifiedSince", lastSyncDateTime.ToString("yyyy-MM-ddTHH:mm:ss.sssZ") },
+                    { "ModifiedSince", lastSyncDateTime.UtcDateTime.ToString("yyyy-MM-ddTHH:mm:ss.fffZ") },
                     {"page[size]","500" }
                 };
         }
