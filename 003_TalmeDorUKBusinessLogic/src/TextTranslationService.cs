@@ -58,7 +58,7 @@ namespace TalmeDor.UK.BusinessLogic
                     URLWithoutBaseURL = await new SettingsService().GetSettingsValueByKeyAsync("GetTextTranslationsUrlKey"),
                     QueryParameters = new Dictionary<string, string>() { { "MobileApp", Preferences.Get("AppName", null) },
                         { "LanguageCode", Preferences.Get("UserPrefLanguage", string.Empty) }, {"page[size]", "500"},
-                        {"ModifiedSince", lastSyncDateTime?.ToString("yyyy-MM-ddTHH:mm:ss.fffZ")}}
+                        {"ModifiedSince", lastSyncDateTime?.UtcDateTime.ToString("yyyy-MM-ddTHH:mm:ss.fffZ")}}
                 };
 
                 // The call fills response rather than returning a value; its ErrorCode is copied
