@@ -186,7 +186,7 @@ namespace TalmeDor.UK
         /// <returns></returns>
         public string GetTimeFormat()
         {
-            if (Convert.ToBoolean(GetResourceValueByKey("Is12HourFormatKey")))
+            if (bool.TryParse(GetResourceValueByKey("Is12HourFormatKey"), out var is12Hour) && is12Hour)
                 return GetResourceValueByKey("12HrTimeFormatKey");
             else
                 return GetResourceValueByKey("24HrTimeFormatKey");
