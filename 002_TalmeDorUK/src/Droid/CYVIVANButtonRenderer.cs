@@ -54,7 +54,7 @@ namespace TalmeDor.UK.Droid
                 (e.OldElement as CYVIVANButton).OnInvalidate -= HandleInvalidate;
             }
 
-            if (Control != null)
+            if (Control != null && e.NewElement != null)
             {
                 // Styling runs only once the native control exists; before base.OnElementChanged
                 // creates it, Control is null.

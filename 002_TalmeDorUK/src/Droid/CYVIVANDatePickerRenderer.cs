@@ -45,6 +45,10 @@ namespace TalmeDor.UK.Droid
         protected override async void OnElementChanged(ElementChangedEventArgs<CYVIVANDatePicker> e)
         {
             base.OnElementChanged(e);
+            if (e.NewElement == null)
+            {
+                return;
+            }
             if (Control == null)
             {
                 // Uses the application context, not the activity, so the EditText does not follow

@@ -29,7 +29,7 @@ namespace TalmeDor.UK.Droid
         {
             base.OnElementChanged(e);
 
-            if (Control != null)
+            if (Control != null && Element != null)
             {
                 CYVIVANTimePicker customDatePicker = (CYVIVANTimePicker)Element;
 

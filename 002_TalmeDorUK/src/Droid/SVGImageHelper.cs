@@ -252,7 +252,7 @@ namespace TalmeDor.UK.Droid
         protected override void OnElementChanged(ElementChangedEventArgs<Label> e)
         {
             base.OnElementChanged(e);
-            if (Control != null)
+            if (Control != null && Element != null)
             {
 
                 // Throws an InvalidCastException if this renderer is attached to anything other
@@ -314,7 +314,7 @@ namespace TalmeDor.UK.Droid
         protected override void OnElementChanged(ElementChangedEventArgs<Picker> e)
         {
             base.OnElementChanged(e);
-            if (Control != null)
+            if (Control != null && Element != null)
             {                                               
                 CYVIVANBindablePicker view = (CYVIVANBindablePicker)Element; 
                 
