@@ -26,7 +26,7 @@ namespace TalmeDor.UK
         /// <summary>
         /// The text property
         /// </summary>
-        public readonly BindableProperty TextProperty = BindableProperty.Create
+        public static readonly BindableProperty TextProperty = BindableProperty.Create
         ("Text",
             typeof(string),
             typeof(CYVIVANAdvanceEntry),
