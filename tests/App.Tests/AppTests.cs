@@ -4,6 +4,7 @@ using TalmeDor.UK;
 using TalmeDor.UK.CustomControls;
 using TalmeDor.UK.Models;
 using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
 using Xunit;
 using static TalmeDor.UK.Utilities.Enums;
 
@@ -147,6 +148,148 @@ namespace App.Tests
 
             list.Children.OfType<CYVIVANRadioText>().First().Checked = true;
             Assert.False(wrapper.IsNotValid);
+        }
+
+        [Fact]
+        public void Numeric_minimum_after_required_refuses_a_negative_value()
+        {
+            var entry = new CYVIVANNumericEntry { ClassId = "Weight", StyleId = "0" };
+            entry.Validations.Add(new KeyValuePair<ValidationType, string>(ValidationType.IsRequired, "{0} is required"));
+            entry.Validations.Add(new KeyValuePair<ValidationType, string>(ValidationType.MinimumLength, "{0} needs at least{1}"));
+            var behavior = new NumberEntryValidationBehavior();
+
+            entry.Text = "-5";
+            behavior.ValidateControl(entry);
+
+            Assert.False(behavior.IsValid);
+            Assert.Equal("Weight needs at least 0", behavior.ValidationError);
+        }
+
+        [Fact]
+        public void Education_dashboard_block_keeps_the_style_row_height()
+        {
+            foreach (var key in new[] { "searchBarStyle", "roundedBorderFrameStyle", "LightBackgroundSecondarySmallLabelStyle" })
+            {
+                Application.Current.Resources[key] = new Style(typeof(View));
+            }
+            var rowStyle = new Style(typeof(ListView));
+            rowStyle.Setters.Add(new Setter { Property = ListView.RowHeightProperty, Value = 60 });
+            Application.Current.Resources["ListView1RowStyle"] = rowStyle;
+
+            var block = new EducationListView(3);
+
+            Assert.Equal(60, ((ListView)block.Content).RowHeight);
+        }
+
+        [Fact]
+        public void Time_question_with_its_own_format_answers_only_once_a_time_is_picked()
+        {
+            var control = new DynamicTimePickerControl();
+            var picker = (CYVIVANTimePicker)((Frame)control.RenderControl(new ControlModel { Name = "T1", Format = "HH:mm" })).Content;
+            Assert.Equal(new KeyValuePair<string, string>("T1", string.Empty), control.GetControlNameAndValue());
+
+            picker.Time = new System.TimeSpan(14, 30, 0);
+            Assert.Equal(System.DateTime.Today.AddHours(14.5).ToUniversalTime().ToString("HH:mm"), control.GetControlNameAndValue().Value);
+        }
+
+        [Fact]
+        public void Date_time_question_with_its_own_time_format_answers_only_once_a_time_is_picked()
+        {
+            var control = new DynamicDateTimePickerControl();
+            var grid = (Grid)control.RenderControl(new ControlModel { Name = "D1", Format = "dd-MM-yyyy", Format2 = "HH:mm" });
+            var date = (CYVIVANDatePicker)((Frame)grid.Children[0]).Content;
+            var time = (CYVIVANTimePicker)((Frame)grid.Children[1]).Content;
+            date.NullableDate = new System.DateTime(2024, 4, 3);
+            Assert.Equal(string.Empty, control.GetControlNameAndValue().Value);
+
+            time.Time = new System.TimeSpan(9, 15, 0);
+            Assert.Equal(new System.DateTime(2024, 4, 3, 9, 15, 0).ToUniversalTime().ToString("yyyy-MM-ddTHH:mm:ss.fffZ"), control.GetControlNameAndValue().Value);
+        }
+
+        [Fact]
+        public void Slider_answer_keeps_a_dot_on_a_comma_locale()
+        {
+            var culture = System.Globalization.CultureInfo.CurrentCulture;
+            System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try
+            {
+                var question = new ControlModel { Name = "B1", MinValue = "0", MaxValue = "10", SlidebarStepSize = 0.5 };
+                var control = new DynamicSlideBarControl();
+                var layout = (RelativeLayout)control.RenderControl(question);
+                var slider = layout.Descendants().OfType<CYVIVANSlider>().Single();
+
+                slider.Value = 2.4;
+                Assert.Equal(new KeyValuePair<string, string>("B1", "2.5"), control.GetControlNameAndValue());
+            }
+            finally
+            {
+                System.Globalization.CultureInfo.CurrentCulture = culture;
+            }
+        }
+
+        [Fact]
+        public void Switch_prefilled_on_and_left_alone_answers_true()
+        {
+            var control = new DynamicSwitchControl();
+            control.RenderControl(new ControlModel { Name = "S1", QuestionValue = "1" });
+            Assert.Equal(new KeyValuePair<string, string>("S1", "True"), control.GetControlNameAndValue());
+        }
+
+        private static void AddResources(params string[] keys)
+        {
+            foreach (var key in keys)
+            {
+                if (!Application.Current.Resources.ContainsKey(key))
+                {
+                    Application.Current.Resources[key] = new Style(typeof(View));
+                }
+            }
+            Application.Current.Resources["MAIN_LAYOUT_PADDING"] = 16d;
+        }
+
+        [Fact]
+        public void Required_time_only_control_validates_without_a_date_picker()
+        {
+            AddResources("primaryTimePickerStyle");
+            var control = new CYVIVANAdvanceDateTimeControl { ControlType = DateTimeType.Time, HasHeader = false, ResourcesKey = "WhenKey" };
+            control.ControlResources = new ResourceDTO { Resources = new List<ResourceModel> { new ResourceModel { ResourceKey = "WhenKey", ResourceValue = "When", IsRequired = true } } };
+
+            control.ValidateControl(true);
+
+            Assert.True(control.IsValid);
+        }
+
+        [Fact]
+        public void Status_label_takes_its_background_colour_back_to_none()
+        {
+            AddResources("defaultMediumLabelStyle", "defaultFrameStyle");
+            var status = new CYVIVANStatusLabelControl { FrameBackgroundColor = "#FF0000" };
+
+            status.FrameBackgroundColor = null;
+
+            Assert.Equal(Color.Default, status.BackgroundColor);
+        }
+
+        public class FormModel
+        {
+            public string Phone { get; set; } = "0123";
+            public bool NoteIsValid { get; set; }
+        }
+
+        [Fact]
+        public void Markup_binds_the_text_and_validity_of_the_advance_controls()
+        {
+            AddResources("secondaryNumericEntryStyle", "primaryEditorFieldStyle");
+            var model = new FormModel();
+            var page = new ContentView { BindingContext = model }.LoadFromXaml(
+                "<ContentView xmlns=\"http://xamarin.com/schemas/2014/forms\" xmlns:ui=\"clr-namespace:TalmeDor.UK;assembly=TalmeDor.UK\"><StackLayout>" +
+                "<ui:CYVIVANAdvanceNumericEntry Text=\"{Binding Phone}\" /><ui:CYVIVANAdvanceEditor IsValid=\"{Binding NoteIsValid}\" />" +
+                "</StackLayout></ContentView>");
+            var children = ((StackLayout)page.Content).Children;
+
+            Assert.Equal("0123", ((CYVIVANAdvanceNumericEntry)children[0]).GetValue(CYVIVANAdvanceNumericEntry.TextProperty));
+            ((CYVIVANAdvanceEditor)children[1]).IsValid = true;
+            Assert.True(model.NoteIsValid);
         }
     }
 }

@@ -17,10 +17,13 @@ namespace App.Tests
             TestPlatform.Start();
             DependencyService.Register<ISystemResourcesProvider, TestSystemResources>();
             Application.Current = new Application();
-            foreach (var key in new[] { "zenlaFenCheckBoxButtonStyle", "zenlaFenRadioButtonStyle", "zenlaFenRadioImageStyle", "LightBackgroundSecondaryMediumLeftLabelStyle", "DarkBackgroundErrorSmallLeftLabelStyle" })
+            foreach (var key in new[] { "zenlaFenCheckBoxButtonStyle", "zenlaFenRadioButtonStyle", "zenlaFenRadioImageStyle", "LightBackgroundSecondaryMediumLeftLabelStyle", "DarkBackgroundErrorSmallLeftLabelStyle",
+                "defaultToggleStyle", "dynamicFrameControlStyle", "primaryTimePickerStyle", "datePickerStyle", "masterPageGridStyle", "DarkBackgroundMediumLabelStyle" })
             {
                 Application.Current.Resources[key] = new Style(typeof(View));
             }
+            Application.Current.Resources["LightBackgroundSecondaryTextColor"] = "#808080";
+            Application.Current.Resources["LightBackgroundHighlightColor"] = "#0000FF";
             return true;
         }
     }

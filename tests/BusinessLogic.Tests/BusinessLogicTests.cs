@@ -103,6 +103,41 @@ namespace BusinessLogic.Tests
         }
 
         [Fact]
+        public async Task SettingsSync_RowsWithoutDeletedFlag_AreSaved()
+        {
+            using var server = new LocalServer((request, body) => (200, "{\"data\":[{\"id\":1,\"SettingGroup\":\"CommonGroup\",\"SettingKey\":\"NoFlagKey\",\"Value\":\"a\"},"
+                + "{\"id\":2,\"SettingGroup\":\"CommonGroup\",\"SettingKey\":\"NullFlagKey\",\"Value\":\"b\",\"_deleted\":null}]}"));
+            await UseServerAsync(server);
+            await new DataSyncService().InitializeDataSyncForDateTimeAsync(true);
+            var result = new BaseDTO();
+
+            await new DataSyncService().SyncDataAsync(result, ServiceSyncGroups.SyncFromServerGroup, DataSyncFor.Setting, new HttpClient(), CancellationToken.None);
+
+            Assert.Equal("a", await new SettingsService().GetSettingsValueByKeyAsync("NoFlagKey"));
+            Assert.Equal("b", await new SettingsService().GetSettingsValueByKeyAsync("NullFlagKey"));
+        }
+
+        [Fact]
+        public async Task SettingsSync_SendsWatermarkAsUtcWithMilliseconds()
+        {
+            string modifiedSince = null;
+            using var server = new LocalServer((request, body) => { modifiedSince = request.QueryString["ModifiedSince"]; return (200, "{\"data\":[]}"); });
+            await UseServerAsync(server);
+            await new DataSyncService().InitializeDataSyncForDateTimeAsync(true);
+            await new DataSyncService().UpdateDateSyncedFromServerAsync(new BaseDTO(), DataSyncFor.Setting, new DateTimeOffset(2024, 5, 1, 12, 20, 30, 123, TimeSpan.FromHours(2)));
+
+            await new DataSyncService().SyncDataAsync(new BaseDTO(), ServiceSyncGroups.SyncFromServerGroup, DataSyncFor.Setting, new HttpClient(), CancellationToken.None);
+
+            Assert.Equal("2024-05-01T10:20:30.123Z", modifiedSince);
+        }
+
+        [Fact]
+        public void GetTimeFormat_BeforeResourcesAreLoaded_FallsBackTo24HourPattern()
+        {
+            Assert.Equal(string.Empty, new BaseService().GetTimeFormat());
+        }
+
+        [Fact]
         public async Task CalculateUtcDiff_MakesGetUTCDateTimeFollowTheServerClock()
         {
             var serverNow = DateTimeOffset.UtcNow.AddHours(1);

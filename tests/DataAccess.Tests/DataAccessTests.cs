@@ -99,6 +99,40 @@ namespace DataAccess.Tests
         }
 
         [Fact]
+        public async Task HiddenMenus_KeepATargetWithOneSeparator()
+        {
+            await TestDatabase.EnsureStartedAsync();
+            await new HiddenMenuDatabase().SaveHiddenMenuListAsync(new HiddenMenuUIDTO
+            {
+                HiddenMenuItems = new List<HiddenMenuModel> { new HiddenMenuModel { Key = "HideChat", Value = "ChatListPage", IsActive = true } }
+            }, GenericMethods.GetDefaultDateTime());
+            var menuData = new MenuDTO
+            {
+                MenuItems = new[] { "DynamicPage>HealthForm", "Menu>12>ChatListPage" }
+                    .Select(target => new MenuModel { SettingKey = target, Target = target, IsActive = true }).ToList()
+            };
+
+            await new HiddenMenuDatabase().CheckForHiddenMenus(menuData);
+
+            Assert.Equal(new[] { "DynamicPage>HealthForm" }, menuData.MenuItems.Select(item => item.Target));
+        }
+
+        [Fact]
+        public async Task Chats_SyncedAgain_KeepTheirCreatedOn()
+        {
+            await TestDatabase.EnsureStartedAsync();
+            var chatDb = new ChatConversationDatabase();
+            ChatModel Chat() => new ChatModel { MessageServerID = "srv-created-1", SenderId = "created.sender", RecieverId = "me", MessageBody = "Hi", MessageDateTime = _time };
+            await chatDb.SaveChatsAsync(new ChatDTO { Chats = new List<ChatModel> { Chat() } });
+            await chatDb.SaveChatsAsync(new ChatDTO { Chats = new List<ChatModel> { Chat() } });
+
+            var chats = new ChatDTO();
+            await chatDb.GetChatsAsync("created.sender", chats, numberOfChatToDisplay: 10);
+
+            Assert.NotNull(Assert.Single(chats.Chats).CreatedOn);
+        }
+
+        [Fact]
         public async Task LoginOfAnUnknownUser_CreatesThePatientRow_OtherTimesDoNot()
         {
             await TestDatabase.EnsureStartedAsync();

@@ -52,6 +52,20 @@ namespace DeviceManager.Tests
             Assert.Equal(1, result.SequenceNumber);
         }
 
+        [Fact]
+        public async Task GlucometerControlSolutionReadingIsMarkedControl()
+        {
+            var measurement = new StandInCharacteristic(BleConstants.BLE_CHAR_GLUCOSE_MEASUREMENT);
+            var racp = new StandInCharacteristic(BleConstants.BLE_CHAR_GLUCOSE_RACP);
+            // Type/location byte FA: type 10 (control solution) in the low nibble, location 15 (not available) in the high one.
+            racp.OnWrite(Hex("0103"), (measurement, Hex("02 0100 E807030F081E00 5CA4 FA")), (racp, Hex("06000101")));
+            using var meter = new BLEGlucometerManager { DeviceUUID = InRange("meter", new StandInService(BleConstants.BLE_SERVICE_GLUCOSE, measurement, racp)) };
+
+            var result = await meter.GetObservationsFromDeviceAsync(0);
+
+            Assert.Equal(BloodGlucoseMoment.Control, Assert.Single(result.DeviceObservations).BloodGlucoseMoment);
+        }
+
         /// <summary>A framed meter tag that answers the read of record 1 with the record bytes and the checksum byte 31.</summary>
         static void HoldFramedTag(string record, byte checksum)
         {
@@ -98,6 +112,22 @@ namespace DeviceManager.Tests
         }
 
         [Fact]
+        public async Task MicrolifeFrameInOnePacketIsDecoded()
+        {
+            var read = new StandInCharacteristic(BleConstants.BLE_CHAR_A6BT_READ);
+            var write = new StandInCharacteristic(BleConstants.BLE_CHAR_A6BT_WRITE, canUpdate: false);
+            // One 41-byte packet: header with payload length 37, command 0, 28 bytes of summary, then 2024-03-15 08:30, 125/82 mmHg, pulse 72.
+            write.OnWrite(Hex("4DFF0008"), (read, Hex("4D FF 0025 00" + new string('0', 56) + "7D5248CF081E18 00")));
+            using var monitor = new MicrolifeA6BTManager { DeviceUUID = InRange("A6 BT", new StandInService(BleConstants.BLE_SERVICE_SFBP_A6BT, read, write)), ReadTimeout = 2000 };
+
+            var result = await monitor.GetObservationsFromDeviceAsync(0);
+
+            Assert.Equal(DeviceErrorCodes.NoError, result.ErrorCode);
+            var reading = Assert.Single(result.DeviceObservations);
+            Assert.Equal((125.0, 82.0, 72.0, SampleTime), (reading.ObservationValue, reading.ObservationValue1, reading.ObservationValue2, reading.ObservationDateTime.DateTime));
+        }
+
+        [Fact]
         public async Task ScaleWeightIsReadUntilTheScaleDisconnects()
         {
             var weight = new StandInCharacteristic(BleConstants.BLE_CHAR_MEDISANA_WEIGHT_READ);
@@ -111,6 +141,7 @@ namespace DeviceManager.Tests
             Assert.Equal(DeviceErrorCodes.NoError, result.ErrorCode);
             var reading = Assert.Single(result.DeviceObservations);
             Assert.Equal((72.5, ObservationType.Weight, new DateTimeOffset(2024, 3, 15, 8, 30, 0, TimeSpan.Zero)), (reading.ObservationValue, reading.ObservationType, reading.ObservationDateTime));
+            Assert.Equal(reading.ObservationDateTime.ToUnixTimeSeconds(), result.SequenceNumber);
         }
 
         [Fact]

@@ -80,6 +80,55 @@ namespace Droid.Tests
             Assert.Throws<UnauthorizedAccessException>(() => new DataViewer().ImageExists("../scan.png", new byte[] { 1 }));
         }
 
+        /// <summary>The renderers measure the screen through the current activity, as on a phone.</summary>
+        private static Activity CurrentActivity() =>
+            Plugin.CurrentActivity.CrossCurrentActivity.Current.Activity ??= new Activity();
+
+        [Fact]
+        public void ButtonRenderer_PaintsTheSvgFace_AtTheRequestedWidthAndHeight()
+        {
+            var renderer = new CYVIVANButtonRenderer(CurrentActivity());
+            renderer.SetElement(new TalmeDor.UK.CustomControls.CYVIVANButton { SvgAssembly = typeof(App).Assembly, SvgPath = "TalmeDor.UK.Images.Engage-logo-blue.svg", WidthRequest = 40, HeightRequest = 20 });
+
+            var face = Assert.IsType<Android.Graphics.Drawables.BitmapDrawable>(renderer.Control.Background).Bitmap;
+            var density = renderer.Resources.DisplayMetrics.Density;
+            Assert.Equal(((int)Math.Ceiling(40 * density), (int)Math.Ceiling(20 * density)), (face.Width, face.Height));
+        }
+
+        [Fact]
+        public void CheckBoxRenderer_ReusedForAnotherElement_PassesTapsToIt()
+        {
+            var renderer = new CYVIVANCheckBoxRenderer(CurrentActivity());
+            var second = new TalmeDor.UK.CustomControls.CYVIVANCheckBox();
+            renderer.SetElement(new TalmeDor.UK.CustomControls.CYVIVANCheckBox());
+            renderer.SetElement(second);
+
+            renderer.Control.Checked = true;
+
+            Assert.True(second.Checked);
+        }
+
+        [Fact]
+        public void WheelControlRenderer_Shows_ASelectedItemSetBeforeItsItems()
+        {
+            var renderer = new CYVIVANWheelControlRenderer(CurrentActivity());
+
+            renderer.SetElement(new TalmeDor.UK.CustomControls.CYVIVANWheelControl { SelectedItem = "5" });
+
+            Assert.NotNull(renderer.Control);
+        }
+
+        [Fact]
+        public void PushWithTheAlternateKeys_ShowsItsNotification()
+        {
+            new FcmMessagingService().OnMessageReceived(new Firebase.Messaging.RemoteMessage(new Dictionary<string, string>
+            {
+                ["title"] = "To-dos", ["message"] = "You have a new to-do", ["category"] = "M2", ["notificationID"] = "31",
+            }));
+
+            Assert.Contains(31, Shown());
+        }
+
         /// <summary>A reminder as AppointmentsService makes it: page key, id, appointment id, snooze flag, the three action labels.</summary>
         private static NotificationRequest Reminder(int id, DateTime? notifyTime = null)
         {
