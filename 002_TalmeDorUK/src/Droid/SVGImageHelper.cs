@@ -35,20 +35,20 @@ namespace TalmeDor.UK.Droid
             return platform.CreateImageCanvas(size, scale, useTransparency: true);
         };
 
-        public Drawable GetImageDrawable(string imagePath, double height, double width, double screenScale)
+        public Drawable GetImageDrawable(string imagePath, double width, double height, double screenScale)
         {
             VHSSVGHelper VHSSVGHelper = new VHSSVGHelper();
             // The SVG path is resolved against the assembly that defines App.
-            IImageCanvas imageCanvas = VHSSVGHelper.RenderSvgToImage(new NGraphics.Size(height, width), screenScale, CreatePlatformImageCanvas, imagePath, typeof(App).GetTypeInfo().Assembly);
+            IImageCanvas imageCanvas = VHSSVGHelper.RenderSvgToImage(new NGraphics.Size(width, height), screenScale, CreatePlatformImageCanvas, imagePath, typeof(App).GetTypeInfo().Assembly);
             // The cast relies on the AndroidPlatform canvas returning a BitmapImage.
             BitmapImage imageDrawable = (BitmapImage)imageCanvas.GetImage();
             return new BitmapDrawable(imageDrawable.Bitmap);
         }
 
-        public Bitmap GetImageBitmap(string imagePath, double height, double width, double screenScale)
+        public Bitmap GetImageBitmap(string imagePath, double width, double height, double screenScale)
         {
             VHSSVGHelper VHSSVGHelper = new VHSSVGHelper();
-            IImageCanvas imageCanvas = VHSSVGHelper.RenderSvgToImage(new NGraphics.Size(height, width), screenScale, CreatePlatformImageCanvas, imagePath, typeof(App).GetTypeInfo().Assembly);
+            IImageCanvas imageCanvas = VHSSVGHelper.RenderSvgToImage(new NGraphics.Size(width, height), screenScale, CreatePlatformImageCanvas, imagePath, typeof(App).GetTypeInfo().Assembly);
             BitmapImage imageDrawable = (BitmapImage)imageCanvas.GetImage();
             return imageDrawable.Bitmap;
         }
