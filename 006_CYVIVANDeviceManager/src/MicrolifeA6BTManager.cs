@@ -434,27 +434,27 @@ namespace CYVIVAN.DeviceManager
             double systole = bloodPressureBytes[idx++] & 0xFF;
             double diastole = bloodPressureBytes[idx++] & 0xFF;
             double pulse = bloodPressureBytes[idx++] & 0xFF;
-            int yearByte4 = bloodPressureBytes[idx++] & 0xFF;
-            int h = (yearByte4 & 0xC0) >> 6;
-            int min = yearByte4 & 0x3F;
-            int monthByte2 = bloodPressureBytes[idx++] & 0xFF;
-            int mn = (monthByte2 & 0xC0) >> 6;
-            int d = monthByte2 & 0x3F;
-            // Joins the two 2-bit parts into one 4-bit value, with mn as the high bits. Example:
-            // byte 3 = 0xC5 gives h=3, min=5, and byte 4 = 0x4A gives mn=1, d=10, so nh = 1<<2 | 3
-            // = 7.
-            int nh = mn << 2 | h;
-            int s = bloodPressureBytes[idx++] & 0xFF;
-            int y = bloodPressureBytes[idx] & 0xFF;
+            int dayByte = bloodPressureBytes[idx++] & 0xFF;
+            int monthLowBits = (dayByte & 0xC0) >> 6;
+            int day = dayByte & 0x3F;
+            int hourByte = bloodPressureBytes[idx++] & 0xFF;
+            int monthHighBits = (hourByte & 0xC0) >> 6;
+            int hour = hourByte & 0x3F;
+            // Joins the two 2-bit parts into one 4-bit value, with monthHighBits as the high bits.
+            // Example: byte 3 = 0xC5 gives monthLowBits=3, day=5, and byte 4 = 0x4A gives
+            // monthHighBits=1, hour=10, so month = 1<<2 | 3 = 7.
+            int month = monthHighBits << 2 | monthLowBits;
+            int minute = bloodPressureBytes[idx++] & 0xFF;
+            int yearByte = bloodPressureBytes[idx] & 0xFF;
             // Six bits limit the year to the range 2000 to 2063.
-            int yr = 2000 + (y & 0x3F);
+            int year = 2000 + (yearByte & 0x3F);
             var observation = new DeviceObservationModel()
             {
                 ObservationValue = systole,
                 ObservationValue1 = diastole,
                 ObservationValue2 = pulse,
                 ObservationType = ObservationType.Multiple,
-                ObservationDateTime = new DateTimeOffset(yr, nh, min, d, s, 0, DateTimeOffset.Now.Offset)
+                ObservationDateTime = new DateTimeOffset(year, month, day, hour, minute, 0, DateTimeOffset.Now.Offset)
             };
             return observation;
         }
