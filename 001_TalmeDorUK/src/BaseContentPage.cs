@@ -1004,7 +1004,7 @@ namespace TalmeDor.UK
         protected async Task LoginAuthAsync(BaseDTO response, string userNameWithEnv, string password, bool isEnvironmentCheckRequired = true)
         {
             string userNameWithoutEnv = string.Empty;
-            bool isEnvExist = false;
+            bool isEnvironmentChanged = false;
 
             if (isEnvironmentCheckRequired)
             {
@@ -1014,7 +1014,7 @@ namespace TalmeDor.UK
                     userNameWithoutEnv = response.CreatedBy;
                     // The environment check returns the plain user name in CreatedBy and an
                     // "environment exists" flag as text in ErrorDescription.
-                    isEnvExist = !string.IsNullOrWhiteSpace(response.ErrorDescription) && Convert.ToBoolean(response.ErrorDescription);
+                    isEnvironmentChanged = !string.IsNullOrWhiteSpace(response.ErrorDescription) && Convert.ToBoolean(response.ErrorDescription);
                 }
                 else
                     return;
@@ -1024,7 +1024,7 @@ namespace TalmeDor.UK
 
             if (!string.IsNullOrWhiteSpace(userNameWithoutEnv))
             {
-                await new AuthService().LoginAsync(userNameWithoutEnv, password, isEnvExist, response, App.HttpClientInstance);
+                await new AuthService().LoginAsync(userNameWithoutEnv, password, isEnvironmentChanged, response, App.HttpClientInstance);
                 // Some login results replace the main page to continue the login flow. Other codes
                 // are left in response for the caller.
                 switch (response.ErrorCode)

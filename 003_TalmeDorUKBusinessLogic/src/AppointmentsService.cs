@@ -462,9 +462,9 @@ namespace TalmeDor.UK.BusinessLogic
                     return;
                 }
                 
-                var time = GetTimeFormat();
-                appointmentData.Appointment.AppointmentStartTime = ConvertToLocalDateTimeString(appointmentData.Appointment.AppointmentStartDate, time, cultureTask.Result);
-                appointmentData.Appointment.AppointmentEndTime = ConvertToLocalDateTimeString(appointmentData.Appointment.AppointmentEndDate, time, cultureTask.Result);
+                var timeFormat = GetTimeFormat();
+                appointmentData.Appointment.AppointmentStartTime = ConvertToLocalDateTimeString(appointmentData.Appointment.AppointmentStartDate, timeFormat, cultureTask.Result);
+                appointmentData.Appointment.AppointmentEndTime = ConvertToLocalDateTimeString(appointmentData.Appointment.AppointmentEndDate, timeFormat, cultureTask.Result);
 
                 // Initials are shown only when there is no provider photo; otherwise the photo
                 // bytes are streamed as the icon.

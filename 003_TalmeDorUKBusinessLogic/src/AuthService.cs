@@ -82,7 +82,7 @@ namespace TalmeDor.UK.BusinessLogic
 
                 var userNameWithoutEnv = result.CreatedBy;
 
-                var islastAttemptDateSavedSuccessfully = !string.IsNullOrWhiteSpace(result.ErrorDescription) ? Convert.ToBoolean(result.ErrorDescription) : false;
+                var isEnvironmentChanged = !string.IsNullOrWhiteSpace(result.ErrorDescription) ? Convert.ToBoolean(result.ErrorDescription) : false;
 
                 if (result.ErrorCode != ErrorCodes.NoError || string.IsNullOrWhiteSpace(userNameWithoutEnv))
                 {

@@ -232,14 +232,14 @@ namespace CYVIVAN.DeviceManager
                                 {
                                     await Task.Delay(40);
                                     Debug.WriteLine($"NFCLOG-ST >>>> Send get 2 blocks command for address {hexaddress}");
-                                    var respons8 = await _nfcHelper.TransceiveAsync(GetCommandForST(GetIndexForST(gluRecordIndex + 1), 1));
-                                    if (respons8[0] != 0)
+                                    var recordResponse = await _nfcHelper.TransceiveAsync(GetCommandForST(GetIndexForST(gluRecordIndex + 1), 1));
+                                    if (recordResponse[0] != 0)
                                     {
                                         Debug.WriteLine($"NFCLOG-ST >>>> first result corrupted, invalid or empty");
                                     }
                                     else
                                     {
-                                        if (respons8[1] != (byte)Convert.ToSByte(-1))
+                                        if (recordResponse[1] != (byte)Convert.ToSByte(-1))
                                         {
                                             isMeterFull = true;
                                         }

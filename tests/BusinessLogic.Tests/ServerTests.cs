@@ -57,8 +57,8 @@ namespace BusinessLogic.Tests
             await new AuthService().CheckEnvironmentAsync(response, userName);
             if (response.ErrorCode == ErrorCodes.NoError)
             {
-                bool isEnvExist = !string.IsNullOrWhiteSpace(response.ErrorDescription) && Convert.ToBoolean(response.ErrorDescription);
-                await new AuthService().LoginAsync(response.CreatedBy, password, isEnvExist, response, new HttpClient());
+                bool isEnvironmentChanged = !string.IsNullOrWhiteSpace(response.ErrorDescription) && Convert.ToBoolean(response.ErrorDescription);
+                await new AuthService().LoginAsync(response.CreatedBy, password, isEnvironmentChanged, response, new HttpClient());
             }
             return response;
         }

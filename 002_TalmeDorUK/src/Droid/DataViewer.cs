@@ -36,8 +36,8 @@ namespace TalmeDor.UK.Droid
         {
             //write  the  bytearray  to  path
             var pathtoStore = Android.App.Application.Context.ApplicationContext.GetExternalFilesDir(Android.OS.Environment.DirectoryPictures).Path;
-            var filenames = attachmentObject.FileName;
-            string path = GetPathInFolder(pathtoStore, filenames);
+            var fileName = attachmentObject.FileName;
+            string path = GetPathInFolder(pathtoStore, fileName);
             Java.IO.File file = new Java.IO.File(path);
             // An existing file is opened as it is, and is not overwritten with the new bytes.
             if (!file.Exists())
