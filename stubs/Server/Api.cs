@@ -27,9 +27,9 @@ namespace TalmeDor.UK.Server
         public IHeaderDictionary Headers;
         public JsonNode Json;
         public Account Account;
-        public string Q(string key) => Query.TryGetValue(key, out var v) ? v : null;
-        public string F(string key) => Form.TryGetValue(key, out var v) ? v : null;
-        public string D(string key) => Json?["data"]?[key]?.ToString();
+        public string QueryValue(string key) => Query.TryGetValue(key, out var v) ? v : null;
+        public string FormValue(string key) => Form.TryGetValue(key, out var v) ? v : null;
+        public string DataValue(string key) => Json?["data"]?[key]?.ToString();
     }
 
     public enum Auth { None, Client, User }
@@ -40,18 +40,18 @@ namespace TalmeDor.UK.Server
         static readonly JsonSerializerOptions _json = new JsonSerializerOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
         static readonly string[] _profileFields = { "UserLanguage", "UserFirstName", "UserMiddleName", "UserLastName", "UserFullName", "UserEmail",
             "UserMobileNumber", "UserCulture", "UserTimeZone", "UserLoginAlias", "UserConversationContextMarker", "Gender", "DOB" };
-        readonly Store _s;
+        readonly Store _store;
         readonly Dictionary<(string Key, string Method), (Auth Auth, Func<Req, (int, JsonNode)> Run)> _handlers = new Dictionary<(string, string), (Auth, Func<Req, (int, JsonNode)>)>();
 
         public Api(Store store)
         {
-            _s = store;
+            _store = store;
             On(CurrentDateTimePath, "GET", Auth.Client, r => (200, new JsonObject { ["data"] = new JsonArray(new JsonObject { ["CurrentDateTime"] = DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ss.fffZ", CultureInfo.InvariantCulture) }) }));
-            On(SettingsPath, "GET", Auth.Client, r => List(r, Changed(r, _s.Settings)));
-            On("GetLanguagesUrlKey", "GET", Auth.Client, r => List(r, Changed(r, _s.Languages)));
-            On("GetResourcesUrlKey", "GET", Auth.Client, r => List(r, Changed(r, _s.Resources.Where(x => x["Culture"] == Culture(r)))));
-            On("GetTextTranslationsUrlKey", "GET", Auth.Client, r => List(r, Changed(r, _s.Translations.Where(x => x["Culture"] == Culture(r)))));
-            On("GetPrivacyMessageSettingsUrlKey", "GET", Auth.Client, r => List(r, new[] { _s.PrivacyMessage }));
+            On(SettingsPath, "GET", Auth.Client, r => List(r, Changed(r, _store.Settings)));
+            On("GetLanguagesUrlKey", "GET", Auth.Client, r => List(r, Changed(r, _store.Languages)));
+            On("GetResourcesUrlKey", "GET", Auth.Client, r => List(r, Changed(r, _store.Resources.Where(x => x["Culture"] == Culture(r)))));
+            On("GetTextTranslationsUrlKey", "GET", Auth.Client, r => List(r, Changed(r, _store.Translations.Where(x => x["Culture"] == Culture(r)))));
+            On("GetPrivacyMessageSettingsUrlKey", "GET", Auth.Client, r => List(r, new[] { _store.PrivacyMessage }));
             On("AccessTokenUrlKey", "POST", Auth.Client, TokenGrant);
             On("VerifySmsCodeUrlKey", "POST", Auth.Client, TokenGrant);
             On("ResendSmsCodeUrlKey", "POST", Auth.Client, ResendSmsCode);
@@ -60,43 +60,43 @@ namespace TalmeDor.UK.Server
             On("ChangePasswordUrlKey", "POST", Auth.None, ChangePassword);
             On("PasswordStrengthUrlKey", "POST", Auth.None, r => UserBasic(r, out var user, out var password) == null ? (400, OAuth("invalid_request", "Basic user credentials are missing"))
                 : (200, new JsonObject { ["IsStrongEnough"] = Strong(password) }));
-            On("GetMenuUrlKey", "GET", Auth.User, r => List(r, Changed(r, _s.Menus)));
-            On("GetDynamicPagesUrlKey", "GET", Auth.User, r => List(r, Changed(r, _s.MobilePages)));
-            On("ProviderProfileUrlWithoutBaseUrlKey", "GET", Auth.User, r => List(r, Changed(r, _s.Providers)));
-            On("ProfessionalsProfileUrlWithoutBaseUrlKey", "GET", Auth.User, r => List(r, Changed(r, _s.Professionals)));
+            On("GetMenuUrlKey", "GET", Auth.User, r => List(r, Changed(r, _store.Menus)));
+            On("GetDynamicPagesUrlKey", "GET", Auth.User, r => List(r, Changed(r, _store.MobilePages)));
+            On("ProviderProfileUrlWithoutBaseUrlKey", "GET", Auth.User, r => List(r, Changed(r, _store.Providers)));
+            On("ProfessionalsProfileUrlWithoutBaseUrlKey", "GET", Auth.User, r => List(r, Changed(r, _store.Professionals)));
             On("UserProfileUrlKey", "GET", Auth.User, r => List(r, Changed(r, new[] { r.Account.Profile })));
             On("UserProfileUrlKey", "PATCH", Auth.User, PatchProfile);
-            On("GetTasksUrlKey", "GET", Auth.User, r => List(r, Changed(r, L(r, "Tasks")), Without("QuestionnaireIdentifier")));
-            On("PostFinishWorkflowActivityUrlKey", "POST", Auth.User, r => SetTaskStatus(r, "WFInstActIdentifier", r.D("WFInstActIdentifier"), "Closed"));
-            On("PostEducationContentUrlKey", "POST", Auth.User, r => SetTaskStatus(r, "id", r.D("Notification"), r.D("EducationContentState")));
+            On("GetTasksUrlKey", "GET", Auth.User, r => List(r, Changed(r, AccountList(r, "Tasks")), Without("QuestionnaireIdentifier")));
+            On("PostFinishWorkflowActivityUrlKey", "POST", Auth.User, r => SetTaskStatus(r, "WFInstActIdentifier", r.DataValue("WFInstActIdentifier"), "Closed"));
+            On("PostEducationContentUrlKey", "POST", Auth.User, r => SetTaskStatus(r, "id", r.DataValue("Notification"), r.DataValue("EducationContentState")));
             On("GetQuestionnaireUrlKey", "GET", Auth.User, Questionnaire);
             // URLs only when asked for (DoGetURLs=1); the app fetches an in-app item's URL later by itself.
-            On("GetEducationContentUrlKey", "GET", Auth.User, r => List(r, Changed(r, _s.Education.Where(x => string.IsNullOrEmpty(r.Q("AssignedFrom")) || x["AssignedFrom"] == r.Q("AssignedFrom"))),
-                r.Q("DoGetURLs") == "1" ? null : Without("URL")));
-            On("GetURLForCustomContentItemKey", "GET", Auth.User, r => List(r, _s.Education.Where(x => x["id"] == r.Q("RecordIID") && x["URL"] != "")
+            On("GetEducationContentUrlKey", "GET", Auth.User, r => List(r, Changed(r, _store.Education.Where(x => string.IsNullOrEmpty(r.QueryValue("AssignedFrom")) || x["AssignedFrom"] == r.QueryValue("AssignedFrom"))),
+                r.QueryValue("DoGetURLs") == "1" ? null : Without("URL")));
+            On("GetURLForCustomContentItemKey", "GET", Auth.User, r => List(r, _store.Education.Where(x => x["id"] == r.QueryValue("RecordIID") && x["URL"] != "")
                 .Select(x => new JsonObject { ["id"] = x["id"], ["URL"] = x["URL"] })));
-            On("GetMessageUrlKey", "GET", Auth.User, r => r.Rest.Length == 3 ? Download(L(r, "Messages").FirstOrDefault(m => m["id"] == r.Rest[0] && m["FileName"] == r.Rest[2]))
-                : List(r, Changed(r, L(r, "Messages")), MessageOut));
+            On("GetMessageUrlKey", "GET", Auth.User, r => r.Rest.Length == 3 ? Download(AccountList(r, "Messages").FirstOrDefault(m => m["id"] == r.Rest[0] && m["FileName"] == r.Rest[2]))
+                : List(r, Changed(r, AccountList(r, "Messages")), MessageOut));
             On("PostMessageUrlKey", "POST", Auth.User, PostMessage);
-            On("GetConversationListUrlKey", "GET", Auth.User, r => List(r, Changed(r, L(r, "Conversations")), Without("Provider")));
+            On("GetConversationListUrlKey", "GET", Auth.User, r => List(r, Changed(r, AccountList(r, "Conversations")), Without("Provider")));
             On("PatchConversationListUrlKey", "PATCH", Auth.User, PatchConversation);
-            On("GetAppointmentsUrlKey", "GET", Auth.User, r => List(r, Changed(r, L(r, "Appointments"))));
-            On("GetDiaryDataUrlKey", "GET", Auth.User, r => r.Rest.Length == 3 ? Download(L(r, "Diary").FirstOrDefault(d => d["id"] == r.Rest[0] && d["FileName"] == r.Rest[2] && d["_deleted"] != "true"))
-                : List(r, Changed(r, L(r, "Diary")), DiaryOut));
+            On("GetAppointmentsUrlKey", "GET", Auth.User, r => List(r, Changed(r, AccountList(r, "Appointments"))));
+            On("GetDiaryDataUrlKey", "GET", Auth.User, r => r.Rest.Length == 3 ? Download(AccountList(r, "Diary").FirstOrDefault(d => d["id"] == r.Rest[0] && d["FileName"] == r.Rest[2] && d["_deleted"] != "true"))
+                : List(r, Changed(r, AccountList(r, "Diary")), DiaryOut));
             On("GetDiaryDataUrlKey", "POST", Auth.User, r => SaveDiary(r, null));
-            On("GetDiaryDataUrlKey", "PATCH", Auth.User, r => SaveDiary(r, L(r, "Diary").FirstOrDefault(d => r.Rest.Length == 1 && d["id"] == r.Rest[0] && d["_deleted"] != "true")));
+            On("GetDiaryDataUrlKey", "PATCH", Auth.User, r => SaveDiary(r, AccountList(r, "Diary").FirstOrDefault(d => r.Rest.Length == 1 && d["id"] == r.Rest[0] && d["_deleted"] != "true")));
             On("GetDiaryDataUrlKey", "DELETE", Auth.User, DeleteDiary);
-            On("PatientsConsentsUrlKey", "GET", Auth.User, r => List(r, Changed(r, L(r, "Consents"))));
+            On("PatientsConsentsUrlKey", "GET", Auth.User, r => List(r, Changed(r, AccountList(r, "Consents"))));
             On("PatientsConsentsUrlKey", "PATCH", Auth.User, PatchConsent);
-            On("GetDynamicPageDataUrlKey", "GET", Auth.User, r => (200, new JsonObject { ["data"] = new JsonArray(L(r, "MobilePageData").Where(p => p["MobilePage"] == r.Q("MobilePage")).Take(1)
+            On("GetDynamicPageDataUrlKey", "GET", Auth.User, r => (200, new JsonObject { ["data"] = new JsonArray(AccountList(r, "MobilePageData").Where(p => p["MobilePage"] == r.QueryValue("MobilePage")).Take(1)
                 .Select(p => (JsonNode)new JsonObject { ["id"] = p["id"], ["AttributeNames"] = p.Data["AttributeNames"].DeepClone(), ["AttributeValues"] = p.Data["AttributeValues"].DeepClone() }).ToArray()) }));
             On("PostDynamicPageDataUrlKey", "POST", Auth.User, SavePageData);
             On("PostDynamicPageDataUrlKey", "PATCH", Auth.User, SavePageData);
-            On("GetFilesUrlKey", "GET", Auth.User, r => List(r, Changed(r, L(r, "Files")), FileOut));
-            On("GetCareNetworkUrlKey", "GET", Auth.User, r => List(r, Changed(r, L(r, "CareNetworks"))));
+            On("GetFilesUrlKey", "GET", Auth.User, r => List(r, Changed(r, AccountList(r, "Files")), FileOut));
+            On("GetCareNetworkUrlKey", "GET", Auth.User, r => List(r, Changed(r, AccountList(r, "CareNetworks"))));
             On("DocumentsWithAttachmentsUrlKey", "GET", Auth.User, Document);
             On("RegisterDeviceForNotificationUrlKey", "POST", Auth.User, RegisterDevice);
-            On("UnRegisterDeviceForNotificationUrlKey", "POST", Auth.User, r => (200, new JsonObject { ["data"] = new JsonObject { ["Removed"] = r.Account.Devices.RemoveAll(d => (string)d["DeviceID"] == r.D("DeviceID")) } }));
+            On("UnRegisterDeviceForNotificationUrlKey", "POST", Auth.User, r => (200, new JsonObject { ["data"] = new JsonObject { ["Removed"] = r.Account.Devices.RemoveAll(d => (string)d["DeviceID"] == r.DataValue("DeviceID")) } }));
         }
 
         void On(string key, string method, Auth auth, Func<Req, (int, JsonNode)> run) => _handlers[(key, method)] = (auth, run);
@@ -132,7 +132,7 @@ namespace TalmeDor.UK.Server
                 {
                     r.Json = JsonNode.Parse(r.RawBody);
                 }
-                lock (_s.Lock)
+                lock (_store.Lock)
                 {
                     reply = Dispatch(r);
                 }
@@ -159,18 +159,18 @@ namespace TalmeDor.UK.Server
             {
                 return r.Method == "POST" ? Video(r) : Err(405, "Method not allowed");
             }
-            if (r.Method == "POST" && Uri.TryCreate(_s.Setting("NotificationServiceUrlKey"), UriKind.Absolute, out var service) && r.Path == Normalize(service.AbsolutePath))
+            if (r.Method == "POST" && Uri.TryCreate(_store.Setting("NotificationServiceUrlKey"), UriKind.Absolute, out var service) && r.Path == Normalize(service.AbsolutePath))
             {
                 return RegisterExternal(r);
             }
             // The care network viewer is a web page: its HTML goes out as a string value (see HandleAsync).
-            if (r.Method == "GET" && Uri.TryCreate(_s.Setting("CareNetworkViewerUrlKey"), UriKind.Absolute, out var viewer) && r.Path == Normalize(viewer.AbsolutePath))
+            if (r.Method == "GET" && Uri.TryCreate(_store.Setting("CareNetworkViewerUrlKey"), UriKind.Absolute, out var viewer) && r.Path == Normalize(viewer.AbsolutePath))
             {
-                return (200, JsonValue.Create(_s.CareNetworkRecordPage));
+                return (200, JsonValue.Create(_store.CareNetworkRecordPage));
             }
             // The longest path that the request path equals or starts with (followed by '/') decides.
             var routes = _handlers.Keys.Select(k => k.Key).Distinct()
-                .Select(key => (Key: key, Path: key.Contains('/') ? key : Normalize(_s.Setting(key))))
+                .Select(key => (Key: key, Path: key.Contains('/') ? key : Normalize(_store.Setting(key))))
                 .Where(x => !string.IsNullOrEmpty(x.Path) && (r.Path == x.Path || r.Path.StartsWith(x.Path + "/", StringComparison.Ordinal)))
                 .OrderByDescending(x => x.Path.Length).ToList();
             if (routes.Count == 0)
@@ -214,8 +214,8 @@ namespace TalmeDor.UK.Server
         (int, JsonNode)? CheckClient(Req r)
         {
             var credentials = Basic(r);
-            bool known = credentials != null && _s.Settings.Any(s => s["SettingKey"].StartsWith("AppClientIDKey", StringComparison.Ordinal) && s["Value"] == credentials.Value.User
-                && _s.Setting("AppClientSecretKey" + s["SettingKey"].Substring("AppClientIDKey".Length)) == credentials.Value.Secret);
+            bool known = credentials != null && _store.Settings.Any(s => s["SettingKey"].StartsWith("AppClientIDKey", StringComparison.Ordinal) && s["Value"] == credentials.Value.User
+                && _store.Setting("AppClientSecretKey" + s["SettingKey"].Substring("AppClientIDKey".Length)) == credentials.Value.Secret);
             return known ? null : (401, OAuth("invalid_client", "Unknown client credentials"));
         }
 
@@ -223,7 +223,7 @@ namespace TalmeDor.UK.Server
         {
             var header = r.Headers["Authorization"].ToString();
             var value = header.StartsWith("Bearer ", StringComparison.OrdinalIgnoreCase) ? header.Substring(7).Trim() : null;
-            if (value == null || !_s.Tokens.TryGetValue(value, out var token) || token.Kind != "access")
+            if (value == null || !_store.Tokens.TryGetValue(value, out var token) || token.Kind != "access")
             {
                 return Err(401, "Authentication failed: Unknown Bearer token");
             }
@@ -242,17 +242,17 @@ namespace TalmeDor.UK.Server
             user = credentials?.User;
             secret = credentials?.Secret;
             string name = user;
-            return _s.Accounts.FirstOrDefault(a => a.UserName == name);
+            return _store.Accounts.FirstOrDefault(a => a.UserName == name);
         }
 
         (int, JsonNode) TokenGrant(Req r)
         {
             Token token;
-            switch (r.F("grant_type"))
+            switch (r.FormValue("grant_type"))
             {
                 case "password":
-                    var account = _s.Accounts.FirstOrDefault(a => a.UserName == r.F("username"));
-                    if (account == null || account.Password != r.F("password"))
+                    var account = _store.Accounts.FirstOrDefault(a => a.UserName == r.FormValue("username"));
+                    if (account == null || account.Password != r.FormValue("password"))
                     {
                         return (400, OAuth("invalid_grant", "The user name or password is incorrect"));
                     }
@@ -262,7 +262,7 @@ namespace TalmeDor.UK.Server
                     }
                     if ((string)account.Def["TwoFactor"] == "SMS")
                     {
-                        token = _s.Issue(account, "login", TimeSpan.FromMinutes(_s.ServerInt("SmsCodeMinutes")));
+                        token = _store.Issue(account, "login", TimeSpan.FromMinutes(_store.ServerInt("SmsCodeMinutes")));
                         SendSmsCode(token);
                         var digits = new string(account.Profile["UserMobileNumber"].Where(char.IsDigit).ToArray());
                         return (200, new JsonObject { ["access_token"] = token.Value, ["token_type"] = "bearer", ["factor2type"] = "SMS", ["phonenumber_endswith"] = digits.Substring(Math.Max(0, digits.Length - 4)) });
@@ -273,18 +273,18 @@ namespace TalmeDor.UK.Server
                     {
                         return (400, OAuth("invalid_grant", "The log-in has expired, please log in again"));
                     }
-                    if (r.F("factor2type") != "SMS" || r.F("factor2value") != token.SmsCode)
+                    if (r.FormValue("factor2type") != "SMS" || r.FormValue("factor2value") != token.SmsCode)
                     {
                         return (400, OAuth("invalid_grant", "The verification code is wrong"));
                     }
-                    _s.Tokens.Remove(token.Value);
+                    _store.Tokens.Remove(token.Value);
                     return (200, IssueTokens(token.Account));
                 case "refresh_token":
-                    if (!_s.Tokens.TryGetValue(r.F("refresh_token") ?? string.Empty, out token) || token.Kind != "refresh" || token.Expires <= DateTime.UtcNow)
+                    if (!_store.Tokens.TryGetValue(r.FormValue("refresh_token") ?? string.Empty, out token) || token.Kind != "refresh" || token.Expires <= DateTime.UtcNow)
                     {
                         return (400, OAuth("invalid_grant", "Invalid refresh token"));
                     }
-                    _s.Tokens.Remove(token.Value);
+                    _store.Tokens.Remove(token.Value);
                     return (200, IssueTokens(token.Account));
                 default:
                     return (400, OAuth("unsupported_grant_type", "Unknown grant_type"));
@@ -294,14 +294,14 @@ namespace TalmeDor.UK.Server
         /// <summary>Texts a new code for the log-in waiting for it (printed on the console); the code sent before no longer verifies.</summary>
         void SendSmsCode(Token login)
         {
-            int length = int.TryParse(_s.Setting("SmsCodeLengthKey"), out int n) && n > 0 ? n : 6;
+            int length = int.TryParse(_store.Setting("SmsCodeLengthKey"), out int n) && n > 0 ? n : 6;
             login.SmsCode = string.Concat(Enumerable.Range(0, length).Select(_ => (char)('0' + RandomNumberGenerator.GetInt32(10))));
-            login.Expires = DateTime.UtcNow.AddMinutes(_s.ServerInt("SmsCodeMinutes"));
+            login.Expires = DateTime.UtcNow.AddMinutes(_store.ServerInt("SmsCodeMinutes"));
             Console.WriteLine($"[SMS to {login.Account.Profile["UserMobileNumber"]}] Your log-in code is {login.SmsCode}");
         }
 
         /// <summary>The log-in waiting for its SMS code that the request's login_id names, or null when there is none or it has expired.</summary>
-        Token PendingLogin(Req r) => _s.Tokens.TryGetValue(r.F("login_id") ?? string.Empty, out var token) && token.Kind == "login" && token.Expires > DateTime.UtcNow ? token : null;
+        Token PendingLogin(Req r) => _store.Tokens.TryGetValue(r.FormValue("login_id") ?? string.Empty, out var token) && token.Kind == "login" && token.Expires > DateTime.UtcNow ? token : null;
 
         (int, JsonNode) ResendSmsCode(Req r)
         {
@@ -316,21 +316,21 @@ namespace TalmeDor.UK.Server
 
         JsonObject IssueTokens(Account account)
         {
-            var access = _s.Issue(account, "access", TimeSpan.FromMinutes(_s.ServerInt("AccessTokenMinutes")));
-            var refresh = _s.Issue(account, "refresh", TimeSpan.FromDays(_s.ServerInt("RefreshTokenDays")));
+            var access = _store.Issue(account, "access", TimeSpan.FromMinutes(_store.ServerInt("AccessTokenMinutes")));
+            var refresh = _store.Issue(account, "refresh", TimeSpan.FromDays(_store.ServerInt("RefreshTokenDays")));
             return new JsonObject { ["access_token"] = access.Value, ["refresh_token"] = refresh.Value, ["token_type"] = "bearer",
                 ["expires_in"] = (int)(access.Expires - DateTime.UtcNow).TotalSeconds, ["factor2type"] = "None" };
         }
 
         (int, JsonNode) ForgotPassword(Req r)
         {
-            var account = _s.Accounts.FirstOrDefault(a => a.UserName == r.F("username"));
-            if (account == null || !string.Equals((string)account.Def["Email"], r.F("password"), StringComparison.OrdinalIgnoreCase))
+            var account = _store.Accounts.FirstOrDefault(a => a.UserName == r.FormValue("username"));
+            if (account == null || !string.Equals((string)account.Def["Email"], r.FormValue("password"), StringComparison.OrdinalIgnoreCase))
             {
                 return (400, OAuth("invalid_grant", "Unknown user name or e-mail address"));
             }
             account.ResetToken = string.Concat(Enumerable.Range(0, 8).Select(_ => (char)('0' + RandomNumberGenerator.GetInt32(10))));
-            account.ResetExpires = DateTime.UtcNow.AddMinutes(_s.ServerInt("ResetTokenMinutes"));
+            account.ResetExpires = DateTime.UtcNow.AddMinutes(_store.ServerInt("ResetTokenMinutes"));
             Console.WriteLine($"[E-mail to {account.Def["Email"]}] Your password reset code is {account.ResetToken}");
             var question = (string)account.Def["SecurityQuestion"];
             return (200, string.IsNullOrWhiteSpace(question) ? new JsonObject() : new JsonObject { ["securityQuestion"] = question });
@@ -344,18 +344,18 @@ namespace TalmeDor.UK.Server
                 return (400, OAuth("invalid_grant", "The reset code is wrong or has expired"));
             }
             var answer = (string)account.Def["SecurityAnswer"];
-            if (!string.IsNullOrWhiteSpace(answer) && !string.Equals(answer.Trim(), r.F("securityQuestionAnswer")?.Trim(), StringComparison.OrdinalIgnoreCase))
+            if (!string.IsNullOrWhiteSpace(answer) && !string.Equals(answer.Trim(), r.FormValue("securityQuestionAnswer")?.Trim(), StringComparison.OrdinalIgnoreCase))
             {
                 return (400, OAuth("invalid_grant", "The answer to the security question is wrong"));
             }
-            return NewPassword(account, r.F("newPassword"));
+            return NewPassword(account, r.FormValue("newPassword"));
         }
 
         (int, JsonNode) ChangePassword(Req r)
         {
             var account = UserBasic(r, out _, out var oldPassword);
             return account == null || account.Password != oldPassword ? (400, OAuth("invalid_grant", "The user name or password is incorrect"))
-                : NewPassword(account, r.F("newPassword"));
+                : NewPassword(account, r.FormValue("newPassword"));
         }
 
         (int, JsonNode) NewPassword(Account account, string password)
@@ -377,14 +377,14 @@ namespace TalmeDor.UK.Server
         #region Lists
 
         /// <summary>The requested LanguageCode, or the first language when none is chosen yet.</summary>
-        string Culture(Req r) => string.IsNullOrEmpty(r.Q("LanguageCode")) ? _s.Languages.FirstOrDefault()?["LanguageCode"] : r.Q("LanguageCode");
+        string Culture(Req r) => string.IsNullOrEmpty(r.QueryValue("LanguageCode")) ? _store.Languages.FirstOrDefault()?["LanguageCode"] : r.QueryValue("LanguageCode");
 
-        List<Row> L(Req r, string name) => r.Account.Lists[name];
+        List<Row> AccountList(Req r, string name) => r.Account.Lists[name];
 
         /// <summary>Rows changed since ModifiedSince (a few seconds' margin; the client upserts). No or an old date gives every row.</summary>
         static IEnumerable<Row> Changed(Req r, IEnumerable<Row> rows)
         {
-            var since = ParseDate(r.Q("ModifiedSince"));
+            var since = ParseDate(r.QueryValue("ModifiedSince"));
             return since == null || since.Value.Year < 2 ? rows : rows.Where(x => x.Modified >= since.Value.AddSeconds(-5));
         }
 
@@ -393,10 +393,10 @@ namespace TalmeDor.UK.Server
         {
             var m = Regex.Match(text ?? string.Empty, @"^(\d{4})-(\d{1,2})-(\d{1,2})(?:[T ](\d{1,2})\D(\d{1,2})(?:\D(\d{1,2}))?)?");
             if (!m.Success) return null;
-            int G(int i) => m.Groups[i].Success ? int.Parse(m.Groups[i].Value, CultureInfo.InvariantCulture) : 0;
+            int Group(int i) => m.Groups[i].Success ? int.Parse(m.Groups[i].Value, CultureInfo.InvariantCulture) : 0;
             try
             {
-                return new DateTime(G(1), G(2), G(3), G(4), G(5), G(6), DateTimeKind.Utc);
+                return new DateTime(Group(1), Group(2), Group(3), Group(4), Group(5), Group(6), DateTimeKind.Utc);
             }
             catch (ArgumentOutOfRangeException)
             {
@@ -410,9 +410,9 @@ namespace TalmeDor.UK.Server
         (int, JsonNode) List(Req r, IEnumerable<JsonObject> items)
         {
             var all = items.ToList();
-            int max = _s.ServerInt("MaxPageSize");
-            int size = int.TryParse(r.Q("page[size]"), out int s) && s > 0 ? Math.Min(s, max) : max;
-            int number = int.TryParse(r.Q("page[number]"), out int n) && n > 0 ? n : 1;
+            int max = _store.ServerInt("MaxPageSize");
+            int size = int.TryParse(r.QueryValue("page[size]"), out int s) && s > 0 ? Math.Min(s, max) : max;
+            int number = int.TryParse(r.QueryValue("page[number]"), out int n) && n > 0 ? n : 1;
             return (200, new JsonObject
             {
                 ["data"] = new JsonArray(all.Skip((number - 1) * size).Take(size).Select(x => x.DeepClone()).ToArray()),
@@ -454,17 +454,17 @@ namespace TalmeDor.UK.Server
             }
             foreach (var key in _profileFields.Where(k => r.Json?["data"] is JsonObject data && data.ContainsKey(k)))
             {
-                profile.Data[key] = r.D(key) ?? string.Empty;
+                profile.Data[key] = r.DataValue(key) ?? string.Empty;
             }
-            switch (r.D("UserPhotoOperation"))
+            switch (r.DataValue("UserPhotoOperation"))
             {
                 case "Upload":
-                    if (string.IsNullOrWhiteSpace(r.D("UserPhotoBase64String")) || !IsBase64(r.D("UserPhotoBase64String")))
+                    if (string.IsNullOrWhiteSpace(r.DataValue("UserPhotoBase64String")) || !IsBase64(r.DataValue("UserPhotoBase64String")))
                     {
                         return Err(400, "The photo is missing or not base64");
                     }
-                    profile.Data["UserPhotoBase64String"] = r.D("UserPhotoBase64String");
-                    profile.Data["UserPhotoFileName"] = r.D("UserPhotoFileName") ?? string.Empty;
+                    profile.Data["UserPhotoBase64String"] = r.DataValue("UserPhotoBase64String");
+                    profile.Data["UserPhotoFileName"] = r.DataValue("UserPhotoFileName") ?? string.Empty;
                     break;
                 case "Delete":
                     profile.Data["UserPhotoBase64String"] = string.Empty;
@@ -477,7 +477,7 @@ namespace TalmeDor.UK.Server
 
         (int, JsonNode) SetTaskStatus(Req r, string key, string value, string status)
         {
-            var task = L(r, "Tasks").FirstOrDefault(t => !string.IsNullOrEmpty(value) && t[key] == value);
+            var task = AccountList(r, "Tasks").FirstOrDefault(t => !string.IsNullOrEmpty(value) && t[key] == value);
             if (task == null || string.IsNullOrWhiteSpace(status))
             {
                 return Err(404, "Task not found");
@@ -495,13 +495,13 @@ namespace TalmeDor.UK.Server
         /// Next and Previous store the current answer and move, Finish checks every answer and completes the task.</summary>
         (int, JsonNode) Questionnaire(Req r)
         {
-            var wf = r.Q("WFInstActIdentifier");
-            var task = L(r, "Tasks").FirstOrDefault(t => t["WFInstActIdentifier"] == wf && !string.IsNullOrEmpty(wf));
+            var wf = r.QueryValue("WFInstActIdentifier");
+            var task = AccountList(r, "Tasks").FirstOrDefault(t => t["WFInstActIdentifier"] == wf && !string.IsNullOrEmpty(wf));
             if (task == null)
             {
                 return Err(404, "Unknown workflow activity");
             }
-            var definition = _s.Questionnaires.FirstOrDefault(q => (string)q["QuestionnaireIdentifier"] == task["QuestionnaireIdentifier"]);
+            var definition = _store.Questionnaires.FirstOrDefault(q => (string)q["QuestionnaireIdentifier"] == task["QuestionnaireIdentifier"]);
             if (definition == null)
             {
                 return Err(400, "This activity has no questionnaire");
@@ -511,17 +511,17 @@ namespace TalmeDor.UK.Server
             {
                 r.Account.Answers[wf] = answers = new Dictionary<string, string>();
             }
-            var current = r.Q("CurrentQuestionID");
+            var current = r.QueryValue("CurrentQuestionID");
             int index = current == "FinishQuestionnaire" ? questions.Count : questions.FindIndex(q => (string)q["QuestionID"] == current);
-            var action = r.Q("Action");
+            var action = r.QueryValue("Action");
             if ((action == "Next" || action == "Finish") && index >= 0 && index < questions.Count)
             {
-                var problem = Check(questions[index], r.Q("CurrentQuestionValue"));
+                var problem = Check(questions[index], r.QueryValue("CurrentQuestionValue"));
                 if (problem != null) return Err(400, problem);
             }
-            if ((action == "Next" || action == "Previous" || action == "Finish") && index >= 0 && index < questions.Count && r.Q("CurrentQuestionValue") != null)
+            if ((action == "Next" || action == "Previous" || action == "Finish") && index >= 0 && index < questions.Count && r.QueryValue("CurrentQuestionValue") != null)
             {
-                answers[(string)questions[index]["QuestionID"]] = r.Q("CurrentQuestionValue");
+                answers[(string)questions[index]["QuestionID"]] = r.QueryValue("CurrentQuestionValue");
             }
             switch (action)
             {
@@ -563,14 +563,14 @@ namespace TalmeDor.UK.Server
 
         static (int, JsonNode) Screen(JsonNode definition, List<JsonObject> questions, Dictionary<string, string> answers, int index, bool finished)
         {
-            string F(bool flag) => flag ? "1" : "0";
+            string Flag(bool flag) => flag ? "1" : "0";
             JsonObject screen;
             if (index < 0 || index >= questions.Count)
             {
                 var id = index < 0 ? "InstructionText" : "FinishQuestionnaire";
                 screen = new JsonObject { ["QuestionID"] = id, ["DataType"] = "Label", ["QuestionLabel"] = index < 0 ? string.Empty : (string)definition["Outro"],
                     ["QuestionValue"] = index < 0 ? (string)definition["Intro"] : string.Empty, ["CurrentQuestionValue"] = string.Empty,
-                    ["DoShowPreviousButton"] = F(index >= 0 && !finished), ["DoShowNextButton"] = F(index < 0), ["DoShowFinishButton"] = F(index >= 0 && !finished),
+                    ["DoShowPreviousButton"] = Flag(index >= 0 && !finished), ["DoShowNextButton"] = Flag(index < 0), ["DoShowFinishButton"] = Flag(index >= 0 && !finished),
                     ["ProgressQuestionnaire"] = (index < 0 ? 0 : questions.Count).ToString(CultureInfo.InvariantCulture) };
             }
             else
@@ -582,9 +582,9 @@ namespace TalmeDor.UK.Server
                 var value = answers.TryGetValue(id, out var answer) ? answer : string.Empty;
                 screen["CurrentQuestionValue"] = value;
                 screen["QuestionValue"] = value;
-                screen["DoShowPreviousButton"] = F(index > 0);
-                screen["DoShowNextButton"] = F(index < questions.Count - 1);
-                screen["DoShowFinishButton"] = F(index == questions.Count - 1);
+                screen["DoShowPreviousButton"] = Flag(index > 0);
+                screen["DoShowNextButton"] = Flag(index < questions.Count - 1);
+                screen["DoShowFinishButton"] = Flag(index == questions.Count - 1);
                 screen["ProgressQuestionnaire"] = index.ToString(CultureInfo.InvariantCulture);
             }
             screen["QuestionnaireIdentifier"] = (string)definition["QuestionnaireIdentifier"];
@@ -601,20 +601,20 @@ namespace TalmeDor.UK.Server
         {
             var copy = Without("FileName", "Content")(m);
             copy["links"] = m["FileName"] == string.Empty ? new JsonObject() : Linkage((m["id"] + "-1", new JsonObject { ["name"] = m["FileName"],
-                ["downloadlink"] = $"{_s.BaseUrl}{Normalize(_s.Setting("GetMessageUrlKey"))}/{m["id"]}/_files/{m["FileName"]}" }));
+                ["downloadlink"] = $"{_store.BaseUrl}{Normalize(_store.Setting("GetMessageUrlKey"))}/{m["id"]}/_files/{m["FileName"]}" }));
             return copy;
         }
 
         /// <summary>Stores a message to a care provider; a message without ConversationsID starts a conversation.</summary>
         (int, JsonNode) PostMessage(Req r)
         {
-            var receiver = r.D("ProviderChatID");
-            var provider = _s.Providers.FirstOrDefault(p => !string.IsNullOrEmpty(receiver) && p["ChatParticipantID"] == receiver && p["_deleted"] != "true");
+            var receiver = r.DataValue("ProviderChatID");
+            var provider = _store.Providers.FirstOrDefault(p => !string.IsNullOrEmpty(receiver) && p["ChatParticipantID"] == receiver && p["_deleted"] != "true");
             if (provider == null || (provider["ChatAllowed"] != string.Empty && provider["ChatAllowed"] != "Yes"))
             {
                 return Err(400, "This care provider cannot receive messages");
             }
-            string text = r.D("Message") ?? string.Empty, file = r.D("FileName") ?? string.Empty, content = r.D("ContentBase64String") ?? string.Empty;
+            string text = r.DataValue("Message") ?? string.Empty, file = r.DataValue("FileName") ?? string.Empty, content = r.DataValue("ContentBase64String") ?? string.Empty;
             if (string.IsNullOrWhiteSpace(text) && content == string.Empty)
             {
                 return Err(400, "The message is empty");
@@ -623,20 +623,20 @@ namespace TalmeDor.UK.Server
             {
                 return Err(400, "The attachment needs a file name and base64 content");
             }
-            var conversations = L(r, "Conversations");
+            var conversations = AccountList(r, "Conversations");
             Row conversation;
-            if (string.IsNullOrWhiteSpace(r.D("ConversationsID")))
+            if (string.IsNullOrWhiteSpace(r.DataValue("ConversationsID")))
             {
                 conversation = new Row(new JsonObject { ["id"] = Store.NextId(conversations), ["Subject"] = provider["Name"],
                     ["PatientsParticipantConversationSettingsID"] = Store.NextId(conversations, "PatientsParticipantConversationSettingsID").ToString(CultureInfo.InvariantCulture),
                     ["PatientsMessageLastReadDateTime"] = string.Empty, ["Provider"] = receiver }, DateTime.UtcNow);
                 conversations.Add(conversation);
             }
-            else if ((conversation = conversations.FirstOrDefault(c => c["id"] == r.D("ConversationsID"))) == null)
+            else if ((conversation = conversations.FirstOrDefault(c => c["id"] == r.DataValue("ConversationsID"))) == null)
             {
                 return Err(404, "Conversation not found");
             }
-            var messages = L(r, "Messages");
+            var messages = AccountList(r, "Messages");
             var id = Store.NextId(messages).ToString(CultureInfo.InvariantCulture);
             messages.Add(new Row(new JsonObject { ["id"] = id, ["ConversationsID"] = long.Parse(conversation["id"], CultureInfo.InvariantCulture), ["Message"] = text,
                 ["SentDateTime"] = Store.Iso(DateTime.UtcNow), ["Sender"] = r.Account.ChatId, ["Receiver"] = receiver, ["FileName"] = content == string.Empty ? string.Empty : file, ["Content"] = content }, DateTime.UtcNow));
@@ -647,8 +647,8 @@ namespace TalmeDor.UK.Server
 
         (int, JsonNode) PatchConversation(Req r)
         {
-            var conversation = L(r, "Conversations").FirstOrDefault(c => r.Rest.Length == 1 && c["PatientsParticipantConversationSettingsID"] == r.Rest[0]);
-            var read = ParseDate(r.D("LastReadDateTime"));
+            var conversation = AccountList(r, "Conversations").FirstOrDefault(c => r.Rest.Length == 1 && c["PatientsParticipantConversationSettingsID"] == r.Rest[0]);
+            var read = ParseDate(r.DataValue("LastReadDateTime"));
             if (conversation == null || read == null)
             {
                 return conversation == null ? Err(404, "Conversation not found") : Err(400, "LastReadDateTime is missing");
@@ -673,25 +673,25 @@ namespace TalmeDor.UK.Server
             {
                 return Err(404, "Diary entry not found");
             }
-            var when = ParseDate(r.D("DateTimeContact"));
+            var when = ParseDate(r.DataValue("DateTimeContact"));
             if (when == null)
             {
                 return Err(400, "DateTimeContact is missing");
             }
-            var list = L(r, "Diary");
+            var list = AccountList(r, "Diary");
             if (entry == null)
             {
                 entry = new Row(new JsonObject { ["id"] = Store.NextId(list), ["_deleted"] = false, ["FileName"] = string.Empty, ["Content"] = string.Empty }, DateTime.UtcNow);
                 list.Add(entry);
             }
-            entry.Data["DiaryContents"] = r.D("DiaryContents") ?? string.Empty;
-            entry.Data["HowDoYouFeel"] = r.D("HowDoYouFeel") ?? string.Empty;
+            entry.Data["DiaryContents"] = r.DataValue("DiaryContents") ?? string.Empty;
+            entry.Data["HowDoYouFeel"] = r.DataValue("HowDoYouFeel") ?? string.Empty;
             entry.Data["DateTimeContact"] = Store.Iso(when.Value);
-            switch (r.D("PatientDiaryPhotoOperation"))
+            switch (r.DataValue("PatientDiaryPhotoOperation"))
             {
-                case "Upload" when !string.IsNullOrEmpty(r.D("ContentBase64String")) && !string.IsNullOrEmpty(r.D("FileName")) && IsBase64(r.D("ContentBase64String")):
-                    entry.Data["FileName"] = r.D("FileName");
-                    entry.Data["Content"] = r.D("ContentBase64String");
+                case "Upload" when !string.IsNullOrEmpty(r.DataValue("ContentBase64String")) && !string.IsNullOrEmpty(r.DataValue("FileName")) && IsBase64(r.DataValue("ContentBase64String")):
+                    entry.Data["FileName"] = r.DataValue("FileName");
+                    entry.Data["Content"] = r.DataValue("ContentBase64String");
                     break;
                 case "Delete":
                     entry.Data["FileName"] = string.Empty;
@@ -706,7 +706,7 @@ namespace TalmeDor.UK.Server
 
         (int, JsonNode) DeleteDiary(Req r)
         {
-            var entry = L(r, "Diary").FirstOrDefault(d => r.Rest.Length == 1 && d["id"] == r.Rest[0]);
+            var entry = AccountList(r, "Diary").FirstOrDefault(d => r.Rest.Length == 1 && d["id"] == r.Rest[0]);
             if (entry == null)
             {
                 return Err(404, "Diary entry not found");
@@ -723,12 +723,12 @@ namespace TalmeDor.UK.Server
         /// <summary>Grants or revokes a consent when its ActionsAllowed permit it, with the reason it requires.</summary>
         (int, JsonNode) PatchConsent(Req r)
         {
-            var consent = L(r, "Consents").FirstOrDefault(c => r.Rest.Length == 1 && c["ConsentLineID"] == r.Rest[0]);
+            var consent = AccountList(r, "Consents").FirstOrDefault(c => r.Rest.Length == 1 && c["ConsentLineID"] == r.Rest[0]);
             if (consent == null)
             {
                 return Err(404, "Consent not found");
             }
-            var status = r.D("Status");
+            var status = r.DataValue("Status");
             var action = status == "Granted" ? "Granting" : status == "Revoked" ? "Revoking" : null;
             if (status != consent["Status"])
             {
@@ -736,14 +736,14 @@ namespace TalmeDor.UK.Server
                 {
                     return Err(400, $"The consent cannot be changed to {status}");
                 }
-                if (consent["RequiredReasonForAction"].Contains(action, StringComparison.Ordinal) && string.IsNullOrWhiteSpace(r.D(status == "Granted" ? "ReasonTextGranted" : "ReasonTextRevoked")))
+                if (consent["RequiredReasonForAction"].Contains(action, StringComparison.Ordinal) && string.IsNullOrWhiteSpace(r.DataValue(status == "Granted" ? "ReasonTextGranted" : "ReasonTextRevoked")))
                 {
                     return Err(400, "A reason is required");
                 }
             }
             consent.Data["Status"] = status;
-            consent.Data["ReasonTextGranted"] = r.D("ReasonTextGranted") ?? string.Empty;
-            consent.Data["ReasonTextRevoked"] = r.D("ReasonTextRevoked") ?? string.Empty;
+            consent.Data["ReasonTextGranted"] = r.DataValue("ReasonTextGranted") ?? string.Empty;
+            consent.Data["ReasonTextRevoked"] = r.DataValue("ReasonTextRevoked") ?? string.Empty;
             Touch(consent);
             return (200, new JsonObject { ["data"] = consent.Data.DeepClone() });
         }
@@ -751,9 +751,9 @@ namespace TalmeDor.UK.Server
         /// <summary>Keeps the answers of a dynamic page, one record per page: POST creates (or updates) it, PATCH updates it by id.</summary>
         (int, JsonNode) SavePageData(Req r)
         {
-            var page = r.D("MobilePage");
-            var list = L(r, "MobilePageData");
-            if (!_s.MobilePages.Any(p => p["PageName"] == page))
+            var page = r.DataValue("MobilePage");
+            var list = AccountList(r, "MobilePageData");
+            if (!_store.MobilePages.Any(p => p["PageName"] == page))
             {
                 return Err(400, "Unknown MobilePage");
             }
@@ -792,14 +792,14 @@ namespace TalmeDor.UK.Server
 
         (int, JsonNode) Document(Req r)
         {
-            var file = L(r, "Files").FirstOrDefault(f => r.Rest.Length == 1 && f["id"] == r.Rest[0] && f["_deleted"] != "true");
+            var file = AccountList(r, "Files").FirstOrDefault(f => r.Rest.Length == 1 && f["id"] == r.Rest[0] && f["_deleted"] != "true");
             return file == null ? Err(404, "Document not found")
                 : (200, new JsonObject { ["data"] = new JsonArray(new JsonObject { ["id"] = long.Parse(file["id"], CultureInfo.InvariantCulture), ["Attachments"] = file.Data["Attachments"].ToJsonString() }) });
         }
 
         (int, JsonNode) RegisterDevice(Req r)
         {
-            var device = r.D("DeviceID");
+            var device = r.DataValue("DeviceID");
             if (string.IsNullOrWhiteSpace(device))
             {
                 return Err(400, "DeviceID is missing");
@@ -814,11 +814,11 @@ namespace TalmeDor.UK.Server
         /// client id, method, URL, and the base64 MD5 of the body, keyed by the client secret.</summary>
         (int, JsonNode) RegisterExternal(Req r)
         {
-            var clientId = _s.Setting("NotificationClientIdKey");
+            var clientId = _store.Setting("NotificationClientIdKey");
             var body = Encoding.UTF8.GetBytes(r.RawBody ?? string.Empty);
-            var raw = clientId + "POST" + _s.BaseUrl + r.Path + (r.Query.Count > 0 ? "?" + string.Join("&", r.Query.Select(q => q.Key + "=" + q.Value)) : string.Empty)
+            var raw = clientId + "POST" + _store.BaseUrl + r.Path + (r.Query.Count > 0 ? "?" + string.Join("&", r.Query.Select(q => q.Key + "=" + q.Value)) : string.Empty)
                 + (body.Length > 0 ? Convert.ToBase64String(MD5.HashData(body)) : string.Empty);
-            var expected = Convert.ToBase64String(HMACSHA256.HashData(Encoding.UTF8.GetBytes(_s.Setting("NotificationClientSecretKey") ?? string.Empty), Encoding.UTF8.GetBytes(raw)));
+            var expected = Convert.ToBase64String(HMACSHA256.HashData(Encoding.UTF8.GetBytes(_store.Setting("NotificationClientSecretKey") ?? string.Empty), Encoding.UTF8.GetBytes(raw)));
             if (r.Headers["X-ClientId"].ToString() != clientId || r.Headers["X-Signature"].ToString() != expected)
             {
                 return Err(401, "Invalid client signature");
@@ -827,8 +827,8 @@ namespace TalmeDor.UK.Server
             {
                 return Err(400, "DeviceHandle is missing");
             }
-            _s.ExternalDevices.RemoveAll(d => (string)d["DeviceHandle"] == (string)registration["DeviceHandle"]);
-            _s.ExternalDevices.Add((JsonObject)registration.DeepClone());
+            _store.ExternalDevices.RemoveAll(d => (string)d["DeviceHandle"] == (string)registration["DeviceHandle"]);
+            _store.ExternalDevices.Add((JsonObject)registration.DeepClone());
             return (200, new JsonObject());
         }
 
@@ -844,14 +844,14 @@ namespace TalmeDor.UK.Server
             var parts = r.Path.Split('/');
             if (parts.Length == 6 && parts[1] == "api" && parts[3] == "visits")
             {
-                var appointment = _s.Accounts.SelectMany(a => a.Lists["Appointments"]).FirstOrDefault(a => a["VideoTenantID"] == parts[2] && a["VideoVisitID"] == parts[4]);
+                var appointment = _store.Accounts.SelectMany(a => a.Lists["Appointments"]).FirstOrDefault(a => a["VideoTenantID"] == parts[2] && a["VideoVisitID"] == parts[4]);
                 if (appointment == null)
                 {
                     return Err(404, "Visit not found");
                 }
-                if (!_s.Visits.TryGetValue(parts[4], out var visit))
+                if (!_store.Visits.TryGetValue(parts[4], out var visit))
                 {
-                    _s.Visits[parts[4]] = visit = new JsonObject { ["State"] = "Invited" };
+                    _store.Visits[parts[4]] = visit = new JsonObject { ["State"] = "Invited" };
                 }
                 var state = VisitState(visit, appointment);
                 visit["SeenAt"] = Store.Iso(DateTime.UtcNow);
@@ -870,18 +870,18 @@ namespace TalmeDor.UK.Server
                             visit["PresentAt"] = Store.Iso(DateTime.UtcNow);
                             visit["Token"] = Store.NewSecret();
                         }
-                        return (200, new JsonObject { ["data"] = new JsonObject { ["ucRoomId"] = "room-" + parts[4], ["ucVisitServiceToken"] = (string)visit["Token"], ["ucServiceUrl"] = _s.BaseUrl + "video/" } });
+                        return (200, new JsonObject { ["data"] = new JsonObject { ["ucRoomId"] = "room-" + parts[4], ["ucVisitServiceToken"] = (string)visit["Token"], ["ucServiceUrl"] = _store.BaseUrl + "video/" } });
                 }
             }
             else if (r.Path == "video/zentevik/rtc/manage/Session")
             {
                 var header = r.Headers["Authorization"].ToString();
-                var match = _s.Visits.FirstOrDefault(v => header == "Bearer " + (string)v.Value["Token"]);
+                var match = _store.Visits.FirstOrDefault(v => header == "Bearer " + (string)v.Value["Token"]);
                 if (match.Value == null)
                 {
                     return Err(401, "Authentication failed: Unknown Bearer token");
                 }
-                var appointment = _s.Accounts.SelectMany(a => a.Lists["Appointments"]).First(a => a["VideoVisitID"] == match.Key);
+                var appointment = _store.Accounts.SelectMany(a => a.Lists["Appointments"]).First(a => a["VideoVisitID"] == match.Key);
                 if (VisitState(match.Value, appointment) != "Active")
                 {
                     return Err(400, "The provider has not joined the visit yet");
@@ -899,11 +899,11 @@ namespace TalmeDor.UK.Server
             {
                 visit["State"] = "Completed";
             }
-            else if ((string)visit["State"] != "Invited" && ParseDate((string)visit["SeenAt"]).Value.AddSeconds(_s.ServerInt("VisitorGoneAfterSeconds")) <= DateTime.UtcNow)
+            else if ((string)visit["State"] != "Invited" && ParseDate((string)visit["SeenAt"]).Value.AddSeconds(_store.ServerInt("VisitorGoneAfterSeconds")) <= DateTime.UtcNow)
             {
                 visit["State"] = "Invited";
             }
-            else if ((string)visit["State"] == "Present" && ParseDate((string)visit["PresentAt"]).Value.AddSeconds(_s.ServerInt("ProviderJoinsAfterSeconds")) <= DateTime.UtcNow)
+            else if ((string)visit["State"] == "Present" && ParseDate((string)visit["PresentAt"]).Value.AddSeconds(_store.ServerInt("ProviderJoinsAfterSeconds")) <= DateTime.UtcNow)
             {
                 visit["State"] = "Active";
             }

@@ -225,7 +225,7 @@ namespace Stubs.Android.Start
         private double _clipBottom = double.MaxValue;
 
         /// <summary>A place for a control's number in a line: the control gets its number when the screen is written.</summary>
-        private string T(object target)
+        private string TargetMark(object target)
         {
             _pending.Add(target);
             return "\u0001";
@@ -255,7 +255,7 @@ namespace Stubs.Android.Start
 
         private void DrawPage(Page page)
         {
-            foreach (var item in page.ToolbarItems) Line($"{T(item)} toolbar: {item.Text}");
+            foreach (var item in page.ToolbarItems) Line($"{TargetMark(item)} toolbar: {item.Text}");
             switch (page)
             {
                 case NavigationPage navigation:
@@ -267,7 +267,7 @@ namespace Stubs.Android.Start
                     else if (flyout.Detail != null) DrawPage(flyout.Detail);
                     return;
                 case TabbedPage tabbed:
-                    Line("tabs: " + string.Join(" | ", tabbed.Children.Select(c => $"{T(new TabTarget(tabbed, c))} {c.Title}{(c == tabbed.CurrentPage ? "*" : string.Empty)}")));
+                    Line("tabs: " + string.Join(" | ", tabbed.Children.Select(c => $"{TargetMark(new TabTarget(tabbed, c))} {c.Title}{(c == tabbed.CurrentPage ? "*" : string.Empty)}")));
                     if (tabbed.CurrentPage != null) DrawPage(tabbed.CurrentPage);
                     return;
                 case CarouselPage carousel:
@@ -306,7 +306,7 @@ namespace Stubs.Android.Start
 
             if (element is View view && !(element is Button) && view.GestureRecognizers.OfType<TapGestureRecognizer>().Any())
             {
-                Line($"{T(view)} {Summary(view)}{disabled}");
+                Line($"{TargetMark(view)} {Summary(view)}{disabled}");
                 _quietDepth++;
                 foreach (var child in Children(view)) DrawElement(child);
                 _quietDepth--;
@@ -319,38 +319,38 @@ namespace Stubs.Android.Start
                     DrawLabel(label);
                     return;
                 case Button button:
-                    Line($"{T(button)} [ {(!string.IsNullOrEmpty(button.Text) ? button.Text : $"<{ImageOf(button, button.ImageSource) ?? button.CommandParameter}>")} ]{disabled}");
+                    Line($"{TargetMark(button)} [ {(!string.IsNullOrEmpty(button.Text) ? button.Text : $"<{ImageOf(button, button.ImageSource) ?? button.CommandParameter}>")} ]{disabled}");
                     return;
                 case ImageButton imageButton:
-                    Line($"{T(imageButton)} [ <{ImageOf(imageButton, imageButton.Source)}> ]{disabled}");
+                    Line($"{TargetMark(imageButton)} [ <{ImageOf(imageButton, imageButton.Source)}> ]{disabled}");
                     return;
                 case Entry entry:
                     var value = entry.IsPassword && !string.IsNullOrEmpty(entry.Text) ? new string('*', entry.Text.Length) : entry.Text;
-                    Line($"{T(entry)} entry{Quote(entry.Placeholder)}: {Value(value)}{disabled}");
+                    Line($"{TargetMark(entry)} entry{Quote(entry.Placeholder)}: {Value(value)}{disabled}");
                     return;
                 case Editor editor:
-                    Line($"{T(editor)} text box{Quote(editor.Placeholder)}: {Value(editor.Text)}{disabled}");
+                    Line($"{TargetMark(editor)} text box{Quote(editor.Placeholder)}: {Value(editor.Text)}{disabled}");
                     return;
                 case SearchBar search:
-                    Line($"{T(search)} search{Quote(search.Placeholder)}: {Value(search.Text)}{disabled}");
+                    Line($"{TargetMark(search)} search{Quote(search.Placeholder)}: {Value(search.Text)}{disabled}");
                     return;
                 case Picker picker:
-                    Line($"{T(picker)} picker{Quote(picker.Title)}: {Value(picker.SelectedIndex >= 0 && picker.SelectedIndex < picker.Items.Count ? picker.Items[picker.SelectedIndex] : null)}{disabled}  " + Choices(picker.Items));
+                    Line($"{TargetMark(picker)} picker{Quote(picker.Title)}: {Value(picker.SelectedIndex >= 0 && picker.SelectedIndex < picker.Items.Count ? picker.Items[picker.SelectedIndex] : null)}{disabled}  " + Choices(picker.Items));
                     return;
                 case DatePicker date:
-                    Line($"{T(date)} date: {date.Date:yyyy-MM-dd}{disabled}");
+                    Line($"{TargetMark(date)} date: {date.Date:yyyy-MM-dd}{disabled}");
                     return;
                 case TimePicker time:
-                    Line($"{T(time)} time: {time.Time:hh\\:mm}{disabled}");
+                    Line($"{TargetMark(time)} time: {time.Time:hh\\:mm}{disabled}");
                     return;
                 case Switch toggle:
-                    Line($"{T(toggle)} switch: {(toggle.IsToggled ? "on" : "off")}{disabled}");
+                    Line($"{TargetMark(toggle)} switch: {(toggle.IsToggled ? "on" : "off")}{disabled}");
                     return;
                 case CheckBox check:
-                    Line($"{T(check)} [{(check.IsChecked ? "x" : " ")}]{disabled}");
+                    Line($"{TargetMark(check)} [{(check.IsChecked ? "x" : " ")}]{disabled}");
                     return;
                 case RadioButton radio:
-                    Line($"{T(radio)} ({(radio.IsChecked ? "o" : " ")}) {radio.Content}{disabled}");
+                    Line($"{TargetMark(radio)} ({(radio.IsChecked ? "o" : " ")}) {radio.Content}{disabled}");
                     return;
                 case Slider slider:
                     if (_quietDepth == 0) Line($"slider: {slider.Value:0.##} ({slider.Minimum:0.##}-{slider.Maximum:0.##})");
@@ -389,12 +389,12 @@ namespace Stubs.Android.Start
             if (check?.PropertyType == typeof(bool) && check.CanWrite)
             {
                 var mark = type.Name.Contains("Radio") ? ((bool)check.GetValue(view) ? "(o)" : "( )") : ((bool)check.GetValue(view) ? "[x]" : "[ ]");
-                Line($"{T(view)} {mark} {text}{disabled}");
+                Line($"{TargetMark(view)} {mark} {text}{disabled}");
                 return true;
             }
             if (Property(view, "ItemsSource")?.GetValue(view) is IList items && Property(view, "SelectedItem") != null)
             {
-                Line($"{T(view)} wheel: {Value(Property(view, "SelectedItem").GetValue(view)?.ToString())}{disabled}  " + Choices(items.Cast<object>().Select(i => i?.ToString())));
+                Line($"{TargetMark(view)} wheel: {Value(Property(view, "SelectedItem").GetValue(view)?.ToString())}{disabled}  " + Choices(items.Cast<object>().Select(i => i?.ToString())));
                 return true;
             }
             if (text != null)
@@ -412,7 +412,7 @@ namespace Stubs.Android.Start
             {
                 foreach (var span in spans)
                 {
-                    if (span.GestureRecognizers.OfType<TapGestureRecognizer>().Any()) Line($"{T(new SpanTarget(label, span))} {span.Text}");
+                    if (span.GestureRecognizers.OfType<TapGestureRecognizer>().Any()) Line($"{TargetMark(new SpanTarget(label, span))} {span.Text}");
                     else if (_quietDepth == 0 && !string.IsNullOrWhiteSpace(span.Text)) Line(span.Text.Trim());
                 }
                 return;
@@ -435,7 +435,7 @@ namespace Stubs.Android.Start
                     var headerView = (group.HeaderContent as ViewCell)?.View;
                     var headerText = CellText(group.HeaderContent);
                     bool tappable = headerView != null && !headerText.StartsWith("<") && headerView.GestureRecognizers.OfType<TapGestureRecognizer>().Any();
-                    Line((tappable ? T(headerView) + " " : string.Empty) + $"-- {headerText} --");
+                    Line((tappable ? TargetMark(headerView) + " " : string.Empty) + $"-- {headerText} --");
                     for (int i = 0; i < group.Count; i++) DrawCell(list, group[i], new RowTarget(list, g, i));
                 }
             }
@@ -463,17 +463,17 @@ namespace Stubs.Android.Start
             }
             if (cell is SwitchCell switchCell)
             {
-                Line($"{T(switchCell)} {switchCell.Text}: switch {(switchCell.On ? "on" : "off")}");
+                Line($"{TargetMark(switchCell)} {switchCell.Text}: switch {(switchCell.On ? "on" : "off")}");
                 return;
             }
             if (cell is EntryCell entryCell)
             {
-                Line($"{T(entryCell)} {entryCell.Label} entry{Quote(entryCell.Placeholder)}: {Value(entryCell.Text)}");
+                Line($"{TargetMark(entryCell)} {entryCell.Label} entry{Quote(entryCell.Placeholder)}: {Value(entryCell.Text)}");
                 return;
             }
             _indent++;
             _cellDepth++;
-            Line($"{T(row)} {CellText(cell)}{(cell.IsEnabled ? string.Empty : " (disabled)")}");
+            Line($"{TargetMark(row)} {CellText(cell)}{(cell.IsEnabled ? string.Empty : " (disabled)")}");
             if (cell is ViewCell view && view.View != null)
             {
                 _quietDepth++;
