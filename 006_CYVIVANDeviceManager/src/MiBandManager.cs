@@ -659,7 +659,7 @@ namespace CYVIVAN.DeviceManager
                 }
 
                 //Await pairing completion
-                CancellationTokenSource pairingWaitToken = new CancellationTokenSource(20000);
+                CancellationTokenSource pairingWaitToken = new CancellationTokenSource(BleConstants.PAIRING_TIMEOUT);
                 Task pairingTask = Task.Run(() =>
                 {
                     // This busy loop holds a thread-pool thread at full load until the handler
@@ -670,7 +670,7 @@ namespace CYVIVAN.DeviceManager
                 });
 
                 Debug.WriteLine("============================HandleAwaitableTask called : pairingTask============================");
-                await HandleAwaitableTask(pairingTask, 20000);
+                await HandleAwaitableTask(pairingTask, BleConstants.PAIRING_TIMEOUT);
 
                 // If the time limit is hit with neither flag set, the call falls through with
                 // _isPaired still false and returns PairingFailed.
@@ -1877,7 +1877,7 @@ namespace CYVIVAN.DeviceManager
                         {
                             //Step 2 
                             _firmwareStatus = FirmwareStatus.Init;
-                            CancellationTokenSource firmwareWaitToken = new CancellationTokenSource(600000);
+                            CancellationTokenSource firmwareWaitToken = new CancellationTokenSource(BleConstants.FW_UPDATE_TIMEOUT);
                             Task firmwareTask = Task.Run(() =>
                             {
                                 // The update waits first for the band to report Complete or
@@ -1889,7 +1889,7 @@ namespace CYVIVAN.DeviceManager
                             Debug.WriteLine("============================HandleAwaitableTask called : firmwareTask============================");
                             
                             //allow 10 minutes to update firmware for safety
-                            await HandleAwaitableTask(firmwareTask, 600000);
+                            await HandleAwaitableTask(firmwareTask, BleConstants.FW_UPDATE_TIMEOUT);
                             // Only a Complete status counts as success. Failed or any other status
                             // leaves OperationFailed.
                             if (_firmwareStatus == FirmwareStatus.Complete)
