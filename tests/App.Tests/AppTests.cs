@@ -287,7 +287,7 @@ namespace App.Tests
                 "</StackLayout></ContentView>");
             var children = ((StackLayout)page.Content).Children;
 
-            Assert.Equal("0123", ((CYVIVANAdvanceNumericEntry)children[0]).GetValue(CYVIVANAdvanceNumericEntry.TextProperty));
+            Assert.Equal("0123", children[0].GetValue(CYVIVANAdvanceNumericEntry.TextProperty));
             ((CYVIVANAdvanceEditor)children[1]).IsValid = true;
             Assert.True(model.NoteIsValid);
         }
