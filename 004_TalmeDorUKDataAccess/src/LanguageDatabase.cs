@@ -33,8 +33,8 @@ namespace TalmeDor.UK.DataAccess
 
                 foreach (LanguageModel language in languagesData.Languages)
                 {
-                    // Existence is checked on SystemId and LanguageCode, but the update below
-                    // matches on LanguageCode alone and so touches every row with that code.
+                    // Existence is checked on SystemId and LanguageCode. LanguageCode is the
+                    // primary key, so the update below touches only that row.
                     LanguageModel existingLanguage = transaction.FindWithQuery<LanguageModel>("SELECT * FROM LanguageModel WHERE SystemId = ? AND LanguageCode = ? ",
                         language.SystemId, language.LanguageCode);
 

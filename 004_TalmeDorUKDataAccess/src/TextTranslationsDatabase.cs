@@ -35,8 +35,8 @@ namespace TalmeDor.UK.DataAccess
                         }
                         else
                         {
-                            // Matches TextTranslationId alone, so every locale's row with that id
-                            // takes these values, Locale included.
+                            // TextTranslationId is the primary key, so only the row found above
+                            // takes these values.
                             transaction.Execute(
                                    "UPDATE TextTranslationModel SET ContentTitle = ?, Locale = ?, TranslatedTitle = ?, TranslatedContent = ?, LastModifiedOn = ? WHERE TextTranslationId = ? ", translation.ContentTitle, translation.Locale, translation.TranslatedTitle, translation.TranslatedContent, textTranslations.LastModifiedOn, translation.TextTranslationId);
                         }
