@@ -7,19 +7,20 @@ using Xunit;
 namespace Jobs.Tests
 {
     /// <summary>
-    /// Account jobs: reset a forgotten password (J4), forced change of an expired password (J5),
-    /// SMS verification at log-in (J6), change password when signed in (J23) and log out (J28).
-    /// The server mails reset codes and texts SMS codes to its console only, so J4 goes as far as a
-    /// wrong code and J6 starts a server of its own to read the codes there. J5 changes expiredpatient's
-    /// expired password, which no client can make expired again, so it too runs on a server of its own.
-    /// J23 first sets back the password of changepatient that an earlier run changed.
+    /// Account jobs: reset a forgotten password, forced change of an expired password,
+    /// SMS verification at log-in, change password when signed in and log out.
+    /// The server mails reset codes and texts SMS codes to its console only, so the reset goes as far
+    /// as a wrong code and the SMS test starts a server of its own to read the codes there. The expired
+    /// password test changes expiredpatient's expired password, which no client can make expired
+    /// again, so it too runs on a server of its own. The change password test first sets back the
+    /// password of changepatient that an earlier run changed.
     /// </summary>
     public class AccountTests
     {
         static string[] Commands(params string[][] parts) => parts.SelectMany(p => p).ToArray();
 
         [Fact]
-        public void J4_ResetForgottenPassword_AsksTheSecurityQuestionAndRefusesAWrongCode()
+        public void ResetForgottenPassword_AsksTheSecurityQuestionAndRefusesAWrongCode()
         {
             var screen = AppRun.Run(null, Commands(AppRun.ToLogin, new[] { "tap 4", "type 1 patient", "type 2 patient@mail.example", "tap 3", "answer ok",
                 "type 1 rex", "type 2 00000000", "type 3 NewPass2025", "type 4 NewPass2026", "tap 5", "answer ok", "type 4 NewPass2025", "tap 5" }));
@@ -30,7 +31,7 @@ namespace Jobs.Tests
         }
 
         [Fact]
-        public void J4_ForgotPassword_UnknownEmailIsRefused()
+        public void ForgotPassword_UnknownEmailIsRefused()
         {
             var screen = AppRun.Run(null, Commands(AppRun.ToLogin, new[] { "tap 4", "type 1 patient", "type 2 someone@mail.example", "tap 3" }));
             Assert.Contains("=== ForgotPasswordPage ===", AppRun.Last(screen));
@@ -38,7 +39,7 @@ namespace Jobs.Tests
         }
 
         [Fact]
-        public void J5_ExpiredPassword_MustBeChangedBeforeLogIn()
+        public void ExpiredPassword_MustBeChangedBeforeLogIn()
         {
             using (var server = new OwnServer())
             {
@@ -53,7 +54,7 @@ namespace Jobs.Tests
         }
 
         [Fact]
-        public void J6_SmsCode_ResentCodeReachesThePasscodeSetupAndTheFirstOneIsRefused()
+        public void SmsCode_ResentCodeReachesThePasscodeSetupAndTheFirstOneIsRefused()
         {
             using (var server = new OwnServer())
             {
@@ -81,7 +82,7 @@ namespace Jobs.Tests
         static IEnumerable<string> Keypad(string code) => code.Select(d => d == '0' ? "tap 11" : $"tap {d}");
 
         [Fact]
-        public void J23_ChangePassword_FromTheMoreMenu()
+        public void ChangePassword_FromTheMoreMenu()
         {
             // Refused when the password is still Patient2024.
             ServerData.Call(HttpMethod.Post, "account/changepassword", new FormUrlEncodedContent(new Dictionary<string, string> { ["newPassword"] = "Patient2024" }),
@@ -97,7 +98,7 @@ namespace Jobs.Tests
         }
 
         [Fact]
-        public void J28_LogOut_AfterConfirming()
+        public void LogOut_AfterConfirming()
         {
             var (appData, dashboard, more) = PersonalInstall.SignedIn("patient");
             var logOut = new[] { ShellInstall.Tap(dashboard, "More"), ShellInstall.Tap(more, "Log out") };

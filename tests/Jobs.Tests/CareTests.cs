@@ -14,8 +14,8 @@ namespace Jobs.Tests
     }
 
     /// <summary>
-    /// Care jobs: chat with the care team (J17), appointments and a video visit (J18), files and
-    /// their attachments (J20), care networks and their teams (J21).
+    /// Care jobs: chat with the care team, appointments and a video visit, files and
+    /// their attachments, care networks and their teams.
     /// </summary>
     public class CareTests : IClassFixture<CareInstall>
     {
@@ -24,7 +24,7 @@ namespace Jobs.Tests
         public CareTests(CareInstall install) { _install = install; }
 
         [Fact]
-        public void J17_ChatWithTheCareTeam_TheServerKeepsTheMessage()
+        public void ChatWithTheCareTeam_TheServerKeepsTheMessage()
         {
             // Messages, the conversation, Send with a blank editor (nothing), a reply, Send.
             var sent = _install.Run(ShellInstall.Tap(_install.Dashboard, "Messages"), "tap 1", "tap 5", "type 4 See you on Monday.", "tap 5", "wait 2");
@@ -43,7 +43,7 @@ namespace Jobs.Tests
         static string After(string screen, string command) => screen.Split("\n> ").First(step => step.StartsWith(command + "\n")).Substring(command.Length + 1);
 
         [Fact]
-        public void J18_JoinAVideoVisit_TheProviderJoinsTheRoom()
+        public void JoinAVideoVisit_TheProviderJoinsTheRoom()
         {
             // The lobby forgets a patient who stopped polling 15 s ago, so each run registers afresh.
             // More > Appointments, Past (both are to come), Upcoming, the video visit, Join now; the provider joins after 10 s; end the call.
@@ -60,7 +60,7 @@ namespace Jobs.Tests
         }
 
         [Fact]
-        public void J20_DownloadAndOpenAFileAttachment()
+        public void DownloadAndOpenAFileAttachment()
         {
             // Files, the file; the download icon offline (refused), online; then open the attachment.
             var screen = _install.Run(ShellInstall.Tap(_install.Dashboard, "More"), ShellInstall.Tap(_install.More, "Files"),
@@ -74,7 +74,7 @@ namespace Jobs.Tests
         }
 
         [Fact]
-        public void J21_ViewMyCareNetworkAndItsTeam()
+        public void ViewMyCareNetworkAndItsTeam()
         {
             var screen = _install.Run(ShellInstall.Tap(_install.Dashboard, "More"), ShellInstall.Tap(_install.More, "Care networks"), "tap 3", "tap 2");
 

@@ -14,7 +14,7 @@ namespace Jobs.Tests
     {
         public ContentInstall() : base(ReopenExplanationTask()) { }
 
-        /// <summary>Opens contentpatient's explanation task (803) again on the server, as reading it in J15 closes it there.</summary>
+        /// <summary>Opens contentpatient's explanation task (803) again on the server, as reading it in the explanation task test closes it there.</summary>
         public static string ReopenExplanationTask()
         {
             ServerData.Send("contentpatient", HttpMethod.Post, "jsonapi/Patients/EducationContentLog", "{\"data\":{\"type\":\"SaveContentNotificationAndLog\",\"Notification\":\"803\",\"EducationContentState\":\"Open\"}}");
@@ -23,8 +23,8 @@ namespace Jobs.Tests
     }
 
     /// <summary>
-    /// Content jobs: a questionnaire task (J14), an explanation task (J15), education content and a
-    /// message task (J16), a server-defined form (J27).
+    /// Content jobs: a questionnaire task, an explanation task, education content and a
+    /// message task, a server-defined form.
     /// </summary>
     public class ContentTests : IClassFixture<ContentInstall>
     {
@@ -33,7 +33,7 @@ namespace Jobs.Tests
         public ContentTests(ContentInstall install) { _install = install; }
 
         [Fact]
-        public void J14_CompleteAQuestionnaireTask()
+        public void CompleteAQuestionnaireTask()
         {
             // Its own account and server, as finishing closes the task and keeps the answers there. The questionnaire is
             // the first to-do ([2]): Start, answer Q1, Next on an empty mandatory Q2, an answer out of range, a valid one,
@@ -59,7 +59,7 @@ namespace Jobs.Tests
         }
 
         [Fact]
-        public void J15_ReadAndConfirmAnExplanationTask()
+        public void ReadAndConfirmAnExplanationTask()
         {
             try
             {
@@ -80,7 +80,7 @@ namespace Jobs.Tests
         }
 
         [Fact]
-        public void J16_ReadEducationContentInLibraryAndCategory()
+        public void ReadEducationContentInLibraryAndCategory()
         {
             // Library, search "apn", the item (its URL fetched from the server), back, the category header.
             var screen = _install.Run(ShellInstall.Tap(_install.Dashboard, "More"), ShellInstall.Tap(_install.More, "Library"),
@@ -95,7 +95,7 @@ namespace Jobs.Tests
         }
 
         [Fact]
-        public void J16_MarkAMessageTaskRead()
+        public void MarkAMessageTaskRead()
         {
             var screen = _install.Run(ShellInstall.Tap(_install.Dashboard, "Read: using your device"), "tap 2");
 
@@ -105,7 +105,7 @@ namespace Jobs.Tests
         }
 
         [Fact]
-        public void J27_FillAServerDefinedForm()
+        public void FillAServerDefinedForm()
         {
             // Save the health form, leave it, open it again: the answers come back from the server.
             var form = ShellInstall.Tap(_install.More, "Health form");

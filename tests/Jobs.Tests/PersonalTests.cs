@@ -51,8 +51,8 @@ namespace Jobs.Tests
     }
 
     /// <summary>
-    /// Personal jobs from the More menu: the diary (J19), the profile (J22), the language (J24),
-    /// notification settings (J25) and the static pages (J26). Diary entries and profile edits reach
+    /// Personal jobs from the More menu: the diary, the profile, the language,
+    /// notification settings and the static pages. Diary entries and profile edits reach
     /// the server at Save; the tests ask the server what it holds.
     /// </summary>
     public class PersonalTests : IClassFixture<PersonalInstall>
@@ -68,7 +68,7 @@ namespace Jobs.Tests
         static List<JsonNode> Server(string path) => ServerData.Rows("personalpatient", "jsonapi/Patients/" + path);
 
         [Fact]
-        public void J19_KeepADiary_AddEditAndRemoveAnEntryWithAMood()
+        public void KeepADiary_AddEditAndRemoveAnEntryWithAMood()
         {
             string note = "Night " + Guid.NewGuid().ToString("N").Substring(0, 8), edited = note + " edited";
             // One copy started three times: a blank save, then a new entry (newest, so [5]) with mood Happy [6];
@@ -91,7 +91,7 @@ namespace Jobs.Tests
         }
 
         [Fact]
-        public void J22_EditMyProfile_GenderDateOfBirthAndPhotoReachTheServerAtSave()
+        public void EditMyProfile_GenderDateOfBirthAndPhotoReachTheServerAtSave()
         {
             var photo = Path.Combine(Path.GetTempPath(), "personal-photo.png");
             File.WriteAllBytes(photo, Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mP8z8BQDwAEhQGAhKmMIQAAAABJRU5ErkJggg=="));
@@ -130,7 +130,7 @@ namespace Jobs.Tests
         }
 
         [Fact]
-        public void J24_ChangeLanguage_MoreFooterAndDashboardShowItAtOnceAndAfterARestart_AndBack()
+        public void ChangeLanguage_MoreFooterAndDashboardShowItAtOnceAndAfterARestart_AndBack()
         {
             // Nederlands [3] and Save [4] show More and its footer in Dutch; Home (Start) the dashboard.
             var install = _install.Copy();
@@ -151,7 +151,7 @@ namespace Jobs.Tests
         }
 
         [Fact]
-        public void J25_NotificationSettings_TheSwitchesKeepTheirStateAfterReopeningAndRestarting()
+        public void NotificationSettings_TheSwitchesKeepTheirStateAfterReopeningAndRestarting()
         {
             var copy = _install.Copy();
             var screen = _install.Run(new[] { Tap(More, "Notifications"), "toggle 2", "toggle 4", "tap 1", Tap(More, "Notifications") }, copy);
@@ -162,7 +162,7 @@ namespace Jobs.Tests
         }
 
         [Fact]
-        public void J26_ReadAboutUsThenTheLicenceAndThePrivacyPolicy()
+        public void ReadAboutUsThenTheLicenceAndThePrivacyPolicy()
         {
             // About us links to the licence [2] and the privacy policy [3]; Back [1] returns to it.
             var screen = _install.Run(new[] { Tap(More, "About us"), "tap 2", "tap 1", "tap 3" });

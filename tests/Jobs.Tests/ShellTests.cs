@@ -47,8 +47,8 @@ namespace Jobs.Tests
     }
 
     /// <summary>
-    /// The signed-in shell: consent (J9), moving around (J11), the dashboard (J12), to-dos (J13),
-    /// a push notification opening a page (J29) and an external link (J30).
+    /// The signed-in shell: consent, moving around, the dashboard, to-dos,
+    /// a push notification opening a page and an external link.
     /// </summary>
     public class ShellTests : IClassFixture<ShellInstall>
     {
@@ -59,7 +59,7 @@ namespace Jobs.Tests
         static string Tap(string screen, string label) => ShellInstall.Tap(screen, label);
 
         [Fact]
-        public void J9_GrantAndRevokeConsentsWithReason()
+        public void GrantAndRevokeConsentsWithReason()
         {
             // consentpatient's consents are first revoked on the server, so the consent page comes after the passcode.
             RevokeConsents("consentpatient", 1301, 1302);
@@ -94,7 +94,7 @@ namespace Jobs.Tests
         }
 
         [Fact]
-        public void J11_MoveAroundFooterMoreMenuAndBack()
+        public void MoveAroundFooterMoreMenuAndBack()
         {
             var screen = _install.Run(Tap(_install.Dashboard, "More"), Tap(_install.More, "Privacy"), "tap 1", Tap(_install.More, "To-dos"));
 
@@ -105,7 +105,7 @@ namespace Jobs.Tests
         }
 
         [Fact]
-        public void J12_ViewTheDashboard()
+        public void ViewTheDashboard()
         {
             var dashboard = _install.Dashboard;
 
@@ -121,7 +121,7 @@ namespace Jobs.Tests
         }
 
         [Fact]
-        public void J13_SeeMyToDos()
+        public void SeeMyToDos()
         {
             // The to-dos tile header ([1]) opens the full list; its tabs switch between open and completed.
             var screen = _install.Run("tap 1", "tap 2");
@@ -134,7 +134,7 @@ namespace Jobs.Tests
         }
 
         [Fact]
-        public void J29_OpenTheAppFromAPushNotification()
+        public void OpenTheAppFromAPushNotification()
         {
             // A push for the to-dos (menu key M2) arrives with the app in the background; tapping it opens the to-dos.
             // A push naming the chat page (M45) and a conversation (its provider's chat id) opens that conversation;
@@ -156,7 +156,7 @@ namespace Jobs.Tests
         }
 
         [Fact]
-        public void J30_OpenAnExternalLinkFromTheMoreMenu()
+        public void OpenAnExternalLinkFromTheMoreMenu()
         {
             // Help opens the browser and leaves More shown; Back from a page opened after it does not open it again.
             var screen = _install.Run(Tap(_install.Dashboard, "More"), Tap(_install.More, "Help"), Tap(_install.More, "Privacy"), "tap 1");

@@ -6,9 +6,9 @@ using Xunit;
 namespace Jobs.Tests
 {
     /// <summary>
-    /// Start and sign-in jobs: start the app (J1), pick the language on the first start (J2), log in
-    /// (J3), set a passcode (J7), unlock on a later start or forget the passcode (J8) and get past
-    /// "no network" (J10).
+    /// Start and sign-in jobs: start the app, pick the language on the first start, log in
+    ///, set a passcode, unlock on a later start or forget the passcode and get past
+    /// "no network".
     /// </summary>
     public class StartAndLoginTests
     {
@@ -19,7 +19,7 @@ namespace Jobs.Tests
         static string NewFolder() => Path.Combine(Path.GetTempPath(), "jobs-login-" + Guid.NewGuid().ToString("N"));
 
         [Fact]
-        public void J1_FirstStart_GoesFromServerUrlToLogIn()
+        public void FirstStart_GoesFromServerUrlToLogIn()
         {
             var screen = AppRun.Run(null, AppRun.ToLogin);
             Assert.Contains("=== ServerUrl ===\nEnter server Url", screen);
@@ -27,7 +27,7 @@ namespace Jobs.Tests
         }
 
         [Fact]
-        public void J1_NoServer_ComesBackToServerUrlAndTheAddressCanBeCorrected()
+        public void NoServer_ComesBackToServerUrlAndTheAddressCanBeCorrected()
         {
             var appData = NewFolder();
             var closed = new UriBuilder(AppRun.Server) { Port = AppRun.FreePort() }.Uri;
@@ -42,7 +42,7 @@ namespace Jobs.Tests
         }
 
         [Fact]
-        public void J2_FirstStart_NextWaitsForALanguage_AndTheChosenOneShowsOnLogInNowAndLater()
+        public void FirstStart_NextWaitsForALanguage_AndTheChosenOneShowsOnLogInNowAndLater()
         {
             var appData = NewFolder();
             var screen = AppRun.Run(appData, Commands(AppRun.ToLanguage, new[] { "tap 3", "tap 2", "tap 3" }));
@@ -53,7 +53,7 @@ namespace Jobs.Tests
         }
 
         [Fact]
-        public void J3_BlankFields_AreRequired()
+        public void BlankFields_AreRequired()
         {
             var screen = AppRun.Last(AppRun.Run(null, Commands(AppRun.ToLogin, new[] { "tap 3" })));
             Assert.Contains("User name is required.", screen);
@@ -61,7 +61,7 @@ namespace Jobs.Tests
         }
 
         [Fact]
-        public void J3_WrongPassword_CountsAttemptsAndLocksLogInAtTheLimit()
+        public void WrongPassword_CountsAttemptsAndLocksLogInAtTheLimit()
         {
             var appData = NewFolder();
             var screen = AppRun.Run(appData, Commands(AppRun.ToLogin, LogIn("Wrong2024"), new[] { "tap 3", "tap 3", "answer ok" }));
@@ -73,7 +73,7 @@ namespace Jobs.Tests
         }
 
         [Fact]
-        public void J7_FirstLogIn_SetsThePasscodeAndOpensTheShell()
+        public void FirstLogIn_SetsThePasscodeAndOpensTheShell()
         {
             var screen = AppRun.Run(null, AppRun.LoginAsPatient);
             Assert.Contains("=== BaseKeyPadPage ===\nEnter a passcode of 4 digits", screen);
@@ -82,14 +82,14 @@ namespace Jobs.Tests
         }
 
         [Fact]
-        public void J7_DifferentConfirmation_IsAWrongAttempt()
+        public void DifferentConfirmation_IsAWrongAttempt()
         {
             var screen = AppRun.Last(AppRun.Run(null, Commands(AppRun.ToLogin, LogIn("Patient2024"), AppRun.EnterPasscode, AppRun.Unlock)));
             Assert.Contains("Enter a passcode of 4 digits\nWrong passcode. Attempt 1 of 3.", screen);
         }
 
         [Fact]
-        public void J8_LaterStart_UnlocksWithThePasscode_AndForgettingItGoesToLogIn()
+        public void LaterStart_UnlocksWithThePasscode_AndForgettingItGoesToLogIn()
         {
             var appData = NewFolder();
             AppRun.Run(appData, AppRun.LoginAsPatient);
@@ -100,7 +100,7 @@ namespace Jobs.Tests
         }
 
         [Fact]
-        public void J8_WrongPasscodeAtTheLimit_GoesToLogIn()
+        public void WrongPasscodeAtTheLimit_GoesToLogIn()
         {
             var appData = NewFolder();
             AppRun.Run(appData, AppRun.LoginAsPatient);
@@ -110,7 +110,7 @@ namespace Jobs.Tests
         }
 
         [Fact]
-        public void J10_NoNetwork_TryAgainWaitsForTheNetwork()
+        public void NoNetwork_TryAgainWaitsForTheNetwork()
         {
             var screen = AppRun.Run(null, "type 1 " + AppRun.Server, "type 2 patient-app", "type 3 patient-app-secret", "network none", "tap 4", "tap 1", "answer ok", "network wifi", "tap 1", "tap 1", "tap 3");
             Assert.Contains("=== AppStaticPage ===\nNo Internet!", screen);
