@@ -1,6 +1,6 @@
 // Backend replacement (stubs/Server): the endpoints. Paths come from the *UrlKey settings in data.json
 // (plus the two the client hard-codes), so a request is routed by the setting whose path it matches.
-// Answers are computed from the Store; shapes follow 003_TalmeDorUKBusinessLogic's services.
+// Answers are computed from the Store; shapes follow TalmeDorUKBusinessLogic's services.
 using System;
 using System.Collections.Generic;
 using System.Globalization;

@@ -5,7 +5,7 @@ using Xamarin.Forms.Internals;
 
 namespace App.Tests
 {
-    /// <summary>Gives 001's controls what the phone gives them: Xamarin.Forms services and an application with the styles they look up.</summary>
+    /// <summary>Gives TalmeDorUK's controls what the phone gives them: Xamarin.Forms services and an application with the styles they look up.</summary>
     internal static class TestHost
     {
         private static readonly Lazy<bool> _started = new Lazy<bool>(Start);

@@ -11,7 +11,7 @@ using static TalmeDor.UK.Utilities.Enums;
 
 namespace BusinessLogic.Tests
 {
-    /// <summary>003's services against the running server replacement (stubs/Server), whose address is in env var TALMEDOR_SERVER_URL.</summary>
+    /// <summary>TalmeDorUKBusinessLogic's services against the running server replacement (stubs/Server), whose address is in env var TALMEDOR_SERVER_URL.</summary>
     public class ServerTests
     {
         /// <summary>A first launch: address and client credentials stored as the ServerUrl page stores them, then the calls InitializationPage makes.</summary>

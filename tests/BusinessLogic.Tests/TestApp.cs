@@ -12,7 +12,7 @@ using Xamarin.Forms;
 
 namespace BusinessLogic.Tests
 {
-    /// <summary>Starts what the Android host gives 003: app-data folder, Xamarin.Forms services, HTTP handler, SQLite.</summary>
+    /// <summary>Starts what the Android host gives TalmeDorUKBusinessLogic: app-data folder, Xamarin.Forms services, HTTP handler, SQLite.</summary>
     internal static class TestApp
     {
         private static readonly Lazy<Task> _started = new Lazy<Task>(StartAsync);

@@ -3,7 +3,7 @@ using Tests.Shared;
 
 namespace Droid.Tests
 {
-    /// <summary>Gives 002 what the phone gives it: an app-data folder and Xamarin.Forms services over the loaded assemblies.</summary>
+    /// <summary>Gives TalmeDorUK.Droid what the phone gives it: an app-data folder and Xamarin.Forms services over the loaded assemblies.</summary>
     internal static class TestHost
     {
         private static readonly Lazy<bool> _started = new Lazy<bool>(Start);

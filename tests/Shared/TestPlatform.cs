@@ -30,7 +30,7 @@ namespace Tests.Shared
             Device.PlatformServices = new TestPlatformServices();
         }
 
-        /// <summary>As <see cref="Start"/>, then the SQLite file in the app-data folder with 004's tables.</summary>
+        /// <summary>As <see cref="Start"/>, then the SQLite file in the app-data folder with TalmeDorUKDataAccess's tables.</summary>
         public static async Task StartWithDatabaseAsync(string appDataPrefix)
         {
             Start(appDataPrefix);

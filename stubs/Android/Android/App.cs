@@ -1,5 +1,5 @@
 // Stand-in of Mono.Android's Android.App (but Activity, in Host/), Android.OS (but Bundle) and
-// Android.Resource for 002: the application object, services, the manifest attributes, the
+// Android.Resource for TalmeDorUK.Droid: the application object, services, the manifest attributes, the
 // notification manager that keeps the notifications the app posts, pending intents
 // that deliver what they wrap when sent, and the date picker dialog.
 using System;

@@ -1,5 +1,5 @@
 // Stand-in of Mono.Android's Android.Content (+ .PM, .Res), Android.Database, Android.Net,
-// Android.Locations, Android.Provider and Xamarin.Android.Net for 002: the context the app asks for
+// Android.Locations, Android.Provider and Xamarin.Android.Net for TalmeDorUK.Droid: the context the app asks for
 // system services, storage folders, intents and receivers, on this machine's files and a
 // phone-sized display.
 using System;
@@ -202,7 +202,7 @@ namespace Android.Content.Res
     /// <summary>The app's resources: one configuration and the display metrics of a 1080x2340 phone.</summary>
     public class Resources : Java.Lang.Object
     {
-        // Ids that Android assigns to the framework views 002 looks up by name.
+        // Ids that Android assigns to the framework views TalmeDorUK.Droid looks up by name.
         private static readonly Dictionary<string, int> FrameworkIds = new Dictionary<string, int>
         {
             ["android:id/search_plate"] = 0x1020361,

@@ -1,4 +1,4 @@
-// Stand-in of Mono.Android's Android.Graphics (+ .Drawables) and Android.Media for 002. A Bitmap keeps
+// Stand-in of Mono.Android's Android.Graphics (+ .Drawables) and Android.Media for TalmeDorUK.Droid. A Bitmap keeps
 // the encoded image bytes it was decoded from, with the width and height its JPEG or PNG header
 // gives (scaled and turned as the app asks), and compresses to those bytes; ExifInterface reads the
 // orientation tag of a JPEG. Painting, shaders and filters draw nothing.
@@ -391,7 +391,7 @@ namespace Android.Media
     }
 }
 
-// Imported by 002 files that use nothing of them; a namespace exists in an assembly only with a type in it.
+// Imported by TalmeDorUK.Droid files that use nothing of them; a namespace exists in an assembly only with a type in it.
 namespace Android.Media.Audiofx
 {
     public class AudioEffect : Java.Lang.Object { }

@@ -1,4 +1,4 @@
-// Stand-in of Mono.Android's Android.Views (+ .InputMethods) and Android.Util for 002: views keep
+// Stand-in of Mono.Android's Android.Views (+ .InputMethods) and Android.Util for TalmeDorUK.Droid: views keep
 // the state the app sets and reads back (text, padding, visibility, children and their ids),
 // the window keeps its flags, and the display has the metrics of a 1080x2340 phone. Drawing does
 // nothing.

@@ -1,4 +1,4 @@
-// Stand-in of Mono.Android's Android.Widget, Android.Text (+ .Method) and Android.Webkit for 002:
+// Stand-in of Mono.Android's Android.Widget, Android.Text (+ .Method) and Android.Webkit for TalmeDorUK.Droid:
 // the native widgets keep the text, checked state, values and settings the app sets and reads,
 // raise their change events as Android does, and contain the child views Android builds for them
 // (a number picker's edit text, a search view's plate, text and icons). A web view loads a url

@@ -1,4 +1,4 @@
-// Stand-in of the AndroidX bindings 002 uses: NotificationCompat (builds the Notification the
+// Stand-in of the AndroidX bindings TalmeDorUK.Droid uses: NotificationCompat (builds the Notification the
 // manager keeps), ContextCompat, FileProvider (content uris of the app's files), NestedScrollView,
 // and WorkManager, which keeps unique one-time work and runs its worker when the delay is over.
 using System;

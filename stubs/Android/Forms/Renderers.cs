@@ -1,7 +1,7 @@
 // Stand-in of Xamarin.Forms.Platform.Android (the renderer side of Xamarin.Forms on Android) for
-// 002: ExportRendererAttribute, the renderer base classes with the members 002 overrides and calls
+// TalmeDorUK.Droid: ExportRendererAttribute, the renderer base classes with the members TalmeDorUK.Droid overrides and calls
 // (SetElement raises OnElementChanged and forwards the element's property changes, as on a phone),
-// the concrete renderers 002 derives from with the native control each makes, and the extensions
+// the concrete renderers TalmeDorUK.Droid derives from with the native control each makes, and the extensions
 // ToAndroid, ToPixels and ToView.
 using System;
 using System.ComponentModel;

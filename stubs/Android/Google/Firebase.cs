@@ -1,4 +1,4 @@
-// Stand-in of the Firebase (Messaging, Iid) and Google Play services (Auth, Tasks) bindings 002
+// Stand-in of the Firebase (Messaging, Iid) and Google Play services (Auth, Tasks) bindings TalmeDorUK.Droid
 // uses. There is no Google account or push service here: nothing delivers messages or tokens to
 // the services; the instance id answers a token made once per process; sign-in results are empty.
 using System;

@@ -1,6 +1,6 @@
 // Stand-in of Mono.Android's Java bindings (Java.Lang, Java.Lang.Reflect, Java.IO) and of
-// Android.Runtime for 002: the Java object base, reflection on declared fields, the Java exceptions
-// 002 catches, and Java.IO.File working on real files of this machine.
+// Android.Runtime for TalmeDorUK.Droid: the Java object base, reflection on declared fields, the Java exceptions
+// TalmeDorUK.Droid catches, and Java.IO.File working on real files of this machine.
 using System;
 using System.Reflection;
 
@@ -117,7 +117,7 @@ namespace Java.IO
     }
 }
 
-// Imported by 002 files that use nothing of them; a namespace exists in an assembly only with a type in it.
+// Imported by TalmeDorUK.Droid files that use nothing of them; a namespace exists in an assembly only with a type in it.
 namespace Java.Text
 {
     public class SimpleDateFormat : Java.Lang.Object { }

@@ -1,4 +1,4 @@
-// Stand-in of NGraphics with its Android platform, which 002 uses to turn the app's embedded SVG
+// Stand-in of NGraphics with its Android platform, which TalmeDorUK.Droid uses to turn the app's embedded SVG
 // images into bitmaps: an SVG graphic is read and drawn on an image canvas whose
 // image is a blank bitmap of the canvas size in pixels. The drawing itself does nothing.
 using System;

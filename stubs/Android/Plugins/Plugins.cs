@@ -1,5 +1,5 @@
 // Stand-in of the Android parts of Plugin.CurrentActivity (the activity on screen, which the app
-// sets) and OxyPlot.Xamarin.Forms (its renderer's Init; charts are drawing only) that 002 uses.
+// sets) and OxyPlot.Xamarin.Forms (its renderer's Init; charts are drawing only) that TalmeDorUK.Droid uses.
 namespace Plugin.CurrentActivity
 {
     public interface ICurrentActivity

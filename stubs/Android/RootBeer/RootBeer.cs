@@ -1,4 +1,4 @@
-// Stand-in of the RootBeer binding (root detection) 002 uses: this phone is not rooted, so every
+// Stand-in of the RootBeer binding (root detection) TalmeDorUK.Droid uses: this phone is not rooted, so every
 // check finds nothing.
 namespace Com.Scottyab.Rootbeer
 {
@@ -19,7 +19,7 @@ namespace Com.Scottyab.Rootbeer
     }
 }
 
-// The binding assembly's own namespace, imported by 002: it holds the binding's resource class.
+// The binding assembly's own namespace, imported by TalmeDorUK.Droid: it holds the binding's resource class.
 namespace RootBeer.Binding
 {
     public partial class Resource { }

@@ -1,4 +1,4 @@
-// Stand-in of the Twilio Video Android binding (namespace TwilioVideo) 002 uses. There is no video
+// Stand-in of the Twilio Video Android binding (namespace TwilioVideo) TalmeDorUK.Droid uses. There is no video
 // service here: Connect joins a room in which nobody else is, telling the listener on the main
 // thread, and Disconnect leaves it; tracks keep whether they are enabled.
 using System.Collections.Generic;
@@ -176,7 +176,7 @@ namespace TwilioVideo
     }
 }
 
-// Imported by 002 files that use nothing of it; a namespace exists in an assembly only with a type in it.
+// Imported by TalmeDorUK.Droid files that use nothing of it; a namespace exists in an assembly only with a type in it.
 namespace Com.Twilio.Video
 {
     public sealed class BuildConfig : Java.Lang.Object { }

@@ -1,7 +1,7 @@
 // Example of the device library: a blood pressure monitor and a glucose meter are stand-in devices
 // (stubs/Libraries/Plugin.BLE) that answer with the bytes given on the command line; the managers
 // find them by name, run their protocols on them and the decoded readings are printed.
-// Usage: dotnet run --project 006_CYVIVANDeviceManager/Example [BP-READING-HEX] [GLUCOSE-MEASUREMENT-HEX]
+// Usage: dotnet run --project CYVIVANDeviceManager/Example [BP-READING-HEX] [GLUCOSE-MEASUREMENT-HEX]
 using System;
 using System.Linq;
 using System.Text;
