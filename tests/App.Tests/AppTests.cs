@@ -168,10 +168,6 @@ namespace App.Tests
         [Fact]
         public void Education_dashboard_block_keeps_the_style_row_height()
         {
-            foreach (var key in new[] { "searchBarStyle", "roundedBorderFrameStyle", "LightBackgroundSecondarySmallLabelStyle" })
-            {
-                Application.Current.Resources[key] = new Style(typeof(View));
-            }
             var rowStyle = new Style(typeof(ListView));
             rowStyle.Setters.Add(new Setter { Property = ListView.RowHeightProperty, Value = 60 });
             Application.Current.Resources["ListView1RowStyle"] = rowStyle;
@@ -235,22 +231,9 @@ namespace App.Tests
             Assert.Equal(new KeyValuePair<string, string>("S1", "True"), control.GetControlNameAndValue());
         }
 
-        private static void AddResources(params string[] keys)
-        {
-            foreach (var key in keys)
-            {
-                if (!Application.Current.Resources.ContainsKey(key))
-                {
-                    Application.Current.Resources[key] = new Style(typeof(View));
-                }
-            }
-            Application.Current.Resources["MAIN_LAYOUT_PADDING"] = 16d;
-        }
-
         [Fact]
         public void Required_time_only_control_validates_without_a_date_picker()
         {
-            AddResources("primaryTimePickerStyle");
             var control = new CYVIVANAdvanceDateTimeControl { ControlType = DateTimeType.Time, HasHeader = false, ResourcesKey = "WhenKey" };
             control.ControlResources = new ResourceDTO { Resources = new List<ResourceModel> { new ResourceModel { ResourceKey = "WhenKey", ResourceValue = "When", IsRequired = true } } };
 
@@ -262,7 +245,6 @@ namespace App.Tests
         [Fact]
         public void Status_label_takes_its_background_colour_back_to_none()
         {
-            AddResources("defaultMediumLabelStyle", "defaultFrameStyle");
             var status = new CYVIVANStatusLabelControl { FrameBackgroundColor = "#FF0000" };
 
             status.FrameBackgroundColor = null;
@@ -279,7 +261,6 @@ namespace App.Tests
         [Fact]
         public void Markup_binds_the_text_and_validity_of_the_advance_controls()
         {
-            AddResources("secondaryNumericEntryStyle", "primaryEditorFieldStyle");
             var model = new FormModel();
             var page = new ContentView { BindingContext = model }.LoadFromXaml(
                 "<ContentView xmlns=\"http://xamarin.com/schemas/2014/forms\" xmlns:ui=\"clr-namespace:TalmeDor.UK;assembly=TalmeDor.UK\"><StackLayout>" +

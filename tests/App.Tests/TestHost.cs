@@ -18,12 +18,14 @@ namespace App.Tests
             DependencyService.Register<ISystemResourcesProvider, TestSystemResources>();
             Application.Current = new Application();
             foreach (var key in new[] { "zenlaFenCheckBoxButtonStyle", "zenlaFenRadioButtonStyle", "zenlaFenRadioImageStyle", "LightBackgroundSecondaryMediumLeftLabelStyle", "DarkBackgroundErrorSmallLeftLabelStyle",
-                "defaultToggleStyle", "dynamicFrameControlStyle", "primaryTimePickerStyle", "datePickerStyle", "masterPageGridStyle", "DarkBackgroundMediumLabelStyle" })
+                "defaultToggleStyle", "dynamicFrameControlStyle", "primaryTimePickerStyle", "datePickerStyle", "masterPageGridStyle", "DarkBackgroundMediumLabelStyle",
+                "searchBarStyle", "roundedBorderFrameStyle", "LightBackgroundSecondarySmallLabelStyle", "defaultMediumLabelStyle", "defaultFrameStyle", "secondaryNumericEntryStyle", "primaryEditorFieldStyle" })
             {
                 Application.Current.Resources[key] = new Style(typeof(View));
             }
             Application.Current.Resources["LightBackgroundSecondaryTextColor"] = "#808080";
             Application.Current.Resources["LightBackgroundHighlightColor"] = "#0000FF";
+            Application.Current.Resources["MAIN_LAYOUT_PADDING"] = 16d;
             return true;
         }
     }
