@@ -188,11 +188,8 @@ namespace TalmeDor.UK
                     // _dateGrid goes in row 2 of the tab grid, under the labels (row 0) and
                     // underline bars (row 1), spanning two columns. It is only added when the day
                     // view has groups to page through.
-                    if (!_tabGrid.Children.Contains(_dateGrid))
-                    {
-                        _tabGrid.Children.Add(_dateGrid, 0, 2);
-                        Grid.SetColumnSpan(_dateGrid, 2);
-                    }
+                    _tabGrid.Children.Add(_dateGrid, 0, 2);
+                    Grid.SetColumnSpan(_dateGrid, 2);
                     _diaryListView.GroupHeaderTemplate = _dayView;
                 }
                 // Grouping is switched off while DisplayValues swaps ItemsSource, then switched

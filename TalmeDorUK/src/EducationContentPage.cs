@@ -287,7 +287,6 @@ namespace TalmeDor.UK
                         // stack; the title stack is only added when there is a title or subtitle.
                         this._mainGrid.Children.Remove(this._educationContentView);
                         this._mainGrid.Children.Add(this._educationContentView, 0, 0);
-                        this._mainGrid.Children.Remove(this._titleStack);
                         this._mainGrid.Children.Add(this._titleStack, 0, 1);
                     }
 
