@@ -21,11 +21,17 @@ namespace TalmeDor.UK.BusinessLogic
             {
                 switch (syncMethod)
                 {
-                    // Both also takes this branch, so only the pull runs for it. The push happens
-                    // only when SyncToServerGroup is requested.
                     case Enums.ServiceSyncGroups.SyncFromServerGroup:
-                    case Enums.ServiceSyncGroups.Both:
                         await SyncDataFromServerAsync(result, syncFor, httpClient, cancellationToken);
+                        break;
+                    // Both pushes first and pulls only after a good push: a pull replaces the
+                    // stored rows, so it must not run over local changes that were not sent.
+                    case Enums.ServiceSyncGroups.Both:
+                        await SyncDataToServerAsync(result, syncFor, httpClient, cancellationToken);
+                        if (result.ErrorCode == Enums.ErrorCodes.NoError)
+                        {
+                            await SyncDataFromServerAsync(result, syncFor, httpClient, cancellationToken);
+                        }
                         break;
                     case Enums.ServiceSyncGroups.SyncToServerGroup:
                         await SyncDataToServerAsync(result, syncFor, httpClient, cancellationToken);

@@ -131,6 +131,26 @@ namespace BusinessLogic.Tests
             Assert.Equal("2024-05-01T10:20:30.123Z", modifiedSince);
         }
 
+        /// <summary>Points the app at the server for diary pushes and stores unsynced entries with these server ids (0: never uploaded).</summary>
+        private static async Task SeedDiariesAsync(LocalServer server, params int[] serverIds)
+        {
+            await UseServerAsync(server, (SettingsConstants.S_GET_DAIRY_DATA_URL_KEY, "diary"));
+            await new DataSyncService().InitializeDataSyncForDateTimeAsync(false);
+            await DataBaseConnection.SqlConnection.DeleteAllAsync<DiaryModel>();
+            await DataBaseConnection.SqlConnection.InsertAllAsync(serverIds.Select(id => new DiaryModel { ServerID = id, EntryNote = "note", DateTime = DateTimeOffset.UtcNow }));
+        }
+
+        [Fact]
+        public async Task DiarySync_Both_PushesLocalEntriesThenPulls()
+        {
+            using var server = new LocalServer((request, body) => (200, request.HttpMethod == "POST" ? "{\"data\":{\"ServerID\":\"9\"}}" : "{\"data\":[]}"));
+            await SeedDiariesAsync(server, 0);
+
+            await new DataSyncService().SyncDataAsync(new BaseDTO(), ServiceSyncGroups.Both, DataSyncFor.Diary, new HttpClient(), CancellationToken.None);
+
+            Assert.Equal(new[] { "POST", "GET" }, server.Requests.Select(request => request.Split(' ')[0]));
+        }
+
         [Fact]
         public void GetTimeFormat_BeforeResourcesAreLoaded_FallsBackTo24HourPattern()
         {
