@@ -125,15 +125,16 @@ namespace TalmeDor.UK.BusinessLogic
                 {
                     // The three calls run at the same time over disjoint subsets: new entries (not
                     // deleted, ServerID 0), changed entries (not deleted, ServerID above 0) and
-                    // deleted entries. Each returns the same DiaryDTO instance, so every result
-                    // carries the error state that MapErrorResponse last wrote into it.
+                    // deleted entries. Each returns the same DiaryDTO instance, whose error state
+                    // is whatever MapErrorResponse last wrote, so it cannot tell a failure.
                     var taskResults = await Task.WhenAll(PostDiariesToServerAsync(diaryData, httpClient, cancellationToken),
                                                          PatchDiariesToServerAsync(diaryData, httpClient, cancellationToken),
                                                          DeleteDiariesFromServerAsync(diaryData, httpClient, cancellationToken));
 
-                    // Only the first failing result is reported. On success the record count comes
-                    // from diaryData, which MapErrorResponse fills.
-                    var errorTask = taskResults.FirstOrDefault(taskResult => taskResult.ErrorCode != ErrorCodes.NoError);
+                    // Each entry keeps the error code of its own call, so the first failing entry
+                    // is reported. On success the record count comes from diaryData, which
+                    // MapErrorResponse fills.
+                    var errorTask = diaryData.Diaries.FirstOrDefault(diary => diary.ErrorCode != ErrorCodes.NoError);
 
                     if (errorTask == null)
                     {

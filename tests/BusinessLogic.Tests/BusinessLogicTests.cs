@@ -152,6 +152,24 @@ namespace BusinessLogic.Tests
         }
 
         [Fact]
+        public async Task DiarySync_PostFailsWhilePatchesSucceedLater_ReportsTheFailure()
+        {
+            // The post fails at once; the two patches each take a while, so the patch batch ends last.
+            using var server = new LocalServer((request, body) =>
+            {
+                if (request.HttpMethod == "POST") return (500, "{}");
+                Thread.Sleep(100);
+                return (200, "{\"data\":{}}");
+            });
+            await SeedDiariesAsync(server, 0, 5, 6);
+            var result = new BaseDTO();
+
+            await new DataSyncService().SyncDataAsync(result, ServiceSyncGroups.SyncToServerGroup, DataSyncFor.Diary, new HttpClient(), CancellationToken.None);
+
+            Assert.NotEqual(ErrorCodes.NoError, result.ErrorCode);
+        }
+
+        [Fact]
         public void GetTimeFormat_BeforeResourcesAreLoaded_FallsBackTo24HourPattern()
         {
             Assert.Equal(string.Empty, new BaseService().GetTimeFormat());
