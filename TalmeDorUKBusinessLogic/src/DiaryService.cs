@@ -532,9 +532,13 @@ namespace TalmeDor.UK.BusinessLogic
                 {
                     // Entries are stored in UTC and shown in local time.
                     diaryModel.DateTime = diaryModel.DateTime.ToLocalTime();
+                    diaryModel.ErrorCode = ErrorCodes.NoError;
                 }
-               
-                diaryModel.ErrorCode = ErrorCodes.NoError;
+                else
+                {
+                    // An entry that is no longer stored comes back as NotFound, so the page leaves.
+                    diaryModel = new DiaryModel { ErrorCode = ErrorCodes.NotFound };
+                }
             }
             catch (Exception ex)
             {

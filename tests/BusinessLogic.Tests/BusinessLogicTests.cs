@@ -170,6 +170,14 @@ namespace BusinessLogic.Tests
         }
 
         [Fact]
+        public async Task GetDiary_EntryNotStored_ReturnsNotFound()
+        {
+            await TestApp.EnsureStartedAsync();
+
+            Assert.Equal(ErrorCodes.NotFound, (await new DiaryService().GetDiaryAsync(new DiaryModel { EntryID = 99999 })).ErrorCode);
+        }
+
+        [Fact]
         public void GetTimeFormat_BeforeResourcesAreLoaded_FallsBackTo24HourPattern()
         {
             Assert.Equal(string.Empty, new BaseService().GetTimeFormat());
