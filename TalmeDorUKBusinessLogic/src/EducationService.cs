@@ -603,7 +603,7 @@ namespace TalmeDor.UK.BusinessLogic
                     {
                         y.IsMoreVisible = false;
                         return y;
-                    })?.ToList().FindAll(y => y.CategoryName.ToLower() == educationCategory || y.Name.ToString().ToLower().Contains(serchedText)));
+                    })?.ToList().FindAll(y => y.CategoryName.ToLower() == educationCategory.ToLower() && y.Name.ToString().ToLower().Contains(serchedText)));
                     return filteredGroupData;
 
                 }).Where(z => z.Count > 0).ToList();

@@ -178,6 +178,16 @@ namespace BusinessLogic.Tests
         }
 
         [Fact]
+        public void EducationFilter_CategoryWithEmptySearchText_KeepsOnlyThatCategory()
+        {
+            var group = new EducationCategoryGroupModel { new EducationContentModel { CategoryName = "Sleep", Name = "Sleep hygiene" }, new EducationContentModel { CategoryName = "Diet", Name = "Salt" } };
+
+            var filtered = new EducationService().FilteredListData(new EducationDTO { EducationCategoryGroups = new List<EducationCategoryGroupModel> { group } }, false, "Sleep", string.Empty);
+
+            Assert.Equal(new[] { "Sleep hygiene" }, filtered.SelectMany(items => items).Select(item => item.Name));
+        }
+
+        [Fact]
         public void GetTimeFormat_BeforeResourcesAreLoaded_FallsBackTo24HourPattern()
         {
             Assert.Equal(string.Empty, new BaseService().GetTimeFormat());
