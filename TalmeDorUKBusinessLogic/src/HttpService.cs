@@ -171,9 +171,9 @@ namespace TalmeDor.UK.BusinessLogic
                 // token.
                 await RetryServiceCallAsync(responseData, httpRequestData, retryCount, true);
             }
-            catch (InvalidOperationException)
+            catch (InvalidOperationException) when (retryCount < 2)
             {
-                await RetryServiceCallAsync(responseData, httpRequestData, retryCount, true);
+                await RetryServiceCallAsync(responseData, httpRequestData, retryCount + 1, true);
             }
             catch (Exception ex)
             {

@@ -82,6 +82,20 @@ namespace BusinessLogic.Tests
         }
 
         [Fact]
+        public async Task GetAsync_AnswerThatCannotBeRead_IsRetriedTwiceThenReportedAsError()
+        {
+            int calls = 0;
+            using var server = new LocalServer((request, body) => (200, ++calls < 6 ? "{\"meta\":{\"page\":1}}" : "{\"data\":[]}"));
+            await TestApp.EnsureStartedAsync();
+            var response = new ServiceDTO();
+
+            await new HttpService().GetAsync(response, new HttpRequestModel<string> { BaseURL = server.BaseUrl, URLWithoutBaseURL = "items", AuthType = AuthorizationType.Basic, AuthToken = "Y2xpZW50OnNlY3JldA==" });
+
+            Assert.Equal(ErrorCodes.Error, response.ErrorCode);
+            Assert.Equal(3, server.Requests.Count);
+        }
+
+        [Fact]
         public async Task SettingsSync_ReplacesSettingsAndLooksThemUpByKey()
         {
             LocalServer server = null;
