@@ -186,7 +186,7 @@ namespace TalmeDor.UK.BusinessLogic
         }
 
         //Post service call with data returned
-        public async Task<Tout> PostDataAsync<Tin, Tout>(HttpRequestModel<Tin> httpRequestData) where Tout : BaseDTO
+        public async Task<Tout> PostDataAsync<Tin, Tout>(HttpRequestModel<Tin> httpRequestData) where Tout : BaseDTO, new()
         {
             httpRequestData.HttpMethod = HttpMethod.Post.Method;
 
@@ -527,7 +527,7 @@ namespace TalmeDor.UK.BusinessLogic
         }
 
         //Send data call
-        private async Task<Tout> SendDataAsync<Tin, Tout>(HttpRequestModel<Tin> httpRequestData) where Tout : BaseDTO
+        private async Task<Tout> SendDataAsync<Tin, Tout>(HttpRequestModel<Tin> httpRequestData) where Tout : BaseDTO, new()
         {
             try
             {
@@ -542,15 +542,14 @@ namespace TalmeDor.UK.BusinessLogic
                     return data;
                 }
 
-                // This cast works only when Tout is BaseDTO itself. For a derived type it throws
-                // InvalidCastException, which the catch turns into another cast of a plain
-                // BaseDTO.
-                return (Tout)GetErrorFromHttpResponse(httpResponseData);
+                // The error is copied into a new Tout, so a type derived from BaseDTO gets it too.
+                var error = GetErrorFromHttpResponse(httpResponseData);
+                return new Tout() { ErrorCode = error.ErrorCode, ErrorDescription = error.ErrorDescription };
             }
             catch (Exception ex)
             {
                 LogErrors($"{_FILE_NAME}.SendDataAsync()", ex);
-                return (Tout)new BaseDTO() { ErrorCode = ErrorCodes.ConnectFailure };
+                return new Tout() { ErrorCode = ErrorCodes.ConnectFailure };
             }
         }
 

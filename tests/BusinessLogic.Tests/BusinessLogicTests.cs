@@ -96,6 +96,17 @@ namespace BusinessLogic.Tests
         }
 
         [Fact]
+        public async Task PostDataAsync_ErrorStatus_IsReturnedInTheRequestedType()
+        {
+            using var server = new LocalServer((request, body) => (404, "{}"));
+            await TestApp.EnsureStartedAsync();
+
+            var result = await new HttpService().PostDataAsync<string, ServiceDTO>(new HttpRequestModel<string> { BaseURL = server.BaseUrl, URLWithoutBaseURL = "items", AuthType = AuthorizationType.Basic, AuthToken = "Y2xpZW50OnNlY3JldA==", ContentToSend = "{}" });
+
+            Assert.Equal(ErrorCodes.NotFound, result.ErrorCode);
+        }
+
+        [Fact]
         public async Task SettingsSync_ReplacesSettingsAndLooksThemUpByKey()
         {
             LocalServer server = null;
