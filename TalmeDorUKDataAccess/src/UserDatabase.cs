@@ -114,8 +114,9 @@ namespace TalmeDor.UK.DataAccess
 
         /// <summary>
         /// Stamps the login, passcode or SMS time on the user with this name. If there is no such
-        /// user, only a login creates a new Self row. Passcode and SMS times for an unknown user
-        /// are dropped without error.
+        /// user, only a login writes a Self row: a new one, or the one Self row already kept,
+        /// cleared and given this name. Passcode and SMS times for an unknown user are dropped
+        /// without error.
         /// </summary>
         public async Task UpdateUserDataAsync(string userName, UpdateUserDataFor updateTimeFor, BaseDTO result)
         {
@@ -142,6 +143,9 @@ namespace TalmeDor.UK.DataAccess
                 {
                     if (updateTimeFor == UpdateUserDataFor.LoginDateTime)
                     {
+                        // SaveUserData matches the Self row by type, and its update writes neither the
+                        // name nor the login time, so a Self row kept for another name takes them here.
+                        transaction.Execute("UPDATE UserModel SET UserName = ?, LoginDateTime = ? WHERE UserType = ?", userName, GenericMethods.GetUTCDateTime(), UserType.Patient.ToString());
                         SaveUserData(transaction, new UserModel { UserName = userName, UserType = UserType.Patient.ToString(), LoginDateTime = GenericMethods.GetUTCDateTime() }, false);
                     }
                 }

@@ -147,5 +147,17 @@ namespace DataAccess.Tests
             Assert.Equal(ErrorCodes.NoError, result.ErrorCode);
             Assert.NotNull(user.LoginDateTime);
         }
+
+        [Fact]
+        public async Task LoginOfANewUserName_WritesItsNameAndLoginTimeOnThePatientRow()
+        {
+            await TestDatabase.EnsureStartedAsync();
+            var userDb = new UserDatabase();
+            await userDb.UpdateUserDataAsync("first.user", UpdateUserDataFor.LoginDateTime, new BaseDTO());
+
+            await userDb.UpdateUserDataAsync("second.user", UpdateUserDataFor.LoginDateTime, new BaseDTO());
+
+            Assert.NotNull((await userDb.GetUserDataAsync(userName: "second.user", userType: UserType.Patient))?.LoginDateTime);
+        }
     }
 }
