@@ -572,10 +572,8 @@ namespace TalmeDor.UK
                         case Enums.ValidationType.ValidationRange:
                             string[] range = editor.Range.Split('-');
 
-                            // Non-numeric text throws here, because Convert.ToInt32 has no
-                            // fallback.
-                            int enteredValue = Convert.ToInt32(editor.Text);
-                            result = (enteredValue >= Convert.ToInt32(range[0])) && (enteredValue <= Convert.ToInt32(range[1]));
+                            // Text that is not a whole number fails the rule.
+                            result = int.TryParse(editor.Text, out int enteredValue) && (enteredValue >= Convert.ToInt32(range[0])) && (enteredValue <= Convert.ToInt32(range[1]));
                             break;
 
                         default:

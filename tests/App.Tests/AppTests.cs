@@ -90,6 +90,20 @@ namespace App.Tests
         }
 
         [Fact]
+        public void Editor_range_rule_refuses_typed_text_that_is_not_a_number()
+        {
+            var editor = new CYVIVANEditor { ClassId = "Dose", Range = "1-10" };
+            editor.Validations.Add(new KeyValuePair<ValidationType, string>(ValidationType.ValidationRange, "{0} is 1 to 10"));
+            var behavior = new EditorValidationBehavior();
+            editor.Behaviors.Add(behavior);
+
+            editor.Text = "5x";
+
+            Assert.False(behavior.IsValid);
+            Assert.Equal("Dose is 1 to 10", behavior.ValidationError);
+        }
+
+        [Fact]
         public void Multi_select_question_reports_the_boxes_the_person_checked()
         {
             var control = new DynamicMultiSelectControl();
