@@ -1186,13 +1186,14 @@ namespace TalmeDor.UK
         #region Validation Methods
         public bool IsFormValid()
         {
-            // _pageControls is never cleared, so each call adds the page's controls again and
-            // earlier controls are validated again.
+            // _pageControls is cleared first, so only the controls the page now holds are validated.
+            this._pageControls.Clear();
             this.GetChildren(this.Content);
             return RunValidation(this._pageControls);
         }
         public bool IsFormValid(View view)
         {
+            this._pageControls.Clear();
             this.GetChildren(((ContentView)view).Content);
             return RunValidation(this._pageControls);
         }

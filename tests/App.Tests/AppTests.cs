@@ -104,6 +104,16 @@ namespace App.Tests
         }
 
         [Fact]
+        public void Form_check_looks_only_at_the_controls_the_page_now_holds()
+        {
+            var page = new BaseContentPage { Content = new StackLayout { Children = { new CYVIVANAdvanceEditor() } } };
+            Assert.False(page.IsFormValid());
+
+            page.Content = new StackLayout { Children = { new CYVIVANAdvanceEditor { IsValid = true } } };
+            Assert.True(page.IsFormValid());
+        }
+
+        [Fact]
         public void Multi_select_question_reports_the_boxes_the_person_checked()
         {
             var control = new DynamicMultiSelectControl();
