@@ -88,10 +88,9 @@ namespace TalmeDor.UK
                         // the main thread, so callers see the new value before the screen changes.
                         Device.BeginInvokeOnMainThread(() =>
                         {
-                            // A non-empty IndicatorText wins even when the value is false: the
-                            // loading dialog is then shown with that text instead of hidden, and
-                            // the text is used once and then cleared.
-                            if (!string.IsNullOrWhiteSpace(_showIndicatorText))
+                            // When shown, a non-empty IndicatorText is used once and then
+                            // cleared; hiding clears it too.
+                            if (value && !string.IsNullOrWhiteSpace(_showIndicatorText))
                             {
                                 UserDialogs.Instance.Loading(_showIndicatorText).Show();
                                 _showIndicatorText = string.Empty;

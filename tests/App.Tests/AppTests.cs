@@ -114,6 +114,17 @@ namespace App.Tests
         }
 
         [Fact]
+        public void Busy_indicator_turned_off_hides_even_with_a_text_set_while_it_was_on()
+        {
+            TalmeDor.UK.App.ShowBusyIndicator = true;
+            TalmeDor.UK.App.IndicatorText = "Saving";
+
+            TalmeDor.UK.App.ShowBusyIndicator = false;
+
+            Assert.Null(Acr.UserDialogs.UserDialogs.Showing);
+        }
+
+        [Fact]
         public void Multi_select_question_reports_the_boxes_the_person_checked()
         {
             var control = new DynamicMultiSelectControl();
