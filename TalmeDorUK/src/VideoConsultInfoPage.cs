@@ -143,7 +143,8 @@ namespace TalmeDor.UK
         protected override async void OnAppearing()
         {
             // The appointment is loaded and bound only on the first appearance. Coming back from a
-            // pushed page skips the reload, so Clicked is not subscribed a second time.
+            // pushed page skips the reload and only attaches again the join handler that
+            // OnDisappearing detached.
             if (!_isRefreshCall)
             {
                 // When the page was opened from a notification, clear its target so later launches
@@ -245,13 +246,17 @@ namespace TalmeDor.UK
                     await MasterPage.Instance.PopPageAsync();
                 }
             }
+            else if (_joinNowButton.IsVisible)
+            {
+                _joinNowButton.Clicked += JoinNowButton_Clicked;
+            }
         }
 
         protected override void OnDisappearing()
         {
             base.OnDisappearing();
-            // The join handler is detached whenever the page is hidden. Removing a handler that
-            // was never added does nothing.
+            // The join handler is detached whenever the page is hidden, and OnAppearing attaches
+            // it again. Removing a handler that was never added does nothing.
             this._joinNowButton.Clicked -= JoinNowButton_Clicked;
         }
 
