@@ -411,6 +411,9 @@ namespace TalmeDor.UK
 				case VidyoConnectorState.VidyoConnectorStateDisconnected:
 				case VidyoConnectorState.VidyoConnectorStateDisconnectedUnexpected:
 				case VidyoConnectorState.VidyoConnectorStateConnectionFailure:
+					// Polling stops with the page, as in EndCall.
+					_serviceCallCancellationToken.Cancel();
+					_syncStatus = 2;
 					Application.Current.MainPage = MasterPage.Instance;
 					break;
 				case VidyoConnectorState.VidyoConnectorStateConnected:
