@@ -345,10 +345,11 @@ namespace TalmeDor.UK
                 // throwing.
                 if (consent.ErrorCode != Enums.ErrorCodes.NoError)
                 {
-                    // A short wait before switching back. The model keeps the new status even
-                    // though the switch is reverted.
+                    // A short wait before switching back. The model gets back the status the
+                    // switch shows again, so Next does not count an unsaved change.
                     await Task.Delay(10);
                     _tappedSwitch.IsToggled = !e.Value;
+                    consent.Status = e.Value ? Enums.ConsentStatus.Revoked : Enums.ConsentStatus.Granted;
                     await DisplayMessageAsync("ErrorWhileSavingDataKey", true, false);
                 }
             }
