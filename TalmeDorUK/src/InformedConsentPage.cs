@@ -225,9 +225,13 @@ namespace TalmeDor.UK
 
         private void InformedConsentPopupClosePopUpEventHandler(object sender, EventArgs e)
         {
-            // Raised when the reason popup closes, and inverts the switch last handled by
-            // ConsentSwitchToggled.
+            // Raised when the reason popup closes without saving, and inverts the switch last
+            // handled by ConsentSwitchToggled. Its handler is detached meanwhile so the inversion
+            // is not taken as a new change, and its consent gets back the status the switch shows.
+            _tappedSwitch.Toggled -= ConsentSwitchToggled;
             _tappedSwitch.IsToggled = !_tappedSwitch.IsToggled;
+            _consentList.Find(x => x.ConsentTypeName.ToString() == _tappedSwitch.StyleId).Status = _tappedSwitch.IsToggled ? Enums.ConsentStatus.Granted : Enums.ConsentStatus.Revoked;
+            _tappedSwitch.Toggled += ConsentSwitchToggled;
         }
 
         private async void SaveButtonClicked(object sender, EventArgs e)
