@@ -116,9 +116,9 @@ namespace CYVIVAN.DeviceManager
                         }
                         else
                         {
-                            // With no new records the caller gets back the requested start value,
-                            // which is one past the stored sequence when that was above zero.
-                            deviceObservations.SequenceNumber = sequenceNo;
+                            // With no new records the caller gets back its stored sequence, so the
+                            // next read asks again from one past it.
+                            deviceObservations.SequenceNumber = sequenceNo > 0 ? sequenceNo - 1 : sequenceNo;
                         }
                     }
                     else if (deviceObservations.ErrorCode == DeviceErrorCodes.NoError)

@@ -66,6 +66,19 @@ namespace DeviceManager.Tests
             Assert.Equal(BloodGlucoseMoment.Control, Assert.Single(result.DeviceObservations).BloodGlucoseMoment);
         }
 
+        [Fact]
+        public async Task GlucometerWithNoNewRecordsKeepsTheStoredSequence()
+        {
+            var measurement = new StandInCharacteristic(BleConstants.BLE_CHAR_GLUCOSE_MEASUREMENT);
+            var racp = new StandInCharacteristic(BleConstants.BLE_CHAR_GLUCOSE_RACP);
+            racp.OnWrite(Hex("0103"), (racp, Hex("06000101")));
+            using var meter = new BLEGlucometerManager { DeviceUUID = InRange("meter", new StandInService(BleConstants.BLE_SERVICE_GLUCOSE, measurement, racp)) };
+
+            var result = await meter.GetObservationsFromDeviceAsync(5);
+
+            Assert.Equal((DeviceErrorCodes.NoError, 5L), (result.ErrorCode, result.SequenceNumber));
+        }
+
         /// <summary>A framed meter tag that answers the read of record 1 with the record bytes and the checksum byte 31.</summary>
         static void HoldFramedTag(string record, byte checksum)
         {
