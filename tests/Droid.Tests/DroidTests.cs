@@ -109,6 +109,16 @@ namespace Droid.Tests
         }
 
         [Fact]
+        public void RadioText_DisposedWithItsPage_DropsItsIconsBeforeReleasingThePeer()
+        {
+            var radio = new CYVIVANRadioText(CurrentActivity(), new TalmeDor.UK.CustomControls.CYVIVANRadioText());
+
+            radio.Dispose();
+
+            Assert.Null(radio.ButtonDrawable);
+        }
+
+        [Fact]
         public void WheelControlRenderer_Shows_ASelectedItemSetBeforeItsItems()
         {
             var renderer = new CYVIVANWheelControlRenderer(CurrentActivity());

@@ -28,12 +28,13 @@ namespace TalmeDor.UK.Droid
         public CYVIVANRadioText(Context context, IAttributeSet attrs, int defStyle) : base(context, attrs, defStyle) { }
 
         /// <summary>
-        /// Clearing the button drawable after base disposal drops the state list reference.
+        /// Clearing the button drawable before base disposal releases the Java peer drops the
+        /// state list reference.
         /// </summary>
         protected override void Dispose(bool disposing)
         {
-            base.Dispose(disposing);
             this.SetButtonDrawable(null);
+            base.Dispose(disposing);
         }
 
         void Init(IAttributeSet attrs, double defaultRadius, double defaultSize, double innerDefaultSize, double innerDefaultBorder, Android.Graphics.Color argb)

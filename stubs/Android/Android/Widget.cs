@@ -96,7 +96,11 @@ namespace Android.Widget
 
         public event EventHandler<CheckedChangeEventArgs> CheckedChange;
 
-        public void SetButtonDrawable(Drawable drawable) { ButtonDrawable = drawable; }
+        public void SetButtonDrawable(Drawable drawable)
+        {
+            if (PeerReleased) throw new ObjectDisposedException(GetType().FullName);
+            ButtonDrawable = drawable;
+        }
 
         public class CheckedChangeEventArgs : EventArgs
         {

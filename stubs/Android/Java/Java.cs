@@ -34,7 +34,10 @@ namespace Java.Lang
             GC.SuppressFinalize(this);
         }
 
-        protected virtual void Dispose(bool disposing) { }
+        /// <summary>Base disposal releases the Java peer; a bound call after it throws, as on the phone.</summary>
+        protected virtual void Dispose(bool disposing) { PeerReleased = true; }
+
+        internal bool PeerReleased { get; private set; }
     }
 
     /// <summary>java.lang.Class over the .NET type of the object.</summary>
