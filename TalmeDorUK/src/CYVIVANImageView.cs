@@ -173,13 +173,12 @@ namespace TalmeDor.UK
         private static void AspectPropertyChanged(BindableObject bindable, object oldValue, object newValue)
         {
             var control = (CYVIVANImageView)bindable;
-            // Assigning the same value back does not fire the change handler again, so this does
-            // not loop.
+            // Re-renders so the photo is drawn again with the new aspect.
             if (newValue is Aspect)
             {
                 Device.BeginInvokeOnMainThread(() =>
                 {
-                    control.ImageAspect = (Aspect)newValue;
+                    control.RenderImage(control.FrameBackgroundColor, control.TintColor, control.TextColor, control.Size, control.Source, control.TitleText, control.SvgPath, control.IsTint, control.IsRectangle);
                 });
             }
         }
@@ -219,11 +218,11 @@ namespace TalmeDor.UK
                 // RoundedImageView instead of CircleImageView.
                 if (Device.RuntimePlatform == "Android" && Preferences.Get("AppVersion", 0) < 23)
                 {
-                    _mainContent = new RoundedImageView(source, size, isRectangle);
+                    _mainContent = new RoundedImageView(source, size, isRectangle) { _picImage = { Aspect = ImageAspect } };
                 }
                 else
                 {
-                    _mainContent = new CircleImageView(source, size, isRectangle);
+                    _mainContent = new CircleImageView(source, size, isRectangle) { _picImage = { Aspect = ImageAspect } };
                 }
             }
             else if (!string.IsNullOrWhiteSpace(titleText))

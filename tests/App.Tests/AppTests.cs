@@ -287,6 +287,15 @@ namespace App.Tests
             Assert.Equal(Color.Default, status.BackgroundColor);
         }
 
+        [Fact]
+        public void Image_view_draws_its_photo_with_the_aspect_set_on_it()
+        {
+            Application.Current.Resources["MediumHeight"] = "40";
+            var view = new CYVIVANImageView(Color.Red, source: ImageSource.FromFile("me.png")) { ImageAspect = Aspect.AspectFit };
+
+            Assert.Equal(Aspect.AspectFit, ((RoundedImageView)view.Content)._picImage.Aspect);
+        }
+
         public class FormModel
         {
             public string Phone { get; set; } = "0123";
