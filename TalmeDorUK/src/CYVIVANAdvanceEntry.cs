@@ -80,8 +80,8 @@ namespace TalmeDor.UK
             _validationError = new EntryValidationBehavior();
 
             // RegexPattern and Text are read here while still unset, so both start at their
-            // property defaults; a pattern given later only reaches the entry through
-            // ApplyResourceValue.
+            // property defaults; a RegexPattern given later, with HasRegex, reaches the entry
+            // through ApplyResourceValue.
             _cyvivanEntry = new CYVIVANEntry
 			{
 				Pattern = RegexPattern,
@@ -290,10 +290,11 @@ namespace TalmeDor.UK
                 _cyvivanEntry.MaxLength = (int)_resourceData.MaximumValue.Value;
             }
 
-            // A resource regular expression replaces the RegexPattern copied in the constructor.
-            if (!string.IsNullOrWhiteSpace(_resourceData.RegularExpression))
+            // A resource regular expression takes precedence over the RegexPattern set on the
+            // control, which applies when HasRegex is set.
+            if (!string.IsNullOrWhiteSpace(_resourceData.RegularExpression) || (HasRegex && !string.IsNullOrWhiteSpace(RegexPattern)))
             {
-                _cyvivanEntry.Pattern = _resourceData.RegularExpression;
+                _cyvivanEntry.Pattern = string.IsNullOrWhiteSpace(_resourceData.RegularExpression) ? RegexPattern : _resourceData.RegularExpression;
                 _cyvivanEntry.Validations.Add(new KeyValuePair<ValidationType, string>(ValidationType.ValidationRegxString, GetResourceValueByKey("RegxKey")));
             }
 

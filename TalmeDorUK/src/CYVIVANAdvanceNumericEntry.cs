@@ -149,7 +149,8 @@ namespace TalmeDor.UK
             // and ApplyResourceValue can attach it as a behavior.
             _numericValidator = new NumberEntryValidationBehavior();
 
-            // RegexPattern and Text are still unset here, so the entry starts with their defaults.
+            // RegexPattern and Text are still unset here, so the entry starts with their defaults;
+            // a RegexPattern given later, with HasRegex, is applied in ApplyResourceValue.
             _cyvivanEntry = new CYVIVANNumericEntry
             { 
                 Pattern = RegexPattern,
@@ -486,7 +487,9 @@ namespace TalmeDor.UK
                 this._cyvivanEntry.Validations.Add(new KeyValuePair<ValidationType, string>(ValidationType.MinimumLength, GetResourceValueByKey("MinimumValueKey")));
             }
 
-            if (!string.IsNullOrWhiteSpace(_resourceData.RegularExpression))
+            // A resource regular expression takes precedence over the RegexPattern set on the
+            // control, which applies when HasRegex is set.
+            if (!string.IsNullOrWhiteSpace(_resourceData.RegularExpression) || (HasRegex && !string.IsNullOrWhiteSpace(RegexPattern)))
             {
                 // In masked format the expression becomes the input mask only and no Regex rule is
                 // added; the Text setter reads the same expression as a mask.
@@ -496,7 +499,7 @@ namespace TalmeDor.UK
                 }
                 else
                 {
-                    this._cyvivanEntry.Pattern = _resourceData.RegularExpression;
+                    this._cyvivanEntry.Pattern = string.IsNullOrWhiteSpace(_resourceData.RegularExpression) ? RegexPattern : _resourceData.RegularExpression;
                     this._cyvivanEntry.Validations.Add(new KeyValuePair<ValidationType, string>(ValidationType.ValidationRegxString, GetResourceValueByKey("RegxKey")));
                 }
             }

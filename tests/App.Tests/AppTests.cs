@@ -278,6 +278,18 @@ namespace App.Tests
         }
 
         [Fact]
+        public void Entry_checks_the_regex_pattern_set_on_it()
+        {
+            var entry = new CYVIVANAdvanceEntry { HasHeader = false, ResourcesKey = "CodeKey", HasRegex = true, RegexPattern = "^[0-9]+$" };
+            entry.ControlResources = new ResourceDTO { Resources = new List<ResourceModel> { new ResourceModel { ResourceKey = "CodeKey", ResourceValue = "Code" } } };
+
+            entry.Text = "12ab";
+            entry.ValidateControl(true);
+
+            Assert.False(entry.IsValid);
+        }
+
+        [Fact]
         public void Status_label_takes_its_background_colour_back_to_none()
         {
             var status = new CYVIVANStatusLabelControl { FrameBackgroundColor = "#FF0000" };

@@ -19,7 +19,7 @@ namespace App.Tests
             Application.Current = new Application();
             foreach (var key in new[] { "zenlaFenCheckBoxButtonStyle", "zenlaFenRadioButtonStyle", "zenlaFenRadioImageStyle", "LightBackgroundSecondaryMediumLeftLabelStyle", "DarkBackgroundErrorSmallLeftLabelStyle",
                 "defaultToggleStyle", "dynamicFrameControlStyle", "primaryTimePickerStyle", "datePickerStyle", "masterPageGridStyle", "DarkBackgroundMediumLabelStyle",
-                "searchBarStyle", "roundedBorderFrameStyle", "LightBackgroundSecondarySmallLabelStyle", "defaultMediumLabelStyle", "defaultFrameStyle", "secondaryNumericEntryStyle", "primaryEditorFieldStyle" })
+                "searchBarStyle", "roundedBorderFrameStyle", "LightBackgroundSecondarySmallLabelStyle", "defaultMediumLabelStyle", "defaultFrameStyle", "secondaryNumericEntryStyle", "primaryEditorFieldStyle", "primaryEntryFieldStyle" })
             {
                 Application.Current.Resources[key] = new Style(typeof(View));
             }
