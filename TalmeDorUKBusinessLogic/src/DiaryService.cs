@@ -127,23 +127,23 @@ namespace TalmeDor.UK.BusinessLogic
                     // deleted, ServerID 0), changed entries (not deleted, ServerID above 0) and
                     // deleted entries. Each returns the same DiaryDTO instance, whose error state
                     // is whatever MapErrorResponse last wrote, so it cannot tell a failure.
-                    var taskResults = await Task.WhenAll(PostDiariesToServerAsync(diaryData, httpClient, cancellationToken),
-                                                         PatchDiariesToServerAsync(diaryData, httpClient, cancellationToken),
-                                                         DeleteDiariesFromServerAsync(diaryData, httpClient, cancellationToken));
+                    await Task.WhenAll(PostDiariesToServerAsync(diaryData, httpClient, cancellationToken),
+                                       PatchDiariesToServerAsync(diaryData, httpClient, cancellationToken),
+                                       DeleteDiariesFromServerAsync(diaryData, httpClient, cancellationToken));
 
                     // Each entry keeps the error code of its own call, so the first failing entry
                     // is reported. On success the record count comes from diaryData, which
                     // MapErrorResponse fills.
-                    var errorTask = diaryData.Diaries.FirstOrDefault(diary => diary.ErrorCode != ErrorCodes.NoError);
+                    var failedDiary = diaryData.Diaries.FirstOrDefault(diary => diary.ErrorCode != ErrorCodes.NoError);
 
-                    if (errorTask == null)
+                    if (failedDiary == null)
                     {
                         returnResult.ErrorCode = ErrorCodes.NoError;
                         returnResult.RecordCount = diaryData.RecordCount;
                     }
                     else
                     {
-                        returnResult.ErrorCode = errorTask.ErrorCode;
+                        returnResult.ErrorCode = failedDiary.ErrorCode;
                     }
                 }
             }
